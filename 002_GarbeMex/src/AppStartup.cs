@@ -1,0 +1,476 @@
+#pragma warning disable 1591
+
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using GarbeMex;
+using MediaDownloader;
+using ZALRELIN.Device;
+using ZALRELIN.Common;
+using Syromex.CBS;
+using WsMediaInfo;
+using WUL.Engine;
+using WUL.Forms;
+using WUL.Localization;
+using Drawing = System.Drawing;
+
+static class AppStartup
+{
+    public static MainForm GetActiveMainForm()
+    {
+        return AppStartup.mainForm;
+    }
+
+    public static int GetActiveModalCount()
+    {
+        return AppStartup.activeModalCount;
+    }
+
+    public static void SetActiveModalCount(int value)
+    {
+        AppStartup.activeModalCount = value;
+    }
+
+    public static bool GetShutdownRequested()
+    {
+        return AppStartup.shutdownRequested;
+    }
+
+    public static void SetShutdownRequested(bool value)
+    {
+        AppStartup.shutdownRequested = value;
+    }
+
+    public static string[] GetCommandLineArgs()
+    {
+        return AppStartup.commandLineArgs;
+    }
+
+    [STAThread]
+    private static void Main(string[] args)
+    {
+        AppStartup.commandLineArgs = args;
+        if (AppStartup.CheckRunningInstance())
+        {
+            return;
+        }
+        AppStartup.InitSettings();
+        AppStartup.InitLog();
+        AppStartup.InitApp();
+        AppStartup.InitProductClient();
+        AppStartup.mainForm = new MainForm();
+        IntPtr handle = AppStartup.mainForm.Handle;
+        try
+        {
+            DownloadRuntime.Start();
+            Application.Run(AppStartup.mainForm);
+        }
+        finally
+        {
+            AppHelpers.SetAppActive(false);
+            AppStartup.ReleaseGlobalMutex();
+            AppStartup.ExitAppDataCollect();
+        }
+        Trace.WriteLine("Program.Exit.");
+    }
+
+    private static void InitApp()
+    {
+        AppHelpers.InitializeEnvironment();
+        AppStartup.StartRuntimeInitThread();
+        AppStartup.InitCrashReporter();
+        try
+        {
+            DeviceSupport.Initialize(MobilePlatformID.Android);
+            Application.EnterThreadModal += new EventHandler(AppStartup.OnEnterThreadModal);
+            Application.LeaveThreadModal += new EventHandler(AppStartup.OnLeaveThreadModal);
+            SkinForm.DefaultTextRenderingHint = Drawing.Text.TextRenderingHint.ClearTypeGridFit;
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.ApplicationExit += AppStartup.OnApplicationExit;
+            ProfessionalColorTable renderer = new LightBlueColorTable();
+            ToolStripProfessionalRenderer toolStripProfessionalRenderer = new ToolStripProfessionalRenderer(renderer);
+            toolStripProfessionalRenderer.ColorTable.UseSystemColors = false;
+            ToolStripManager.Renderer = toolStripProfessionalRenderer;
+            ML.LoadDefaultLanguages("*.dat", AppSettings.ProductKey);
+            ML.LoadLangResById(AppSettings.Current.GetGeneralSettings().GetLanguage());
+            SkinEngine.ChangeSkin(AppSettings.Current.GetGeneralSettings().GetSkin(), AppSettings.ProductKey);
+            ConfirmationDialog.Initialize();
+        }
+        catch (Exception ex)
+        {
+            Trace.WriteLine("InitApp Exception:" + ex.ToString());
+        }
+    }
+
+    private static void StartRuntimeInitThread()
+    {
+        if (AppStartup.initRuntimeThreadStart == null)
+        {
+            AppStartup.initRuntimeThreadStart = new ThreadStart(AppStartup.InitDownloadRuntime);
+        }
+        new Thread(AppStartup.initRuntimeThreadStart).Start();
+    }
+
+    private static void OnEnterThreadModal(object sender, EventArgs e)
+    {
+        AppStartup.SetActiveModalCount(AppStartup.GetActiveModalCount() + 1);
+    }
+
+    private static void OnLeaveThreadModal(object sender, EventArgs e)
+    {
+        AppStartup.SetActiveModalCount(AppStartup.GetActiveModalCount() - 1);
+    }
+
+    private static void InitProductClient()
+    {
+        string folder = AppHelpers.GetAppFolder();
+        string cus = Path.Combine(folder, "Customization.xml");
+        LanguageCode languageCode = LanguageCode.KVDEFAULT;
+        AppSettings settings = AppSettings.Current;
+        string language = settings.GetGeneralSettings().GetLanguage();
+        if (string.Compare(language, "ENU", true) == 0)
+        {
+            language = "ENG";
+        }
+        try
+        {
+            languageCode = (LanguageCode)Enum.Parse(typeof(LanguageCode), language, true);
+        }
+        catch
+        {
+        }
+        ActivationStore.Load(cus, languageCode);
+        if (!string.IsNullOrEmpty(ActivationStore.GetProductId()) && settings.GetGeneralSettings().GetProductId().ToString() != ActivationStore.GetProductId())
+        {
+            settings.GetGeneralSettings().SetProductId(int.Parse(ActivationStore.GetProductId()));
+        }
+        Logger.Write(string.Format("ProductClient.Init, product lang: {0} id: {1}", languageCode, settings.GetGeneralSettings().GetProductId()), LogLevel.Info);
+        LicenseService.Init(settings.GetGeneralSettings().GetProductId(), Application.ProductVersion, "");
+        LicenseService.Start();
+        Logger.Write("ProductClient.Start()", LogLevel.Info);
+        LicenseService.SetProductId(AppSettings.ProductId);
+        LicenseService.ReportInstallState(AppSettings.ProductName, LicenseService.ProductState.kv_dr_Uninstalled);
+        UsageTracker.Start(TrackingState.kv_dr_Uninstalled, AppSettings.ProductId, Application.ProductVersion);
+        LicenseService.RefreshProduct(settings.GetGeneralSettings().GetProductId());
+        Analytics.Track(CollectAction.Start_System);
+    }
+
+    private static void InitCrashReporter()
+    {
+        try
+        {
+            string appId = "GarbeMex_ZenveVex";
+            string appName = Assembly.GetExecutingAssembly().GetName().Name;
+            string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            ErrorReporter.Initialize(appId, appName, version);
+            ErrorReporter.SetQuietMode(true);
+            ErrorReporter.SetAutoSubmit(true);
+            ErrorReporter.SetExceptionCallback(new ErrorReporter.ExceptionCallback(AppStartup.OnBugSplatEvent));
+            Application.ThreadException += new ThreadExceptionEventHandler(ErrorReporter.OnThreadException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(ErrorReporter.OnUnhandledException);
+            string mainModulePath = AppStartup.GetLogFilePath();
+            string logName = Path.Combine(Path.GetDirectoryName(mainModulePath), "ScreenCapture.log");
+            string path = Path.ChangeExtension(mainModulePath, ".dmp");
+            ErrorReporter.GetAttachedFiles().Add(mainModulePath);
+            ErrorReporter.GetAttachedFiles().Add(logName);
+            ErrorReporter.GetAttachedFiles().Add(path);
+        }
+        catch (Exception value)
+        {
+            Trace.WriteLine(value);
+        }
+    }
+
+    private static void OnBugSplatEvent(Exception exception)
+    {
+        if (exception != null && exception.Message != null && !Debugger.IsAttached)
+        {
+            if (!string.IsNullOrEmpty(exception.Message) && exception.Message.IndexOf("kv_dr") != -1)
+            {
+                string text = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "kv_dr.exe");
+                if (!File.Exists(text))
+                {
+                    MessageBox.Show("Failed to launch the program.\r\n\r\nIf you open any anti-virus program, please close it and then reinstall our program for using. We can assure you of our program's security.\r\n\r\nIf you still fail to, please contact our Customer Service. http://support.downloader.example/", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
+            }
+            Trace.WriteLine("[Program] - OnBugSplatEvent...");
+            Trace.WriteLine(exception.StackTrace);
+            Trace.WriteLine(exception.Message);
+            for (Exception innerException = exception.InnerException; innerException != null; innerException = innerException.InnerException)
+            {
+                Trace.WriteLine("OnBugSplatEvent - InnerException...");
+                Trace.WriteLine(innerException.StackTrace);
+                Trace.WriteLine(innerException.Message);
+            }
+            Trace.Flush();
+        }
+    }
+
+    private static void ExitAppDataCollect()
+    {
+        try
+        {
+            UsageTracker.Stop();
+            LicenseService.Stop();
+            LicenseService.SaveState();
+            LicenseService.Release();
+        }
+        catch (Exception ex)
+        {
+            Trace.WriteLine("[Program] - ExitAppDataCollect Expetion: " + ex.Message);
+        }
+    }
+
+    private static void OnApplicationExit(object sender, EventArgs e)
+    {
+        AppHelpers.KillProcess("WsMediaInfo", false);
+        AppHelpers.KillProcess("WsConverter", false);
+        AppHelpers.KillProcess("CT_LossLessCopy", true);
+        AppHelpers.KillProcess("ffmpeg", true);
+        AppHelpers.KillProcess("URLReqService", true);
+        AppStartup.SetShutdownRequested(true);
+        AppHelpers.DeleteFolder(AppSettings.Current.GetCacheSettings().GetTempFolder());
+        AppHelpers.DeleteFolder(AppSettings.Current.GetPathSettings().GetTempFolder());
+        AppHelpers.DeleteFolder(AppSettings.Current.GetPathSettings().GetTempFolder());
+        AppHelpers.DeleteFolder(AppSettings.Current.GetPathSettings().GetCacheFolder());
+        AppHelpers.DeleteFolder(AppSettings.Current.GetPathSettings().GetCacheFolder());
+    }
+
+    private static void WaitForFlashForm(FlashForm flashForm)
+    {
+        if (flashForm == null)
+        {
+            return;
+        }
+        while (!flashForm.Finished && flashForm.Visible)
+        {
+            Application.DoEvents();
+        }
+    }
+
+    private static bool CheckRunningInstance()
+    {
+        bool createdNew;
+        AppStartup.globalMutex = new Mutex(true, "KVDownloadUpdaterMutex", out createdNew);
+        if (!createdNew)
+        {
+            return true;
+        }
+        AppStartup.globalMutex = new Mutex(true, Application.ProductName, out createdNew);
+        if (!createdNew)
+        {
+            Process process = AppStartup.FindRunningInstance();
+            if (process != null)
+            {
+                AppStartup.ActivateInstance(process);
+                return true;
+            }
+        }
+        return !createdNew;
+    }
+
+    [DllImport("User32.dll", EntryPoint = "SendMessage")]
+    private static extern int SendMessage(IntPtr hWnd, int msg, int wParam, ref NativeItemInfo lParam);
+
+    private static void ActivateInstance(Process process)
+    {
+        IntPtr mainWindowHandle = process.MainWindowHandle;
+        if (mainWindowHandle != IntPtr.Zero)
+        {
+            if (Win32NativeMethods.IsIconic(new HandleRef(null, mainWindowHandle)))
+            {
+                Win32NativeMethods.ShowWindowAsync(new HandleRef(null, mainWindowHandle), 1);
+            }
+            Win32NativeMethods.SetForegroundWindow(new HandleRef(null, mainWindowHandle));
+            if (AppStartup.commandLineArgs.Length > 0)
+            {
+                string lpString = AppStartup.commandLineArgs[0];
+                NativeItemInfo copyData;
+                copyData.Handle = (IntPtr)0x385;
+                copyData.Id = lpString.Length * 2 + 1;
+                copyData.Text = lpString;
+                AppStartup.SendMessage(mainWindowHandle, 74, 0, ref copyData);
+            }
+        }
+    }
+
+    private static Process FindRunningInstance()
+    {
+        Process currentProcess = Process.GetCurrentProcess();
+        Process[] processesByName = Process.GetProcessesByName(currentProcess.ProcessName);
+        for (int i = 0; i < processesByName.Length; i++)
+        {
+            Process process = processesByName[i];
+            if (process.Id != currentProcess.Id && Assembly.GetExecutingAssembly().Location == currentProcess.MainModule.FileName)
+            {
+                return process;
+            }
+        }
+        return null;
+    }
+
+    private static void ReleaseGlobalMutex()
+    {
+        if (AppStartup.globalMutex != null)
+        {
+            try
+            {
+                AppStartup.globalMutex.Close();
+                AppStartup.globalMutex = null;
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine("[Program] - ReleaseGlobalMutex Expetion: " + ex.Message);
+            }
+        }
+    }
+
+    private static void InitSettings()
+    {
+        string path = Path.GetDirectoryName(Application.ExecutablePath);
+        FourCcCodec.Load(path);
+        string path2 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+        string text = Path.Combine(path2, AppSettings.DataSubfolder);
+        if (!Directory.Exists(text))
+        {
+            Directory.CreateDirectory(text);
+        }
+        string path3 = Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".ini";
+        if (!Directory.Exists(AppHelpers.GetUserDataFolder()))
+        {
+            Directory.CreateDirectory(AppHelpers.GetUserDataFolder());
+        }
+        string text2 = Path.Combine(AppHelpers.GetUserDataFolder(), path3);
+        string text3 = Path.Combine(text, path3);
+        if (!File.Exists(text3) && File.Exists(text2))
+        {
+            File.Copy(text2, text3, false);
+            File.SetAttributes(text3, FileAttributes.Normal);
+        }
+        AppStartup.settings = new AppSettings(text2);
+        AppSettings.Current = AppStartup.settings;
+        AppStartup.MigrateSettingsFiles(text);
+    }
+
+    private static void MigrateSettingsFiles(string folder)
+    {
+        if (!Directory.Exists(folder))
+        {
+            return;
+        }
+        foreach (string text in Directory.GetFiles(folder))
+        {
+            string text2 = Path.Combine(AppHelpers.GetUserDataFolder(), Path.GetFileName(text));
+            if (!File.Exists(text2))
+            {
+                File.Copy(text, text2);
+                File.SetAttributes(text2, FileAttributes.Normal);
+            }
+            AppHelpers.DeleteFile(text, false);
+        }
+    }
+
+    private static string GetLogFilePath()
+    {
+        string path = Path.Combine(AppHelpers.GetUserDataFolder(), "logs");
+        if (!Directory.Exists(path))
+        {
+            Directory.CreateDirectory(path);
+        }
+        return Path.Combine(path, Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".log");
+    }
+
+    private static void InitLog()
+    {
+        string text = AppStartup.GetLogFilePath();
+        AppStartup.DeleteIfLarger(text, 3145728L);
+        UrlClassifier.SetResourceFolder(Path.Combine(Path.GetDirectoryName(text), "DownloadRes"));
+        Directory.CreateDirectory(UrlClassifier.GetResourceFolder());
+        AppStartup.DeleteIfLarger(text, 3145728L);
+        bool flag = !File.Exists(text);
+        TextWriterTraceListener textWriterTraceListener = new TimestampedTraceListener(text);
+        textWriterTraceListener.TraceOutputOptions |= TraceOptions.DateTime;
+        Trace.AutoFlush = true;
+        Trace.Listeners.Add(textWriterTraceListener);
+        if (flag)
+        {
+            Trace.WriteLine(string.Format("OS Version: {0} {1}", OsInfo.Name, OsInfo.Architecture));
+        }
+        Trace.WriteLine("\r\n=======================================");
+        Trace.WriteLine(string.Format("Program.Start Product={0}, Version={1}", Application.ProductName, Application.ProductVersion));
+        Trace.WriteLine("Program.InitLog...");
+    }
+
+    private static void DeleteIfLarger(string path, long maxSize)
+    {
+        if (!File.Exists(path))
+        {
+            return;
+        }
+        try
+        {
+            FileInfo fileInfo = new FileInfo(path);
+            long length = fileInfo.Length;
+            if (length > maxSize)
+            {
+                File.Delete(path);
+            }
+        }
+        catch
+        {
+        }
+    }
+
+    private static void InitDownloadRuntime()
+    {
+        string path = Path.GetDirectoryName(Application.ExecutablePath);
+        string resourceFolder = Path.Combine(path, "DownloadRes\\");
+        string logName = Path.Combine(UrlClassifier.GetResourceFolder(), "sniffer.log");
+        VideoDownloader.InitRuntime(resourceFolder, resourceFolder, logName);
+        DownloadRuntime.SetInitialized(true);
+    }
+
+    private static Mutex globalMutex;
+
+    private static MainForm mainForm = null;
+
+    private static AppSettings settings;
+
+    private static string[] commandLineArgs;
+
+    public static bool isUpdateChecked;
+
+    private static int activeModalCount;
+
+    private static bool shutdownRequested;
+
+    private static ThreadStart initRuntimeThreadStart;
+}
+
+internal class TimestampedTraceListener : TextWriterTraceListener
+{
+    public TimestampedTraceListener(string fileName) : base(fileName)
+    {
+    }
+
+    public override void WriteLine(string message)
+    {
+        if (string.IsNullOrEmpty(message))
+        {
+            return;
+        }
+        if (((base.TraceOutputOptions & TraceOptions.DateTime) == TraceOptions.DateTime) && (message.IndexOf("========") == -1))
+        {
+            base.Write(DateTime.Now.ToString());
+            base.Write(" ");
+        }
+        base.WriteLine(message);
+    }
+}
+
+#pragma warning restore 1591

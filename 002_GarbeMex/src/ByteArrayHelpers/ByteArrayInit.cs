@@ -1,0 +1,11 @@
+namespace ByteArrayHelpers
+{
+    class ByteArrayInit
+    {
+        static public byte[] GetByteArray()
+        {
+            var bytes = new byte[] { };
+            return bytes;
+        }
+    }
+}

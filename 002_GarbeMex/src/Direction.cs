@@ -1,0 +1,6 @@
+#nullable disable
+public enum Direction
+{
+  Forward,
+  Backward,
+}

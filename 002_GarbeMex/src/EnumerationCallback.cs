@@ -1,0 +1,4 @@
+using System;
+
+#nullable disable
+public delegate bool EnumerationCallback(IntPtr handle, ref HandleInfo info);

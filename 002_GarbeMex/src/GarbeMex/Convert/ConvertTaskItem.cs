@@ -1,0 +1,218 @@
+using GarbeMex.Format;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Timers;
+using ZALRELIN.Common;
+
+namespace GarbeMex.Convert
+{
+    [Serializable]
+    public partial class ConvertTaskItem : GarbeMex.TaskItem, ITaskItem
+    {
+        private Timer timer;
+        private Timer deleteFileTimer;
+        private int elapsedSeconds;
+
+        static private Queue deleteList = new Queue();
+
+        protected bool deleteSubPicFile;
+        protected bool oneClickConvertTask = false;
+        protected string outputFileName = string.Empty;
+
+        private ConverterTaskItem converter;
+
+        private EncodeParams encParams = new EncodeParams();
+
+        public ConvertTaskItem() : base()
+        {
+            this.InitTimer();
+        }
+
+        public ConvertTaskItem(ISettingsStore mediaInfo)
+            : base(mediaInfo)
+        {
+            this.InitTimer();
+        }
+
+        public ProgressChangedEventHandler OnProgressChanged { get; set; }
+
+        public Action<int> OnConvertTimeEllapsed { get; set; }
+
+        public int FormatID { get; set; }
+
+        public bool MergerSubtitle { get; set; }
+
+        #region Timer Event
+
+        private void InitTimer()
+        {
+            this.timer = new Timer(1000);
+            this.timer.Elapsed += new ElapsedEventHandler(this.timer_Elapsed);
+
+            this.deleteFileTimer = new Timer(5000);
+            this.deleteFileTimer.Elapsed += new ElapsedEventHandler(this.deleteFileTimer_Elapsed);
+            this.deleteFileTimer.Start();
+        }
+
+        private void deleteFileTimer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            if (deleteList.Count == 0) return;
+            string file = deleteList.Peek().ToString();
+            if (AppHelpers.smethod_27(file, AppStartup.GetShutdownRequested()) && deleteList.Count > 0) deleteList.Dequeue();
+        }
+
+        private void timer_Elapsed(object sender, ElapsedEventArgs e)
+        {
+            this.elapsedSeconds++;
+            if (this.OnConvertTimeEllapsed != null)
+            {
+                this.OnConvertTimeEllapsed(this.elapsedSeconds);
+            }
+        }
+
+        private void StartTimer(bool resetValue = false)
+        {
+            this.timer.Start();
+            if (resetValue)
+                this.elapsedSeconds = 0;
+        }
+
+        private void StopTimer(bool resetValue = false)
+        {
+            this.timer.Stop();
+            if (resetValue)
+                this.elapsedSeconds = 0;
+        }
+        #endregion
+
+        #region Overrides task methods
+
+        public override void Pause()
+        {
+            base.Pause();
+            if (this.converter == null)
+            {
+                return;
+            }
+            this.converter.TryPause();
+            this.StopTimer(false);
+        }
+
+        public override void Resume()
+        {
+            base.Resume();
+        }
+
+        public override void Cancel()
+        {
+            base.Cancel();
+            if (this.converter == null)
+            {
+                return;
+            }
+            this.converter.Cancel();
+            this.StopTimer(true);
+        }
+
+        public override void Run()
+        {
+            if (this.converter != null)
+            {
+                this.StartTimer(false);
+                this.converter.TryResume();
+                return;
+            }
+
+            this.StartTimer(true);
+            GarbeMex.Format.TFormatItem fmtItem = FormatCatalog.Instance().FindFormat(this.FormatID);
+            fmtItem.SelResolution = this.mediaInfo.GetAuthor();
+            this.GetEncParamsFromFormatItem(fmtItem, ref this.encParams);
+            this.converter = this.StartConvertFile(PathMediaSource.a(mediaInfo.GetName()), this.encParams);
+            if (this.oneClickConvertTask)
+            {
+                ConverterTaskItem.DefaultHandler.a(this.converter);
+            }
+            this.converter.v();
+        }
+
+        private void GetEncParamsFromFormatItem(GarbeMex.Format.TFormatItem fmtItem, ref EncodeParams encParams)
+        {
+            encParams.b(fmtItem.FourCC);
+            encParams.a(fmtItem.FormatExt);
+
+            if (fmtItem.HasVideo)
+            {
+                encParams.a(fmtItem.VideoFourCC);
+                encParams.b(fmtItem.VideoBitRate);
+                encParams.a(fmtItem.FrameRate);
+                encParams.c(fmtItem.VideoSize.Height);
+                encParams.f(fmtItem.VideoSize.Width);
+            }
+            if (fmtItem.HasAudio)
+            {
+                encParams.c(fmtItem.AudioFourCC);
+                encParams.a(fmtItem.AudioBitRate);
+                encParams.d(fmtItem.Channel);
+                encParams.e(fmtItem.SampleRate);
+            }
+        }
+
+        protected virtual string GetSavePath()
+        {
+            return AppSettings.gclass21_0.GetPathSettings().method_6();
+        }
+
+        private ConverterTaskItem StartConvertFile(MediaSource2 sourceMedia, ConversionProfile encodeParams)
+        {
+            ConvertOptions targetMedia = new ConversionRequest(encodeParams);
+            this.outputFileName = AppHelpers.smethod_48(this.GetSavePath(), Path.GetFileNameWithoutExtension(mediaInfo.GetName()) + encodeParams.a());
+
+            FileInfo info = new FileInfo(this.outputFileName);
+            targetMedia.a(info.DirectoryName);
+
+            double remainRef = 0;
+            if (!ConfirmationDialog.smethod_1())
+            {
+                remainRef = (mediaInfo.GetScale() * 1d) / 3;
+            }
+            ConverterTaskItem converter = new ConverterTaskItem(sourceMedia, this.outputFileName, targetMedia, remainRef, this.MergerSubtitle);
+            converter.c4(taskItem_OnProgressChanged);
+            converter.c6(taskItem_OnConvertCompleted);
+
+            return converter;
+        }
+
+        protected virtual void UpdateMediaInfo()
+        {
+            if (mediaInfo == null)
+                return;
+
+            mediaInfo.SetName(this.outputFileName);
+
+            if (!ConfirmationDialog.smethod_1())
+            {
+                mediaInfo.SetScale(
+                    (mediaInfo.GetScale() * 1d) / 3);
+            }
+            if (this.encParams != null)
+            {
+                mediaInfo.SetTitle(this.encParams.a().ToUpper().Replace(".", ""));
+                if (this.encParams.i() != 0 && this.encParams.f() != 0)
+                {
+                    mediaInfo.SetAuthor(string.Format("{0} * {1}", this.encParams.i(), this.encParams.f()));
+                }
+            }
+            if (AppHelpers.smethod_9(mediaInfo.GetName()))
+            {
+                mediaInfo.SetAuthor(String.Empty);
+                mediaInfo.SetEnabled(false);
+                mediaInfo.SetPath(String.Empty);
+            }
+        }
+
+        #endregion
+    }
+}

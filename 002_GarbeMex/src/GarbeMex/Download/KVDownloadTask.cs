@@ -1,0 +1,186 @@
+namespace GarbeMex.Download
+{
+    using DownloadMgr;
+    using System;
+    using System.IO;
+
+    public partial class KVDownloadTask : DownloadTask, IGroupItem
+    {
+        private ItemState itemState;
+        private TaskFrom taskFrom;
+        private string groupName;
+        private int count;
+        private string key;
+        private IListItem firstItem;
+
+        public KVDownloadTask()
+        {
+            base.SpeedUp = AppSettings.gclass21_0.GetDownloadSettings().method_25();
+        }
+
+        public KVDownloadTask(AnalyseTask analyse, string savePath, string thumbSavePath) : base(analyse, savePath, thumbSavePath)
+        {
+            this.itemState = ItemState.Waiting;
+            base.DownloadStep = DownloadMgr.DownloadStep.Downloading;
+        }
+
+        public static KVDownloadTask CreateInstance(AnalyseTask analyseTask, int needResolution, string fileExt, int audioBitrate = 0, string playlistName = "")
+        {
+            string savePath = Path.Combine(AppSettings.gclass21_0.GetPathSettings().GetDownloadedSavePath(), playlistName);
+            string thumbSavePath = AppSettings.gclass21_0.GetPathSettings().GetThumbnailCachePath();
+            KVDownloadTask task1 = new KVDownloadTask(analyseTask, savePath, thumbSavePath);
+            task1.Resolution = needResolution;
+            task1.FileExt = fileExt;
+            task1.AudioBitrate = audioBitrate;
+            task1.SpeedUp = AppSettings.gclass21_0.GetDownloadSettings().method_25() && UrlClassifier.a(analyseTask.PageUrl);
+            return task1;
+        }
+
+        public static KVDownloadTask CreateInstance(string requestUrl, string browser, int needResolution, string fileExt)
+        {
+            return CreateInstance(new AnalyseTask(requestUrl, browser), needResolution, fileExt, 0, "");
+        }
+
+        protected override string GetDestFileName(string destFileName)
+        {
+            return AppHelpers.smethod_48(Path.GetDirectoryName(destFileName), Path.GetFileName(destFileName));
+        }
+
+        ItemState ITaskItem.GetTitle()
+        {
+            return this.itemState;
+        }
+
+        void ITaskItem.SetState(ItemState value)
+        {
+            if (this.itemState != value)
+            {
+                this.itemState = value;
+                base.PropertyChanged();
+            }
+        }
+
+        public ItemState ItemStateEx
+        {
+            set
+            {
+                if (this.itemState != value)
+                {
+                    this.itemState = value;
+                }
+            }
+        }
+
+        ISettingsStore ITaskItem.GetSettings()
+        {
+            return null;
+        }
+
+        TaskFrom ITaskItem.IsPlayable()
+        {
+            return this.taskFrom;
+        }
+
+        void ITaskItem.SetFrom(TaskFrom value)
+        {
+            this.taskFrom = value;
+        }
+
+        public bool DataCollected { get; set; }
+
+        event EventHandler<EventArgs> ITaskItem.NotifyEvent
+        {
+            add
+            {
+                base.NotifyEvent += value;
+            }
+            remove
+            {
+                base.NotifyEvent -= value;
+            }
+        }
+
+        private void CheckAndResetPath()
+        {
+            AppSettings.PathSettings DownloadParameters = AppSettings.gclass21_0.GetPathSettings();
+            if (!(string.IsNullOrEmpty(base.destFileName) || base.destFileName.Contains(DownloadParameters.GetDownloadedSavePath())))
+            {
+                string downloadPath = DownloadParameters.GetDownloadedSavePath();
+                string thumbSavePath = DownloadParameters.GetThumbnailCachePath();
+                base.ResetPath(downloadPath, thumbSavePath);
+            }
+        }
+
+        public void Pause2()
+        {
+            ((AnalyseTaskEvents)this).g();
+        }
+
+        public void Resume2()
+        {
+            this.Start();
+        }
+
+        string IGroupItem.GroupName()
+        {
+            return this.groupName;
+        }
+
+        void IGroupItem.SetGroupName(string value)
+        {
+            this.groupName = value;
+        }
+
+        int IGroupItem.Count()
+        {
+            return this.count;
+        }
+
+        void IGroupItem.SetCount(int value)
+        {
+            this.count = value;
+        }
+
+        string IGroupItem.Key()
+        {
+            return this.key;
+        }
+
+        void IGroupItem.SetKey(string value)
+        {
+            this.key = value;
+        }
+
+        IListItem IGroupItem.GetFirstItem()
+        {
+            return this.firstItem;
+        }
+
+        void IGroupItem.SetFirstItem(IListItem value)
+        {
+            this.firstItem = value;
+        }
+
+        public string SourceFrom { get; set; }
+
+        public bool IsVideo
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(this.PageUrl))
+                {
+                    return false;
+                }
+                if (UrlClassifier.a(this.PageUrl) && (base.Resolution == -1))
+                {
+                    return false;
+                }
+                if (this.PageUrl.ToLower().Contains("soundcloud"))
+                {
+                    return false;
+                }
+                return !Path.GetExtension(base.FileExt).Equals(".mp3", StringComparison.OrdinalIgnoreCase);
+            }
+        }
+    }
+}

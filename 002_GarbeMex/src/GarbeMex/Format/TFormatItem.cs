@@ -1,0 +1,931 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Xml;
+
+namespace GarbeMex.Format
+{
+    public class TFormatItem
+    {
+        private int id;
+        private List<LocaleTextSet> videoEncParams = new List<LocaleTextSet>();
+        private List<LocaleTextRecord> audioEncParams = new List<LocaleTextRecord>();
+        private List<ItemRecord> videoFourccExtendedInfos = new List<ItemRecord>();
+        private bool skip;
+        private string icon;
+        private int cateID;
+        private string formatExt;
+        private string formatName;
+        private string description;
+        private uint fFourCC;
+        private string defVideoFourCC;
+        private string defResolution;
+        private string selVideoFourCC;
+        private string selResolution;
+        private string frameRate;
+        private string defFrameRate;
+        private string selFrameRate;
+        private string videoBitRate;
+        private string lwVideoBitRate;
+        private string miVideoBitRate;
+        private string hiVideoBitRate;
+        private string defVideoBitRate;
+        private string selVideoBitRate;
+        private string defAudioFourCC;
+        private string defChannel;
+        private string selAudioFourCC;
+        private string selChannel;
+        private string audioBitRate;
+        private string defAudioBitRate;
+        private string lwAudioBitRate;
+        private string miAudioBitRate;
+        private string hiAudioBitRate;
+        private string selAudioBitRate;
+        private string sampleRate;
+        private string defSampleRate;
+        private string selSampleRate;
+        private string rule;
+        private bool hasVideo;
+        private bool hasAudio;
+        private bool supportCUDA;
+        private bool supportLossLess;
+        private bool supportTransferToDevice;
+        private Mode format3DType;
+        private string deviceID;
+        private bool isFavorites;
+        private int minHeight;
+        private int minWidth;
+        private int maxHeight;
+        private int maxWidth;
+
+        public int ID
+        {
+            get
+            {
+                return this.id;
+            }
+            set
+            {
+                this.id = value;
+            }
+        }
+
+        public string Icon
+        {
+            get
+            {
+                return this.icon;
+            }
+            set
+            {
+                this.icon = value;
+            }
+        }
+
+        public int CateID
+        {
+            get
+            {
+                return this.cateID;
+            }
+            set
+            {
+                this.cateID = value;
+            }
+        }
+
+        public string Name
+        {
+            get
+            {
+                return this.formatName;
+            }
+            set
+            {
+                this.formatName = value;
+            }
+        }
+
+        public string Description
+        {
+            get
+            {
+                return this.description;
+            }
+            set
+            {
+                this.description = value;
+            }
+        }
+
+        public bool Skip
+        {
+            get
+            {
+                return this.skip;
+            }
+            set
+            {
+                this.skip = value;
+            }
+        }
+
+        public string FormatExt
+        {
+            get
+            {
+                return this.formatExt;
+            }
+            set
+            {
+                this.formatExt = value;
+            }
+        }
+
+        public uint FourCC
+        {
+            get
+            {
+                return this.fFourCC;
+            }
+            set
+            {
+                this.fFourCC = value;
+            }
+        }
+
+        public string SelVideoFourCC
+        {
+            get
+            {
+                string fourCc = "M264";
+                if (!string.IsNullOrEmpty(this.selVideoFourCC))
+                {
+                    fourCc = this.selVideoFourCC;
+                }
+                else if (!string.IsNullOrEmpty(this.defVideoFourCC))
+                {
+                    fourCc = this.defVideoFourCC;
+                }
+                return fourCc;
+            }
+            set
+            {
+                this.selVideoFourCC = value;
+            }
+        }
+
+        public uint VideoFourCC
+        {
+            get
+            {
+                return FourCcCodec.Encode(this.SelVideoFourCC);
+            }
+        }
+
+        public string SelResolution
+        {
+            get
+            {
+                if (!this.hasVideo)
+                {
+                    return "0*0";
+                }
+                string selVideoFourCc = this.GetResolutionList(this.SelVideoFourCC);
+                string str = this.selResolution;
+                if (!string.IsNullOrEmpty(selVideoFourCc))
+                {
+                    int diffMin = 0;
+                    if (string.IsNullOrEmpty(str))
+                    {
+                        str = this.defResolution;
+                        if (!selVideoFourCc.Contains(str))
+                        {
+                            string[] strArray = selVideoFourCc.Split(FormatCatalog.Separator.ToCharArray());
+                            if (strArray.Length > 0)
+                            {
+                                str = strArray[1];
+                            }
+                        }
+                    }
+                    else if (!selVideoFourCc.Contains(str))
+                    {
+                        int w = 0;
+                        int h = 0;
+                        this.ParseResolution(str, out w, out h);
+                        foreach (string str2 in selVideoFourCc.Split(FormatCatalog.Separator.ToCharArray()))
+                        {
+                            int wTmp = 0;
+                            int hTmp = 0;
+                            this.ParseResolution(str2, out wTmp, out hTmp);
+                            int currDiff = Math.Abs((h * w) - (hTmp * wTmp));
+                            if (diffMin == 0)
+                            {
+                                diffMin = currDiff;
+                            }
+                            else if (currDiff < diffMin)
+                            {
+                                diffMin = currDiff;
+                                str = str2;
+                            }
+                        }
+                    }
+                }
+                return str;
+            }
+            set
+            {
+                this.selResolution = value;
+                if (this.hasVideo)
+                {
+                    this.ApplyVideoParams(this.SelVideoFourCC, this.SelResolution);
+                }
+            }
+        }
+
+        public Size VideoSize
+        {
+            get
+            {
+                int width;
+                int height;
+                this.ParseResolution(this.SelResolution, out width, out height);
+                return new Size(width, height);
+            }
+        }
+
+        public string SelFrameRate
+        {
+            get
+            {
+                string selFrameRate = "24";
+                if (!string.IsNullOrEmpty(this.selFrameRate))
+                {
+                    selFrameRate = this.selFrameRate;
+                }
+                else if (!string.IsNullOrEmpty(this.defFrameRate))
+                {
+                    selFrameRate = this.defFrameRate;
+                }
+                return selFrameRate;
+            }
+            set
+            {
+                this.selFrameRate = value;
+            }
+        }
+
+        public double FrameRate
+        {
+            get
+            {
+                double num = 24d;
+                double.TryParse(this.ExtractNumber(this.SelFrameRate), out num);
+                return num;
+            }
+        }
+
+        public string SelVideoBitRate
+        {
+            get
+            {
+                string selVideoBitRate = "128";
+                if (!string.IsNullOrEmpty(this.selVideoBitRate))
+                {
+                    selVideoBitRate = this.selVideoBitRate;
+                }
+                else if (!string.IsNullOrEmpty(this.defVideoBitRate))
+                {
+                    selVideoBitRate = this.defVideoBitRate;
+                }
+                return selVideoBitRate;
+            }
+            set
+            {
+                this.selVideoBitRate = value;
+            }
+        }
+
+        public int VideoBitRate
+        {
+            get
+            {
+                int num = 128;
+                int.TryParse(this.ExtractNumber(this.SelVideoBitRate), out num);
+                return num * 1000;
+            }
+        }
+
+        public string LWVideoBitRate
+        {
+            get
+            {
+                return this.lwVideoBitRate;
+            }
+        }
+
+        public string MIVideoBitRate
+        {
+            get
+            {
+                return this.miVideoBitRate;
+            }
+        }
+
+        public string HIVideoBitRate
+        {
+            get
+            {
+                return this.hiVideoBitRate;
+            }
+        }
+
+        public string SelAudioFourCC
+        {
+            get
+            {
+                string selAudioFourCc = this.selAudioFourCC;
+                if (string.IsNullOrEmpty(selAudioFourCc))
+                {
+                    selAudioFourCc = this.defAudioFourCC;
+                }
+                return selAudioFourCc;
+            }
+            set
+            {
+                this.selAudioFourCC = value;
+            }
+        }
+
+        public uint AudioFourCC
+        {
+            get
+            {
+                return FourCcCodec.Encode(this.SelAudioFourCC);
+            }
+        }
+
+        public string SelAudioBitRate
+        {
+            get
+            {
+                string selAudioBitRate = this.selAudioBitRate;
+                if (string.IsNullOrEmpty(this.selAudioBitRate))
+                {
+                    selAudioBitRate = this.defAudioBitRate;
+                }
+                return selAudioBitRate;
+            }
+            set
+            {
+                this.selAudioBitRate = value;
+            }
+        }
+
+        public int AudioBitRate
+        {
+            get
+            {
+                int num = 128;
+                int.TryParse(this.ExtractNumber(this.SelAudioBitRate), out num);
+                return num * 1000;
+            }
+        }
+
+        public string LWAudioBitRate
+        {
+            get
+            {
+                return this.lwAudioBitRate;
+            }
+        }
+
+        public string MIAudioBitRate
+        {
+            get
+            {
+                return this.miAudioBitRate;
+            }
+        }
+
+        public string HIAudioBitRate
+        {
+            get
+            {
+                return this.hiAudioBitRate;
+            }
+        }
+
+        public string SelSampleRate
+        {
+            get
+            {
+                string selSampleRate = this.selSampleRate;
+                if (string.IsNullOrEmpty(selSampleRate))
+                {
+                    selSampleRate = this.defSampleRate;
+                }
+                return selSampleRate;
+            }
+            set
+            {
+                this.selSampleRate = value;
+            }
+        }
+
+        public int SampleRate
+        {
+            get
+            {
+                int num = 44100;
+                int.TryParse(this.ExtractNumber(this.SelSampleRate), out num);
+                return num;
+            }
+        }
+
+        public string SelChannel
+        {
+            get
+            {
+                string selChannel = this.selChannel;
+                if (string.IsNullOrEmpty(selChannel) || !this.GetChannelList(this.SelAudioFourCC).Contains(selChannel))
+                {
+                    selChannel = this.defChannel;
+                }
+                return selChannel;
+            }
+            set
+            {
+                this.selChannel = value;
+                if (this.hasAudio)
+                {
+                    this.ApplyAudioParams(this.SelAudioFourCC, this.SelChannel);
+                }
+            }
+        }
+
+        public int Channel
+        {
+            get
+            {
+                int num = 1;
+                int.TryParse(this.SelChannel, out num);
+                return num;
+            }
+        }
+
+        public List<LocaleTextSet> VideoEncParams
+        {
+            get
+            {
+                return this.videoEncParams;
+            }
+        }
+
+        public List<LocaleTextRecord> AudioEncParams
+        {
+            get
+            {
+                return this.audioEncParams;
+            }
+        }
+
+        public bool HasVideo
+        {
+            get
+            {
+                return this.hasVideo;
+            }
+        }
+
+        public bool HasAudio
+        {
+            get
+            {
+                return this.hasAudio;
+            }
+        }
+
+        public bool SupportCUDA
+        {
+            get
+            {
+                return this.supportCUDA;
+            }
+            set
+            {
+                this.supportCUDA = value;
+            }
+        }
+
+        public bool SupportLossLess
+        {
+            get
+            {
+                return this.supportLossLess;
+            }
+            set
+            {
+                this.supportLossLess = value;
+            }
+        }
+
+        public bool SupportTransferToDevice
+        {
+            get
+            {
+                return this.supportTransferToDevice;
+            }
+            set
+            {
+                this.supportTransferToDevice = value;
+            }
+        }
+
+        public Mode Format3DType
+        {
+            get
+            {
+                return this.format3DType;
+            }
+            set
+            {
+                this.format3DType = value;
+            }
+        }
+
+        public string DeviceID
+        {
+            get
+            {
+                return this.deviceID;
+            }
+            set
+            {
+                this.deviceID = value;
+            }
+        }
+
+        public bool IsFavorites
+        {
+            get
+            {
+                return this.isFavorites;
+            }
+            set
+            {
+                this.isFavorites = value;
+            }
+        }
+
+        public int RuleType
+        {
+            get
+            {
+                int num = 0;
+                if (string.IsNullOrEmpty(this.rule))
+                    return num;
+                int.TryParse(this.rule.Split('|')[0], out num);
+                return num;
+            }
+        }
+
+        public string Rule
+        {
+            get
+            {
+                return this.rule;
+            }
+        }
+
+        public int VideoHeight
+        {
+            get
+            {
+                int height;
+                int width;
+                this.ParseResolution(this.SelResolution, out width, out height);
+                return height;
+            }
+        }
+
+        public int VideoWidth
+        {
+            get
+            {
+                int height;
+                int width;
+                this.ParseResolution(this.SelResolution, out width, out height);
+                return width;
+            }
+        }
+
+        public int MaxWidth
+        {
+            get
+            {
+                return this.maxWidth;
+            }
+        }
+
+        public int MaxHeight
+        {
+            get
+            {
+                return this.maxHeight;
+            }
+        }
+
+        public int MinWidth
+        {
+            get
+            {
+                return this.minWidth;
+            }
+        }
+
+        public int MinHeight
+        {
+            get
+            {
+                return this.minHeight;
+            }
+        }
+
+        public string VideoFourCCStr
+        {
+            get
+            {
+                string str = string.Empty;
+                foreach (LocaleTextSet videoEncParam in this.videoEncParams)
+                {
+                    string fourCc = videoEncParam.Name;
+                    if (!str.Contains(fourCc))
+                    {
+                        if (string.IsNullOrEmpty(str))
+                            str += fourCc;
+                        else
+                            str = str + FormatCatalog.Separator + fourCc;
+                    }
+                }
+                return str;
+            }
+        }
+
+        public bool IsOtherPropertyKeepDefaultValue
+        {
+            get
+            {
+                bool flag = this.SelAudioFourCC == this.defAudioFourCC && this.SelChannel == this.defChannel && this.SelSampleRate == this.defSampleRate;
+                if (flag && this.hasVideo)
+                {
+                    flag = this.SelVideoFourCC == this.defVideoFourCC && this.SelResolution == this.defResolution && this.SelFrameRate == this.defFrameRate;
+                }
+                return flag;
+            }
+        }
+
+        public bool IsVideoBitRateKeyDefaultValue
+        {
+            get
+            {
+                return this.SelVideoBitRate == this.defVideoBitRate;
+            }
+        }
+
+        public bool IsAudioBitRateKeyDefaultValue
+        {
+            get
+            {
+                return this.SelAudioBitRate == this.defAudioBitRate;
+            }
+        }
+
+        public void LoadVideoInfo(XmlNode node)
+        {
+            this.defVideoFourCC = node.Attributes["defVideoFourCC"].Value;
+            this.defResolution = node.Attributes["defResolution"].Value;
+            if (node.Attributes["Rule"] != null)
+                this.rule = node.Attributes["Rule"].Value;
+            foreach (XmlNode xmlNode in node.ChildNodes)
+            {
+                if (xmlNode.Name == "VideoFourExtendedInfo")
+                {
+                    ItemRecord extendedInfo = new ItemRecord();
+                    extendedInfo.Name = xmlNode.Attributes["Name"].Value;
+                    int result1;
+                    int.TryParse(xmlNode.Attributes["DefaultProfile"].Value, out result1);
+                    extendedInfo.Index = result1;
+                    int result2;
+                    int.TryParse(xmlNode.Attributes["DefaultLevel"].Value, out result2);
+                    extendedInfo.Index = result2;
+                    int result3;
+                    int.TryParse(xmlNode.Attributes["BFrameCount"].Value, out result3);
+                    extendedInfo.Index = result3;
+                    this.videoFourccExtendedInfos.Add(extendedInfo);
+                }
+                else
+                {
+                    LocaleTextSet videoParam = new LocaleTextSet();
+                    videoParam.Name = xmlNode.Attributes["VideoFourCC"].Value;
+                    videoParam.Description = xmlNode.Attributes["Resolution"].Value;
+                    videoParam.Url = xmlNode.Attributes["defVideoBitrate"].Value;
+                    videoParam.Path = xmlNode.Attributes["defFrameRate"].Value;
+                    foreach (XmlNode childNode in xmlNode.ChildNodes)
+                    {
+                        if (childNode.Name == "VideoBitrate")
+                        {
+                            videoParam.Extension = childNode.InnerText;
+                            if (childNode.Attributes["LW"] != null)
+                                videoParam.Icon = childNode.Attributes["LW"].Value;
+                            if (childNode.Attributes["MI"] != null)
+                                videoParam.Code = childNode.Attributes["MI"].Value;
+                            if (childNode.Attributes["HI"] != null)
+                                videoParam.Label = childNode.Attributes["HI"].Value;
+                        }
+                        if (childNode.Name == "FrameRate")
+                            videoParam.Tag = childNode.InnerText;
+                    }
+                    this.videoEncParams.Add(videoParam);
+                    this.hasVideo = this.videoEncParams.Count > 0;
+                }
+            }
+        }
+
+        public void LoadAudioInfo(XmlNode node)
+        {
+            this.defAudioFourCC = node.Attributes["defAudioFourCC"].Value;
+            this.defChannel = node.Attributes["defChannel"].Value;
+            foreach (XmlNode childNode1 in node.ChildNodes)
+            {
+                LocaleTextRecord audioParam = new LocaleTextRecord();
+                audioParam.Name = childNode1.Attributes["AudioFourCC"].Value;
+                if (childNode1.Attributes["Channel"] == null)
+                    audioParam.Description = "2";
+                else
+                    audioParam.Description = childNode1.Attributes["Channel"].Value;
+                audioParam.Url = childNode1.Attributes["defSampleRate"].Value;
+                audioParam.Path = childNode1.Attributes["defAudioBitrate"].Value;
+                foreach (XmlNode childNode2 in childNode1.ChildNodes)
+                {
+                    if (childNode2.Name == "AudioBitrate")
+                    {
+                        audioParam.Extension = childNode2.InnerText;
+                        if (childNode2.Attributes["LW"] != null)
+                            audioParam.Icon = childNode2.Attributes["LW"].Value;
+                        if (childNode2.Attributes["MI"] != null)
+                            audioParam.Code = childNode2.Attributes["MI"].Value;
+                        if (childNode2.Attributes["HI"] != null)
+                            audioParam.Label = childNode2.Attributes["HI"].Value;
+                    }
+                    if (childNode2.Name == "SampleRate")
+                        audioParam.Tag = childNode2.InnerText;
+                }
+                this.audioEncParams.Add(audioParam);
+                this.hasAudio = this.audioEncParams.Count > 0;
+            }
+        }
+
+        public void ApplySelectedParams()
+        {
+            if (this.hasVideo)
+            {
+                this.ApplyVideoParams(this.SelVideoFourCC, this.SelResolution);
+            }
+            if (!this.hasAudio)
+            {
+                return;
+            }
+            this.ApplyAudioParams(this.SelAudioFourCC, this.SelChannel);
+        }
+
+        public void ApplyAudioParams(string fourCc, string channel)
+        {
+            foreach (LocaleTextRecord audioEncParam in this.audioEncParams)
+            {
+                if (fourCc == audioEncParam.Name && channel == audioEncParam.Description)
+                {
+                    this.defAudioBitRate = audioEncParam.Path;
+                    this.defSampleRate = audioEncParam.Url;
+                    this.audioBitRate = audioEncParam.Extension;
+                    this.lwAudioBitRate = audioEncParam.Icon;
+                    this.miAudioBitRate = audioEncParam.Code;
+                    this.hiAudioBitRate = audioEncParam.Label;
+                    this.sampleRate = audioEncParam.Tag;
+                    break;
+                }
+            }
+        }
+
+        public void ApplyVideoParams(string fourCc, string resolution)
+        {
+            int height;
+            int width;
+            this.ParseResolution(resolution, out width, out height);
+            long num1 = (long)width * (long)height;
+            long num2 = long.MaxValue;
+            string nearestResolution = resolution;
+            foreach (LocaleTextSet videoEncParam in this.videoEncParams)
+            {
+                if (!string.IsNullOrEmpty(videoEncParam.Description))
+                {
+                    int width1;
+                    int height1;
+                    this.ParseResolution(videoEncParam.Description, out width1, out height1);
+                    long num3 = Math.Abs(num1 - ((long)width1 * (long)height1));
+                    if (num3 < num2)
+                    {
+                        num2 = num3;
+                        nearestResolution = videoEncParam.Description;
+                    }
+                }
+            }
+            foreach (LocaleTextSet videoEncParam in this.videoEncParams)
+            {
+                if (fourCc == videoEncParam.Name && nearestResolution == videoEncParam.Description)
+                {
+                    this.defVideoBitRate = videoEncParam.Url;
+                    this.defFrameRate = videoEncParam.Path;
+                    this.lwVideoBitRate = videoEncParam.Icon;
+                    this.miVideoBitRate = videoEncParam.Code;
+                    this.hiVideoBitRate = videoEncParam.Label;
+                    this.videoBitRate = videoEncParam.Extension;
+                    this.frameRate = videoEncParam.Tag;
+                    break;
+                }
+            }
+        }
+
+        private void ParseResolution(string resolution, out int width, out int height)
+        {
+            width = 0;
+            height = 0;
+            if (!this.hasVideo)
+                return;
+            string[] strArray = resolution.Split('*');
+            int result = 0;
+            int.TryParse(strArray[0], out result);
+            width = result;
+            int.TryParse(strArray[1], out result);
+            height = result;
+        }
+
+        private string GetResolutionList(string fourCc)
+        {
+            string str = string.Empty;
+            if (this.videoEncParams.Count == 0)
+            {
+                return str;
+            }
+
+            foreach (LocaleTextSet videoEncParam in this.videoEncParams)
+            {
+                if (string.IsNullOrEmpty(str))
+                    str += videoEncParam.Description;
+                else
+                    str = str + FormatCatalog.Separator + videoEncParam.Description;
+            }
+            string minResolution = this.videoEncParams[0].Description;
+            this.ParseResolution(minResolution, out this.minWidth, out this.minHeight);
+            string maxResolution = this.videoEncParams[this.videoEncParams.Count - 1].Description;
+            this.ParseResolution(maxResolution, out this.maxWidth, out this.maxHeight);
+            return str;
+        }
+
+        private string ExtractNumber(string text)
+        {
+            string str = string.Empty;
+            foreach (char ch in text)
+            {
+                if ("0123456789.".Contains(ch.ToString()))
+                    str = str + ch;
+            }
+            return str;
+        }
+
+        private string GetChannelList(string fourCc)
+        {
+            string str = string.Empty;
+            foreach (LocaleTextRecord audioEncParam in this.audioEncParams)
+            {
+                if (string.IsNullOrEmpty(str))
+                    str += audioEncParam.Description;
+                else
+                    str = str + FormatCatalog.Separator + audioEncParam.Description;
+            }
+            return str;
+        }
+
+        public void ResetSelection()
+        {
+            this.SelVideoFourCC = string.Empty;
+            this.SelFrameRate = string.Empty;
+            this.SelResolution = string.Empty;
+            this.SelVideoBitRate = string.Empty;
+            this.SelAudioFourCC = string.Empty;
+            this.SelAudioBitRate = string.Empty;
+            this.SelSampleRate = string.Empty;
+            this.SelChannel = string.Empty;
+        }
+    }
+}

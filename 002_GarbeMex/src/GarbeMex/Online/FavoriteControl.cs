@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using System.IO;
+using WUL.Forms;
+using WUL.Tasks;
+using WUL.Configuration;
+
+namespace GarbeMex.Online
+{
+    [ToolboxItem(true)]
+    public partial class FavoriteControl : BasePage
+    {
+        public event Action<string> SiteClickEvent;
+
+        private static string IniSectionName = "FavSites";
+        private static string IniKeyNameHref = "Site{0}Href";
+        private static string IniKeyNameSnapshot = "Site{0}Snapshot";
+        private static string IniKeyNameFavicon = "Site{0}Ico";
+        private static string IniKeyNameTitle = "Site{0}Title";
+
+        private static readonly int MaxSitesCount = 12;
+
+        private string dataPath = AppHelpers.smethod_1();
+
+        public FavoriteControl()
+        {           
+            this.InitializeComponent();
+            this.InitializeView();        
+        }
+
+        #region Default Sites
+
+        private void InitializeView()
+        {
+            this.favView.ThumbnailSize = WUL.Forms.ThumbnailSize.Huge;
+            this.favView.ThumbSize = new System.Drawing.Size(AppHelpers.smethod_60(0x99), AppHelpers.smethod_60(0x67));
+            this.favView.IconSpacing = new System.Drawing.Size(AppHelpers.smethod_60(24), AppHelpers.smethod_60(6));
+
+            //Binding mouse events.
+            this.favView.MouseMove += new MouseEventHandler(favView_MouseMove);
+            this.favView.DragDrop += new DragEventHandler(favView_DragDrop);
+            this.favView.DragOver += new DragEventHandler(favView_DragOver);
+        }
+
+        public void ClearFavorites()
+        {
+            String configPath = Path.Combine(dataPath, "fav\\fav.ini");
+            if (File.Exists(configPath)) File.Delete(configPath);
+
+            this.favView.Items.Clear();
+            this.LoadSites();
+        }
+
+        #endregion
+        #region Methods of Interface
+
+        /// <summary>
+        /// Load page data.
+        /// </summary>
+        protected override void OnLoad(EventArgs eventArgs_0)
+        {
+            base.OnLoad(eventArgs_0);
+            if (!this.DesignMode)
+            {
+                this.LoadSites();
+            }
+        }
+
+        /// <summary>
+        /// Saves the favourite sites.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs formClosedEventArgs_0)
+        {
+            base.OnFormClosed(formClosedEventArgs_0);
+            this.SaveSites();
+        }
+
+        #endregion
+
+        #region Load and Save Sites Methods
+
+        private void LoadSites()
+        { 
+            String configPath = Path.Combine(dataPath, "fav\\fav.ini");
+
+            //如果收藏夹配置文件不存在，则还原缺省配置文件
+            if (!File.Exists(configPath))
+            {
+                string strDefConfig = Path.Combine(dataPath, "fav\\fav_bak.ini");
+                if (!File.Exists(strDefConfig)) return;
+
+                File.Copy(strDefConfig, configPath);
+            }
+
+            List<String> existSites = new List<string>();
+
+            IniConfig favIni = new IniConfig(configPath);
+
+            //加载 .ini 文件中所有的收藏夹
+            for (int i = 0; i < MaxSitesCount; i++)
+            {
+                string struHref = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameHref, i), String.Empty);
+                string strSnapshot = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameSnapshot, i), String.Empty);
+                string strFavicon = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameFavicon, i), String.Empty);
+                string strTitle = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameTitle, i), String.Empty);
+
+                SiteData siteInfo = new SiteData(struHref, strTitle, strSnapshot, strFavicon);
+                existSites.Add(siteInfo.string_2);
+                FavoriteItem item = new FavoriteItem(siteInfo);
+                item.SiteClickEvent += new Action<SiteData>(this.OnSiteClick);
+                this.favView.Items.Add(item);
+            }
+
+            //清除冗余的无用图标文件
+            try
+            {
+                string strFaviconPath = System.IO.Path.Combine(dataPath, "fav\\sitelogo");
+                string[] arrSites = Directory.GetFiles(strFaviconPath, "*.png");
+                foreach (string strSite in arrSites)
+                {
+                    if (strSite.Length < 36) continue; //有效的图标长度定义为36  
+                    if (existSites.IndexOf(strSite) == -1) File.Delete(strSite);
+                }
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// This method will called while user click on the favourite item.
+        /// </summary>
+        private void OnSiteClick(SiteData siteData)
+        {
+            string html = siteData.string_0;
+            if (string.IsNullOrEmpty(html)) return;
+            Action<string> temp = this.SiteClickEvent;
+            if (temp != null) temp(html);
+        }
+
+        /// <summary>
+        /// Saving favourite sites.
+        /// </summary>
+        private void SaveSites()
+        {
+            if (!FavoriteItem.DataChanged) return;
+            String parentDir = Path.Combine(dataPath, "fav\\");
+            String configPath = Path.Combine(parentDir, "fav.ini");
+
+            if (File.Exists(configPath)) File.Delete(configPath);
+
+            IniConfig favIni = new IniConfig(configPath);
+
+            for (int i = 0; i <= this.favView.Items.Count - 1; i++)
+            {
+                FavoriteItem item = this.favView.Items[i] as FavoriteItem;
+                if (item != null)
+                {
+                    SiteData siteInfo = item.SiteInfo;
+                    favIni.WriteValue(IniSectionName, string.Format(IniKeyNameHref, i), siteInfo.string_0 + string.Empty);
+                    favIni.WriteValue(IniSectionName, string.Format(IniKeyNameTitle, i), siteInfo.string_1 + string.Empty);
+
+                    string imgFile = System.IO.File.Exists(siteInfo.string_2) ? siteInfo.string_2.Replace(parentDir, string.Empty) : siteInfo.string_2;
+                    favIni.WriteValue(IniSectionName, string.Format(IniKeyNameSnapshot, i), imgFile+ string.Empty);
+
+                    imgFile = System.IO.File.Exists(siteInfo.string_3) ? siteInfo.string_3.Replace(parentDir, string.Empty) : siteInfo.string_3;
+                    if (i < this.favView.Items.Count - 1)
+                    {
+                        imgFile = imgFile + "\r\n";
+                    }
+                    favIni.WriteValue(IniSectionName, string.Format(IniKeyNameFavicon, i), imgFile + string.Empty);
+                }
+            }
+        }
+
+        #endregion
+        #region Event Handlers of Favourite Control
+
+        private void favView_DragOver(object sender, DragEventArgs e)
+        {
+            e.Effect = DragDropEffects.None;
+            FavoriteItem favoriteItem = this.favView.GetItemAt(this.favView.PointToClient(new Point(e.X, e.Y))) as FavoriteItem;
+            if (favoriteItem != null && this.favView.SelectedItem != null)
+            {
+                SiteData siteInfo = favoriteItem.SiteInfo;
+                if (!siteInfo.method_2())
+                {
+                    SiteData siteInfoSel = ((FavoriteItem)this.favView.SelectedItem).SiteInfo;
+                    if (!siteInfoSel.method_2())
+                    {
+                        e.Effect = DragDropEffects.Move;
+                    }
+                }
+            }
+        }
+
+        private void favView_DragDrop(object sender, DragEventArgs e)
+        {
+            FavoriteItem selItem = this.favView.SelectedItem as FavoriteItem;
+            if (selItem == null) return;
+
+            FavoriteItem item = this.favView.GetItemAt(this.favView.PointToClient(new Point(e.X, e.Y))) as FavoriteItem;
+            if (item == null) return;
+
+            int index = item.Index;
+
+            FavoriteItem item2 = this.favView.SelectedItem as FavoriteItem;
+            if (item2.Index != index)
+            {
+                this.favView.BeginUpdate();
+                this.favView.Items.MoveItem(item2.Index, index);
+                this.favView.EndUpdate();
+                FavoriteItem.DataChanged = true;
+            }
+        }
+
+        private void favView_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left && this.favView.AllowDrop)
+            {
+                this.favView.DoDragDrop(this.favView.SelectedItem, DragDropEffects.Move);
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,541 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using WUL.Ctrls;
+using WUL.Localization;
+
+namespace GarbeMex.Online
+{
+    /// <summary>
+    /// favorite item.
+    /// </summary>
+    public class FavoriteItem : GPhotoItem
+    {
+        /// <summary>
+        /// 判断是否发生修改
+        /// </summary>
+        public static bool DataChanged;
+
+        #region Class Vars
+
+        private SiteData m_FavSiteInfo;
+
+        private IContainer components;
+
+        private GImage imgSiteIco;
+        private GLabel lblSiteTitle;
+        private GImage imgThumb;
+        private GImage imgFrame;
+        private GButton btnReset;
+
+        private string dataPath = AppHelpers.GetPath();
+
+        #endregion
+
+        #region Events
+
+        public event Action<SiteData> SiteClickEvent;
+
+        #endregion
+
+        #region ctors.
+
+        public FavoriteItem()
+        {
+            InitializeComponent();
+
+            btnReset.Visible = false;
+            imgFrame.Visible = false;
+
+            imgSiteIco.InitialImage = null;
+            imgSiteIco.ErrorImage = null;
+        }
+
+        public FavoriteItem(SiteData favSiteInfo)
+            : this()
+        {
+            m_FavSiteInfo = favSiteInfo;
+        }
+
+        #endregion
+
+        #region Properties
+
+        public SiteData SiteInfo
+        {
+            get { return m_FavSiteInfo; }
+        }
+
+        #endregion
+
+        #region Overwrite methods
+
+        protected override void OnLoad(EventArgs eventArgs_0)
+        {
+            base.OnLoad(eventArgs_0);
+
+            LoadSite();
+        }
+
+        #endregion
+
+        #region Methods
+
+        private void LoadSite()
+        {
+            string txtTitle;
+
+            //是否为 【add new】图片标签
+            if (!m_FavSiteInfo.IsAddNew())
+            {
+                string imgPath = File.Exists(m_FavSiteInfo.backimage)
+                    ? m_FavSiteInfo.backimage
+                    : m_FavSiteInfo.GetDefaultImage();
+
+                imgThumb.SkinName = string.Empty;
+                imgThumb.Image = Image.FromFile(imgPath);
+                imgFrame.ToolTip = m_FavSiteInfo.url;
+            }
+            else
+            {
+                imgThumb.Image = null;
+                imgThumb.SkinName = "ImgAddSite";
+                imgFrame.ToolTip = string.Empty;
+            }
+
+            if (File.Exists(m_FavSiteInfo.icon))
+            {
+                try
+                {
+                    imgSiteIco.Image = Image.FromFile(m_FavSiteInfo.icon);
+                }
+                catch { }
+                imgSiteIco.Visible = true;
+            }
+            else
+            {
+                imgSiteIco.Visible = false;
+
+                //获取网站图标
+                ThreadPool.QueueUserWorkItem(LoadSiteIcon, m_FavSiteInfo.url);
+            }
+
+            txtTitle = !m_FavSiteInfo.IsAddNew()
+                ? m_FavSiteInfo.title
+                : ML.GetText("INF_AddNew", "Add New");
+
+            if (string.IsNullOrEmpty(txtTitle))
+            {
+                txtTitle = ML.GetText("INF_UnKnown", "Unknown");
+            }
+
+            ChangeSiteIconAndTitleView(txtTitle);
+
+            if (imgSiteIco.Visible)
+            {
+                imgSiteIco.Left = (Width - (imgSiteIco.Width + lblSiteTitle.Width + AppHelpers.Convert96PixelsTo(6))) / 2 +
+                                  AppHelpers.Convert96PixelsTo(2);
+                lblSiteTitle.Left = imgSiteIco.Left + imgSiteIco.Width + AppHelpers.Convert96PixelsTo(2);
+            }
+            else
+            {
+                lblSiteTitle.Left = (Width - lblSiteTitle.Width) / 2;
+            }
+        }
+
+        /// <summary>
+        /// 调整网站标题的显示
+        /// </summary>
+        private void ChangeSiteIconAndTitleView(string txtTitle)
+        {
+            //计算第一次排列的位置
+            lblSiteTitle.AutoSize = true;
+            lblSiteTitle.Text = txtTitle;
+            var iconWidth = imgSiteIco.Visible ? imgSiteIco.Width : 0;
+            var gap = AppHelpers.Convert96PixelsTo(6);
+
+            if (lblSiteTitle.Width >= Width - (iconWidth + gap))
+            {
+                lblSiteTitle.AutoSize = false;
+                lblSiteTitle.Width = Width - (iconWidth + gap);
+                lblSiteTitle.AutoEllipsis = true;
+            }
+
+            lblSiteTitle.Left = (Width - lblSiteTitle.Width) / 2;
+        }
+
+        /// <summary>
+        /// 获取网站图标
+        /// </summary>
+        /// <param name="siteurl"></param>
+        private void LoadSiteIcon(object siteurl)
+        {
+            string url = (string)siteurl;
+            if (String.IsNullOrEmpty(url))
+            {
+                return;
+            }
+
+            //根据网址获取
+            try
+            {
+                string iconUrl;
+                if (url.IndexOf("http://") == -1)
+                {
+                    iconUrl = string.Format("http://{0}/favicon.ico", url);
+                }
+                else
+                {
+                    iconUrl = url + "//favicon.ico";
+                }
+                WebRequest http = WebRequest.Create(iconUrl);
+                Image tempImg = Image.FromStream(http.GetResponse().GetResponseStream());
+                if (tempImg != null)
+                {
+                    if (String.IsNullOrEmpty(m_FavSiteInfo.url))
+                    {
+                        return;
+                    }
+                    MethodInvoker showImage = delegate
+                        {
+                            imgSiteIco.Image = tempImg;
+                            imgSiteIco.Visible = true;
+
+                            if (lblSiteTitle.Width >=
+                                Width - (imgSiteIco.Width + AppHelpers.Convert96PixelsTo(6)))
+                            {
+                                lblSiteTitle.Width = Width - (imgSiteIco.Width + AppHelpers.Convert96PixelsTo(6));
+                            }
+
+                            imgSiteIco.Left = (Width - (imgSiteIco.Width + lblSiteTitle.Width +
+                                                        AppHelpers.Convert96PixelsTo(6))) / 2 +
+                                              AppHelpers.Convert96PixelsTo(2);
+
+                            lblSiteTitle.Left = imgSiteIco.Left + imgSiteIco.Width +
+                                                AppHelpers.Convert96PixelsTo(2);
+                        };
+
+                    SafeBeginInvoke(showImage);
+                }
+            }
+            catch //如果获取失败函数将执行此处
+            {
+                imgSiteIco.Visible = false;
+            }
+        }
+
+        #endregion
+
+        #region 事件
+
+        protected override void OnMouseEnter(EventArgs eventArgs_0)
+        {
+            base.OnMouseEnter(eventArgs_0);
+            imgFrame.Visible = true;
+            btnReset.Visible = !m_FavSiteInfo.IsAddNew();
+        }
+
+        protected override void OnMouseLeave(EventArgs eventArgs_0)
+        {
+            base.OnMouseLeave(eventArgs_0);
+            imgFrame.Visible = false;
+            btnReset.Visible = false;
+        }
+
+        protected override void OnClick(EventArgs eventArgs_0)
+        {
+            base.OnClick(eventArgs_0);
+        }
+
+        /// <summary>
+        /// 恢复默认
+        /// </summary>
+        private void ResetDefaultSite()
+        {
+            btnReset.Visible = false;
+            m_FavSiteInfo.ResetDefault();
+            LoadSite();
+            FavoriteItem.DataChanged = true;
+
+            GPhotoView pView = Parent as GPhotoView;
+            if (pView != null)
+            {
+                int pos = Index + 1;
+
+                for (; pos <= pView.Items.Count - 1; pos++)
+                {
+                    var item = pView.Items[pos] as FavoriteItem;
+                    if (item != null && (item.SiteInfo.IsAddNew() && item.Index != pos - 1))
+                    {
+                        break;
+                    }
+
+                    if (pos == pView.Items.Count - 1)
+                    {
+                        break;
+                    }
+                }
+
+                if (pos <= pView.Items.Count - 1)
+                {
+                    pView.BeginUpdate();
+                    pView.Items.MoveItem(Index, pos);
+                    pView.EndUpdate();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 编辑收藏网站
+        /// </summary>
+        private void ModifyUrl()
+        {
+            string txtUrl;
+
+            string txtTitle;
+            if (!AddUrlForm.PromptSite(this, out txtUrl, out txtTitle))
+            {
+                return;
+            }
+
+            FavoriteItem.DataChanged = true;
+            m_FavSiteInfo.url = txtUrl;
+            m_FavSiteInfo.title = txtTitle;
+
+            ChangeSiteIconAndTitleView(txtTitle);
+
+            //截图并保存更改
+            LoadPreview(txtUrl);
+        }
+
+        /// <summary>
+        /// 加载预览图
+        /// </summary>
+        private void LoadPreview(string url)
+        {
+            if (!url.ToLower().Contains("http"))
+            {
+                url = "http://" + url;
+            }
+            loadCount = 0;
+            WebBrowser wc = new WebBrowser();
+            wc.ScrollBarsEnabled = false;
+            wc.Width = 1024;
+            wc.Height = 768;
+            wc.Navigating += view_Navigating;
+            wc.DocumentCompleted += view_DocumentCompleted;
+            wc.Navigate(url);
+            String loadGifPath = Path.Combine(dataPath, "fav\\loading.gif");
+            imgThumb.Image = Image.FromFile(loadGifPath);
+        }
+        int loadCount;
+
+        /// <summary>
+        /// 浏览链接页面。更改状态
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void view_Navigating(object sender, WebBrowserNavigatingEventArgs e)
+        {
+            if (!(sender is WebBrowser))
+            {
+                return;
+            }
+
+            var wb = (WebBrowser)sender;
+            var url = e.Url.ToString();
+            if (url.StartsWith("res://ieframe.dll/navcancl.htm"))
+            {
+                e.Cancel = true;
+                m_FavSiteInfo.backimage = m_FavSiteInfo.GetDefaultImage();
+                m_FavSiteInfo.title = wb.DocumentTitle;
+                LoadSite();
+            }
+        }
+
+        private void view_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
+        {
+            WebBrowser wb = sender as WebBrowser;
+            if (wb == null) return;
+            if (wb.ReadyState != WebBrowserReadyState.Complete)
+            {
+                loadCount++;
+                if (loadCount < 3)
+                {
+                    return;
+                }
+            }
+
+            WebCapture cap = new WebCapture();
+            Bitmap bitmap1 = cap.GetWebBrowserScreenShot(wb.ActiveXInstance, new Rectangle(0, 0, wb.Width, wb.Height));
+
+            Size imgSize = new Size(AppHelpers.Convert96PixelsTo(153), AppHelpers.Convert96PixelsTo(103)); //153, 103
+            Bitmap bitmap2 = new Bitmap(imgSize.Width, imgSize.Height, bitmap1.PixelFormat);
+
+            Graphics g = Graphics.FromImage(bitmap2);
+            try
+            {
+                g.CompositingQuality = CompositingQuality.HighQuality;
+                g.SmoothingMode = SmoothingMode.HighQuality;
+                g.InterpolationMode = InterpolationMode.HighQualityBilinear;
+                g.DrawImage(
+                    bitmap1,
+                    new Rectangle(0, 0, bitmap2.Width, bitmap2.Height),   //目标位置
+                    new Rectangle(0, 0, bitmap1.Width, bitmap1.Height),   //图片来源
+                    GraphicsUnit.Pixel);
+
+                g.DrawPath(new Pen(Color.FromArgb(210, 210, 210)), GetRoundedRect(new Rectangle(0, 0, bitmap2.Width - 1, bitmap2.Height - 1), 2));
+
+                g.Dispose();
+
+                string fileName = string.Format("{0}.png", Guid.NewGuid().ToString().ToLower());
+                m_FavSiteInfo.backimage = Path.Combine(dataPath, "fav\\sitelogo\\" + fileName);
+                bitmap2.Save(m_FavSiteInfo.backimage);
+
+                if (String.IsNullOrEmpty(m_FavSiteInfo.title))
+                {
+                    m_FavSiteInfo.title = wb.DocumentTitle;
+                }
+
+                LoadSite();
+            }
+            catch { }
+            finally
+            {
+                bitmap1.Dispose();
+                bitmap2.Dispose();
+                wb.Dispose();
+                wb = null;
+            }
+        }
+
+        /// <summary>
+        /// 创建圆角矩形
+        /// </summary>
+        private static GraphicsPath GetRoundedRect(Rectangle rect, int diameter)
+        {
+            GraphicsPath path = new GraphicsPath();
+            path.AddArc(rect.X, rect.Y, diameter * 2, diameter * 2, 180, 90);
+            path.AddLine(rect.X + diameter, rect.Y, rect.Right - diameter * 2, rect.Y);
+            path.AddArc(rect.X + rect.Width - diameter * 2, rect.Y, diameter * 2, diameter * 2, 270, 90);
+            path.AddLine(rect.Right, rect.Y + diameter * 2, rect.Right, rect.Y + rect.Height - diameter * 2);
+            path.AddArc(rect.X + rect.Width - diameter * 2, rect.Y + rect.Height - diameter * 2, diameter * 2, diameter * 2, 0, 90);
+            path.AddLine(rect.Right - diameter * 2, rect.Bottom, rect.X + diameter * 2, rect.Bottom);
+            path.AddArc(rect.X, rect.Bottom - diameter * 2, diameter * 2, diameter * 2, 90, 90);
+            path.AddLine(rect.X, rect.Bottom - diameter * 2, rect.X, rect.Y + diameter * 2);
+            path.CloseFigure();
+            return path;
+        }
+
+        #endregion
+
+        private void btnReset_Click(object sender, EventArgs e)
+        {
+            ResetDefaultSite();
+        }
+
+        private void imgFrame_MouseClick(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Left)
+            {
+                imgFrame.Visible = false;
+                btnReset.Visible = false;
+                if (!m_FavSiteInfo.IsAddNew())
+                {
+                    if (SiteClickEvent != null)
+                    {
+                        SiteClickEvent(m_FavSiteInfo);
+                    }
+                }
+                else
+                {
+                    ModifyUrl();
+                }
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.imgSiteIco = new GImage();
+            this.lblSiteTitle = new GLabel();
+            this.imgThumb = new GImage();
+            this.imgFrame = new GImage();
+            this.btnReset = new GButton();
+            ((ISupportInitialize)(this.imgSiteIco)).BeginInit();
+            ((ISupportInitialize)(this.imgThumb)).BeginInit();
+            ((ISupportInitialize)(this.imgFrame)).BeginInit();
+
+            this.SuspendLayout();
+
+            this.imgSiteIco.Anchor = AnchorStyles.Bottom;
+            this.imgSiteIco.Location = new Point(31, 116);
+            this.imgSiteIco.Name = "imgSiteIco";
+            this.imgSiteIco.Size = new Size(16, 16);
+            this.imgSiteIco.SizeMode = PictureBoxSizeMode.Zoom;
+
+            this.lblSiteTitle.Anchor = AnchorStyles.Bottom;
+            this.lblSiteTitle.AutoSize = true;
+            this.lblSiteTitle.Font = new Font("Tahoma", 9F, FontStyle.Bold);
+            this.lblSiteTitle.Location = new Point(48, 116);
+            this.lblSiteTitle.Name = "lblSiteTitle";
+            this.lblSiteTitle.Size = new Size(62, 14);
+            this.lblSiteTitle.Text = "Add New";
+            this.lblSiteTitle.TextAlign = ContentAlignment.TopCenter;
+
+            this.imgThumb.Cursor = Cursors.Hand;
+            this.imgThumb.Location = new Point(3, 3);
+            this.imgThumb.Name = "imgThumb";
+            this.imgThumb.Size = new Size(153, 103);
+            this.imgThumb.SizeMode = PictureBoxSizeMode.CenterImage;
+            this.imgThumb.MouseClick += new MouseEventHandler(this.imgFrame_MouseClick);
+
+            this.imgFrame.Cursor = Cursors.Hand;
+            this.imgFrame.Location = new Point(0, 1);
+            this.imgFrame.Name = "imgFrame";
+            this.imgFrame.Size = new Size(160, 112);
+            this.imgFrame.SkinName = "SiteFrame";
+            this.imgFrame.MouseClick += new MouseEventHandler(this.imgFrame_MouseClick);
+
+            this.btnReset.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.btnReset.BackgroundSkin = "BtnClose";
+            this.btnReset.Location = new Point(136, 5);
+            this.btnReset.Name = "btnReset";
+            this.btnReset.Size = new Size(18, 18);
+            this.btnReset.TabIndex = 1;
+            this.btnReset.Click += new EventHandler(this.btnReset_Click);
+
+            this.AutoScaleDimensions = new SizeF(96F, 96F);
+            this.AutoScaleMode = AutoScaleMode.Dpi;
+            this.Font = new Font("Tahoma", 9F);
+            this.ForeColor = Color.FromArgb(59, 59, 59);
+            this.GControls.Add(this.imgThumb);
+            this.GControls.Add(this.imgSiteIco);
+            this.GControls.Add(this.lblSiteTitle);
+            this.GControls.Add(this.imgFrame);
+            this.GControls.Add(this.btnReset);
+            this.Name = "FavoriteItem";
+            this.Size = new Size(159, 139);
+
+            ((ISupportInitialize)(this.imgSiteIco)).EndInit();
+            ((ISupportInitialize)(this.imgThumb)).EndInit();
+            ((ISupportInitialize)(this.imgFrame)).EndInit();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+#nullable disable
+namespace GarbeMex;
+
+public enum OperationType
+{
+  Remove,
+  ToConvert,
+  ToTransfer,
+  Play,
+  Delete,
+  OpenLocation,
+}

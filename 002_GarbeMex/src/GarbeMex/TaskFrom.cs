@@ -1,0 +1,13 @@
+using System;
+
+#nullable disable
+namespace GarbeMex;
+
+public enum TaskFrom
+{
+  Add,
+  Downloaded,
+  OneClickConvert,
+  Record,
+  Convert,
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Xml;
+using GarbeMex;
+
+namespace GarbeMex
+{
+    [Serializable]
+    public partial class TaskItem : ITaskItem
+    {
+        protected ISettingsStore mediaInfo;
+        private string fileName;
+        private ItemState itemState;
+        private TaskFrom taskFrom;
+
+        public TaskItem(ISettingsStore mediaInfo)
+            : this()
+        {
+            this.mediaInfo = mediaInfo;
+        }
+
+        public TaskItem(string fileName)
+            : this()
+        {
+            this.mediaInfo = new LocalMediaInfo(fileName);
+        }
+
+        TaskFrom ITaskItem.IsPlayable()
+        {
+            return this.taskFrom;
+        }
+
+        void ITaskItem.SetFrom(TaskFrom value)
+        {
+            this.taskFrom = value;
+        }
+
+        ItemState ITaskItem.GetTitle()
+        {
+            return this.itemState;
+        }
+
+        void ITaskItem.SetState(ItemState value)
+        {
+            this.itemState = value;
+            EventHandler<EventArgs> handler = this.NotifyEvent;
+            if (handler != null)
+            {
+                handler(this, null);
+            }
+        }
+
+        public event EventHandler<EventArgs> NotifyEvent;
+
+        ISettingsStore ITaskItem.GetSettings()
+        {
+            return this.mediaInfo;
+        }
+        public virtual void Remove()
+        {
+        }
+        protected string GetAttributeValue(XmlNode xmlNode, string attrName)
+        {
+            if (xmlNode.Attributes[attrName] != null)
+            {
+                return xmlNode.Attributes[attrName].Value;
+            }
+            return string.Empty;
+        }
+    }
+}

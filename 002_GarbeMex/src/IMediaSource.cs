@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+#nullable disable
+public interface IMediaSource
+{
+  [SpecialName]
+  double GetSpeed();
+
+  [SpecialName]
+  IItemCollection GetInfo();
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+#nullable disable
+[Guid("FC4801A3-2BA9-11CF-A229-00AA003D7352")]
+[ComVisible(true)]
+[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+public interface IObjectProvider
+{
+  [MethodImpl(MethodImplOptions.PreserveSig)]
+  int QueryService([MarshalAs(UnmanagedType.IUnknown)] object site);
+
+  [MethodImpl(MethodImplOptions.PreserveSig)]
+  int QueryInterface(ref Guid interfaceId, out IntPtr result);
+}

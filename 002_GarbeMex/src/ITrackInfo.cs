@@ -1,0 +1,14 @@
+using System.Runtime.CompilerServices;
+
+#nullable disable
+public interface ITrackInfo
+{
+  [SpecialName]
+  string GetTitle();
+
+  [SpecialName]
+  double GetDuration();
+
+  [SpecialName]
+  bool IsPlayable();
+}

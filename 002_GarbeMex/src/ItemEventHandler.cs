@@ -1,0 +1,2 @@
+#nullable disable
+public delegate void ItemEventHandler(object sender, PointEventArgs e);

@@ -1,0 +1,99 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using GarbeMex;
+
+[DefaultMember("Item")]
+public partial class ItemList : IItemCollection
+{
+	private IList items;
+
+	public ItemList(IList items)
+	{
+		this.items = items;
+	}
+
+	IEnumerator IEnumerable.GetEnumerator()
+	{
+		return new ItemList.ItemEnumerator(this.items.GetEnumerator());
+	}
+
+	public ITrackInfo GetItemByName(string name)
+	{
+		IEnumerator enumerator = ((IEnumerable)this).GetEnumerator();
+		ITrackInfo result;
+		try
+		{
+			while (enumerator.MoveNext())
+			{
+				ITrackInfo item = (ITrackInfo)enumerator.Current;
+				if (item.GetTitle() == name)
+				{
+					return item;
+				}
+			}
+		}
+		finally
+		{
+			IDisposable disposable = enumerator as IDisposable;
+			if (disposable != null)
+			{
+				disposable.Dispose();
+			}
+		}
+		result = null;
+		return result;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public ITrackInfo GetItem(int index)
+	{
+		return this.items[index] as ITrackInfo;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public void SetItem(int index, ITrackInfo item)
+	{
+		throw new NotSupportedException();
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	int IItemCollection.Count()
+	{
+		return this.items.Count;
+	}
+
+	private sealed class ItemEnumerator : IEnumerator, ICloneable
+	{
+		private IEnumerator inner;
+
+		internal ItemEnumerator(IEnumerator inner)
+		{
+			this.inner = inner;
+		}
+
+		object ICloneable.Clone()
+		{
+			return base.MemberwiseClone();
+		}
+
+		bool IEnumerator.MoveNext()
+		{
+			return this.inner.MoveNext();
+		}
+
+		void IEnumerator.Reset()
+		{
+			this.inner.Reset();
+		}
+
+		object IEnumerator.Current
+		{
+			get
+			{
+				BaseItem baseItem = (BaseItem)this.inner.Current;
+				return baseItem;
+			}
+		}
+	}
+}

@@ -1,0 +1,168 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using ZALRELIN.Conversion;
+using ZALRELIN.Device;
+
+public class MediaHelper
+{
+    public const long LargeFileThreshold = 52428800L;
+    public const long ReserveBytes = 1048576L;
+    public static long secondaryBytes;
+    public static long primaryBytes;
+
+    public static string SelectSourcePath(DeviceConnection device, long fileSize, bool reserve)
+    {
+        string path = string.Empty;
+        if (device == null)
+        {
+            return path;
+        }
+        if (device.StorageInfo().SecondaryStorage() != null && !string.IsNullOrEmpty(device.StorageInfo().SecondaryStorage().Path()) && secondaryBytes - fileSize > LargeFileThreshold)
+        {
+            path = device.StorageInfo().SecondaryStorage().Path();
+            if (reserve)
+            {
+                secondaryBytes -= fileSize + ReserveBytes;
+            }
+            return path;
+        }
+        path = device.StorageInfo().PrimaryStorage().Path();
+        return path;
+    }
+
+    public static void RegisterSizeListener(DeviceConnection device, AnalyseCallback callback, string path)
+    {
+        ConnectTask task = ((IMediaSession)device.StorageInfo()).Analyse(callback, new CallbackState(path, device));
+        ((INativeSubscription)task).AddCompletedHandler(new AnalyseCallback(OnStorageAnalysed));
+    }
+
+    private static void OnStorageAnalysed(object sender, AnalyseEventArgs e)
+    {
+        CallbackState state = ((AnalyseCancelInfo)e).UserState() as CallbackState;
+        if (state == null)
+        {
+            return;
+        }
+        if (state.Target == null)
+        {
+            return;
+        }
+        DeviceConnection device = state.Target as DeviceConnection;
+        if (device.StorageInfo().PrimaryStorage() != null)
+        {
+            primaryBytes = device.StorageInfo().PrimaryStorage().FreeSpace();
+        }
+        if (device.StorageInfo().SecondaryStorage() != null)
+        {
+            secondaryBytes = device.StorageInfo().SecondaryStorage().FreeSpace();
+        }
+    }
+
+    public static bool IsOverLimit(long fileSize)
+    {
+        if (primaryBytes - fileSize > LargeFileThreshold)
+        {
+            return true;
+        }
+        return false;
+    }
+
+    public static bool NeedsConversion(DeviceConnection device, string filePath)
+    {
+        bool result = false;
+        switch (device.Info().Platform())
+        {
+            case MobilePlatformID.iOS:
+                if (AppHelpers.IsAudioFile(filePath))
+                {
+                    result = !IsExtensionListed(((MediaStreamSet)device.AudioFormats()).Extensions(), filePath);
+                }
+                else
+                {
+                    result = !IsExtensionListed(((MediaStreamSet)device.VideoFormats()).Extensions(), filePath);
+                }
+                break;
+            case MobilePlatformID.Android:
+            case MobilePlatformID.AndroidCompatible:
+                result = !IsExtensionListed(((MediaStreamSet)device.MediaFormats()).Extensions(), filePath);
+                break;
+        }
+        return result;
+    }
+
+    public static bool IsExtensionListed(string[] extensions, string filePath)
+    {
+        string extension = Path.GetExtension(filePath).TrimStart('.').ToLower();
+        return Array.Exists(extensions, item => string.Equals(item, extension, StringComparison.CurrentCultureIgnoreCase));
+    }
+
+    public static bool TryConvertToMp3(string filePath, out string outputPath, out ConversionTaskItem taskItem, DeviceConnection device, ProgressChangedEventHandler progressHandler)
+    {
+        bool result = false;
+        outputPath = string.Empty;
+        taskItem = null;
+        try
+        {
+            ConvertOptions options = new ConversionRequest(CreateConversionProfile(filePath, device, false));
+            options.SetOutputFolder(AppSettings.Instance.ConvertSettings().OutputFolder());
+            taskItem = new ConversionTaskItem(filePath, options);
+            ((AnalyseTaskEvents)taskItem).AddProgressChangedHandler(new ProgressChangedEventHandler(progressHandler));
+            ((AnalyseRunner)taskItem).Start();
+            ((AnalyseTaskEvents)taskItem).WaitForCompletion();
+            if (File.Exists(taskItem.OutputPath()))
+            {
+                outputPath = taskItem.OutputPath();
+                result = true;
+            }
+        }
+        catch (Exception ex)
+        {
+            Logger.Error(string.Format("DeviceManagerUtil ConverterToMp3 {0} Except:", filePath), ex);
+        }
+        return result;
+    }
+
+    public static ConversionProfile CreateConversionProfile(string filePath, DeviceConnection device, bool garbeMexeo = false)
+    {
+        ConversionProfile profile = null;
+        bool isAudio = AppHelpers.IsAudioFile(filePath);
+        switch (device.Info().Platform())
+        {
+            case MobilePlatformID.iOS:
+                if (garbeMexeo && !isAudio)
+                {
+                    profile = ((MediaStreamSet)device.VideoFormats()).DefaultProfile();
+                    if (!AppSettings.Instance.GetGeneralSettings().HighResolution())
+                    {
+                        profile.SetWidth(720);
+                        profile.SetHeight(480);
+                    }
+                }
+                else
+                {
+                    profile = ((MediaStreamSet)device.AudioFormats()).DefaultProfile();
+                    profile.SetFormat("mp3");
+                }
+                break;
+            case MobilePlatformID.Android:
+            case MobilePlatformID.AndroidCompatible:
+                if (garbeMexeo && !isAudio)
+                {
+                    profile = device.MediaFormats().GetProfile(MediaType.Video, MediaKind.Video);
+                    if (!AppSettings.Instance.GetGeneralSettings().HighResolution())
+                    {
+                        profile.SetWidth(720);
+                        profile.SetHeight(480);
+                    }
+                }
+                else
+                {
+                    profile = device.MediaFormats().GetProfile(MediaType.Audio, MediaKind.Audio);
+                    profile.SetFormat("mp3");
+                }
+                break;
+        }
+        return profile;
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+#nullable disable
+public enum Mode
+{
+  Off,
+  Single,
+  Repeat,
+  Shuffle,
+}

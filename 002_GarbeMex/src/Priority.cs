@@ -1,0 +1,7 @@
+#nullable disable
+public enum Priority
+{
+  Low,
+  Normal,
+  High,
+}

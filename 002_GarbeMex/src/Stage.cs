@@ -1,0 +1,8 @@
+#nullable disable
+public enum Stage
+{
+  Prepare,
+  Process,
+  Finish,
+  Cleanup,
+}

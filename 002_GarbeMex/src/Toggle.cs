@@ -1,0 +1,6 @@
+#nullable disable
+public enum Toggle
+{
+  Off,
+  On,
+}

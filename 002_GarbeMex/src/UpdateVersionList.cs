@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+using Syromex.LiveUpdate;
+
+public class UpdateVersionList : List<UpdateVersionItem>
+{
+}

@@ -1,0 +1,812 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+using WsConverter;
+using WsMultimedia;
+using StreamHelper;
+using WUL.Configuration;
+using WUL.Localization;
+using Multimedia;
+using Tasks;
+using MobileDevice;
+using DownloadMgr;
+#pragma warning disable 693
+
+namespace ZALRELIN.Common
+{
+    public class ConverterTaskItem : AnalyseRunner
+    {
+        //fields
+        ICollection<MediaSource2> sources;
+        ConvertOptions convertSettings;
+        IMediaConverter converter;
+        IStorage storage;
+
+        string outputFileName;
+
+        AutoResetEvent convertDoneEvent;
+
+        DateTime startTime;
+
+        bool convertOk;
+
+        ConvertErrorReason errorReason;
+
+        long timerOut;
+
+        long converterTimeOut;
+
+        private bool killConvertProcess = true;
+
+        private object pauseLock = new object();
+
+        private object resumeLock = new object();
+
+        bool manuStop;
+
+        double totalLength;
+        double convertLength;
+
+        bool convertPause;
+        string subPicFileName;
+
+        public static readonly IDefaultHandler DefaultHandler = new DefaultHandler();
+
+        //properties
+        public string OutputFileName
+        {
+            get
+            {
+                return outputFileName;
+            }
+        }
+
+        public string SubPicFileName
+        {
+            get
+            {
+                return subPicFileName;
+            }
+        }
+
+        public ConvertErrorReason ErrorReason
+        {
+            get
+            {
+                return errorReason;
+            }
+        }
+
+        public TimeSpan CalcRemainingTime
+        {
+            get
+            {
+                if ((Percent > 0)&& (startTime!=default(DateTime)))
+                {
+                    DateTime now = DateTime.Now;
+                    TimeSpan duration = now.Subtract(startTime);
+                    double currentsecond = duration.TotalSeconds;
+                    return TimeSpan.FromSeconds((100 - Percent) / ((double)Percent / (double)currentsecond));
+                }
+
+                return TimeSpan.MaxValue;
+            }
+        }
+
+        //ctor
+        public ConverterTaskItem()
+        {
+            UseWaitHandle = false;
+        }
+
+        public ConverterTaskItem(string input, ConvertOptions convertSettings, double convertLength = 0, bool getsubpic = false)
+            : this()
+        {
+            this.convertLength = convertLength;
+            sources = new MediaSource2[] { 
+                new PathMediaSource(input)
+            };
+
+            if (getsubpic)
+            {
+                subPicFileName = Path.ChangeExtension(input, ".srt");
+            }
+
+            this.convertSettings = convertSettings;
+
+            ConversionProfile vs = convertSettings.AVSettings;
+            if (convertSettings.IsInvalid)
+            {
+                throw new ArgumentException("argument 'inputFiles' error.");
+            }
+
+            outputFileName = GetOutputFileName(convertSettings.OutputFileDir, Path.GetFileName(input), vs.OutputExt);
+            storage = new FileStorage(outputFileName);
+        }
+
+        public ConverterTaskItem(MediaSource2 source, IStorage outputStorage, ConvertOptions convertSettings, double convertLength = 0, bool getsubpic = false)
+            : this()
+        {
+            this.convertLength = convertLength;
+            sources = new MediaSource2[] {
+                source
+            };
+
+            if (getsubpic)
+            {
+                LocalMedia fbms = source as LocalMedia;
+
+                if (!string.IsNullOrEmpty(fbms.VideoFile))
+                {
+                    subPicFileName = Path.ChangeExtension(fbms.VideoFile, ".srt");
+                }
+            }
+
+            this.convertSettings = convertSettings;
+
+
+            ConversionProfile vs = convertSettings.AVSettings;
+            if (convertSettings.IsInvalid)
+            {
+                throw new ArgumentException("argument 'inputFiles' error.");
+            }
+
+            outputFileName = OutputPathBuilder.GetOutputFullPath(outputStorage);
+            storage = outputStorage;
+        }
+
+       public ConverterTaskItem(MediaSource2 source, string output, ConvertOptions convertSettings, double convertLength = 0, bool getsubpic = false)
+            : this()
+        {
+            this.convertLength = convertLength;
+            sources = new MediaSource2[] {
+                source
+            };
+
+            if (getsubpic)
+            {
+                LocalMedia fbms = source as LocalMedia;
+
+                if (!string.IsNullOrEmpty(fbms.VideoFile))
+                {
+                    subPicFileName = Path.ChangeExtension(fbms.VideoFile, ".srt");
+                }
+            }
+
+            this.convertSettings = convertSettings;
+
+
+            ConversionProfile vs = convertSettings.AVSettings;
+            if (convertSettings.IsInvalid)
+            {
+                throw new ArgumentException("argument 'inputFiles' error.");
+            }
+
+            storage = new FileStorage(output);
+
+            outputFileName = output;
+        }
+        //methods
+
+        protected override void OnFinishing(bool disposeManagedResources)
+        {
+            if (disposeManagedResources)
+            {
+                DisposeConverter();
+            }
+            base.OnFinishing(disposeManagedResources);
+        }
+
+        private void DisposeConverter()
+        {
+            if (converter != null)
+            {
+                IMediaConverter tmp = converter;
+                converter = null;
+                try
+                {
+                    tmp.Progress = null;
+
+                    ComReleaser.BestReleaseComObject(tmp);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Publish(ex);
+                }
+            }
+        }
+
+        private string GetOutputFileName(string fileFolder, string fileName, string fileExt)
+        {
+            string tmpfileName = Path.GetFileNameWithoutExtension(fileName);
+            if ((!string.IsNullOrEmpty(fileExt)) && (fileExt.Length > 0) && (fileExt[0] != '.'))
+                tmpfileName = tmpfileName + "." + fileExt;
+            else
+                tmpfileName = tmpfileName + fileExt;
+
+            return Path.Combine(fileFolder, tmpfileName);
+        }
+
+        private void SetConverterParams(IEncoderSettings conv)
+        {
+            conv.SubFileName = subPicFileName;
+            conv.SubPercentage = 0;
+            conv.SubPicInfo.VedioStreamIndex = 1;
+            conv.SubPicInfo.FontSize = 20;
+        }
+
+        private bool CheckEncoderParams(ConversionProfile audioVideoSettings)
+        {
+            if (audioVideoSettings.Format == 0)
+            {
+                return false;
+            }
+            else
+            {
+                if (audioVideoSettings.VideoCodec == 0 && audioVideoSettings.AudioCodec == 0)
+                {
+                    return false;
+                }
+            }
+
+            if (audioVideoSettings.VideoCodec != 0)
+            {
+                if (audioVideoSettings.VideoBitRate == 0 || audioVideoSettings.FrameRate == 0)
+                {
+                    return false;
+                }
+            }
+
+            if (audioVideoSettings.AudioCodec != 0)
+            {
+                if (
+                    audioVideoSettings.AudioBitRate == 0 ||
+                    audioVideoSettings.AudioChannels == 0 ||
+                    audioVideoSettings.SampleRate == 0)
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        private Size GetMaxWindowSize(IMediaConverter cchost)
+        {
+            Size wSize = Size.Empty;
+            if (cchost != null && cchost.Sources.Count > 0)
+            {
+                for (int i = 0; i < cchost.Sources.Count; i++)
+                {
+                    Size windowsize;
+                    StreamInfo vw = cchost.Sources[i];
+                    VideoStreamInfo si = vw.VideoStream;
+                    if (si == null)
+                    {
+                        continue;
+                    }
+                    windowsize = new Size(si.Width, si.Height);
+                    if (windowsize.Width > wSize.Width)
+                    {
+                        wSize.Width = windowsize.Width;
+                    }
+                    if (windowsize.Height > wSize.Height)
+                    {
+                        wSize.Height = windowsize.Height;
+                    }
+                }
+            }
+            return wSize;
+        }
+
+        private void CopyParamToConverter(IOutputProfile converter, ConversionProfile audioVideoSettings)
+        {
+            converter.Format = audioVideoSettings.Format;
+            converter.SoundOnly = false;
+
+            converter.VideoDisabled = (audioVideoSettings.VideoCodec == 0);
+            IVideoSettings video;
+            Size sourceSize;
+            if (audioVideoSettings.VideoCodec != 0)
+            {
+                video = converter.Video;
+                video.Codec = audioVideoSettings.VideoCodec;
+                video.BitRate = audioVideoSettings.VideoBitRate;
+                video.FourCc = FourCcCodec.H264;
+                video.Level = 12;
+                video.FrameRate = audioVideoSettings.FrameRate;
+                sourceSize = GetMaxWindowSize(this.converter);
+                if (audioVideoSettings.UseOriginalVideoSize
+                    && sourceSize.Width > 0 && sourceSize.Height > 0)
+                {
+                    video.Width = sourceSize.Width;
+                    video.Height = sourceSize.Height;
+                }
+                else
+                {
+                    if (audioVideoSettings.VideoWidth > 0 && audioVideoSettings.VideoHeight > 0
+                        && sourceSize.Width >= audioVideoSettings.VideoWidth 
+                        && sourceSize.Height >= audioVideoSettings.VideoHeight)
+                    {
+                        video.Width = audioVideoSettings.VideoWidth;
+                        video.Height = audioVideoSettings.VideoHeight;
+                    }
+                    else
+                    {
+                        video.Width = sourceSize.Width;
+                        video.Height = sourceSize.Height;
+                    }
+                }
+                video.BitRateMode = audioVideoSettings.VideoBitRateMode;
+                video.Profile = audioVideoSettings.VideoProfile;
+                video.Interlaced = audioVideoSettings.Interlaced;
+                video.AspectRatio = audioVideoSettings.AspectRatio;
+                video.Preset = audioVideoSettings.VideoPreset;
+                video.GopSize = audioVideoSettings.FrameRate * 2;
+                video.PixelFormat = PixelFormat.Default;
+                video.MultiPass = false;
+            }
+
+            converter.AudioDisabled = audioVideoSettings.AudioCodec == 0;
+            IAudioSettings ai = converter.Audio;
+            ai.Codec = audioVideoSettings.AudioCodec;
+            ai.BitRate = audioVideoSettings.AudioBitRate;
+            ai.Channels = audioVideoSettings.AudioChannels;
+            ai.SampleRate = audioVideoSettings.SampleRate;
+            ai.BitRateMode = audioVideoSettings.AudioBitRateMode;
+            ai.BlockAlign = audioVideoSettings.AudioChannels * 2;
+            ai.BitsPerSample = 16;
+         }
+
+        private void InitConverter()
+        {
+            this.converter = ConverterFactory.NewConvertProvider();
+
+            converter.Progress = new ConverterEventSink(this);
+
+            if (storage != null)
+            {
+                converter.ContainerName = outputFileName;
+                converter.Output = new StorageOutputTarget(null, storage);
+            }
+            else
+            {
+                FileInfo file = new FileInfo(outputFileName);
+
+                if (!file.Directory.Exists)
+                    file.Directory.Create();
+
+                converter.ContainerName = outputFileName;
+            }
+
+            double offset = 0;
+            if (sources != null)
+            {
+                foreach (MediaSource2 m in sources)
+                {
+                    LocalMedia fms = m as LocalMedia;
+                    string mediaSourceFilePath = string.Empty;
+                    StreamInfo source;
+                    string fileName = fms != null ? fms.VideoFile : null;
+                    if (!string.IsNullOrEmpty(fileName) && System.IO.File.Exists(fileName))
+                    {
+                        source = converter.Sources.Add(fileName, InputFlags.SovMVandMA, offset);
+                    }
+                    else
+                    {
+                        if (fms != null)
+                        {
+                            mediaSourceFilePath = fms.StorageName;
+                        }
+                        source = converter.Sources.Add(mediaSourceFilePath, new ItemInputProvider(mediaSourceFilePath, m), InputFlags.SovMVandMA, offset);
+                    }
+
+
+                    if (sources.Count >= 2)
+                    {
+                        offset += source.Duration;//连贯转换逻辑
+                    }
+               
+                    totalLength += source.Duration;
+                }
+            }
+
+            if (convertLength == 0)
+            {
+                convertLength = totalLength;
+            }
+            CopyParamToConverter(converter.Params, convertSettings.AVSettings);
+
+            SetConverterParams(converter.ConvertParams);
+        }
+
+        private bool CheckConvertParams()
+        {
+            bool retValue = false;
+            try
+            {
+                IComStatus tmp;
+                if ((this.converter != null) && ((tmp = (converter as IComStatus)) != null))
+                {
+                    retValue = (tmp.Verify() == 0);
+                }
+            }
+            catch (COMException ex)
+            {
+                Logger.Publish(ex);
+            }
+            return retValue;
+        }
+
+        private void CheckDiskSpace()
+        {
+            if (this.converter != null)
+            {
+                try
+                {
+                    DriveInfo driveInfo = new DriveInfo(Path.GetPathRoot(outputFileName));
+                    if (driveInfo.AvailableFreeSpace < converter.Params.SpaceNeed)
+                    {
+                        this.errorReason = ConvertErrorReason.BadOutputPath;
+                        this.AbortTask();
+                    }
+                    else if (driveInfo.AvailableFreeSpace < 1048576L)
+                    {
+                        this.errorReason = ConvertErrorReason.BadOutputPath;
+                        this.AbortTask();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+        private void MonitorConvertProcess()
+        {
+            timerOut = Environment.TickCount;
+            Thread t = new Thread(MonitorConvertProcessThread);
+            t.Start();
+        }
+
+        private void MonitorConvertProcessThread(object state)
+        {
+            while (killConvertProcess)
+            {
+                if (convertPause)
+                {
+                    Thread.Sleep(100);
+                    continue;
+                }
+                else if (Environment.TickCount - timerOut > 3000)
+                {
+                    this.DisposeConverter();
+                    Logger.Trace("MonitorConvertProcess DisposeConverter WsConverter", LogLevel.All);
+                    return;
+                }
+                Thread.Sleep(50);
+            }
+        }
+
+        private bool DoConvert()
+        {
+            convertDoneEvent = new AutoResetEvent(false);
+            int ret = ((IConverterControl)converter).Start();
+
+            if (ret == 0)
+            {
+                this.converterTimeOut = Environment.TickCount;
+                ConvertProcessMonitor();
+                while (!this.StopFlag)
+                {
+                    if (manuStop)
+                        break;
+
+                    if (convertDoneEvent == null)
+                        break;
+
+                    bool isSingleSuccess = false;
+                    if (!(isSingleSuccess=convertDoneEvent.WaitOne(1000, false)))
+                    {
+                        if (!CheckConvertParams())
+                        {//RPC 调用失败, block stop 状态异常;主动停止并且按 判定停止条件 通知
+                            AbortTask();
+                            convertDoneEvent.Set();
+                            isSingleSuccess = true;
+                        }
+                    }
+                    if (isSingleSuccess)
+                    {
+                        break;
+                    }
+                }
+            }
+            else
+            {
+                this.AbortTask();
+            }
+            AutoResetEvent tmpConvertDoneEvent = convertDoneEvent;
+            if (tmpConvertDoneEvent != null)
+            {
+                tmpConvertDoneEvent.Close();
+                convertDoneEvent = null;
+            }
+            killConvertProcess = true;
+
+            MonitorConvertProcess();
+
+            if (this.StopFlag || manuStop)
+            {
+                System.Threading.Thread.Sleep(100);
+                converter.Progress = null;
+                ((IConverterControl)converter).Stop();
+            }
+
+            DisposeConverter();
+
+            killConvertProcess = false;
+            if (!CheckSucess)
+            {
+                CheckDiskSpace();
+            }
+            return CheckSucess;
+        }
+
+        private bool DoConvertNoThread()
+        {
+            bool retValue = false;
+            convertOk = false;
+                                 
+            ReportProgress("CheckEncoderParams", TaskStage.Normal);
+        
+            if (CheckEncoderParams(convertSettings.AVSettings)) //编码器参数检查通过
+            {
+                try
+                {
+                    //转换准备
+                    ReportProgress("InitConverter", TaskStage.Normal);
+                    DisposeConverter();
+                    InitConverter();
+                    
+                    //空间检查
+                    ReportProgress("CheckDiskSpace", TaskStage.Normal);
+                    CheckDiskSpace();
+
+                    //转换
+                    ReportProgress("StartConverter", TaskStage.Normal);
+                    retValue = DoConvert();
+                    convertOk = retValue;
+                }
+                catch (Exception ex)
+                {
+                    this.AbortTask();
+                    Trace.TraceError(string.Format("Convert to {0} error:", outputFileName) + ex.Message);
+                    Trace.Write(ex.StackTrace);
+                }
+            }
+            else
+            {
+                this.AbortTask();
+            }
+
+            return retValue;
+        }
+
+        private void ConverterComplete(bool ret)
+        {
+            this.SetStopFlag(ret);
+            
+            var tmpConvertDoneEvent = convertDoneEvent;
+            if (tmpConvertDoneEvent != null)
+                tmpConvertDoneEvent.Set();
+        }
+        private void ConvertProcessMonitor()
+        {
+            Thread t = new Thread(ConverterProgressMonitorThr);
+            t.Start();
+        }
+
+        private void ConverterProgressMonitorThr(object state)
+        {
+            while (!StopFlag)
+            {
+                if (IsCancellationPending)
+                {
+                    return;
+                }
+                if (this.convertPause)
+                {
+                    Thread.Sleep(100);
+                    this.converterTimeOut = Environment.TickCount;
+                    continue;
+                }
+                else if (Environment.TickCount - this.converterTimeOut > 180000)
+                {
+                    DisposeConverter();
+                    Logger.Trace("ConverterProgressMonitorThr DisposeConverter WsConverter", LogLevel.All);
+                    return;
+                }
+                Thread.Sleep(50);
+            }
+        }
+
+        protected override bool OnExecute(object argument)
+        {
+            startTime = DateTime.Now;     
+
+            return DoConvertNoThread();
+        }
+
+        protected override void OnTaskEvent(AnalyseEventArgs evArgs)
+        {
+            base.OnTaskEvent(evArgs);
+            if (evArgs.State == PlatformState.Succeeded)
+            {
+                ExcuteSettingsAfterTask();
+            }
+
+        }
+
+        protected override void OnProgressChanged(ProgressChangedEventArgs progressChangedEventArgs)
+        {
+            if (StopFlag)
+                return;
+            Logger.Trace("<><>"+ progressChangedEventArgs.ProgressPercentage.ToString(), LogLevel.Debug);
+            this.converterTimeOut = Environment.TickCount;
+            if (convertLength != totalLength)
+            {
+                double per = (double)progressChangedEventArgs.ProgressPercentage * totalLength / 100;
+                int step = (int)((double)progressChangedEventArgs.ProgressPercentage * totalLength * 1 / convertLength);
+                Logger.Trace("<><>" + step.ToString(), LogLevel.Debug);
+
+                if (per >= convertLength)
+                {
+                    manuStop = true;
+                    this.SignalConvertDone();
+                    step = 100;
+                }
+
+                ProgressChangedEventArgs evArgs = new ProgressChangedEventArgs(step, null);
+
+                base.OnProgressChanged(evArgs);
+            }
+            else
+            {
+                base.OnProgressChanged(progressChangedEventArgs);
+            }
+        }
+
+        public override void Cancel()
+        {
+            SignalConvertDone();
+            base.Cancel();
+        }
+
+        private void SignalConvertDone()
+        {
+            var tmpConvertDoneEvent = convertDoneEvent;
+            if (tmpConvertDoneEvent != null)
+                tmpConvertDoneEvent.Set();
+        }
+
+        public bool TryPause()
+        {
+            lock (pauseLock)
+            {
+                if (convertPause)
+                {
+                    return true;
+                }
+
+                bool ret = false;
+                if (converter != null)
+                    ret = ((IConverterControl)converter).Pause() == 0;
+
+                convertPause = ret;
+                return ret;
+            }
+        }
+
+        public bool TryResume()
+        {
+            lock (resumeLock)
+            {
+                bool ret = false;
+                if (converter != null)
+                    ret = ((IConverterControl)converter).Resume() == 0;
+
+                convertPause = false;
+                return ret;
+            }
+        }
+
+        public bool IsConverterIdle()
+        {
+            bool ret = false;
+            if (converter != null)
+                ret = ((IConverterControl)converter).Stop() == 0;
+            return ret;
+        }
+
+        private void ExcuteSettingsAfterTask()
+        {
+            if (!convertSettings.IsInvalid && convertSettings.DeleteSourceFiles)
+            {
+                foreach (MediaSource2 m in sources)
+                {
+                    int nTry = 3;
+                    while (nTry > 0)
+                    {
+                        try
+                        {
+                            DeletableSource localMs = m as DeletableSource;
+                            if (localMs != null)
+                            {
+                                localMs.Delete();
+                            }
+                            break;
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Trace("Delete input File Error:", ex);
+                        }
+                        nTry--;
+                        Sleep(3000);
+                    }
+                }
+            }
+
+            if (convertSettings.OpenOutputFolder)
+            {
+                FileRemover.OpenFolderAndSelectItem(OutputFileName);
+            }
+        }
+
+        public void AbortTask()
+        {
+            SetStopFlag(false);
+        }
+
+        private class ConverterEventSink : IConverterEventSink
+        {
+            private ConverterTaskItem owner;
+
+            public ConverterEventSink(ConverterTaskItem owner)
+            {
+                this.owner = owner;
+            }
+
+            int IConverterEventSink.Notify(ConverterEventType eventType, int currentValue, int maxValue)
+            {
+                int retValue = 0;
+                switch (eventType)
+                {
+                    case ConverterEventType.Completed:
+                        owner.ConverterComplete(true);
+                        break;
+                    case ConverterEventType.Failed:
+                    case ConverterEventType.Canceled:
+                        owner.ConverterComplete(false);
+                        break;
+                    case ConverterEventType.Paused:
+                        owner.ConverterComplete(false);
+                        break;
+                    case ConverterEventType.Started:
+                    case ConverterEventType.Running:
+                        ConvertProgressArgs changeArgs = new ConvertProgressArgs(currentValue * 100 / maxValue, null);
+                        owner.OnProgressChanged(changeArgs);
+                        if (changeArgs.Cancel)
+                        {
+                            retValue = 1;
+                        }
+                        break;
+                }
+                return retValue;
+            }
+        }
+    }
+}
