@@ -87,6 +87,11 @@ public class AppSettings : SettingsBase
 		return this.pathSettings;
 	}
 
+	public AppSettings.PathSettings GetCacheSettings()
+	{
+		return this.pathSettings;
+	}
+
 	public class GeneralSettings : SettingsBase.KeyValueSettings
 	{
 		private Stage closeBehavior;
@@ -238,6 +243,12 @@ public class AppSettings : SettingsBase
 		public bool GetDisplaySupportedSite()
 		{
 			return base.GetValue("DisplaySupportedSite", true);
+		}
+
+		/// <summary>Where FeedbackMailer fetches the SMTP settings.</summary>
+		public string GetSmtpInfoUrl()
+		{
+			return base.GetValue("SmtpInfoUrl", "http://settings.example/interface.php?m=smtpinfo");
 		}
 	}
 
@@ -505,7 +516,7 @@ public class AppSettings : SettingsBase
 
 		private string GetDefaultSubtitleLanguage()
 		{
-			string key = CultureInfo.CurrentUICulture.Name.Substring(0, 2);
+			string key = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
 			Dictionary<string, string> dictionary = AppHelpers.GetSubtitleLanguages();
 			if (dictionary.ContainsKey(key))
 			{
@@ -649,12 +660,12 @@ public class AppSettings : SettingsBase
 
 		public string GetTempFolder()
 		{
-			string path = Path.Combine(this.GetDownloadedSavePath(), "temp");
+			string path = Path.Combine(AppHelpers.GetUserDataFolder(), "temp");
 			if (!Directory.Exists(path))
 			{
 				Directory.CreateDirectory(path);
 			}
-			return Path.Combine(this.GetDownloadedSavePath(), "temp");
+			return path;
 		}
 
 		private string EnsureDocumentFolder(string folderName)

@@ -97,8 +97,8 @@ static class AppStartup
             toolStripProfessionalRenderer.ColorTable.UseSystemColors = false;
             ToolStripManager.Renderer = toolStripProfessionalRenderer;
             ML.LoadDefaultLanguages("*.dat", AppSettings.ProductKey);
-            ML.LoadLangResById(AppSettings.Current.GetGeneralSettings().GetLanguage());
-            SkinEngine.ChangeSkin(AppSettings.Current.GetGeneralSettings().GetSkin(), AppSettings.ProductKey);
+            ML.LoadLangResById(AppSettings.Instance.GetGeneralSettings().GetLanguage());
+            SkinEngine.ChangeSkin(AppSettings.Instance.GetGeneralSettings().GetSkin(), AppSettings.ProductKey);
             ConfirmationDialog.Initialize();
         }
         catch (Exception ex)
@@ -131,7 +131,7 @@ static class AppStartup
         string folder = AppHelpers.GetAppFolder();
         string cus = Path.Combine(folder, "Customization.xml");
         LanguageCode languageCode = LanguageCode.KVDEFAULT;
-        AppSettings settings = AppSettings.Current;
+        AppSettings settings = AppSettings.Instance;
         string language = settings.GetGeneralSettings().GetLanguage();
         if (string.Compare(language, "ENU", true) == 0)
         {
@@ -149,7 +149,7 @@ static class AppStartup
         {
             settings.GetGeneralSettings().SetProductId(int.Parse(ActivationStore.GetProductId()));
         }
-        Logger.Write(string.Format("ProductClient.Init, product lang: {0} id: {1}", languageCode, settings.GetGeneralSettings().GetProductId()), LogLevel.Info);
+        Logger.Write(string.Format("ProductClient.Init, product lang: {0} id: {1}", ActivationStore.GetLanguage(), settings.GetGeneralSettings().GetProductId()), LogLevel.Info);
         LicenseService.Init(settings.GetGeneralSettings().GetProductId(), Application.ProductVersion, "");
         LicenseService.Start();
         Logger.Write("ProductClient.Start()", LogLevel.Info);
@@ -234,11 +234,11 @@ static class AppStartup
         AppHelpers.KillProcess("ffmpeg", true);
         AppHelpers.KillProcess("URLReqService", true);
         AppStartup.SetShutdownRequested(true);
-        AppHelpers.DeleteFolder(AppSettings.Current.GetCacheSettings().GetTempFolder());
-        AppHelpers.DeleteFolder(AppSettings.Current.GetPathSettings().GetTempFolder());
-        AppHelpers.DeleteFolder(AppSettings.Current.GetPathSettings().GetTempFolder());
-        AppHelpers.DeleteFolder(AppSettings.Current.GetPathSettings().GetCacheFolder());
-        AppHelpers.DeleteFolder(AppSettings.Current.GetPathSettings().GetCacheFolder());
+        AppHelpers.DeleteFolder(AppSettings.Instance.GetCacheSettings().GetTempFolder());
+        AppHelpers.DeleteFolder(AppSettings.Instance.GetPathSettings().GetTempFolder());
+        AppHelpers.DeleteFolder(AppSettings.Instance.GetPathSettings().GetTempFolder());
+        AppHelpers.DeleteFolder(AppSettings.Instance.GetPathSettings().GetCacheFolder());
+        AppHelpers.DeleteFolder(AppSettings.Instance.GetPathSettings().GetCacheFolder());
     }
 
     private static void WaitForFlashForm(FlashForm flashForm)
@@ -261,6 +261,7 @@ static class AppStartup
         {
             return true;
         }
+        AppStartup.ReleaseGlobalMutex();
         AppStartup.globalMutex = new Mutex(true, Application.ProductName, out createdNew);
         if (!createdNew)
         {
@@ -292,7 +293,7 @@ static class AppStartup
                 string lpString = AppStartup.commandLineArgs[0];
                 NativeItemInfo copyData;
                 copyData.Handle = (IntPtr)0x385;
-                copyData.Id = lpString.Length * 2 + 1;
+                copyData.Id = (lpString.Length + 1) * 2;
                 copyData.Text = lpString;
                 AppStartup.SendMessage(mainWindowHandle, 74, 0, ref copyData);
             }
@@ -306,7 +307,7 @@ static class AppStartup
         for (int i = 0; i < processesByName.Length; i++)
         {
             Process process = processesByName[i];
-            if (process.Id != currentProcess.Id && Assembly.GetExecutingAssembly().Location == currentProcess.MainModule.FileName)
+            if (process.Id != currentProcess.Id && Assembly.GetExecutingAssembly().Location == process.MainModule.FileName)
             {
                 return process;
             }
@@ -353,7 +354,7 @@ static class AppStartup
             File.SetAttributes(text3, FileAttributes.Normal);
         }
         AppStartup.settings = new AppSettings(text2);
-        AppSettings.Current = AppStartup.settings;
+        AppSettings.Instance = AppStartup.settings;
         AppStartup.MigrateSettingsFiles(text);
     }
 
@@ -429,7 +430,7 @@ static class AppStartup
     private static void InitDownloadRuntime()
     {
         string path = Path.GetDirectoryName(Application.ExecutablePath);
-        string resourceFolder = Path.Combine(path, "DownloadRes\\");
+        string resourceFolder = Path.Combine(path, "DownloadRes") + Path.DirectorySeparatorChar;
         string logName = Path.Combine(UrlClassifier.GetResourceFolder(), "sniffer.log");
         VideoDownloader.InitRuntime(resourceFolder, resourceFolder, logName);
         DownloadRuntime.SetInitialized(true);

@@ -24,7 +24,7 @@ public class FeedbackMailer
 	{
 		"client:contact",
 		"client:error",
-		" client:tips"
+		"client:tips"
 	};
 
     /// <summary>
@@ -49,25 +49,6 @@ public class FeedbackMailer
         Tips
     }
 
-    [DllImport("VanMail.dll")]
-    private static extern int Login([MarshalAs(UnmanagedType.BStr)] string host, [MarshalAs(UnmanagedType.BStr)] string user, [MarshalAs(UnmanagedType.BStr)] string pass, int portNumber);
-
-    [DllImport("VanMail.dll")]
-    private static extern void SetAddress([MarshalAs(UnmanagedType.BStr)] string sender, [MarshalAs(UnmanagedType.BStr)] string receiver);
-
-    [DllImport("VanMail.dll")]
-    private static extern void RemoveAllAffix();
-
-    [DllImport("VanMail.dll")]
-    private static extern bool AddAffixPath([MarshalAs(UnmanagedType.BStr)] string path);
-
-
-    [DllImport("VanMail.dll")]
-    private static extern void SetMail([MarshalAs(UnmanagedType.BStr)] string subject, [MarshalAs(UnmanagedType.BStr)] string body);
-
-    [DllImport("VanMail.dll")]
-    private static extern int Send();
-
     /// <summary>
     /// Delegate
     /// </summary>
@@ -81,7 +62,7 @@ public class FeedbackMailer
     private string attachmentPath = string.Empty;
     private string recipient = string.Empty;
     private string port = string.Empty;
-    private string settingsUrl = "http://settings.example/interface.php?m=smtpinfo";
+    private string settingsUrl = AppSettings.Instance.GetGeneralSettings().GetSmtpInfoUrl();
 
     private FeedbackMailer.SendResultHandler resultHandler;
     private WebClient webClient;
@@ -114,10 +95,10 @@ public class FeedbackMailer
         this.port = this.Decode(this.port, true);
         int num = Convert.ToInt32(this.port);
         bool result = true;
-        int logInResult = FeedbackMailer.Login(this.hostName, this.userName, this.password, num);
+        int logInResult = VanMail.Login(this.hostName, this.userName, this.password, num);
         if(logInResult < 0)
         {
-            Logger.b(String.Format("FeedBack Login Fail,hostName={0},userName ={1},portN={2}, LoginFailResean={3}", this.hostName, this.userName, num, logInResult),LogLevel.All);
+            Logger.Write(String.Format("FeedBack Login Fail,hostName={0},userName ={1},portN={2}, LoginFailResean={3}", this.hostName, this.userName, num, logInResult),LogLevel.All);
             result = false;
         }
         return result;
@@ -151,7 +132,7 @@ public class FeedbackMailer
         this.mailContent = content;
         this.attachmentPath = attachment; //抽取的附件的路径
         this.category = mailCategory;
-        Logger.b(String.Format("feedback SendMailToCBS Fail CheckUrl,urlPath={0}", this.settingsUrl), LogLevel.All);
+        Logger.Write(String.Format("feedback SendMailToCBS Fail CheckUrl,urlPath={0}", this.settingsUrl), LogLevel.All);
         this.DownloadSettings(this.settingsUrl);
     }
 
@@ -166,7 +147,7 @@ public class FeedbackMailer
         this.isDownloadError = true;
         this.downloadErrorSubject = subject;
         this.mailContent = content;
-        Logger.b(String.Format("feedback SendDownloadError CheckUrl,urlPath={0}", this.settingsUrl), LogLevel.All);
+        Logger.Write(String.Format("feedback SendDownloadError CheckUrl,urlPath={0}", this.settingsUrl), LogLevel.All);
         this.DownloadSettings(this.settingsUrl);
     }
 
@@ -183,7 +164,7 @@ public class FeedbackMailer
         if (flag)
         {
  
-            FeedbackMailer.SetAddress(this.userName, this.recipient);
+            VanMail.SetAddress(this.userName, this.recipient);
             string subjectStr = "";
             if (isDownloadError)
             {
@@ -193,17 +174,17 @@ public class FeedbackMailer
             {
                 if(!string.IsNullOrEmpty(this.attachmentPath))
                 {
-                    FeedbackMailer.RemoveAllAffix();
-                    FeedbackMailer.AddAffixPath(this.attachmentPath);
+                    VanMail.RemoveAllAffix();
+                    VanMail.AddAffixPath(this.attachmentPath);
                 }
                 subjectStr = FeedbackMailer.BuildSubject(this.systemInfo, this.toolCategory, this.category);
             }
-            FeedbackMailer.SetMail(subjectStr, this.mailContent);
-            Logger.b(String.Format("feedbakc SetMail subject ={0},content={1}", subjectStr, this.mailContent), LogLevel.All);
-            int num = FeedbackMailer.Send();
+            VanMail.SetMail(subjectStr, this.mailContent);
+            Logger.Write(String.Format("feedbakc SetMail subject ={0},content={1}", subjectStr, this.mailContent), LogLevel.All);
+            int num = VanMail.Send();
             if (num < 0)
             {
-                Logger.b(String.Format("FeedBack send Fail! FailResean={0}", num), LogLevel.All);
+                Logger.Write(String.Format("FeedBack send Fail! FailResean={0}", num), LogLevel.All);
                 flag = false;
             }
         }
@@ -291,9 +272,9 @@ public class FeedbackMailer
     {
         Uri address = new Uri(url);
         webClient.Encoding = Encoding.GetEncoding("UTF-8");
-        this.webClient.DownloadStringAsync(address);
         this.webClient.DownloadStringCompleted -= new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted);
         this.webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted);
+        this.webClient.DownloadStringAsync(address);
     }
 
     private void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
@@ -304,7 +285,8 @@ public class FeedbackMailer
         }
         else
         {
-            Logger.b(String.Format("feedback webClient_DownloadStringCompleted Fail,e.Error={0},webClient.IsBusy={1}", e.Error, this.webClient.IsBusy), LogLevel.All);
+            Logger.Write(String.Format("feedback webClient_DownloadStringCompleted Fail,e.Error={0},webClient.IsBusy={1}", e.Error, this.webClient.IsBusy), LogLevel.All);
+            this.resultHandler?.Invoke(false);
         }
     }
 
@@ -331,6 +313,7 @@ public class FeedbackMailer
       catch (Exception exceptionInfo)
       {
         Trace.WriteLine(String.Format("FeedBacToCBS OnDone Except {0} {1}", response, exceptionInfo.Message));
+        this.resultHandler?.Invoke(false);
       }
     }
   

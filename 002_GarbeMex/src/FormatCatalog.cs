@@ -43,23 +43,23 @@ public class FormatCatalog {
         }
     }
 
-    public void WriteFormat(int id, ref EncodeParams encodeParams) {
+    public void WriteFormat(int id, ref ConversionProfile encodeParams) {
         foreach (TFormatItem item in formats) {
             if (item.ID == id) {
-                encodeParams.b(item.FourCC);
-                encodeParams.a(item.FormatExt);
+                encodeParams.SetFourCC(item.FourCC);
+                encodeParams.SetFormatExt(item.FormatExt);
                 if (item.HasVideo) {
-                    encodeParams.a(item.VideoFourCC);
-                    encodeParams.b(item.VideoBitRate);
-                    encodeParams.a(item.FrameRate);
-                    encodeParams.c(item.VideoSize.Height);
-                    encodeParams.f(item.VideoSize.Width);
+                    encodeParams.SetVideoFourCC(item.VideoFourCC);
+                    encodeParams.SetVideoBitRate(item.VideoBitRate);
+                    encodeParams.SetFrameRate(item.FrameRate);
+                    encodeParams.SetHeight(item.VideoSize.Height);
+                    encodeParams.SetWidth(item.VideoSize.Width);
                 }
                 if (item.HasAudio) {
-                    encodeParams.c(item.AudioFourCC);
-                    encodeParams.a(item.AudioBitRate);
-                    encodeParams.d(item.Channel);
-                    encodeParams.e(item.SampleRate);
+                    encodeParams.SetAudioFourCC(item.AudioFourCC);
+                    encodeParams.SetAudioBitRate(item.AudioBitRate);
+                    encodeParams.SetChannel(item.Channel);
+                    encodeParams.SetSampleRate(item.SampleRate);
                 }
             }
         }
@@ -123,7 +123,7 @@ public class FormatCatalog {
                 int result2 = 0;
                 int.TryParse(node.Attributes["Categoryid"].Value, out result2);
                 tFormatItem.CateID = result2;
-                tFormatItem.FourCC = FourCcCodec.e(node.Attributes["FourCC"].Value);
+                tFormatItem.FourCC = FourCcCodec.Encode(node.Attributes["FourCC"].Value);
                 tFormatItem.FormatExt = node.Attributes["Format"].Value;
                 if (node.Attributes["SupportCUDA"] != null) {
                     bool result3 = false;

@@ -14,8 +14,5 @@ public interface IItemCollection : IEnumerable
   int Count();
 
   [SpecialName]
-  ITrackInfo GetItem(int index);
-
-  [SpecialName]
   void SetItem(int index, ITrackInfo item);
 }

@@ -45,8 +45,7 @@ public partial class ItemList : IItemCollection
 		return result;
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public ITrackInfo GetItem(int index)
+	public ITrackInfo GetItemByIndex(int index)
 	{
 		return this.items[index] as ITrackInfo;
 	}

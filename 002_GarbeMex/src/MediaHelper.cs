@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using ZALRELIN.Conversion;
+using ZALRELIN.Common;
 using ZALRELIN.Device;
 
 public class MediaHelper
@@ -71,7 +72,7 @@ public class MediaHelper
     public static bool NeedsConversion(DeviceConnection device, string filePath)
     {
         bool result = false;
-        switch (device.Info().Platform())
+        switch (device.GetInfo().GetPlatform())
         {
             case MobilePlatformID.iOS:
                 if (AppHelpers.IsAudioFile(filePath))
@@ -97,7 +98,7 @@ public class MediaHelper
         return Array.Exists(extensions, item => string.Equals(item, extension, StringComparison.CurrentCultureIgnoreCase));
     }
 
-    public static bool TryConvertToMp3(string filePath, out string outputPath, out ConversionTaskItem taskItem, DeviceConnection device, ProgressChangedEventHandler progressHandler)
+    public static bool TryConvertToMp3(string filePath, out string outputPath, out ConverterTaskItem taskItem, DeviceConnection device, ProgressChangedEventHandler progressHandler)
     {
         bool result = false;
         outputPath = string.Empty;
@@ -105,14 +106,14 @@ public class MediaHelper
         try
         {
             ConvertOptions options = new ConversionRequest(CreateConversionProfile(filePath, device, false));
-            options.SetOutputFolder(AppSettings.Instance.ConvertSettings().OutputFolder());
-            taskItem = new ConversionTaskItem(filePath, options);
+            options.SetOutputFolder(AppSettings.Instance.GetPathSettings().GetConvertedSavePath());
+            taskItem = new ConverterTaskItem(filePath, options);
             ((AnalyseTaskEvents)taskItem).AddProgressChangedHandler(new ProgressChangedEventHandler(progressHandler));
             ((AnalyseRunner)taskItem).Start();
             ((AnalyseTaskEvents)taskItem).WaitForCompletion();
-            if (File.Exists(taskItem.OutputPath()))
+            if (File.Exists(taskItem.OutputFileName))
             {
-                outputPath = taskItem.OutputPath();
+                outputPath = taskItem.OutputFileName;
                 result = true;
             }
         }
@@ -127,13 +128,13 @@ public class MediaHelper
     {
         ConversionProfile profile = null;
         bool isAudio = AppHelpers.IsAudioFile(filePath);
-        switch (device.Info().Platform())
+        switch (device.GetInfo().GetPlatform())
         {
             case MobilePlatformID.iOS:
                 if (garbeMexeo && !isAudio)
                 {
                     profile = ((MediaStreamSet)device.VideoFormats()).DefaultProfile();
-                    if (!AppSettings.Instance.GetGeneralSettings().HighResolution())
+                    if (!AppSettings.Instance.GetGeneralSettings().GetSyncConvertUseDeviceRes())
                     {
                         profile.SetWidth(720);
                         profile.SetHeight(480);
@@ -150,7 +151,7 @@ public class MediaHelper
                 if (garbeMexeo && !isAudio)
                 {
                     profile = device.MediaFormats().GetProfile(MediaType.Video, MediaKind.Video);
-                    if (!AppSettings.Instance.GetGeneralSettings().HighResolution())
+                    if (!AppSettings.Instance.GetGeneralSettings().GetSyncConvertUseDeviceRes())
                     {
                         profile.SetWidth(720);
                         profile.SetHeight(480);

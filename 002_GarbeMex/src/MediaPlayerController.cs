@@ -72,7 +72,7 @@ public class MediaPlayerController : ComObjectBase
 
             if (m_MediaPlayer != null)
             {
-                Marshal.FinalReleaseComObject(m_MediaPlayer);
+                ComReleaser.Release(m_MediaPlayer);
                 m_MediaPlayer = null;
             }
         }
@@ -143,7 +143,16 @@ public class MediaPlayerController : ComObjectBase
     public bool OpenFileWithOptions(string mediaUrl, InputFlags flags, MediaFilter videoFilter, MediaFilter audioFilter)
     {
         Reset();
-        MediaOpenRequest playerOption_tmp = new MediaOpenRequest(mediaUrl, OpenMode.Default, videoFilter, audioFilter, flags);
+        MediaOpenRequest playerOption_tmp;
+        try
+        {
+            playerOption_tmp = new MediaOpenRequest(mediaUrl, OpenMode.Default, videoFilter, audioFilter, flags);
+        }
+        catch (MediaPlayerException)
+        {
+            SetState(PlayState.Error);
+            return false;
+        }
         if (playerOption_tmp != null)
         {
             m_FilePath = mediaUrl;
@@ -216,9 +225,9 @@ public class MediaPlayerController : ComObjectBase
                 m_Duration = audioNode.Duration();
                 IntPtr audioFormat = audioNode.AudioFormat();
                 m_AudioInfo = (AudioInfo)Marshal.PtrToStructure(audioFormat, typeof(AudioInfo));
-                Marshal.ReleaseComObject(audioNode);
+                ComReleaser.Release(audioNode);
             }
-            Marshal.ReleaseComObject(audioTopology);
+            ComReleaser.Release(audioTopology);
         }
 
         if (source != null && source.VideoStream() != null)
@@ -253,9 +262,9 @@ public class MediaPlayerController : ComObjectBase
                 }
                 videoFormat = videoNode.VideoFormat();
                 m_VideoInfo = (VideoInfo)Marshal.PtrToStructure(videoFormat, typeof(VideoInfo));
-                Marshal.ReleaseComObject(videoNode);
+                ComReleaser.Release(videoNode);
             }
-            Marshal.ReleaseComObject(videoTopology);
+            ComReleaser.Release(videoTopology);
         }
 
         if (m_MediaSource == null && m_AudioSource == null)
@@ -598,7 +607,7 @@ public class MediaPlayerController : ComObjectBase
             }
             if (m_TrackList != null)
             {
-                Marshal.FinalReleaseComObject(m_TrackList);
+                ComReleaser.Release(m_TrackList);
                 m_TrackList = null;
             }
             base.Dispose(disposing);

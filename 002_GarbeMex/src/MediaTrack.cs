@@ -17,7 +17,7 @@ public class MediaTrack : ComObjectBase
     {
         if (m_Track != null)
         {
-            Marshal.FinalReleaseComObject(m_Track);
+            ComReleaser.Release(m_Track);
             m_Track = null;
         }
         base.Dispose(disposing);

@@ -226,7 +226,7 @@ internal class MessageForm : BaseForm
 			}
 			break;
 		}
-		int imgw = AppHelpers.DPI(base.Width - lblMessage.Width);
+		int imgw = base.Width - lblMessage.Width;
 		System.Drawing.Size lblsz = TextRenderer.MeasureText(lblMessage.Text, lblMessage.Font);
 		int lblWidth = lblsz.Width;
 		if (lblWidth < lblMessage.Width)
@@ -271,7 +271,7 @@ internal class MessageForm : BaseForm
 
 	private void MessageForm_FormClosed(object sender, FormClosedEventArgs e)
 	{
-		if (e.CloseReason == CloseReason.UserClosing && messageButtons == MessageBoxButtons.YesNo && !MsgBox.IgnoreDialogResultNo && !ignoreDialogResultNo)
+		if (e.CloseReason == CloseReason.UserClosing && base.DialogResult != DialogResult.Yes && messageButtons == MessageBoxButtons.YesNo && !MsgBox.IgnoreDialogResultNo && !ignoreDialogResultNo)
 		{
 			base.DialogResult = DialogResult.No;
 		}

@@ -11,7 +11,7 @@ public class TimingLogger {
         this.name = name;
         stopwatch.Start();
         if (!string.IsNullOrEmpty(name)) {
-            Logger.b(string.Format("{0} Begin", name), LogLevel.Info);
+            Logger.Write(string.Format("{0} Begin", name), LogLevel.Info);
         }
     }
 
@@ -19,9 +19,9 @@ public class TimingLogger {
         stopwatch.Stop();
         TimeSpan timeSpan = stopwatch.Elapsed;
         if (string.IsNullOrEmpty(name)) {
-            Logger.b(string.Format("costtime: {0} ms", timeSpan.TotalMilliseconds), LogLevel.Info);
+            Logger.Write(string.Format("costtime: {0} ms", timeSpan.TotalMilliseconds), LogLevel.Info);
             return;
         }
-        Logger.b(string.Format("{0} End costtime: {1} ms", name, timeSpan.TotalMilliseconds), LogLevel.Info);
+        Logger.Write(string.Format("{0} End costtime: {1} ms", name, timeSpan.TotalMilliseconds), LogLevel.Info);
     }
 }

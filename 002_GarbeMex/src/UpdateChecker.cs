@@ -67,7 +67,7 @@ public class UpdateChecker
 		}
 		else
 		{
-			this.ParseUpdateXml(e.Result);
+			failed = !this.ParseUpdateXml(e.Result);
 		}
 		if (this.callback != null)
 		{
@@ -76,7 +76,7 @@ public class UpdateChecker
 		}
 	}
 
-	private void ParseUpdateXml(string xml)
+	private bool ParseUpdateXml(string xml)
 	{
 		XmlDocument xmlDocument = new XmlDocument();
 		xmlDocument.XmlResolver = null;
@@ -94,7 +94,9 @@ public class UpdateChecker
 		{
 			Trace.WriteLine("Get LiveUpdate Error:" + ex.Message);
 			Trace.WriteLine("The LiveUpdate Xml:" + xml);
+			return false;
 		}
+		return true;
 	}
 
 	public void DownloadUpdate(DownloadProgressChangedEventHandler progressChangedHandler, AsyncCompletedEventHandler completedHandler)
@@ -127,7 +129,7 @@ public class UpdateChecker
 		this.fileName = Path.Combine(tempPath, this.fileName);
 		if (File.Exists(this.fileName))
 		{
-			File.Decrypt(this.fileName);
+			File.Delete(this.fileName);
 		}
 		this.webClient.DownloadProgressChanged += progressChangedHandler.Invoke;
 		this.webClient.DownloadFileCompleted += completedHandler.Invoke;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Windows.Forms;
 
 using WUL.Ctrls;
+using WUL.Localization;
 
 namespace GarbeMex
 {
@@ -163,12 +164,12 @@ namespace GarbeMex
 			{
 				imgThumb.Image = thumb;
 				if (thumb == null)
-					imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbAudioSkinName : ThumbVideoSkinName;
+					imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
 			catch (Exception ex)
 			{
 				Trace.WriteLine("[BaseItem] - SetThumbnail fail, ex=" + ex.Message);
-				imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbAudioSkinName : ThumbVideoSkinName;
+				imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
 		}
 		public void SetTitle(string thumbPath)
@@ -178,12 +179,12 @@ namespace GarbeMex
 				if (File.Exists(thumbPath))
 					imgThumb.Image = Image.FromFile(thumbPath);
 				else
-					imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbAudioSkinName : ThumbVideoSkinName;
+					imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
 			catch (Exception ex)
 			{
 				Trace.WriteLine("[BaseItem] - SetThumbnail fail, ex=" + ex.Message);
-				imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbAudioSkinName : ThumbVideoSkinName;
+				imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
 		}
 
@@ -280,6 +281,137 @@ namespace GarbeMex
 		{
 			return taskItem.GetSettings();
 		}
+
+		#region Row state and actions
+		protected ITaskItem taskItem;
+
+		public Color TaskSuccessColor { get; set; }
+
+		public Color TaskFailureColor { get; set; }
+
+		protected string ThumbAudioSkinName
+		{
+			get { return TaskViewResources.AudioThumbnailKey; }
+		}
+
+		protected string ThumbVideoSkinName
+		{
+			get { return TaskViewResources.VideoThumbnailKey; }
+		}
+
+		protected string TaskStateSkinName
+		{
+			get { return TaskViewResources.SuccessStateKey; }
+		}
+
+		protected string WorkButtonSkinName
+		{
+			get { return TaskViewResources.CancelButtonKey; }
+		}
+
+		/// <summary>Shows the task's state in the row: progress while it works, the result when it has ended.</summary>
+		protected void HandleTaskNotified(object sender, EventArgs e)
+		{
+			if (taskItem == null)
+				return;
+			ItemState state = taskItem.GetTitle();
+			switch (state)
+			{
+				case ItemState.Waiting:
+				case ItemState.Working:
+					statePages.ActivePage = processPage;
+					SetWorkButton(TaskViewResources.CancelButtonKey, ML.GetText("INF_Cancel", "Cancel"));
+					break;
+				case ItemState.Paused:
+					statePages.ActivePage = processPage;
+					SetWorkButton(TaskViewResources.ToolStartButtonKey, ML.GetText("INF_Resume", "Resume"));
+					lblProcessDesc.Text = ML.GetText("INF_Paused", "Paused");
+					break;
+				case ItemState.Failed:
+					statePages.ActivePage = processPage;
+					SetWorkButton(TaskViewResources.RetryButtonKey, ML.GetText("INF_Retry", "Retry"));
+					lblProcessDesc.Text = ML.GetText("INF_TaskFailed", "Task Failed!");
+					lblProcessDesc.ForeColor = TaskFailureColor;
+					break;
+				case ItemState.Success:
+					statePages.ActivePage = normalPage;
+					UpdateFromTask();
+					imgTaskState.SkinName = TaskViewResources.SuccessStateKey;
+					lblTaskState.Text = ML.GetText("INF_TaskComplete", "Task Complete!");
+					lblTaskState.ForeColor = TaskSuccessColor;
+					imgTaskState.Visible = lblTaskState.Visible = true;
+					break;
+				default:
+					statePages.ActivePage = normalPage;
+					ResetState();
+					break;
+			}
+		}
+
+		private void SetWorkButton(string skinName, string text)
+		{
+			btnWork.BackgroundSkin = skinName;
+			btnWork.Text = text;
+			lblProcessDesc.ForeColor = ForeColor;
+		}
+
+		/// <summary>Cancels the task and shows the row as before it started.</summary>
+		protected void Stop()
+		{
+			taskItem.Cancel2();
+			statePages.ActivePage = normalPage;
+			progress.Value = 0;
+		}
+
+		/// <summary>Starts the task again from the beginning.</summary>
+		protected void Restart()
+		{
+			taskItem.Cancel2();
+			ResetState();
+			progress.Value = 0;
+			statePages.ActivePage = processPage;
+			taskItem.Start();
+		}
+
+		/// <summary>Pauses a working task and resumes a paused one.</summary>
+		protected void Pause()
+		{
+			if (taskItem.GetTitle() == ItemState.Paused)
+				taskItem.Resume2();
+			else
+				taskItem.Pause2();
+		}
+
+		protected void ResetState()
+		{
+			imgTaskState.Visible = lblTaskState.Visible = false;
+		}
+
+		protected void TransferFile()
+		{
+			FireOperatoreEvent(OperationType.ToTransfer);
+		}
+
+		/// <summary>A row taken off its list stops its task for good.</summary>
+		protected void InvalidateWork()
+		{
+			if (taskItem == null)
+				return;
+			taskItem.Cancel2();
+			taskItem.Remove();
+		}
+
+		/// <summary>The work button of a row: pause or resume a working task, retry a failed one.</summary>
+		protected void DontDoThatAgain()
+		{
+			if (taskItem == null)
+				return;
+			if (taskItem.GetTitle() == ItemState.Failed)
+				Restart();
+			else
+				Pause();
+		}
+		#endregion
 
 		protected override void Dispose(bool disposing)
 		{

@@ -12,6 +12,10 @@ namespace GarbeMex
         private ItemState itemState;
         private TaskFrom taskFrom;
 
+        public TaskItem()
+        {
+        }
+
         public TaskItem(ISettingsStore mediaInfo)
             : this()
         {
@@ -57,6 +61,48 @@ namespace GarbeMex
         }
         public virtual void Remove()
         {
+        }
+
+        public void Start()
+        {
+            ((ITaskItem)this).SetState(ItemState.Working);
+            this.Run();
+        }
+
+        public void Pause2()
+        {
+            this.Pause();
+        }
+
+        public void Resume2()
+        {
+            this.Resume();
+        }
+
+        public void Cancel2()
+        {
+            this.Cancel();
+        }
+
+        /// <summary>Does the task's work; a resumed task runs again and carries on where it paused.</summary>
+        public virtual void Run()
+        {
+        }
+
+        public virtual void Pause()
+        {
+            ((ITaskItem)this).SetState(ItemState.Paused);
+        }
+
+        public virtual void Resume()
+        {
+            ((ITaskItem)this).SetState(ItemState.Working);
+            this.Run();
+        }
+
+        public virtual void Cancel()
+        {
+            ((ITaskItem)this).SetState(ItemState.None);
         }
         protected string GetAttributeValue(XmlNode xmlNode, string attrName)
         {

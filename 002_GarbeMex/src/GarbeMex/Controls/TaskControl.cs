@@ -73,7 +73,7 @@ namespace GarbeMex.Controls
         //根据内容自动调整大小
         private void ResetDimension()
         {
-            int maxWidth = AppHelpers.MeasureString(lblTitle, false);
+            int maxWidth = AppHelpers.CalculateTextWidth(lblTitle, false);
             foreach (var task in lbTask.Items)
             {
                 var taskSize = TextRenderer.MeasureText(task.ToString(), lbTask.Font);
@@ -84,7 +84,7 @@ namespace GarbeMex.Controls
                 }
             }
 
-            int widthOffset = Width - lbTask.Width + AppHelpers.ScaleDpi(24);
+            int widthOffset = Width - lbTask.Width + AppHelpers.DPI(24);
             if (Width < maxWidth + widthOffset)
             {
                 this.Width = maxWidth + widthOffset;
@@ -157,7 +157,7 @@ namespace GarbeMex.Controls
 
         private void lbTask_Click(object sender, EventArgs e)
         {
-            AppSettings.Instance.GetGeneralSettings().SetTaskCompleteAction((Stage)lbTask.SelectedIndex);
+            AppSettings.Instance.GetGeneralSettings().SetCloseBehavior((Stage)lbTask.SelectedIndex);
 
             btnClose.BackgroundSkin = string.Format("TaskGlyph({0})", lbTask.SelectedIndex);
             Hide();

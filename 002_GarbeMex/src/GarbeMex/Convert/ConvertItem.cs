@@ -210,9 +210,10 @@ namespace GarbeMex.Convert
 				}
 				(this.taskItem as ConvertTaskItem).FormatID = formatId;
 				(this.taskItem as ConvertTaskItem).MergerSubtitle = mergerSubtitle;
-				TFormatItem formatItem = FormatCatalog.Instance().FindFormat(formatId);
+				TFormatItem formatItem = FormatCatalog.Instance.FindFormat(formatId);
 				if (formatItem != null)
 				{
+					this.lblFormat2.Text = string.Format("{0} --> {1}", this.taskItem.GetSettings().GetTitle(), formatItem.Name);
 					this.lblFormat.Text = formatItem.Name;
 				}
 				this.Restart();
@@ -251,5 +252,7 @@ namespace GarbeMex.Convert
 		private GLabel lblFormat2;
 
 		private GButton btnToTransfer;
+
+		private string formatName;
 	}
 }

@@ -24,7 +24,7 @@ namespace GarbeMex.Convert
 
         private ConverterTaskItem converter;
 
-        private EncodeParams encParams = new EncodeParams();
+        private ConversionProfile encParams = new ConversionProfile();
 
         public ConvertTaskItem() : base()
         {
@@ -61,7 +61,7 @@ namespace GarbeMex.Convert
         {
             if (deleteList.Count == 0) return;
             string file = deleteList.Peek().ToString();
-            if (AppHelpers.smethod_27(file, AppStartup.GetShutdownRequested()) && deleteList.Count > 0) deleteList.Dequeue();
+            if (AppHelpers.DeleteFile(file, AppStartup.GetShutdownRequested()) && deleteList.Count > 0) deleteList.Dequeue();
         }
 
         private void timer_Elapsed(object sender, ElapsedEventArgs e)
@@ -114,6 +114,7 @@ namespace GarbeMex.Convert
                 return;
             }
             this.converter.Cancel();
+            this.converter = null;
             this.StopTimer(true);
         }
 
@@ -127,51 +128,52 @@ namespace GarbeMex.Convert
             }
 
             this.StartTimer(true);
-            GarbeMex.Format.TFormatItem fmtItem = FormatCatalog.Instance().FindFormat(this.FormatID);
+            GarbeMex.Format.TFormatItem fmtItem = FormatCatalog.Instance.FindFormat(this.FormatID);
             fmtItem.SelResolution = this.mediaInfo.GetAuthor();
+            this.encParams = new ConversionProfile();
             this.GetEncParamsFromFormatItem(fmtItem, ref this.encParams);
-            this.converter = this.StartConvertFile(PathMediaSource.a(mediaInfo.GetName()), this.encParams);
+            this.converter = this.StartConvertFile(new PathMediaSource(mediaInfo.GetName()), this.encParams);
             if (this.oneClickConvertTask)
             {
                 ConverterTaskItem.DefaultHandler.a(this.converter);
             }
-            this.converter.v();
+            this.converter.Start();
         }
 
-        private void GetEncParamsFromFormatItem(GarbeMex.Format.TFormatItem fmtItem, ref EncodeParams encParams)
+        private void GetEncParamsFromFormatItem(GarbeMex.Format.TFormatItem fmtItem, ref ConversionProfile encParams)
         {
-            encParams.b(fmtItem.FourCC);
-            encParams.a(fmtItem.FormatExt);
+            encParams.SetFourCC(fmtItem.FourCC);
+            encParams.SetFormatExt(fmtItem.FormatExt);
 
             if (fmtItem.HasVideo)
             {
-                encParams.a(fmtItem.VideoFourCC);
-                encParams.b(fmtItem.VideoBitRate);
-                encParams.a(fmtItem.FrameRate);
-                encParams.c(fmtItem.VideoSize.Height);
-                encParams.f(fmtItem.VideoSize.Width);
+                encParams.SetVideoFourCC(fmtItem.VideoFourCC);
+                encParams.SetVideoBitRate(fmtItem.VideoBitRate);
+                encParams.SetFrameRate(fmtItem.FrameRate);
+                encParams.SetHeight(fmtItem.VideoSize.Height);
+                encParams.SetWidth(fmtItem.VideoSize.Width);
             }
             if (fmtItem.HasAudio)
             {
-                encParams.c(fmtItem.AudioFourCC);
-                encParams.a(fmtItem.AudioBitRate);
-                encParams.d(fmtItem.Channel);
-                encParams.e(fmtItem.SampleRate);
+                encParams.SetAudioFourCC(fmtItem.AudioFourCC);
+                encParams.SetAudioBitRate(fmtItem.AudioBitRate);
+                encParams.SetChannel(fmtItem.Channel);
+                encParams.SetSampleRate(fmtItem.SampleRate);
             }
         }
 
         protected virtual string GetSavePath()
         {
-            return AppSettings.gclass21_0.GetPathSettings().method_6();
+            return AppSettings.Instance.GetPathSettings().GetConvertedSavePath();
         }
 
         private ConverterTaskItem StartConvertFile(MediaSource2 sourceMedia, ConversionProfile encodeParams)
         {
             ConvertOptions targetMedia = new ConversionRequest(encodeParams);
-            this.outputFileName = AppHelpers.smethod_48(this.GetSavePath(), Path.GetFileNameWithoutExtension(mediaInfo.GetName()) + encodeParams.a());
+            this.outputFileName = AppHelpers.smethod_48(this.GetSavePath(), Path.GetFileNameWithoutExtension(mediaInfo.GetName()) + encodeParams.OutputExt);
 
             FileInfo info = new FileInfo(this.outputFileName);
-            targetMedia.a(info.DirectoryName);
+            targetMedia.SetOutputFolder(info.DirectoryName);
 
             double remainRef = 0;
             if (!ConfirmationDialog.smethod_1())
@@ -179,10 +181,43 @@ namespace GarbeMex.Convert
                 remainRef = (mediaInfo.GetScale() * 1d) / 3;
             }
             ConverterTaskItem converter = new ConverterTaskItem(sourceMedia, this.outputFileName, targetMedia, remainRef, this.MergerSubtitle);
-            converter.c4(taskItem_OnProgressChanged);
-            converter.c6(taskItem_OnConvertCompleted);
+            converter.AddProgressChangedHandler(taskItem_OnProgressChanged);
+            converter.AddCompletedHandler(taskItem_OnConvertCompleted);
 
             return converter;
+        }
+
+        private void taskItem_OnProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+            if (this.OnProgressChanged != null)
+            {
+                this.OnProgressChanged(this, e);
+            }
+        }
+
+        /// <summary>The run has ended: the item now shows the output file, or the failure; a later Start converts again.</summary>
+        private void taskItem_OnConvertCompleted(object sender, AnalyseEventArgs e)
+        {
+            if (sender != this.converter)
+            {
+                return;
+            }
+            this.StopTimer(false);
+            if (this.deleteSubPicFile && !string.IsNullOrEmpty(this.converter.SubPicFileName))
+            {
+                deleteList.Enqueue(this.converter.SubPicFileName);
+            }
+            this.converter = null;
+            if (e.State == PlatformState.Succeeded)
+            {
+                this.UpdateMediaInfo();
+                ((ITaskItem)this).SetState(ItemState.Success);
+            }
+            else
+            {
+                Logger.Write("Convert failed: " + this.mediaInfo.GetName() + " " + e.Error, LogLevel.Error);
+                ((ITaskItem)this).SetState(ItemState.Failed);
+            }
         }
 
         protected virtual void UpdateMediaInfo()
@@ -199,13 +234,13 @@ namespace GarbeMex.Convert
             }
             if (this.encParams != null)
             {
-                mediaInfo.SetTitle(this.encParams.a().ToUpper().Replace(".", ""));
-                if (this.encParams.i() != 0 && this.encParams.f() != 0)
+                mediaInfo.SetTitle(this.encParams.OutputExt.ToUpper().Replace(".", ""));
+                if (this.encParams.VideoWidth != 0 && this.encParams.VideoHeight != 0)
                 {
-                    mediaInfo.SetAuthor(string.Format("{0} * {1}", this.encParams.i(), this.encParams.f()));
+                    mediaInfo.SetAuthor(string.Format("{0} * {1}", this.encParams.VideoWidth, this.encParams.VideoHeight));
                 }
             }
-            if (AppHelpers.smethod_9(mediaInfo.GetName()))
+            if (AppHelpers.IsAudioFile(mediaInfo.GetName()))
             {
                 mediaInfo.SetAuthor(String.Empty);
                 mediaInfo.SetEnabled(false);

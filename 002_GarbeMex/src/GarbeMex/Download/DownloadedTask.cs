@@ -11,6 +11,32 @@ namespace GarbeMex.Download
             oneClickConvertTask = true;
         }
 
+        public DownloadedTask(ISettingsStore mediaInfo) : base(mediaInfo)
+        {
+            deleteSubPicFile = true;
+            oneClickConvertTask = true;
+        }
+
+        string ITrackInfo.GetTitle()
+        {
+            return mediaInfo.GetName();
+        }
+
+        double ITrackInfo.GetDuration()
+        {
+            return mediaInfo.GetScale();
+        }
+
+        bool ITrackInfo.IsPlayable()
+        {
+            return mediaInfo.IsEnabled();
+        }
+
+        bool IGroupItem.IsSelected()
+        {
+            return firstItem != null && firstItem.IsChecked();
+        }
+
         public bool CanDeleteSubtitle()
         {
             DeletableFileChecker<DownloadedTask> checker = DeletableFileChecker<DownloadedTask>.GetInstance();
@@ -19,7 +45,7 @@ namespace GarbeMex.Download
 
         protected override string GetSavePath()
         {
-            string dir = AppSettings.Instance.GetPathSettings().GetVideoDownloadDir();
+            string dir = AppSettings.Instance.GetPathSettings().GetDownloadedSavePath();
             if (!Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
@@ -30,9 +56,9 @@ namespace GarbeMex.Download
         #region Additional
         public string FileName
         {
-            get { return mediaInfo.GetFileName(); }
+            get { return mediaInfo.GetName(); }
 
-            set { mediaInfo.SetFileName(value); }
+            set { mediaInfo.SetName(value); }
         }
 
         #region IGroupItem
@@ -74,7 +100,7 @@ namespace GarbeMex.Download
 
         public string Title
         {
-            get { return Path.GetFileNameWithoutExtension(mediaInfo.GetFileName()); }
+            get { return Path.GetFileNameWithoutExtension(mediaInfo.GetName()); }
         }
 
         public string PageUrl;

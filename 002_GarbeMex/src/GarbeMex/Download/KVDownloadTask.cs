@@ -15,7 +15,7 @@ namespace GarbeMex.Download
 
         public KVDownloadTask()
         {
-            base.SpeedUp = AppSettings.gclass21_0.GetDownloadSettings().method_25();
+            base.SpeedUp = AppSettings.Instance.GetDownloadSettings().GetSpeedUp();
         }
 
         public KVDownloadTask(AnalyseTask analyse, string savePath, string thumbSavePath) : base(analyse, savePath, thumbSavePath)
@@ -26,13 +26,13 @@ namespace GarbeMex.Download
 
         public static KVDownloadTask CreateInstance(AnalyseTask analyseTask, int needResolution, string fileExt, int audioBitrate = 0, string playlistName = "")
         {
-            string savePath = Path.Combine(AppSettings.gclass21_0.GetPathSettings().GetDownloadedSavePath(), playlistName);
-            string thumbSavePath = AppSettings.gclass21_0.GetPathSettings().GetThumbnailCachePath();
+            string savePath = Path.Combine(AppSettings.Instance.GetPathSettings().GetDownloadedSavePath(), playlistName);
+            string thumbSavePath = AppSettings.Instance.GetPathSettings().GetThumbnailCachePath();
             KVDownloadTask task1 = new KVDownloadTask(analyseTask, savePath, thumbSavePath);
             task1.Resolution = needResolution;
             task1.FileExt = fileExt;
             task1.AudioBitrate = audioBitrate;
-            task1.SpeedUp = AppSettings.gclass21_0.GetDownloadSettings().method_25() && UrlClassifier.a(analyseTask.PageUrl);
+            task1.SpeedUp = AppSettings.Instance.GetDownloadSettings().GetSpeedUp() && UrlClassifier.a(analyseTask.PageUrl);
             return task1;
         }
 
@@ -102,7 +102,7 @@ namespace GarbeMex.Download
 
         private void CheckAndResetPath()
         {
-            AppSettings.PathSettings DownloadParameters = AppSettings.gclass21_0.GetPathSettings();
+            AppSettings.PathSettings DownloadParameters = AppSettings.Instance.GetPathSettings();
             if (!(string.IsNullOrEmpty(base.destFileName) || base.destFileName.Contains(DownloadParameters.GetDownloadedSavePath())))
             {
                 string downloadPath = DownloadParameters.GetDownloadedSavePath();
@@ -119,6 +119,21 @@ namespace GarbeMex.Download
         public void Resume2()
         {
             this.Start();
+        }
+
+        public void Cancel2()
+        {
+            base.Cancel();
+        }
+
+        /// <summary>Nothing is left to release: Cancel2 has stopped the download and deleted its partial file.</summary>
+        public void Remove()
+        {
+        }
+
+        bool IGroupItem.IsSelected()
+        {
+            return this.firstItem != null && this.firstItem.IsChecked();
         }
 
         string IGroupItem.GroupName()

@@ -51,7 +51,7 @@ namespace GarbeMex.Download
         public void RefreshLabels()
         {
             lblName.Text = mediaInfo.Title;
-            lblDuration.Text = AppHelpers.GetReadableDurationText(mediaInfo.Duration);
+            lblDuration.Text = AppHelpers.FormatDuration(mediaInfo.Duration);
             RefreshSizeLabel();
         }
 
@@ -64,7 +64,7 @@ namespace GarbeMex.Download
         protected override void OnMouseEnter(EventArgs eventArgs_0)
         {
             base.OnMouseEnter(eventArgs_0);
-            this.BackColor = AppHelpers.onMouseEnterColor;
+            this.BackColor = AppHelpers.HoverColor;
         }
 
         protected override void OnMouseLeave(EventArgs eventArgs_0)

@@ -442,18 +442,18 @@ namespace GarbeMex.Download
             this.cbLanguage.ForeColor = SystemColors.ControlDark;
         }
 
-        protected override void UpdateLayout() {
-            this.AutoAdjustLine(this.imgLine1, lblVideo.Left + lblVideo.Width + AppHelpers.Scale(6), true);
-            this.AutoAdjustLine(this.imgLine2, lblAudio.Left + lblAudio.Width + AppHelpers.Scale(6), true);
-            this.AutoAdjustLine(this.imgLine3, lblSubtitle.Left + lblSubtitle.Width + AppHelpers.Scale(6), true);
-            this.lblLanguage.Left = cbLanguage.Left - (lblLanguage.Width + AppHelpers.Scale(6));
+        protected override void ApplyLayout() {
+            this.AutoAdjustLine(this.imgLine1, lblVideo.Left + lblVideo.Width + AppHelpers.DPI(6), true);
+            this.AutoAdjustLine(this.imgLine2, lblAudio.Left + lblAudio.Width + AppHelpers.DPI(6), true);
+            this.AutoAdjustLine(this.imgLine3, lblSubtitle.Left + lblSubtitle.Width + AppHelpers.DPI(6), true);
+            this.lblLanguage.Left = cbLanguage.Left - (lblLanguage.Width + AppHelpers.DPI(6));
 		}
 
         protected override void OnLoad(EventArgs eventArgs) {
 			base.OnLoad(eventArgs);
             this.orginalHeight = this.Height;
             this.Text = analyseTask.PageUrl.Replace("&", "&&");
-            this.ShowAnalyzingControl(false, this.pnlAnalyse);
+            this.UpdateBusyOverlay(false, this.pnlAnalyse);
 			this.lblTitle.Text = ML.GetText("INF_Analyzing", "Analyzing…");
             this.lblNoEnoughSpace.Text = ML.GetText("INF_NotEnoughDiskSpace", "No enough space. Please organize your disk space or <a>change another save folder.</a>");
             this.lblFreeHint.Text = ML.GetText("INF_FreeDownloadHint", "The free version doesn't support downloading YouTube HD video and song. Upgrade to the full version ($10 off, only $19) to remove the limitations.");
@@ -468,7 +468,7 @@ namespace GarbeMex.Download
 
         void analyseTask_MediaCheckedCore(object sender, AnalyseEventArgs e) {
 			if (e.Succeeded) {
-				this.ShowAnalyzingControl(true, null);
+				this.UpdateBusyOverlay(true, null);
                 this.lblDuration.ForeColor = Color.FromArgb(164, 164, 164);
                 this.pnlAnalyse.Visible = false;
                 this.lblNoEnoughSpace.ForeColor = this.lblNoEnoughSpace.LinkColor = TaskViewResources.ProgressOrangeColor;
@@ -480,7 +480,7 @@ namespace GarbeMex.Download
             else {
                 this.imgScanning.Animated = false;
                 string err = e.Error;
-				this.lblStatus.Text = string.Format(ML.GetText("INF_Analyzefailed", "Analyze failed…: "), err);
+				this.lblStatus.Text = string.Format(ML.GetText("INF_Analyzefailed", "Analyze failed…: {0}"), err);
 				Trace.WriteLine(string.Format("Failed to analyze url: {0}, err: {1}", analyseTask.PageUrl, err));
             }
         }
@@ -497,7 +497,7 @@ namespace GarbeMex.Download
                 mediaSize = item.MediaSize;
             }
 
-            long freeByte = AppHelpers.GetFreeBytes(AppSettings.Instance.GetPathSettings().GetDownloadFolder());
+            long freeByte = AppHelpers.GetFreeBytes(AppSettings.Instance.GetPathSettings().GetDownloadedSavePath());
             if (freeByte > mediaSize) {
                 if (this.Height != this.orginalHeight) {
                     this.Height = this.orginalHeight;
@@ -507,19 +507,19 @@ namespace GarbeMex.Download
             }
             else {
                 this.lblNoEnoughSpace.Visible = true;
-                this.Height = this.orginalHeight + this.lblNoEnoughSpace.Height + AppHelpers.Scale(12);
+                this.Height = this.orginalHeight + this.lblNoEnoughSpace.Height + AppHelpers.DPI(12);
                 this.btnDownload.Enabled = false;
             }
         }
 
         private void lblNoEnoughSpace_LinkClicked(object sender, WUL.Ctrls.GLinkLabelLinkClickedEventArgs e) {
-            if (OptionForm.Show(this, true)) {
+            if (OptionForm.Execute(this, true)) {
                 ChecknRefreshNoEnoughSpace();
             }
         }
 
         private void lblFreeHint_LinkClicked(object sender, WUL.Ctrls.GLinkLabelLinkClickedEventArgs e) {
-            AppHelpers.VisitProductURL(ActivationStore.GetValue("C2"), false);
+            AppHelpers.OpenUrl(ActivationStore.GetValue("C2"), false);
         }
 
 		private void ReloadMediaInfo() {
@@ -531,7 +531,7 @@ namespace GarbeMex.Download
 
             int totalSeconds = 0;
             MediaListItem item;
-            totalSeconds = Convert.ToInt32(this.analyseTask.Duration.TotalSeconds);
+            totalSeconds = System.Convert.ToInt32(this.analyseTask.Duration.TotalSeconds);
             this.lblDuration.Text = this.analyseTask.Duration.ToString();
 
             foreach (MediaDownloader.YTBMediaInfo mediaInfo in ytbMedias) {
@@ -552,7 +552,7 @@ namespace GarbeMex.Download
             //LoadSubtitlesInfo
             List<string> subtitles = this.analyseTask.Subtitles;
             if (subtitles.Count > 0) {
-                Dictionary<string, string> languages = AppHelpers.GetLanguageList();
+                Dictionary<string, string> languages = AppHelpers.GetSubtitleLanguages();
                 foreach (string lang in subtitles) {
                     if (languages.ContainsKey(lang.ToLower()))
                         this.cbLanguage.Items.Add(new LangItem(lang, languages[lang.ToLower()]));

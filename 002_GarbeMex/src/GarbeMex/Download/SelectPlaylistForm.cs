@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using GarbeMex.Download;
 using GarbeMex.Dialogs;
-using kv_dr;
 using Tasks;
 using WUL.Ctrls;
 using WUL.Localization;
@@ -94,10 +93,10 @@ namespace GarbeMex.Download
         {
             base.ApplyLayout();
 
-            SetControlsInHeigth(cbMedia, lblSaveAs, 6, false);
+            AppHelpers.SetControlsInHeigth(cbMedia, lblSaveAs, 6, false);
             AppHelpers.SetControlsInHeigth(lblQuality, cbResolution, 6, false);
             AppHelpers.SetControlsInHeigth(lblBitrate, cbBiterate, 6, false);
-            AppHelpers.SetControlsInWidth(btnDownload, HorizontalAlignment.Center, 12, false);
+            AppHelpers.SetObjectHorizontalAlignment(btnDownload, HorizontalAlignment.Center, 12, false);
         }
 
 
@@ -150,7 +149,7 @@ namespace GarbeMex.Download
             {
                 imgScanning.Animated = false;
                 string err = ar.GetErrorMessage();
-                lblStatus.Text = string.Format(ML.GetText("INF_Analyzefailed", "Analyze failed…"), err);
+                lblStatus.Text = string.Format(ML.GetText("INF_Analyzefailed", "Analyze failed…: {0}"), err);
                 Trace.WriteLine(string.Format("Failed to analyze playlist: {0}, err: {1}", analysePlaylist.PageUrl, err));
             }
         }
@@ -164,7 +163,7 @@ namespace GarbeMex.Download
                     curDownloadFileSize += item.FileSize;
             }
 
-            long freeSpace = AppHelpers.GetFreeSpaceEx(AppSettings.Instance.GetPathSettings().GetSavePath());
+            long freeSpace = AppHelpers.GetFreeBytes(AppSettings.Instance.GetPathSettings().GetDownloadedSavePath());
 
             if (freeSpace > curDownloadFileSize)
             {
@@ -203,7 +202,7 @@ namespace GarbeMex.Download
             cbMedia.SelectedIndex = isMp3 ? 1 : 0;
 
             cbBiterate.Items.Clear();
-            foreach (int br in AppHelpers.Biterates)
+            foreach (int br in AppHelpers.AudioBitrates)
             {
                 cbBiterate.Items.Add(string.Format("{0}" + AppHelpers.STR_KBPS, br.ToString()));
             }
@@ -234,7 +233,7 @@ namespace GarbeMex.Download
             }
 
             int fileNameNum = 0;
-            AppSettings.Instance.GetPathSettings().GetSavePath();
+            AppSettings.Instance.GetPathSettings().GetDownloadedSavePath();
             foreach (var item in PlaylistInfos.Instance)
             {
                 PlaylistInfo info = item.Value;
@@ -247,6 +246,23 @@ namespace GarbeMex.Download
                 return valuedName;
 
             return "playlist";
+        }
+
+        /// <summary>One task per checked item, saved in the playlist's own folder and grouped under its name.</summary>
+        private void CreateDownloadTasks()
+        {
+            string playlistName = CheckFileName(analysePlaylist.Title);
+            PlaylistInfos.Instance[playlistName] = new PlaylistInfo(playlistName);
+            bool isVideo = cbMedia.SelectedIndex == 0;
+            List<PlaylistMediaItem> items = GetCheckedMedias(true);
+            foreach (PlaylistMediaItem item in items)
+            {
+                KVDownloadTask task = KVDownloadTask.CreateInstance(new DownloadMgr.AnalyseTask(item.MediaInfo.Url, null), isVideo ? Quality : -1, isVideo ? "mp4" : "mp3", isVideo ? 0 : Bitrate, playlistName);
+                ((IGroupItem)task).SetGroupName(analysePlaylist.Title);
+                ((IGroupItem)task).SetKey(playlistName);
+                ((IGroupItem)task).SetCount(items.Count);
+                tasks.Add(task);
+            }
         }
 
         private void btnDownload_Click(object sender, EventArgs e)

@@ -26,15 +26,15 @@ namespace GarbeMex.Format
 
         public void InitializeItems()
         {
-            FormatCatalog.Instance().EnsureLoaded();
+            FormatCatalog.Instance.EnsureLoaded();
             int num = 0;
             int tmpIndex = 2;
-            if (!string.IsNullOrEmpty(AppSettings.Instance.GetGeneralSettings().GetRecentFormats()))
+            if (!string.IsNullOrEmpty(AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat()))
             {
                 ProfileCategory c = new ProfileCategory();
-                c.Id(0);
-                c.Icon("MenuRecentUsed");
-                c.Title(ML.GetText("INF_RecentUsed", "Recent"));
+                c.Id = 0;
+                c.Icon = "MenuRecentUsed";
+                c.Title = ML.GetText("INF_RecentUsed", "Recent");
                 FormatCateItem formatCateItem = new FormatCateItem(c);
                 formatCateItem.SelectChanaged += new EventHandler(this.OnCateItemSelectChanged);
                 formatCateItem.Left = num;
@@ -43,7 +43,7 @@ namespace GarbeMex.Format
                 this.pnlCateItems.GControls.Add((GControl)formatCateItem);
                 tmpIndex = 0;
             }
-            foreach (ProfileCategory a in FormatCatalog.Instance().Categories())
+            foreach (ProfileCategory a in FormatCatalog.Instance.Categories)
             {
                 FormatCateItem formatCateItem = new FormatCateItem(a);
                 formatCateItem.SelectChanaged += new EventHandler(this.OnCateItemSelectChanged);

@@ -14,17 +14,17 @@ namespace GarbeMex.Format
         private GImage imgCateIcon;
         private bool isSelected;
         private GLabel lbCateName;
-        private FormatCategory fmtCate;
+        private ProfileCategory fmtCate;
 
         public event EventHandler SelectChanaged;
 
-        public FormatCateItem(FormatCategory category)
+        public FormatCateItem(ProfileCategory category)
         {
             this.InitializeComponent();
             this.fmtCate = category;
-            this.iconSkin = category.Icon();
+            this.iconSkin = category.Icon;
             this.imgCateIcon.SkinName = this.iconSkin;
-            this.lbCateName.Text = category.Title();
+            this.lbCateName.Text = category.Title;
         }
 
         public FormatCateItem(string skinName, string text)
@@ -103,7 +103,7 @@ namespace GarbeMex.Format
             {
                 base.BackgroundSkin = string.Empty;
                 this.imgCateIcon.SkinName = $"{this.iconSkin}(1)";
-                this.lbCateName.ForeColor = ThemeHelper.color_4;
+                this.lbCateName.ForeColor = AppHelpers.SelectedTextColor;
             }
         }
 
@@ -119,7 +119,7 @@ namespace GarbeMex.Format
         }
 
         public int CateID =>
-            ((this.fmtCate == null) ? 0 : this.fmtCate.Id());
+            ((this.fmtCate == null) ? 0 : this.fmtCate.Id);
 
         public bool IsSelected
         {
@@ -132,7 +132,7 @@ namespace GarbeMex.Format
                 {
                     base.BackgroundSkin = "FormatCateFrame(Press)";
                     this.imgCateIcon.SkinName = $"{this.iconSkin}(1)";
-                    this.lbCateName.ForeColor = ThemeHelper.color_4;
+                    this.lbCateName.ForeColor = AppHelpers.SelectedTextColor;
                 }
                 else
                 {

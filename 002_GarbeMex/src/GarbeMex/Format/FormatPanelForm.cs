@@ -18,7 +18,7 @@ namespace GarbeMex.Format
         private GCheckBox cbMergeSubtitle;
         private GImage imgHline;
         private GPanel pnlTop;
-        private EncodingParams encParams;
+        private ConversionProfile encParams;
         private int curSelFormatID;
         private FormatItemControl selectedItem;
 
@@ -30,14 +30,14 @@ namespace GarbeMex.Format
             this.pvFormats.IconSpacing = new Size((int) ((1f * this.AutoScaleDimensions.Width) / 96f), (int) ((1f * this.AutoScaleDimensions.Height) / 96f));
         }
 
-        public FormatPanelForm(EncodingParams encodingParams, int formatId) : this()
+        public FormatPanelForm(ConversionProfile encodingParams, int formatId) : this()
         {
             this.encParams = encodingParams;
             this.curSelFormatID = formatId;
             if (this.curSelFormatID == 0)
             {
                 char[] separator = new char[] { ';' };
-                string[] strArray = ProfileHolder.gclass21_0.GetGeneralSettings().GetRecentFormats().Split(separator);
+                string[] strArray = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(separator);
                 if ((strArray.Length > 0) && !string.IsNullOrEmpty(strArray[0]))
                 {
                     this.curSelFormatID = int.Parse(strArray[0]);
@@ -58,12 +58,12 @@ namespace GarbeMex.Format
             base.Dispose(disposing);
         }
 
-        protected override void ApplyButtonLayout()
+        protected override void ApplyLayout()
         {
-            base.ApplyButtonLayout();
-            ThemeHelper.AlignHorizontally(this.BtnCancel, HorizontalAlignment.Right, 12, false);
-            ThemeHelper.AlignHorizontally(this.BtnOk, HorizontalAlignment.Right, 12, false);
-            ThemeHelper.PlaceBefore(this.BtnOk, this.BtnCancel, 10, false);
+            base.ApplyLayout();
+            AppHelpers.SetObjectHorizontalAlignment(this.BtnCancel, HorizontalAlignment.Right, 12, false);
+            AppHelpers.SetObjectHorizontalAlignment(this.BtnOk, HorizontalAlignment.Right, 12, false);
+            AppHelpers.SetObjectsHorizontalGap(this.BtnOk, this.BtnCancel, 10, false);
         }
 
         private void BtnCancel_Click(object sender, EventArgs e)
@@ -96,7 +96,7 @@ namespace GarbeMex.Format
             base.DialogResult = DialogResult.OK;
         }
 
-        public static bool ShowFormatDialog(EncodingParams encodingParams, int formatId = 0)
+        public static bool ShowFormatDialog(ConversionProfile encodingParams, int formatId = 0)
         {
             using (FormatPanelForm form = new FormatPanelForm(encodingParams, formatId))
             {
@@ -111,7 +111,7 @@ namespace GarbeMex.Format
                 DialogResult result = form.ShowDialog();
                 formatId = form.FormatID;
                 mergeSubtitle = form.MergeSubTitle;
-                return (result == DialogResult.OK);
+                return (result == DialogResult.OK) && (formatId != 0);
             }
         }
 
@@ -219,7 +219,7 @@ namespace GarbeMex.Format
 
         private void ShowCategoryFormats(int cateId)
         {
-            FormatRepository.Instance().EnsureLoaded();
+            FormatCatalog.Instance.EnsureLoaded();
             FormatItemControl item = null;
             this.pvFormats.BeginUpdate();
             try
@@ -228,10 +228,10 @@ namespace GarbeMex.Format
                 if (cateId == 0)
                 {
                     char[] separator = new char[] { ';' };
-                    string[] strArray = ProfileHolder.gclass21_0.GetGeneralSettings().GetRecentFormats().Split(separator);
+                    string[] strArray = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(separator);
                     foreach (string str in strArray)
                     {
-                        foreach (TFormatItem current in FormatRepository.Instance().Formats())
+                        foreach (TFormatItem current in FormatCatalog.Instance.Formats)
                         {
                             if (!(string.IsNullOrEmpty(str) || (current.ID != int.Parse(str))))
                             {
@@ -247,7 +247,7 @@ namespace GarbeMex.Format
                 }
                 else
                 {
-                    foreach (TFormatItem item3 in FormatRepository.Instance().Formats())
+                    foreach (TFormatItem item3 in FormatCatalog.Instance.Formats)
                     {
                         if (item3.CateID != cateId)
                         {
@@ -277,7 +277,7 @@ namespace GarbeMex.Format
         {
             if (formatItemControl != null)
             {
-                string str = ProfileHolder.gclass21_0.GetGeneralSettings().GetRecentFormats();
+                string str = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat();
                 string str2 = string.Empty;
                 string str3 = str2 = $"{formatItemControl.FormatID}";
                 char[] separator = new char[] { ';' };
@@ -296,7 +296,7 @@ namespace GarbeMex.Format
                     }
                     break;
                 }
-                ProfileHolder.gclass21_0.GetGeneralSettings().SetRecentFormats(str2);
+                AppSettings.Instance.GetGeneralSettings().SetRecentUseFormat(str2);
             }
         }
 
@@ -351,7 +351,7 @@ namespace GarbeMex.Format
             int IComparer.Compare(object x, object y)
             {
                 int num = 0;
-                if (((x is IFormatSource) && ((x as IFormatSource).GetTaskItem() != null)) && ((y is IFormatSource) && ((y as IFormatSource).GetTaskItem() != null)))
+                if (((x is IBrowserPage) && ((x as IBrowserPage).GetTaskItem() != null)) && ((y is IBrowserPage) && ((y as IBrowserPage).GetTaskItem() != null)))
                 {
                     int formatID = (x as FormatItemControl).FormatID;
                     int num3 = (y as FormatItemControl).FormatID;

@@ -204,7 +204,7 @@ namespace GarbeMex.Format
                             string[] strArray = selVideoFourCc.Split(FormatCatalog.Separator.ToCharArray());
                             if (strArray.Length > 0)
                             {
-                                str = strArray[1];
+                                str = strArray[0];
                             }
                         }
                     }
@@ -222,6 +222,7 @@ namespace GarbeMex.Format
                             if (diffMin == 0)
                             {
                                 diffMin = currDiff;
+                                str = str2;
                             }
                             else if (currDiff < diffMin)
                             {

@@ -79,7 +79,7 @@ namespace GarbeMex.Online
         {
             if (!CheckUrl(txtUrl.Text))
             {
-                MessageDialog.ShowOK(ML.GetText("INF_InputUrl", "Please enter a right URL!"));
+                MsgBox.ShowInformation(ML.GetText("INF_InputUrl", "Please enter a right URL!"));
                 DialogResult = DialogResult.None;
                 txtUrl.Focus();
             }

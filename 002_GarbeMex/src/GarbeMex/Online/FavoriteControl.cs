@@ -23,7 +23,7 @@ namespace GarbeMex.Online
 
         private static readonly int MaxSitesCount = 12;
 
-        private string dataPath = AppHelpers.smethod_1();
+        private string dataPath = AppHelpers.GetUserDataFolder();
 
         public FavoriteControl()
         {           
@@ -36,8 +36,8 @@ namespace GarbeMex.Online
         private void InitializeView()
         {
             this.favView.ThumbnailSize = WUL.Forms.ThumbnailSize.Huge;
-            this.favView.ThumbSize = new System.Drawing.Size(AppHelpers.smethod_60(0x99), AppHelpers.smethod_60(0x67));
-            this.favView.IconSpacing = new System.Drawing.Size(AppHelpers.smethod_60(24), AppHelpers.smethod_60(6));
+            this.favView.ThumbSize = new System.Drawing.Size(AppHelpers.DPI(0x99), AppHelpers.DPI(0x67));
+            this.favView.IconSpacing = new System.Drawing.Size(AppHelpers.DPI(24), AppHelpers.DPI(6));
 
             //Binding mouse events.
             this.favView.MouseMove += new MouseEventHandler(favView_MouseMove);
@@ -47,7 +47,7 @@ namespace GarbeMex.Online
 
         public void ClearFavorites()
         {
-            String configPath = Path.Combine(dataPath, "fav\\fav.ini");
+            String configPath = Path.Combine(dataPath, "fav", "fav.ini");
             if (File.Exists(configPath)) File.Delete(configPath);
 
             this.favView.Items.Clear();
@@ -84,20 +84,21 @@ namespace GarbeMex.Online
 
         private void LoadSites()
         { 
-            String configPath = Path.Combine(dataPath, "fav\\fav.ini");
+            String configPath = Path.Combine(dataPath, "fav", "fav.ini");
 
             //如果收藏夹配置文件不存在，则还原缺省配置文件
             if (!File.Exists(configPath))
             {
-                string strDefConfig = Path.Combine(dataPath, "fav\\fav_bak.ini");
+                string strDefConfig = Path.Combine(AppHelpers.GetAppFolder(), "fav", "fav_bak.ini");
                 if (!File.Exists(strDefConfig)) return;
+                Directory.CreateDirectory(Path.GetDirectoryName(configPath));
 
                 File.Copy(strDefConfig, configPath);
             }
 
             List<String> existSites = new List<string>();
 
-            IniConfig favIni = new IniConfig(configPath);
+            IniFile favIni = new IniFile(configPath);
 
             //加载 .ini 文件中所有的收藏夹
             for (int i = 0; i < MaxSitesCount; i++)
@@ -108,7 +109,7 @@ namespace GarbeMex.Online
                 string strTitle = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameTitle, i), String.Empty);
 
                 SiteData siteInfo = new SiteData(struHref, strTitle, strSnapshot, strFavicon);
-                existSites.Add(siteInfo.string_2);
+                existSites.Add(siteInfo.backimage);
                 FavoriteItem item = new FavoriteItem(siteInfo);
                 item.SiteClickEvent += new Action<SiteData>(this.OnSiteClick);
                 this.favView.Items.Add(item);
@@ -117,7 +118,7 @@ namespace GarbeMex.Online
             //清除冗余的无用图标文件
             try
             {
-                string strFaviconPath = System.IO.Path.Combine(dataPath, "fav\\sitelogo");
+                string strFaviconPath = System.IO.Path.Combine(dataPath, "fav", "sitelogo");
                 string[] arrSites = Directory.GetFiles(strFaviconPath, "*.png");
                 foreach (string strSite in arrSites)
                 {
@@ -133,7 +134,7 @@ namespace GarbeMex.Online
         /// </summary>
         private void OnSiteClick(SiteData siteData)
         {
-            string html = siteData.string_0;
+            string html = siteData.url;
             if (string.IsNullOrEmpty(html)) return;
             Action<string> temp = this.SiteClickEvent;
             if (temp != null) temp(html);
@@ -145,12 +146,12 @@ namespace GarbeMex.Online
         private void SaveSites()
         {
             if (!FavoriteItem.DataChanged) return;
-            String parentDir = Path.Combine(dataPath, "fav\\");
+            String parentDir = Path.Combine(dataPath, "fav") + Path.DirectorySeparatorChar;
             String configPath = Path.Combine(parentDir, "fav.ini");
 
             if (File.Exists(configPath)) File.Delete(configPath);
 
-            IniConfig favIni = new IniConfig(configPath);
+            IniFile favIni = new IniFile(configPath);
 
             for (int i = 0; i <= this.favView.Items.Count - 1; i++)
             {
@@ -158,13 +159,13 @@ namespace GarbeMex.Online
                 if (item != null)
                 {
                     SiteData siteInfo = item.SiteInfo;
-                    favIni.WriteValue(IniSectionName, string.Format(IniKeyNameHref, i), siteInfo.string_0 + string.Empty);
-                    favIni.WriteValue(IniSectionName, string.Format(IniKeyNameTitle, i), siteInfo.string_1 + string.Empty);
+                    favIni.WriteValue(IniSectionName, string.Format(IniKeyNameHref, i), siteInfo.url + string.Empty);
+                    favIni.WriteValue(IniSectionName, string.Format(IniKeyNameTitle, i), siteInfo.title + string.Empty);
 
-                    string imgFile = System.IO.File.Exists(siteInfo.string_2) ? siteInfo.string_2.Replace(parentDir, string.Empty) : siteInfo.string_2;
+                    string imgFile = System.IO.File.Exists(siteInfo.backimage) ? siteInfo.backimage.Replace(parentDir, string.Empty) : siteInfo.backimage;
                     favIni.WriteValue(IniSectionName, string.Format(IniKeyNameSnapshot, i), imgFile+ string.Empty);
 
-                    imgFile = System.IO.File.Exists(siteInfo.string_3) ? siteInfo.string_3.Replace(parentDir, string.Empty) : siteInfo.string_3;
+                    imgFile = System.IO.File.Exists(siteInfo.icon) ? siteInfo.icon.Replace(parentDir, string.Empty) : siteInfo.icon;
                     if (i < this.favView.Items.Count - 1)
                     {
                         imgFile = imgFile + "\r\n";
@@ -184,10 +185,10 @@ namespace GarbeMex.Online
             if (favoriteItem != null && this.favView.SelectedItem != null)
             {
                 SiteData siteInfo = favoriteItem.SiteInfo;
-                if (!siteInfo.method_2())
+                if (!siteInfo.IsAddNew())
                 {
                     SiteData siteInfoSel = ((FavoriteItem)this.favView.SelectedItem).SiteInfo;
-                    if (!siteInfoSel.method_2())
+                    if (!siteInfoSel.IsAddNew())
                     {
                         e.Effect = DragDropEffects.Move;
                     }

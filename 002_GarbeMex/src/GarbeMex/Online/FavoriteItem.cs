@@ -33,7 +33,7 @@ namespace GarbeMex.Online
         private GImage imgFrame;
         private GButton btnReset;
 
-        private string dataPath = AppHelpers.GetPath();
+        private string dataPath = AppHelpers.GetUserDataFolder();
 
         #endregion
 
@@ -138,9 +138,9 @@ namespace GarbeMex.Online
 
             if (imgSiteIco.Visible)
             {
-                imgSiteIco.Left = (Width - (imgSiteIco.Width + lblSiteTitle.Width + AppHelpers.Convert96PixelsTo(6))) / 2 +
-                                  AppHelpers.Convert96PixelsTo(2);
-                lblSiteTitle.Left = imgSiteIco.Left + imgSiteIco.Width + AppHelpers.Convert96PixelsTo(2);
+                imgSiteIco.Left = (Width - (imgSiteIco.Width + lblSiteTitle.Width + AppHelpers.DPI(6))) / 2 +
+                                  AppHelpers.DPI(2);
+                lblSiteTitle.Left = imgSiteIco.Left + imgSiteIco.Width + AppHelpers.DPI(2);
             }
             else
             {
@@ -157,7 +157,7 @@ namespace GarbeMex.Online
             lblSiteTitle.AutoSize = true;
             lblSiteTitle.Text = txtTitle;
             var iconWidth = imgSiteIco.Visible ? imgSiteIco.Width : 0;
-            var gap = AppHelpers.Convert96PixelsTo(6);
+            var gap = AppHelpers.DPI(6);
 
             if (lblSiteTitle.Width >= Width - (iconWidth + gap))
             {
@@ -184,15 +184,7 @@ namespace GarbeMex.Online
             //根据网址获取
             try
             {
-                string iconUrl;
-                if (url.IndexOf("http://") == -1)
-                {
-                    iconUrl = string.Format("http://{0}/favicon.ico", url);
-                }
-                else
-                {
-                    iconUrl = url + "//favicon.ico";
-                }
+                string iconUrl = new Uri(new Uri(url.Contains("://") ? url : "http://" + url), "/favicon.ico").ToString();
                 WebRequest http = WebRequest.Create(iconUrl);
                 Image tempImg = Image.FromStream(http.GetResponse().GetResponseStream());
                 if (tempImg != null)
@@ -207,17 +199,17 @@ namespace GarbeMex.Online
                             imgSiteIco.Visible = true;
 
                             if (lblSiteTitle.Width >=
-                                Width - (imgSiteIco.Width + AppHelpers.Convert96PixelsTo(6)))
+                                Width - (imgSiteIco.Width + AppHelpers.DPI(6)))
                             {
-                                lblSiteTitle.Width = Width - (imgSiteIco.Width + AppHelpers.Convert96PixelsTo(6));
+                                lblSiteTitle.Width = Width - (imgSiteIco.Width + AppHelpers.DPI(6));
                             }
 
                             imgSiteIco.Left = (Width - (imgSiteIco.Width + lblSiteTitle.Width +
-                                                        AppHelpers.Convert96PixelsTo(6))) / 2 +
-                                              AppHelpers.Convert96PixelsTo(2);
+                                                        AppHelpers.DPI(6))) / 2 +
+                                              AppHelpers.DPI(2);
 
                             lblSiteTitle.Left = imgSiteIco.Left + imgSiteIco.Width +
-                                                AppHelpers.Convert96PixelsTo(2);
+                                                AppHelpers.DPI(2);
                         };
 
                     SafeBeginInvoke(showImage);
@@ -330,7 +322,7 @@ namespace GarbeMex.Online
             wc.Navigating += view_Navigating;
             wc.DocumentCompleted += view_DocumentCompleted;
             wc.Navigate(url);
-            String loadGifPath = Path.Combine(dataPath, "fav\\loading.gif");
+            String loadGifPath = Path.Combine(AppHelpers.GetAppFolder(), "fav", "loading.gif");
             imgThumb.Image = Image.FromFile(loadGifPath);
         }
         int loadCount;
@@ -374,7 +366,7 @@ namespace GarbeMex.Online
             WebCapture cap = new WebCapture();
             Bitmap bitmap1 = cap.GetWebBrowserScreenShot(wb.ActiveXInstance, new Rectangle(0, 0, wb.Width, wb.Height));
 
-            Size imgSize = new Size(AppHelpers.Convert96PixelsTo(153), AppHelpers.Convert96PixelsTo(103)); //153, 103
+            Size imgSize = new Size(AppHelpers.DPI(153), AppHelpers.DPI(103)); //153, 103
             Bitmap bitmap2 = new Bitmap(imgSize.Width, imgSize.Height, bitmap1.PixelFormat);
 
             Graphics g = Graphics.FromImage(bitmap2);
@@ -394,7 +386,7 @@ namespace GarbeMex.Online
                 g.Dispose();
 
                 string fileName = string.Format("{0}.png", Guid.NewGuid().ToString().ToLower());
-                m_FavSiteInfo.backimage = Path.Combine(dataPath, "fav\\sitelogo\\" + fileName);
+                m_FavSiteInfo.backimage = Path.Combine(dataPath, "fav", "sitelogo", fileName);
                 bitmap2.Save(m_FavSiteInfo.backimage);
 
                 if (String.IsNullOrEmpty(m_FavSiteInfo.title))

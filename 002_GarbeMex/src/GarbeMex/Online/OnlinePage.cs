@@ -34,7 +34,7 @@ namespace GarbeMex.Online
         public OnlinePage()
         {
             this.InitializeComponent();
-            this.lblSites.Visible = AppSettings.Instance.GetGeneralSettings().ShowSupportedSites();
+            this.lblSites.Visible = AppSettings.Instance.GetGeneralSettings().GetDisplaySupportedSite();
             this.pageType = PageType.Online;
             this.favorite.SiteClickEvent += new Action<string>(this.NavigateTo);
             this.onlinePages.ActivePage = this.favoritePage;
@@ -146,13 +146,13 @@ namespace GarbeMex.Online
         private Guid GetPluginGuid()
         {
             string value = "F9B65201-3D7F-48DA-AAB3-57A6FAD648FD";
-            string path = Path.Combine(AppHelpers.GetProgramRoot(), "BrowserPlugin\\config.ini");
+            string path = Path.Combine(AppHelpers.GetAppFolder(), "BrowserPlugin", "config.ini");
             if (!File.Exists(path))
             {
                 return new Guid(value);
             }
             IniFile souiIni = new IniFile(path);
-            value = souiIni.GetValue("configs", "IEPluginID", value);
+            value = souiIni.ReadValue("configs", "IEPluginID", value);
             return new Guid(value);
         }
 
@@ -310,7 +310,7 @@ namespace GarbeMex.Online
             {
                 Trace.WriteLine(string.Format("Navigate URL: {0} fail, ex: {1}", url, exception.Message));
             }
-            Analytics.CollectAndSendMsg(CollectAction.Online_Complete, new OnlineCompleteInfo(url));
+            Analytics.Track(CollectAction.Online_Complete, new OnlineCompleteInfo(url));
         }
 
         private void NavigateNewWindow(Uri uri)
@@ -334,7 +334,7 @@ namespace GarbeMex.Online
 
         private void btnReset_Click(object sender, EventArgs e)
         {
-            if (MessageDialog.Show(
+            if (MsgBox.ShowYesNo(
                 ML.GetText("INF_ResetFavorites", "Are you sure want to reset favorites?"))
                 != DialogResult.Yes)
             {
@@ -354,7 +354,7 @@ namespace GarbeMex.Online
             this.txtUrl.PlaceHolderText = ML.GetText("INF_PleasePasteOrEnterUrl", "Paste or enter URL");
         }
 
-        protected override void Dispose2(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing && (this.components != null))
             {

@@ -59,27 +59,26 @@ namespace GarbeMex.Register
 			{
 				txtEmail.Enabled = false;
 				txtCode.Enabled = false;
-				txtEmail.Text = EmailDefaults.smethod_10();
-				txtCode.Text = EmailDefaults.smethod_12();
-				btnTrial.Hide();
+				txtEmail.Text = EmailDefaults.GetCurrentUserEmail();
+				txtCode.Text = EmailDefaults.GetRegCode();
 				btnTrial.Text = ML.GetText("INF_Close", "Close");
 				GButton gButton2 = btnRegister;
 				btnBuy.Visible = (gButton2.Visible = false);
 			}
 		}
 
-		protected override void ArrangeLayout()
+		protected override void ApplyLayout()
 		{
 			int num = Math.Max(lblEmail.Left + lblEmail.Width, lblRegisterCode.Left + lblRegisterCode.Width);
-			method_1(txtEmail, num + AppHelpers.smethod_60(6), true);
+			AutoAdjustLine(txtEmail, num + AppHelpers.DPI(6), true);
 			lblEmailTip.Left = txtEmail.Left;
 			txtCode.Left = txtEmail.Left;
 			txtCode.Width = txtEmail.Width;
-			AppHelpers.smethod_63(btnRegister, HorizontalAlignment.Left, 12, false);
-			AppHelpers.smethod_65(lblHelp, btnRegister, 6, false);
-			AppHelpers.smethod_63(btnTrial, HorizontalAlignment.Right, 6, true);
-			AppHelpers.smethod_63(btnBuy, HorizontalAlignment.Right, 6, true);
-			AppHelpers.smethod_66(btnBuy, btnTrial, 6, false);
+			AppHelpers.SetObjectHorizontalAlignment(btnRegister, HorizontalAlignment.Left, 12, false);
+			AppHelpers.CenterVertical(lblHelp, btnRegister, 6, false);
+			AppHelpers.SetObjectHorizontalAlignment(btnTrial, HorizontalAlignment.Right, 6, true);
+			AppHelpers.SetObjectHorizontalAlignment(btnBuy, HorizontalAlignment.Right, 6, true);
+			AppHelpers.SetObjectsHorizontalGap(btnBuy, btnTrial, 6, false);
 			AppHelpers.smethod_67(lblHelp, btnBuy, 6);
 		}
 
@@ -90,9 +89,9 @@ namespace GarbeMex.Register
 				lblEmailTip.Visible = true;
 				txtEmail.Focus();
 			}
-			else if (string.IsNullOrEmpty(txtCode.Text))
+			else if (string.IsNullOrEmpty(txtCode.Text.Trim()))
 			{
-				MessageDialog.smethod_8(ML.GetText("INF_KeycodeEmpty", "Keycode can not be empty"));
+				MsgBox.ShowError(ML.GetText("INF_KeycodeEmpty", "Keycode can not be empty"));
 				txtCode.Focus();
 			}
 			else
@@ -104,13 +103,13 @@ namespace GarbeMex.Register
 				{
 					LicenseService.c(new CheckCallback(OnClientCheck));
 					string text3 = AppHelpers.smethod_55();
-					LicenseService.b(EmailDefaults.smethod_10(), text3, RegisterMode.Activate);
+					LicenseService.b(EmailDefaults.GetCurrentUserEmail(), text3, RegisterMode.Activate);
 					tmrRegCheckMonitor.Enabled = true;
-					Logger.b("btnRegister_Click WSProductReg.DoRegistration Return True", LogLevel.Info);
+					Logger.Write("btnRegister_Click WSProductReg.DoRegistration Return True", LogLevel.Info);
 				}
 				else
 				{
-					MessageDialog.smethod_8(ML.GetText("INF_Register_Failed", "Invalid licensed e-mail or registration code! Both the licensed e-mail and registration code are case-sensitive, please check your registration information or make sure your registration code matches the current version."));
+					MsgBox.ShowError(ML.GetText("INF_Register_Failed", "Invalid licensed e-mail or registration code! Both the licensed e-mail and registration code are case-sensitive, please check your registration information or make sure your registration code matches the current version."));
 					txtCode.Focus();
 					txtCode.SelectAll();
 				}
@@ -125,13 +124,13 @@ namespace GarbeMex.Register
 
 		private void OnProductClientCheckComplete(ClientCheckStatus status, string message)
 		{
-			Logger.b("OnProductClientCheckComplete enter", LogLevel.Info);
+			Logger.Write("OnProductClientCheckComplete enter", LogLevel.Info);
 			tmrRegCheckMonitor.Enabled = false;
 			try
 			{
 				if (status == ClientCheckStatus.Invalid || status == ClientCheckStatus.Revoked)
 				{
-					MessageDialog.smethod_8(message);
+					MsgBox.ShowError(message);
 					EmailDefaults.smethod_32();
 					txtCode.Focus();
 					txtCode.SelectAll();
@@ -142,7 +141,7 @@ namespace GarbeMex.Register
 				{
 					msg = message;
 				}
-				Logger.b("OnProductClientCheckComplete enter -1", LogLevel.Info);
+				Logger.Write("OnProductClientCheckComplete enter -1", LogLevel.Info);
 				if (!registedHanded)
 				{
 					CompleteRegistration(msg);
@@ -153,7 +152,7 @@ namespace GarbeMex.Register
 				Trace.WriteLine("<SE_Reg> OnProductClientCheckComplete Error: " + ex.Message);
 				Trace.WriteLine(ex.StackTrace);
 			}
-			Logger.b("OnProductClientCheckComplete out", LogLevel.Info);
+			Logger.Write("OnProductClientCheckComplete out", LogLevel.Info);
 		}
 
 		private void CompleteRegistration(string message)
@@ -170,17 +169,17 @@ namespace GarbeMex.Register
 				DialogResult = DialogResult.OK;
 				OpenRegisteredPage();
 				string text = ML.GetText("INF_Register_Success", "GarbeMex Pro has been registered!");
-				if (message != null)
+				if (!string.IsNullOrEmpty(message))
 				{
 					text = text + "\r\n\r\n" + message;
 				}
-				MessageDialog.smethod_7(text);
+				MsgBox.ShowInformation(text);
 			}));
 		}
 
 		private void tmrRegCheckMonitor_Tick(object sender, EventArgs e)
 		{
-			Logger.b("RegCheck not Response,run tmrRegCheckMonitor_Tick", LogLevel.Info);
+			Logger.Write("RegCheck not Response,run tmrRegCheckMonitor_Tick", LogLevel.Info);
 			tmrRegCheckMonitor.Enabled = false;
 			if (!registedHanded)
 			{
@@ -190,22 +189,12 @@ namespace GarbeMex.Register
 
 		private void OpenRegisteredPage()
 		{
-			string text = ActivationStore.w();
-			if (string.IsNullOrEmpty(text))
-			{
-				text = AppHelpers.smethod_11("r");
-			}
-			AppHelpers.smethod_23(text, false);
+			AppHelpers.OpenUrl(AppHelpers.GetPageUrl("r", "RegisteredPage"), false);
 		}
 
 		private void btnBuy_Click(object sender, EventArgs e)
 		{
-			string text = ActivationStore.z();
-			if (string.IsNullOrEmpty(text))
-			{
-				text = AppHelpers.smethod_11("db");
-			}
-			AppHelpers.smethod_23(text, false);
+			AppHelpers.OpenUrl(AppHelpers.GetPageUrl("db", "BuyPage"), false);
 		}
 
 		private void txtEmail_KeyDown(object sender, KeyEventArgs e)
@@ -251,7 +240,7 @@ namespace GarbeMex.Register
 
 		private void lblHelp_LinkClicked(object sender, GLinkLabelLinkClickedEventArgs e)
 		{
-			AppHelpers.smethod_13("C1", "c1", false);
+			AppHelpers.OpenUrl(AppHelpers.GetPageUrl("c1", "C1"), false);
 		}
 
 		protected override void OnLanguageChanged(EventArgs args)

@@ -70,7 +70,7 @@ namespace GarbeMex.Register
 		public SiteListItem()
 		{
 			this.InitializeComponent();
-			AppHelpers.smethod_56(this);
+			AppHelpers.SetChildFormColor(this);
 		}
 
 		public SiteListItem(string skinName, string siteName, string siteLink) : this()
@@ -95,7 +95,7 @@ namespace GarbeMex.Register
 
 		private void lblSiteLink_Click(object sender, EventArgs e)
 		{
-			AppHelpers.smethod_23(this.lblSiteLink.Text, false);
+			AppHelpers.OpenUrl(this.lblSiteLink.Text, false);
 		}
 	}
 }

@@ -46,10 +46,10 @@ namespace GarbeMex.Register
             LoadSites();
         }
 
-        protected override void LayoutSiteCount()
+        protected override void ApplyLayout()
         {
-            base.LayoutSiteCount();
-            this.lblSiteCount.Left = (this.Width - this.lblSiteCount.Width - this.lblTitle.Width - AppHelpers.DpiW(2)) / 2;
+            base.ApplyLayout();
+            this.lblSiteCount.Left = (this.Width - this.lblSiteCount.Width - this.lblTitle.Width - AppHelpers.DPI(2)) / 2;
             AppHelpers.CenterVertical(lblTitle, lblSiteCount, 2, false);
         }
 

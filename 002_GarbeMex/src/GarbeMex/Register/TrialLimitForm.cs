@@ -72,10 +72,10 @@ namespace GarbeMex.Register
 
 		protected override void ApplyLayout()
 		{
-			AppHelpers.smethod_63(this.btnRegister, HorizontalAlignment.Left, 24, false);
-			AppHelpers.smethod_63(this.btnBuy, HorizontalAlignment.Right, 24, false);
-			AppHelpers.smethod_63(this.btnContinue, HorizontalAlignment.Right, 12, false);
-			AppHelpers.smethod_66(this.btnContinue, this.btnBuy, 10, false);
+			AppHelpers.SetObjectHorizontalAlignment(this.btnRegister, HorizontalAlignment.Left, 24, false);
+			AppHelpers.SetObjectHorizontalAlignment(this.btnBuy, HorizontalAlignment.Right, 24, false);
+			AppHelpers.SetObjectHorizontalAlignment(this.btnContinue, HorizontalAlignment.Right, 12, false);
+			AppHelpers.SetObjectsHorizontalGap(this.btnContinue, this.btnBuy, 10, false);
 			this.imgListLine1.Left = this.trialView.Left;
 			this.imgListLine1.Top = this.trialView.Top + this.trialView.HeaderHeight;
 			this.imgListLine1.Width = this.trialView.Width;
@@ -182,12 +182,7 @@ namespace GarbeMex.Register
 		private void btnBuy_Click(object sender, EventArgs e)
 		{
 			this.ReportBuyNow();
-			string text = ActivationStore.z();
-			if (string.IsNullOrEmpty(text))
-			{
-				text = AppHelpers.smethod_11("db");
-			}
-			AppHelpers.smethod_23(text, false);
+			AppHelpers.OpenUrl(AppHelpers.GetPageUrl("db", "BuyPage"), false);
 		}
 
 		private void ReportBuyNow()
@@ -195,7 +190,7 @@ namespace GarbeMex.Register
 			LimitationBuyNowInfo limitationBuyNowInfo = new LimitationBuyNowInfo();
 			limitationBuyNowInfo.BuyNow_From_Module = this.GetModuleName();
 			limitationBuyNowInfo.BuyNow_From_Site = ((this.trailType == Level.Level0) ? TrialLimitForm.BuyNowSite : string.Empty);
-			Analytics.smethod_2(CollectAction.Limitation_BuyNow, limitationBuyNowInfo);
+			Analytics.Track(CollectAction.Limitation_BuyNow, limitationBuyNowInfo);
 		}
 
 		private string GetModuleName()
@@ -267,7 +262,7 @@ namespace GarbeMex.Register
 			this.lblTrialTitle.Font = new Font("Tahoma", 11f);
 			this.lblTrialTitle.Location = new Point(114, 18);
 			this.lblTrialTitle.Name = "lblTrialTitle";
-			this.lblTrialTitle.method_1(11f);
+			this.lblTrialTitle.SetFontSize(11f);
 			this.lblTrialTitle.Size = new Size(665, 66);
 			this.lblTrialTitle.TabIndex = 2;
 			this.lblTrialTitle.Text = "Download acceleration is available for registered users. Upgrade to the full version to remove the limitations.\r\n\r\n";

@@ -334,8 +334,8 @@ namespace Syromex.LiveUpdate
                 this.lblProgressMsg.Text = this.saveDownLoadingText;
                 this.ImgProgress.Visible = false;
                 this.progressBar.Visible = true;
-                if (checkFileEx && (this.liveUpdateMgr.GetUpdateInfo().GetLatestVersion().CompareTo
-                                    (AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection,
+                if (checkFileEx && (CompareVersions(this.liveUpdateMgr.GetUpdateInfo().GetLatestVersion(),
+                                    AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection,
                                                                    ConfigKeys.DownloadedVersion, string.Empty)) <= 0))
                 {
                     ShowAlreadyDownloaded();
@@ -363,8 +363,8 @@ namespace Syromex.LiveUpdate
                 this.progressBar.Style = ProgressBarStyle.Blocks;
                 this.lblProgressMsg.Text = saveDownLoadingText +
                                            string.Format(saveDownLoadingPercent,
-                                                         SizeFormatter.Format(i*fileInfo.Length/100),
-                                                         SizeFormatter.Format(fileInfo.Length));
+                                                         AppHelpers.FormatFileSize(i*fileInfo.Length/100),
+                                                         AppHelpers.FormatFileSize(fileInfo.Length));
                 this.progressBar.Value = i;
             }
 
@@ -384,8 +384,8 @@ namespace Syromex.LiveUpdate
                 this.progressBar.Style = ProgressBarStyle.Blocks;
                 this.lblProgressMsg.Text = saveDownLoadingText +
                                            string.Format(saveDownLoadingPercent,
-                                                         SizeFormatter.Format(e.BytesReceived),
-                                                         SizeFormatter.Format(e.TotalBytesToReceive));
+                                                         AppHelpers.FormatFileSize(e.BytesReceived),
+                                                         AppHelpers.FormatFileSize(e.TotalBytesToReceive));
             }
             this.progressBar.Value = e.ProgressPercentage;
         }
@@ -455,7 +455,7 @@ namespace Syromex.LiveUpdate
                 return;
             }
             string current_version = AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection, ConfigKeys.DownloadedVersion, string.Empty);
-            if (current_version.CompareTo(currentVersion) > 0)
+            if (CompareVersions(current_version, currentVersion) > 0)
             {
                 string current_file = AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection, ConfigKeys.DownloadedFile, string.Empty);
                 if (!string.IsNullOrEmpty(current_file) && File.Exists(current_file))
@@ -522,7 +522,7 @@ namespace Syromex.LiveUpdate
                 updateFileName = fileName;
                 Application.ApplicationExit += Application_ApplicationExit;
                 var list = new Form[Application.OpenForms.Count];
-                Application.OpenForms.CopyTo(list, 0);
+                ((System.Collections.ICollection) Application.OpenForms).CopyTo(list, 0);
                 foreach (Form form in list)
                 {
                     form.Close();
@@ -579,16 +579,19 @@ namespace Syromex.LiveUpdate
         public void OnUpdateInfoReceived(object sender, bool failed,
                                                  UpdateInfo updateInfo)
         {
+            MainForm mainForm = AppStartup.GetActiveMainForm();
             if (failed)
             {
-                this.lblProgressMsg.Text = ML.GetText("INF_UpdateFaildToDownloadXML",
-                                                      "Update failed.Please check if the Internet connection is correct.");
-                this.progressBar.Visible = false;
-                btnClose1.Text = "OK";
+                mainForm.SafeInvoke(new MethodInvoker(() =>
+                    {
+                        this.lblProgressMsg.Text = ML.GetText("INF_UpdateFaildToDownloadXML",
+                                                              "Update failed.Please check if the Internet connection is correct.");
+                        this.progressBar.Visible = false;
+                        btnClose1.Text = "OK";
+                    }));
             }
             else
             {
-                MainForm mainForm = AppStartup.GetActiveMainForm();
                 mainForm.SafeInvoke(new WaitCallback(ApplyUpdateInfo), new object[] {updateInfo});
             }
         }
@@ -697,6 +700,17 @@ namespace Syromex.LiveUpdate
         public Toggle CheckUpdateMethod
         {
             get { return this.checkUpdateMethod; }
+        }
+
+        /// <summary>
+        ///     Compares two version strings part by part ("7.10" is newer than "7.9"); one that is no version is oldest
+        /// </summary>
+        internal static int CompareVersions(string a, string b)
+        {
+            Version va, vb;
+            Version.TryParse(a, out va);
+            Version.TryParse(b, out vb);
+            return va == null ? (vb == null ? 0 : -1) : va.CompareTo(vb);
         }
 
         private void btnSetUp_Click(object sender, System.EventArgs e)

@@ -294,13 +294,13 @@ namespace UI.Connection
         /// <param name="e">The <see cref="GLinkLabelLinkClickedEventArgs"/> instance containing the event data.</param>
         private void labSupportCt_LinkClicked(object sender, GLinkLabelLinkClickedEventArgs e)
         {
-            var url = ActivationStore.GetUrlByAppSys("C6");
+            var url = ActivationStore.GetValue("C6");
             if (string.IsNullOrEmpty(url))
             {
-                url = $"http://cbs.{Application.CompanyName}.com/go.php?pid={ActivationStore.GetPlanId()}&m=c6";
+                url = $"http://cbs.{Application.CompanyName}.com/go.php?pid={ActivationStore.GetProductId()}&m=c6";
             }
 
-            AppHelpers.RunUrl(url, false);
+            AppHelpers.OpenUrl(url, false);
         }
 
         /// <summary>
@@ -313,10 +313,10 @@ namespace UI.Connection
             var url = ActivationStore.GetFaqUrl();
             if (string.IsNullOrEmpty(url))
             {
-                url = $"http://cbs.{Application.CompanyName}.com/go.php?pid={ActivationStore.GetPlanId()}&m=ds";
+                url = $"http://cbs.{Application.CompanyName}.com/go.php?pid={ActivationStore.GetProductId()}&m=ds";
             }
 
-            AppHelpers.RunUrl(url, false);
+            AppHelpers.OpenUrl(url, false);
         }
         #endregion
 

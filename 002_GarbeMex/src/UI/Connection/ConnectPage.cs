@@ -148,14 +148,14 @@ namespace UI.Connection
                 return;
             }
 
-            ((IDeviceEventSource)this.device.GetDevice()).DeviceConnectionStatusChanged -= this.Device_DeviceConnectionStatusChanged;
-            ((IDeviceEventSource)this.device.GetDevice()).EnterSleepEvent -= this.Device_EnterSleepEvent;
-            ((IDeviceEventSource)this.device.GetDevice()).ConnectStepChanged -= this.Device_ConnectStepChanged;
-            ((IDeviceEventSource)this.device.GetDevice()).OnConnectSuccessfully -= this.OnDeviceReady;
-            ((IDeviceEventSource)this.device.GetDevice()).DeviceConnectionStatusChanged += this.Device_DeviceConnectionStatusChanged;
-            ((IDeviceEventSource)this.device.GetDevice()).EnterSleepEvent += this.Device_EnterSleepEvent;
-            ((IDeviceEventSource)this.device.GetDevice()).ConnectStepChanged += this.Device_ConnectStepChanged;
-            ((IDeviceEventSource)this.device.GetDevice()).OnConnectSuccessfully += this.OnDeviceReady;
+            ((IDeviceEventSource)this.device.GetConnector()).DeviceConnectionStatusChanged -= this.Device_DeviceConnectionStatusChanged;
+            ((IDeviceEventSource)this.device.GetConnector()).EnterSleepEvent -= this.Device_EnterSleepEvent;
+            ((IDeviceEventSource)this.device.GetConnector()).ConnectStepChanged -= this.Device_ConnectStepChanged;
+            ((IDeviceEventSource)this.device.GetConnector()).OnConnectSuccessfully -= this.OnDeviceReady;
+            ((IDeviceEventSource)this.device.GetConnector()).DeviceConnectionStatusChanged += this.Device_DeviceConnectionStatusChanged;
+            ((IDeviceEventSource)this.device.GetConnector()).EnterSleepEvent += this.Device_EnterSleepEvent;
+            ((IDeviceEventSource)this.device.GetConnector()).ConnectStepChanged += this.Device_ConnectStepChanged;
+            ((IDeviceEventSource)this.device.GetConnector()).OnConnectSuccessfully += this.OnDeviceReady;
         }
 
         /// <summary>
@@ -175,6 +175,7 @@ namespace UI.Connection
         /// <param name="e">The <see cref="DeviceStatusEventArgs"/> instance containing the event data.</param>
         private void Device_DeviceConnectionStatusChanged(object sender, DeviceStatusEventArgs e)
         {
+            ((INativeSubscription)e.GetDevice()).AnalyseCompleted -= this.Device_AnalyseCompleted;
             ((INativeSubscription)e.GetDevice()).AnalyseCompleted += this.Device_AnalyseCompleted;
             this.SafeInvoke(new EventHandler(this.Device_OnConnectSuccessfullyTemp), sender, e);
         }
@@ -218,7 +219,7 @@ namespace UI.Connection
 
             if (((AnalyseErrorInfo)e).GetState() == PlatformState.Recovery)
             {
-                if (this.device.GetDevice().GetStatus().GetWorkingMode() == DeviceWorkingMode.Normal || this.device.GetDevice().GetStatus().GetWorkingMode() == DeviceWorkingMode.Update)
+                if (this.device.GetConnector().GetStatus().GetWorkingMode() == DeviceWorkingMode.Normal || this.device.GetConnector().GetStatus().GetWorkingMode() == DeviceWorkingMode.Update)
                 {
                     this.ShowPage(DevicePageType.Recovery);
                 }
@@ -232,7 +233,7 @@ namespace UI.Connection
         {
             get
             {
-                MountInfo mountInfo = (MountInfo)this.device.GetDevice().GetStatus();
+                MountInfo mountInfo = (MountInfo)this.device.GetConnector().GetStatus();
                 return !string.IsNullOrEmpty(mountInfo.GetDrive().GetLetter());
             }
         }
@@ -259,7 +260,7 @@ namespace UI.Connection
         /// <param name="e">The <see cref="DeviceStatusEventArgs"/> instance containing the event data.</param>
         private void OnEnterSleep(object sender, DeviceStatusEventArgs e)
         {
-            if (this.device != null && !AppState.IsExiting())
+            if (this.device != null && !AppStartup.GetShutdownRequested())
             {
                 switch (e.GetStatus())
                 {
@@ -304,7 +305,7 @@ namespace UI.Connection
 
         private void OnConnectStepChanged(object sender, ConnectStepEventArgs e)
         {
-            if (this.device != null && !this.device.GetDevice().IsConnected())
+            if (this.device != null && !this.device.GetConnector().IsConnected())
             {
                 if (this.connectingPage.Device == null)
                 {
@@ -344,9 +345,9 @@ namespace UI.Connection
                     case ConnectionStep.UsbConnectFailed:
                         this.connectingPage.StepInfo = ML.GetText("DriverInstallStep.Replug", "Need replug");
 
-                        if (this.device.GetDevice().GetConnectionStatus() == DeviceConnectionStatus.InstallDriverFailed)
+                        if (this.device.GetConnector().GetConnectionStatus() == DeviceConnectionStatus.InstallDriverFailed)
                         {
-                            this.device.GetDevice().RestartAutoConnect();
+                            this.device.GetConnector().RestartAutoConnect();
                             this.connectTask.Cancel();
                         }
 
@@ -418,7 +419,7 @@ namespace UI.Connection
                 return;
             }
 
-            if (this.device.GetDevice().IsConnected())
+            if (this.device.GetConnector().IsConnected())
             {
                 this.InstallApp();
             }
@@ -431,7 +432,7 @@ namespace UI.Connection
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         public void OnDeviceDisconnected(object sender, EventArgs e)
         {
-            if (this.device != null && !this.device.GetDevice().IsConnected())
+            if (this.device != null && !this.device.GetConnector().IsConnected())
             {
                 this.ShowPage(DevicePageType.ConnectFailed);
             }
@@ -452,7 +453,7 @@ namespace UI.Connection
         /// </summary>
         private void InstallApp()
         {
-            if (this.device != null && this.device.GetDevice().IsConnected() && this.device.GetInfo() != null)
+            if (this.device != null && this.device.GetConnector().IsConnected() && this.device.GetInfo() != null)
             {
                 var cInfo = this.device.GetInfo();
                 var msg = $"......device [{cInfo.DisplayName}] connected. info is... platform: {cInfo.GetPlatform()}; version: {cInfo.OSVersion}; model: {cInfo.Model}; brand: {cInfo.Brand}; manufacturer: {cInfo.Manufacturer}";
@@ -479,7 +480,7 @@ namespace UI.Connection
         {
             if (this.device != null)
             {
-                var cTask1 = this.device.GetDevice().AddTask(null, null);
+                var cTask1 = this.device.GetConnector().AddTask(null, null);
                 cTask1.CallAsync();
                 this.ConnectDevice(this.device);
             }
@@ -508,7 +509,7 @@ namespace UI.Connection
 
             this.SubscribeDeviceEvents();
             this.ShowPage(DevicePageType.Connecting);
-            this.connectTask = deviceMolder1.GetDevice().StartConnect(ConnectMode.Connect, this.FindForm().Handle, ConnectFlags.None, null, null);
+            this.connectTask = deviceMolder1.GetConnector().StartConnect(ConnectMode.Connect, this.FindForm().Handle, ConnectFlags.None, null, null);
 
             if (this.connectTask != null)
             {
@@ -523,11 +524,11 @@ namespace UI.Connection
         {
             if (this.device != null)
             {
-                ((IDeviceEventSource)this.device.GetDevice()).DeviceConnectionStatusChanged -= this.Device_DeviceConnectionStatusChanged;
-                ((IDeviceEventSource)this.device.GetDevice()).EnterSleepEvent -= this.Device_EnterSleepEvent;
-                ((IDeviceEventSource)this.device.GetDevice()).ConnectStepChanged -= this.Device_ConnectStepChanged;
-                ((IDeviceEventSource)this.device.GetDevice()).OnConnectSuccessfully -= this.OnDeviceReady;
-                this.device.GetDevice().RestartAutoConnect();
+                ((IDeviceEventSource)this.device.GetConnector()).DeviceConnectionStatusChanged -= this.Device_DeviceConnectionStatusChanged;
+                ((IDeviceEventSource)this.device.GetConnector()).EnterSleepEvent -= this.Device_EnterSleepEvent;
+                ((IDeviceEventSource)this.device.GetConnector()).ConnectStepChanged -= this.Device_ConnectStepChanged;
+                ((IDeviceEventSource)this.device.GetConnector()).OnConnectSuccessfully -= this.OnDeviceReady;
+                this.device.GetConnector().RestartAutoConnect();
             }
         }
 
@@ -538,7 +539,7 @@ namespace UI.Connection
         /// <param name="e">The <see cref="ProgressChangedEventArgs"/> instance containing the event data.</param>
         private void connectTask_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
-            if (AppState.IsExiting())
+            if (AppStartup.GetShutdownRequested())
             {
                 return;
             }
@@ -557,6 +558,16 @@ namespace UI.Connection
             {
                 this.connectingPage.Progress = e.ProgressPercentage;
             }
+        }
+
+        /// <summary>
+        /// Shows a state line and its progress on the connecting page (the connected device, a transfer).
+        /// </summary>
+        public void ShowState(string text, int progress)
+        {
+            this.devicePages.ActivePage = this.connectingPage;
+            this.connectingPage.StepInfo = text;
+            this.connectingPage.Progress = progress;
         }
 
         /// <summary>

@@ -97,6 +97,7 @@ namespace UI.Connection
             this.lklabNotPhone.TabStop = true;
             this.lklabNotPhone.Text = "Report wrong devices";
             this.lklabNotPhone.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.lklabNotPhone.Visible = false;
             this.lklabNotPhone.LinkClicked += new WUL.Ctrls.GLinkLabelLinkClickedEventHandler(this.lklabNotPhone_LinkClicked);
             // 
             // pnlBk

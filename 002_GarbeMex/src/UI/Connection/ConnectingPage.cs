@@ -79,9 +79,9 @@ namespace UI.Connection
 		{
 			if (device != null)
 			{
-                lblState.Text = String.Format(ML.GetText("INF_DeviceConnecting1", "Connecting your {0} "), device.a().h().e());
+                lblState.Text = String.Format(ML.GetText("INF_DeviceConnecting1", "Connecting your {0} "), device.GetConnector().GetInfo().DisplayName);
 
-                lklabNotPhone.Visible = device.a().h().k() == MobilePlatformID.AndroidOS;
+                lklabNotPhone.Visible = device.GetConnector().GetInfo().GetPlatform() == MobilePlatformID.Android;
                 if (lklabNotPhone.Visible)
                 {
                     this.btnCancel.Top = this.lklabNotPhone.Bottom + 5;
@@ -93,7 +93,7 @@ namespace UI.Connection
 		{
 			if (device != null)
 			{
-				device.a().j();
+				device.GetConnector().j();
 			}
 
 			EventHandler handler = CancelConnect;
@@ -110,17 +110,17 @@ namespace UI.Connection
 				return;
 			}
 
-            string str = AppSettings.Instance.GetGeneralSettings().GetIgnoredDevices();
+            string str = AppSettings.Instance.GetGeneralSettings().GetNonPhoneDeviceId();
 
             if (!String.IsNullOrEmpty(str))
             {
-                str += ";" + device.a().h().a();
+                str += ";" + device.GetConnector().GetInfo().GetSerial();
             }
             else
             {
-                str = device.a().h().a();
+                str = device.GetConnector().GetInfo().GetSerial();
             }
-            AppSettings.Instance.GetGeneralSettings().SetIgnoredDevices(str);
+            AppSettings.Instance.GetGeneralSettings().SetNonPhoneDeviceId(str);
 		}
 
 		protected override void OnLanguageChanged(EventArgs args)

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
+using System.Threading;
 
 using System.Windows.Forms;
 
@@ -9,6 +11,8 @@ using WUL.Localization;
 using WUL.Core;
 using ZALRELIN;
 using WUL.Ctrls;
+using GarbeMex;
+using ZALRELIN.Common;
 
 namespace UI.Connection
 {
@@ -118,6 +122,7 @@ namespace UI.Connection
             if (connectPage == null)
             {
                 this.connectPage = new ConnectPage();
+                this.connectPage.OnConnectSuccess += this.connectPage_OnConnectSuccess;
                 devicePages.Pages.Add(this.connectPage);
             }
         }
@@ -145,10 +150,126 @@ namespace UI.Connection
             if (connectPage != null)
             {
                 devicePages.Pages.Remove(connectPage);
+                connectPage.ResumeDeviceEvents();
                 
                 connectPage.Dispose();
                 connectPage = null;
             }
+        }
+
+		#endregion
+
+        #region Transfer
+
+        private readonly List<string> waitingItems = new List<string>();
+        private bool transferring;
+
+        /// <summary>Puts a file on the list of items waiting for the device; a connected device gets it at once.</summary>
+        public void AddWaitingItem(string file)
+        {
+            if (!waitingItems.Contains(file))
+            {
+                waitingItems.Add(file);
+            }
+            SetWelcomeStep(waitingItems.Count);
+            if (device != null && device.GetConnector().IsConnected())
+            {
+                TransferWaitingItems();
+            }
+        }
+
+        public string[] GetWaitingItems()
+        {
+            return waitingItems.ToArray();
+        }
+
+        private void connectPage_OnConnectSuccess()
+        {
+            ShowConnected();
+            TransferWaitingItems();
+        }
+
+        private void ShowConnected()
+        {
+            ShowState(string.Format(ML.GetText("INF_DeviceConnected", "{0} is connected."), device.GetInfo().DisplayName), 100);
+        }
+
+        private void ShowState(string text, int progress)
+        {
+            if (connectPage != null)
+            {
+                connectPage.ShowState(text, progress);
+            }
+        }
+
+        /// <summary>Reads the free space of the device, then copies the waiting items one by one.</summary>
+        private void TransferWaitingItems()
+        {
+            if (transferring || waitingItems.Count == 0)
+            {
+                return;
+            }
+            transferring = true;
+            MediaHelper.RegisterSizeListener(device, OnStorageAnalysed, null);
+        }
+
+        private void OnStorageAnalysed(object sender, AnalyseEventArgs e)
+        {
+            // MediaHelper caches the free space after this callback
+            BeginInvoke(new Action<bool>(TransferNext), true);
+        }
+
+        /// <summary>Starts the next item; an unregistered copy passes the trial gate first and whenever its count is used up.</summary>
+        private void TransferNext(bool first)
+        {
+            if (device == null || !device.GetConnector().IsConnected() || waitingItems.Count == 0
+                || !ConfirmationDialog.smethod_1() && (first || UsageCounter.smethod_4("Transfer") == 0) && !ConfirmationDialog.Confirm(FindForm(), Level.Level5))
+            {
+                transferring = false;
+                if (device != null)
+                {
+                    ShowConnected();
+                }
+                return;
+            }
+            DeviceConnection target = device;
+            string file = waitingItems[0];
+            new Thread(() => TransferFile(target, file)) { IsBackground = true }.Start();
+        }
+
+        /// <summary>Converts a file the device cannot play, then copies it to the device (worker thread).</summary>
+        private void TransferFile(DeviceConnection target, string file)
+        {
+            string source = file;
+            ConverterTaskItem task;
+            if (MediaHelper.NeedsConversion(target, file) && !MediaHelper.TryConvertToMp3(file, out source, out task, target, (sender, e) => ShowProgress("INF_Converting", "Converting {0}", file, e.ProgressPercentage)))
+            {
+                SafeBeginInvoke(new AnalyseCallback(OnTransferred), this, new AnalyseEventArgs(PlatformState.Failed, null, file));
+                return;
+            }
+            string folder = MediaHelper.SelectSourcePath(target, File.Exists(source) ? new FileInfo(source).Length : 0, true);
+            target.CopyFile(source, folder, (sender, e) => ShowProgress("INF_Transferring", "Transferring {0}", file, e.ProgressPercentage), OnTransferred, file);
+        }
+
+        private void ShowProgress(string key, string text, string file, int progress)
+        {
+            SafeBeginInvoke(new Action<string, int>(ShowState), string.Format(ML.GetText(key, text), Path.GetFileName(file)), progress);
+        }
+
+        private void OnTransferred(object sender, AnalyseEventArgs e)
+        {
+            string file = (string)e.UserState();
+            if (!e.IsSuccessful())
+            {
+                transferring = false;
+                ShowState(string.Format(ML.GetText("INF_TransferFailed", "Failed to transfer {0}"), Path.GetFileName(file)), 0);
+                return;
+            }
+            waitingItems.Remove(file);
+            SetWelcomeStep(waitingItems.Count);
+            UsageCounter.Increment("Transfer");
+            Analytics.Track(CollectAction.Transfer_Complete, file);
+            TransferNext(false);
         }
 
 		#endregion

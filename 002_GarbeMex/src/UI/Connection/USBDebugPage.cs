@@ -140,7 +140,7 @@ namespace UI.Connection
             this.imgRight.Name = "imgRight";
             this.imgRight.Size = new System.Drawing.Size(190, 338);
             this.imgRight.SizeMode = PictureBoxSizeMode.Zoom;
-            this.imgRight.SkinName = "imgDebugversion_6_3";
+            this.imgRight.SkinName = "imgDebugversion_6_2";
             this.imgRight.TabIndex = 4;
             // 
             // btnVersion
@@ -221,7 +221,7 @@ namespace UI.Connection
             this.likLabel.Name = "likLabel";
             this.likLabel.Size = new System.Drawing.Size(704, 14);
             this.likLabel.TabStop = true;
-            this.likLabel.Text = "What to do if my device can't be connected with TunesGo";
+            this.likLabel.Text = "What to do if my device can't be connected with GarbeMex Pro";
             this.likLabel.LinkClicked += new WUL.Ctrls.GLinkLabelLinkClickedEventHandler(this.likLabel_LinkClicked);
             // 
             // labSetTitleEx
@@ -388,9 +388,9 @@ namespace UI.Connection
         #endregion
         private void lklabNotPhone_LinkClicked(object sender, WUL.Ctrls.GLinkLabelLinkClickedEventArgs e)
         {
-            if (MsgBox.smethod_10(WUL.Localization.ML.GetText("INF_NotPhoneDeviceConfirm", "I have no this Android device, never to connect it again.")) == System.Windows.Forms.DialogResult.Yes)
+            if (MsgBox.ShowYesNo(WUL.Localization.ML.GetText("INF_NotPhoneDeviceConfirm", "I have no this Android device, never to connect it again.")) == System.Windows.Forms.DialogResult.Yes)
             {
-                string currentSetting = AppSettings.Instance.GetGeneralSettings().getNotPhone();
+                string currentSetting = AppSettings.Instance.GetGeneralSettings().GetNonPhoneDeviceId();
                 if (!string.IsNullOrEmpty(currentSetting))
                 {
                     currentSetting = currentSetting + ";" + this.device.GetConnector().GetInfo().GetSerial();
@@ -399,7 +399,7 @@ namespace UI.Connection
                 {
                     currentSetting = this.device.GetConnector().GetInfo().GetSerial();
                 }
-                AppSettings.Instance.GetGeneralSettings().setNotPhone(currentSetting);
+                AppSettings.Instance.GetGeneralSettings().SetNonPhoneDeviceId(currentSetting);
             }
         }
     }

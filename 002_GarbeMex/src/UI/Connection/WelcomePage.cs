@@ -93,11 +93,7 @@ namespace UI.Connection
         {
             if (extendedEvent != null)
             {
-                GControl parent = (Parent as GControl).Parent as GControl;
-                parent = parent.Parent as GControl;
-                parent = parent.Parent as GControl;
-                Point ap = new Point(parent.Left + this.Left + pnlWaitInfo.Left + pnlWaitInfo.Width / 2,
-                    parent.Top + this.Top + pnlBotton.Top + pnlWaitInfo.Top);
+                Point ap = pnlBotton.PointToScreen(new Point(pnlWaitInfo.Left + pnlWaitInfo.Width / 2, pnlWaitInfo.Top));
                 extendedEvent(sender, new PointEventArgs(ap));
 
             }
@@ -303,6 +299,7 @@ namespace UI.Connection
             this.pnlWaitInfo.Padding = new System.Windows.Forms.Padding(10, 0, 10, 0);
             this.pnlWaitInfo.Size = new System.Drawing.Size(413, 26);
             this.pnlWaitInfo.TabIndex = 1;
+            this.pnlWaitInfo.Visible = false;
             // 
             // lkWaitInfo
             // 

@@ -136,9 +136,9 @@ namespace UI.Connection
         private void SetDevice(DeviceConnection connection)
         {
             device = connection;
-            if (connection != null && connection.GetDevice() != null)
+            if (connection != null && connection.GetConnector() != null)
             {
-                task = connection.GetConnector().Start(ConnectMode2.Connect, ConnectFlags.DeviceScan, new AnalyseCallback(OnConnectCompleted), null);
+                task = connection.GetConnector().Start(ConnectMode.Connect, ConnectFlags.DeviceScan, new AnalyseCallback(OnConnectCompleted), null);
             }
         }
         private void iOSSetupAuthPage_Disposed(object sender, EventArgs e)
@@ -159,9 +159,9 @@ namespace UI.Connection
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            if (device != null && device.GetDevice() != null)
+            if (device != null && device.GetConnector() != null)
             {
-                task = device.GetConnector().Start(ConnectMode2.Connect, ConnectFlags.DeviceScan, new AnalyseCallback(OnConnectCompleted), null);
+                task = device.GetConnector().Start(ConnectMode.Connect, ConnectFlags.DeviceScan, new AnalyseCallback(OnConnectCompleted), null);
             }
         }
         //核心任务完成回调
@@ -193,7 +193,7 @@ namespace UI.Connection
         protected override void OnLanguageChanged(EventArgs args)
         {
             base.OnLanguageChanged(args);
-            this.glblTip.Text = string.Format(this.glblTip.Text, this.device.GetConnector().GetInfo().GetName());
+            this.glblTip.Text = string.Format(this.glblTip.Text, this.device.GetConnector().GetInfo().DisplayName);
         }
 
         private void btnRetry_Click(object sender, EventArgs e)

@@ -485,7 +485,7 @@ namespace ZALRELIN.Common
                 else if (Environment.TickCount - timerOut > 3000)
                 {
                     this.DisposeConverter();
-                    Logger.Trace("MonitorConvertProcess DisposeConverter WsConverter", LogLevel.All);
+                    Logger.Write("MonitorConvertProcess DisposeConverter WsConverter", LogLevel.All);
                     return;
                 }
                 Thread.Sleep(50);
@@ -627,7 +627,7 @@ namespace ZALRELIN.Common
                 else if (Environment.TickCount - this.converterTimeOut > 180000)
                 {
                     DisposeConverter();
-                    Logger.Trace("ConverterProgressMonitorThr DisposeConverter WsConverter", LogLevel.All);
+                    Logger.Write("ConverterProgressMonitorThr DisposeConverter WsConverter", LogLevel.All);
                     return;
                 }
                 Thread.Sleep(50);
@@ -655,19 +655,20 @@ namespace ZALRELIN.Common
         {
             if (StopFlag)
                 return;
-            Logger.Trace("<><>"+ progressChangedEventArgs.ProgressPercentage.ToString(), LogLevel.Debug);
+            Logger.Write("<><>"+ progressChangedEventArgs.ProgressPercentage.ToString(), LogLevel.Debug);
             this.converterTimeOut = Environment.TickCount;
             if (convertLength != totalLength)
             {
                 double per = (double)progressChangedEventArgs.ProgressPercentage * totalLength / 100;
                 int step = (int)((double)progressChangedEventArgs.ProgressPercentage * totalLength * 1 / convertLength);
-                Logger.Trace("<><>" + step.ToString(), LogLevel.Debug);
+                Logger.Write("<><>" + step.ToString(), LogLevel.Debug);
 
                 if (per >= convertLength)
                 {
                     manuStop = true;
                     this.SignalConvertDone();
                     step = 100;
+                    ((ConvertProgressArgs)progressChangedEventArgs).Cancel = true;
                 }
 
                 ProgressChangedEventArgs evArgs = new ProgressChangedEventArgs(step, null);
@@ -752,7 +753,7 @@ namespace ZALRELIN.Common
                         }
                         catch (Exception ex)
                         {
-                            Logger.Trace("Delete input File Error:", ex);
+                            Logger.Error("Delete input File Error:", ex);
                         }
                         nTry--;
                         Sleep(3000);

@@ -398,7 +398,7 @@ namespace ZALRELIN.UI.Main
 				Application.ProductVersion,
 				text
 			});
-            Logger.Log(payload.Content, LogLevel.Info);
+            Logger.Write(payload.Content, LogLevel.Info);
             if (this.chkLogSend.Checked)
             {
                 payload.LogFilePath = FeedBackForm.LogFile;
@@ -512,9 +512,9 @@ namespace ZALRELIN.UI.Main
 
 
         private static string SupportEmail = "support@mail.example";
-        private static string LogFile = Path.Combine(AppHelpers.GetAppDirectory(), "logs\\GarbeMexPro.log");
-        private static string DumpFile = Path.Combine(AppHelpers.GetAppDirectory(), "logs\\GarbeMexPro.dmp");
-        private static string LogFolder = Path.Combine(AppHelpers.GetAppDirectory(), "logs");
+        private static string LogFile = Path.Combine(AppHelpers.GetUserDataFolder(), "logs", "GarbeMexPro.log");
+        private static string DumpFile = Path.Combine(AppHelpers.GetUserDataFolder(), "logs", "GarbeMexPro.dmp");
+        private static string LogFolder = Path.Combine(AppHelpers.GetUserDataFolder(), "logs");
 
         private struct FeedbackPayload
 		{

@@ -121,13 +121,13 @@ namespace ZALRELIN.UI.MediaPlay
                     }
                     else
                     {
-                        playControl.Visible = playlist.GetInfo().Count() <= 0 || !playlist.GetInfo().GetMediaItemByIndex(curIndex).IsPlayable() ? AppHelpers.IsAudioFile(filePath) : true;
+                        playControl.Visible = playlist.GetInfo().Count() <= 0 || !playlist.GetInfo().GetItemByIndex(curIndex).IsPlayable() ? AppHelpers.IsAudioFile(filePath) : true;
                         inforPanel.Visible = !playControl.Visible;
                         lblTotalTime.Visible = true;
                         btnPlay.BackgroundSkin = "btnStop";
-                        if (playlist.GetInfo().Count() > 0 && playlist.GetInfo().GetMediaItemByIndex(curIndex).GetDuration() > 0)
+                        if (playlist.GetInfo().Count() > 0 && playlist.GetInfo().GetItemByIndex(curIndex).GetDuration() > 0)
                         {
-                            double length = playlist.GetInfo().GetMediaItemByIndex(curIndex).GetDuration();
+                            double length = playlist.GetInfo().GetItemByIndex(curIndex).GetDuration();
                             player.PlaySegment(0, length);
                         }
                         else
@@ -280,7 +280,7 @@ namespace ZALRELIN.UI.MediaPlay
 
                     curTime = player.Progress();
 
-                    lblTotalTime.Text = string.Format("{0}/{1}", AppHelpers.GetTimeString(curTime), AppHelpers.GetTimeString(totalSecond));
+                    lblTotalTime.Text = string.Format("{0}/{1}", AppHelpers.FormatDuration(curTime), AppHelpers.FormatDuration(totalSecond));
                 }
             }
         }
@@ -505,7 +505,7 @@ namespace ZALRELIN.UI.MediaPlay
                 else
                 {
                     int oldFrame = imgVolume.AnimateFrame;
-                    int frame = (imgVolume.AnimateFrameCount - 3) * VolumeSlider.Value / VolumeSlider.Maximum + 2;
+                    int frame = (imgVolume.AnimateFrameCount - 3) * volume / VolumeSlider.Maximum + 2;
                     if (frame != oldFrame)
                     {
                         imgVolume.AnimateFrame = frame;
@@ -573,7 +573,9 @@ namespace ZALRELIN.UI.MediaPlay
                 UpdatePreNextButtonState();
                 if (playlist != null && index >= 0 && index < playlist.GetInfo().Count())
                 {
-                    ITrackInfo mediaItem = playlist.GetInfo().GetMediaItemByIndex(index);
+                    curIndex = playingIndex = index;
+                    UpdatePreNextButtonState();
+                    ITrackInfo mediaItem = playlist.GetInfo().GetItemByIndex(index);
                     Text = Path.GetFileName(mediaItem.GetTitle());
                     playControl.Visible = mediaItem.IsPlayable() || AppHelpers.IsAudioFile(mediaItem.GetTitle());
                     inforPanel.Visible = !playControl.Visible;
@@ -627,7 +629,7 @@ namespace ZALRELIN.UI.MediaPlay
                     player.PlaySegment(0, duration);
                     double len = duration;
                     Text = Path.GetFileName(filePath);
-                    lblTotalTime.Text = string.Format("{0}/{1}", AppHelpers.GetTimeString(curTime), AppHelpers.GetTimeString(len));
+                    lblTotalTime.Text = string.Format("{0}/{1}", AppHelpers.FormatDuration(curTime), AppHelpers.FormatDuration(len));
                 }
                 else if (File.Exists(filePath))
                 {
@@ -873,6 +875,53 @@ namespace ZALRELIN.UI.MediaPlay
                 player.SetVolume(value);
             }
             SetVolumeState(value);
+        }
+
+        void IDownloadTask.SetEnabled(bool value)
+        {
+            isMute = value;
+            if (player != null)
+            {
+                player.SetMuted(value);
+            }
+            SetVolumeState(VolumeSlider.Value);
+        }
+
+        void InitPlayer()
+        {
+            player = new MediaPlayerController();
+            player.AddStateChangedHandler(new PlayerStateHandler(Player_OnPlayStateChanged));
+            player.AddProgressChangedHandler(new System.ComponentModel.ProgressChangedEventHandler(Player_OnProgressChanged));
+            player.AddCompletedHandler(new EventHandler(Player_MediaPlayFinish));
+            playControl.Player = player;
+        }
+
+        void btnPre_Click()
+        {
+            ((IDownloadTask)this).Resume();
+        }
+
+        void btnNext_Click()
+        {
+            ((IDownloadTask)this).Cancel();
+        }
+
+        void VolumeSlider_ValueChanged(object sender, EventArgs e)
+        {
+            ((IDownloadTask)this).SetProgress(VolumeSlider.Value);
+        }
+
+        void imgVolume_Click(object sender, EventArgs e)
+        {
+            ((IDownloadTask)this).SetEnabled(!isMute);
+        }
+
+        void AVPlayForm_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Escape)
+            {
+                FullScreen = false;
+            }
         }
 
         public ProcessState RepeatMode

@@ -11,6 +11,8 @@ namespace ZALRELIN.UI.MediaPlay
 	[DesignerCategory("Code")]
 	public class HandleAssigningControl : System.Windows.Forms.Control
 	{
+		protected static readonly bool CanAssignNativeHandle = typeof(Control).GetMethod("WindowAssignHandle", BindingFlags.Instance | BindingFlags.NonPublic) != null;
+
 		protected void AssignNativeHandle(IntPtr windowHandle, bool ownHandle)
 		{
 			Type controlType = typeof(Control);

@@ -81,7 +81,14 @@ namespace ZALRELIN.UI.MediaPlay
 		
 		protected override void CreateHandle()
 		{
-			if(player != null) 
+			if(player != null && !CanAssignNativeHandle)
+			{
+				// Mono has no WindowAssignHandle: the control keeps its own window and the engine draws into it.
+				base.CreateHandle();
+				view = player.Tracks().AddTrack(this.Handle, new TrackBounds(this.Bounds));
+				this.isSourceView = view.IsEnabled();
+			}
+			else if(player != null) 
 			{
 				Form formWindow = null;
 				
@@ -107,7 +114,7 @@ namespace ZALRELIN.UI.MediaPlay
 					windowHandle = parentHandle;
 				}
 				
-				view = player.Tracks().CreateView(windowHandle, new TrackBounds(rect));
+				view = player.Tracks().AddTrack(windowHandle, new TrackBounds(rect));
 				this.isSourceView = view.IsEnabled();
 				AssignNativeHandle(view.Handle(), false);
 				
@@ -141,8 +148,12 @@ namespace ZALRELIN.UI.MediaPlay
 		{
 			if(view != null)
 			{
-				player.Tracks().DestroyView(view);
+				view.Owner().Tracks().RemoveTrack(view);
 				view = null;
+				if(!CanAssignNativeHandle)
+				{
+					base.DestroyHandle();
+				}
 			}
 			else 
 			{

@@ -1,0 +1,245 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using WUL.Ctrls;
+using Xunit;
+using ZALRELIN.UI.MediaPlay;
+
+namespace GarbeMex.Tests
+{
+    public class PlayerTests
+    {
+        private static readonly string Folder = TestHost.NewFolder();
+        private static readonly string Video = Make("video.mp4", "testsrc=size=160x120:rate=10:duration=3 -pix_fmt yuv420p -c:v mpeg4");
+        private static readonly string Audio = Make("audio.wav", "sine=duration=2");
+
+        public PlayerTests()
+        {
+            // A main window closed by an earlier test sets this flag, and the player then skips its progress updates.
+            AppStartup.isUpdateChecked = false;
+            TestHost.NewSettings();
+        }
+
+        private static string Make(string name, string source)
+        {
+            string path = Path.Combine(Folder, name);
+            using (Process ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", "-v error -y -f lavfi -i " + source + " \"" + path + "\"") { UseShellExecute = false }))
+            {
+                ffmpeg.WaitForExit();
+            }
+            return path;
+        }
+
+        private static T Get<T>(object o, string field)
+        {
+            return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        private static void Raise(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
+        }
+
+        /// <summary>A list of rows over the files, as the Download and Convert pages hold them.</summary>
+        private static GCustomListBox Rows(MainForm main, params string[] files)
+        {
+            GCustomListBox list = new GCustomListBox();
+            foreach (string file in files)
+            {
+                BaseItem row = new BaseItem(new TaskItem(file));
+                if (main != null)
+                {
+                    row.OperaterNotifyEvent += main.OnItemOperation;
+                }
+                list.Items.Add(row);
+            }
+            return list;
+        }
+
+        /// <summary>Opens the player on the list at index, runs check in it once it plays, then closes it.</summary>
+        private static void Play(string[] files, int index, Action<AVPlayForm, MediaPlayerController> check)
+        {
+            TestHost.RunSta(() =>
+            {
+                GCustomListBox list = Rows(null, files);
+                TestHost.OnForm<AVPlayForm>(f =>
+                {
+                    try
+                    {
+                        check(f, Get<MediaPlayerController>(f, "player"));
+                    }
+                    finally
+                    {
+                        f.Close();
+                    }
+                });
+                AVPlayForm.ShowModal(new ItemTotals(list.Items), index, null);
+            });
+        }
+
+        private static bool Playing(MediaPlayerController player)
+        {
+            return TestHost.WaitUntil(() => player.State() == PlayState.Playing);
+        }
+
+        [Fact]
+        public void PlayButtonOfARowPlaysItsFileWithTitleTimeAndSlider()
+        {
+            string title = null, time = null;
+            int maximum = 0, value = 0;
+            bool video = false;
+            TestHost.RunSta(() =>
+            {
+                MainForm main = new MainForm();
+                GCustomListBox list = Rows(main, Audio, Video);
+                TestHost.OnForm<AVPlayForm>(f =>
+                {
+                    GTrackBar slider = Get<GTrackBar>(f, "ProgressSlider");
+                    TestHost.WaitUntil(() => slider.Value >= 2);
+                    title = f.Text;
+                    maximum = slider.Maximum;
+                    value = slider.Value;
+                    time = Get<GLabel>(f, "lblTotalTime").Text;
+                    video = Get<MediaPlayerViewGControl>(f, "playControl").Visible;
+                    f.Close();
+                });
+                ((BaseItem)list.Items[1]).RequestPlay();
+                main.Dispose();
+            });
+            Assert.Equal("video.mp4", title);
+            Assert.Equal(3, maximum);
+            Assert.InRange(value, 2, 3);
+            Assert.Matches(@"^00:00:0[1-3]/00:00:03$", time);
+            Assert.True(video);
+        }
+
+        [Fact]
+        public void PauseSeekVolumeMuteAndFullScreenWork()
+        {
+            Play(new[] { Video }, 0, (f, player) =>
+            {
+                Assert.True(Playing(player));
+                Assert.Equal(1, player.Tracks().Count);
+                GButton play = Get<GButton>(f, "btnPlay");
+                play.PerformClick();
+                Assert.Equal(PlayState.Paused, player.State());
+
+                GTrackBar volume = Get<GTrackBar>(f, "VolumeSlider");
+                volume.Value = 50;
+                Assert.Equal(50, player.Volume());
+                Raise(Get<GImage>(f, "imgVolume"), "OnClick", EventArgs.Empty);
+                Assert.True(player.Muted());
+                Raise(Get<GImage>(f, "imgVolume"), "OnClick", EventArgs.Empty);
+                Assert.False(player.Muted());
+
+                Get<GButton>(f, "btnFullScreen").PerformClick();
+                Assert.True(f.FullScreen);
+                Assert.Equal(FormBorderStyle.None, f.FormBorderStyle);
+                Raise(f, "OnKeyDown", new KeyEventArgs(Keys.Escape));
+                Assert.False(f.FullScreen);
+                Assert.Equal(FormBorderStyle.Sizable, f.FormBorderStyle);
+                Assert.Equal(PlayState.Paused, player.State());
+
+                play.PerformClick();
+                Assert.Equal(PlayState.Playing, player.State());
+                GTrackBar slider = Get<GTrackBar>(f, "ProgressSlider");
+                Raise(slider, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, slider.Width * 2 / 3, 5, 0));
+                Raise(slider, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, slider.Width * 2 / 3, 5, 0));
+                Assert.True(TestHost.WaitUntil(() => player.Progress() >= 2, 1000));
+                Assert.Equal(PlayState.Playing, player.State());
+            });
+        }
+
+        [Fact]
+        public void PreviousNextAndPlayAllGoThroughTheList()
+        {
+            Play(new[] { Video, Audio }, 0, (f, player) =>
+            {
+                GButton previous = Get<GButton>(f, "btnPre"), next = Get<GButton>(f, "btnNext");
+                Assert.True(Playing(player));
+                Assert.False(previous.Enabled);
+                next.PerformClick();
+                Assert.Equal("audio.wav", f.Text);
+                Assert.True(Playing(player));
+                Assert.True(Get<MediaPlayerViewGControl>(f, "playControl").Visible);
+                Assert.False(next.Enabled);
+                previous.PerformClick();
+                Assert.Equal("video.mp4", f.Text);
+                Assert.True(TestHost.WaitUntil(() => f.Text == "audio.wav", 6000));
+                Assert.True(TestHost.WaitUntil(() => !Get<MediaPlayerViewGControl>(f, "playControl").Visible, 5000));
+            });
+        }
+
+        [Fact]
+        public void AFileThatCannotBeOpenedShowsTheInformationPanel()
+        {
+            string broken = Path.Combine(Folder, "broken.mp3");
+            File.WriteAllText(broken, "not media");
+            Play(new[] { Path.Combine(Folder, "missing.mp4"), broken }, 1, (f, player) =>
+            {
+                Assert.True(TestHost.WaitUntil(() => player.State() == PlayState.Error));
+                Assert.True(Get<GPanel>(f, "inforPanel").Visible);
+                Assert.False(Get<MediaPlayerViewGControl>(f, "playControl").Visible);
+                Get<GButton>(f, "btnPre").PerformClick();
+                Assert.Equal("missing.mp4", f.Text);
+                Assert.True(Get<GPanel>(f, "inforPanel").Visible);
+            });
+        }
+
+        [Fact]
+        public void TheIndexIsRecordedAndTheRepeatModeChoosesWhatComesAtTheEnd()
+        {
+            Play(new[] { Video, Audio }, 0, (f, player) =>
+            {
+                IDownloadTask task = f;
+                Assert.True(Playing(player));
+                task.SetIndex(1);
+                Assert.Equal(1, task.Index());
+                Assert.True(Get<GButton>(f, "btnPre").Enabled);
+                PropertyInfo mode = typeof(AVPlayForm).GetProperty("RepeatMode");
+                MethodInfo finish = typeof(AVPlayForm).GetMethod("HandleMediaPlayFinish", BindingFlags.NonPublic | BindingFlags.Instance);
+                Action<ProcessState> end = m =>
+                {
+                    mode.SetValue(f, m);
+                    finish.Invoke(f, new object[] { player, EventArgs.Empty });
+                };
+                end(ProcessState.Running);
+                Assert.Equal(1, task.Index());
+                Assert.True(Playing(player));
+                end(ProcessState.Pausing);
+                Assert.Equal(0, task.Index());
+                Assert.Equal("video.mp4", f.Text);
+                end(ProcessState.Idle);
+                Assert.False(Get<MediaPlayerViewGControl>(f, "playControl").Visible);
+            });
+        }
+
+        [Fact]
+        public void TheControllerWalksItsStatesAndStopsAtTheEnd()
+        {
+            using (MediaPlayerController player = new MediaPlayerController())
+            {
+                int progress = 0, completed = 0;
+                player.AddProgressChangedHandler((s, e) => progress++);
+                player.AddCompletedHandler((s, e) => completed++);
+                Assert.False(player.OpenFileWithOptions(Path.Combine(Folder, "missing.mp4"), InputFlags.Playback, null, null));
+                Assert.Equal(PlayState.Error, player.State());
+                Assert.True(player.OpenFileWithOptions(Audio, InputFlags.Playback, null, null));
+                Assert.Equal(PlayState.Opened, player.State());
+                Assert.Equal(2, player.Duration(), 1);
+                player.Play();
+                Assert.Equal(PlayState.Playing, player.State());
+                player.Pause();
+                Assert.Equal(PlayState.Paused, player.State());
+                player.Resume();
+                Assert.True(SpinWait.SpinUntil(() => completed == 1, 5000));
+                Assert.Equal(PlayState.Stopped, player.State());
+                Assert.True(progress > 2);
+                Assert.Equal(2, player.Progress(), 1);
+            }
+        }
+    }
+}
