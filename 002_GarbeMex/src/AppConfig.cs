@@ -1,14 +1,13 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Windows.Forms;
 
 /// <summary>
 /// LiveUpdate.ini beside the exe: where the live update looks for new versions and what it has downloaded.
 /// </summary>
 public static class AppConfig
 {
-    public static readonly IniFile IniConfig = new IniFile(Path.Combine(Path.GetDirectoryName(typeof(AppConfig).Assembly.Location), "LiveUpdate.ini"));
+    public static readonly IniFile IniConfig = new IniFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LiveUpdate.ini"));
 
     public static void SetUpdatePeriod(int days)
     {

@@ -6,11 +6,14 @@
 //                            or the path of a file holding one of these words, re-read every poll (change it live;
 //                            a missing file reads as connected).
 //   GARBEMEX_PHONE_PLATFORM  android | ios (default: the platform given to DeviceSupport.Initialize).
-// Events are raised on the UI thread: the SynchronizationContext of the thread that subscribes or starts a task.
+// Events are raised on the UI thread: the thread that subscribes or starts a task last (through a window made on it;
+// Mono's WindowsFormsSynchronizationContext would post to the first UI thread of the process).
 using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Threading;
+using Control = System.Windows.Forms.Control;
+using MethodInvoker = System.Windows.Forms.MethodInvoker;
 
 namespace ZALRELIN.Device
 {
@@ -31,7 +34,7 @@ namespace ZALRELIN.Device
         public const string StateUnplugged = "unplugged";
 
         private static readonly ConcurrentQueue<Action> pending = new ConcurrentQueue<Action>();
-        private static SynchronizationContext uiContext;
+        private static Control uiWindow;
         private static Timer pollTimer;
         private static string phoneFolder;
         private static MobilePlatformID platform;
@@ -98,9 +101,11 @@ namespace ZALRELIN.Device
 
         internal static void Capture()
         {
-            if (SynchronizationContext.Current != null)
+            if (SynchronizationContext.Current != null && (uiWindow == null || uiWindow.InvokeRequired))
             {
-                uiContext = SynchronizationContext.Current;
+                Control window = new Control();
+                window.CreateControl();
+                uiWindow = window;
             }
         }
 
@@ -108,21 +113,21 @@ namespace ZALRELIN.Device
         /// they were posted (Mono's BeginInvoke may deliver posts out of order, so each post drains one queue).</summary>
         internal static void Post(Action action)
         {
-            SynchronizationContext context = uiContext;
-            if (context == null)
+            Control window = uiWindow;
+            if (window == null)
             {
                 action();
                 return;
             }
             pending.Enqueue(action);
-            context.Post(state =>
+            window.BeginInvoke(new MethodInvoker(() =>
             {
                 Action next;
                 while (pending.TryDequeue(out next))
                 {
                     next();
                 }
-            }, null);
+            }));
         }
 
         private static void Poll()

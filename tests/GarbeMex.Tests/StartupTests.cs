@@ -51,7 +51,7 @@ namespace GarbeMex.Tests
                 timer.Tick += (sender, e) =>
                 {
                     MainForm form = AppStartup.GetActiveMainForm();
-                    Form analysis = Application.OpenForms.OfType<GarbeMex.Download.SelectMediaForm>().FirstOrDefault();
+                    Form analysis = Application.OpenForms.OfType<GarbeMex.Download.SelectMediaForm>().FirstOrDefault(f => f.Visible);
                     if (analysis != null)
                     {
                         downloadedUrls = File.ReadAllLines(LogPath(userData)).Where(l => l.Contains("MainForm.DownloadFast")).ToArray();

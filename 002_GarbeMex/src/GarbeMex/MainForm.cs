@@ -137,7 +137,7 @@ namespace GarbeMex
             {
                 menu.Items.Add(Path.GetFileName(file));
             }
-            menu.Show(e.Point);
+            menu.Show(e.Point, ToolStripDropDownDirection.AboveRight);
         }
 
         private void AddPage(PageType pageType, string text, Control content)

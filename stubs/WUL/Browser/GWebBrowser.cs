@@ -182,12 +182,22 @@ namespace WUL.Ctrls
             int id = ++loadId;
             ReadyState = WebBrowserReadyState.Loading;
             view.Text = "Loading " + uri + " ...";
-            SynchronizationContext ui = SynchronizationContext.Current ?? new SynchronizationContext();
+            if (!IsHandleCreated)
+            {
+                CreateHandle();
+            }
             ThreadPool.QueueUserWorkItem(state =>
             {
                 string error;
                 string html = Fetch(uri, out error);
-                ui.Post(done => Show(id, uri, html, error), null);
+                try
+                {
+                    BeginInvoke((MethodInvoker)(() => Show(id, uri, html, error)));
+                }
+                catch (InvalidOperationException)
+                {
+                    // the browser was closed meanwhile
+                }
             });
             return true;
         }
@@ -243,10 +253,10 @@ namespace WUL.Ctrls
                 view.Text = DocumentTitle + "\r\n\r\n" + PlainText(Regex.Replace(html, @"<(script|style|head)\b.*?</\1\s*>", " ", Options));
                 foreach (Match a in Regex.Matches(html, @"<a\s([^>]*)>(.*?)</a>", Options))
                 {
-                    Match href = Regex.Match(a.Groups[1].Value, "href\\s*=\\s*[\"']([^\"']*)[\"']", Options);
+                    Match href = Regex.Match(a.Groups[1].Value, "href\\s*=\\s*([\"'])(.*?)\\1", Options);
                     if (href.Success)
                     {
-                        links.Items.Add(new Link(PlainText(a.Groups[2].Value), WebUtility.HtmlDecode(href.Groups[1].Value), Regex.IsMatch(a.Groups[1].Value, "target\\s*=\\s*[\"']?_blank", Options)));
+                        links.Items.Add(new Link(PlainText(a.Groups[2].Value), WebUtility.HtmlDecode(href.Groups[2].Value), Regex.IsMatch(a.Groups[1].Value, "target\\s*=\\s*[\"']?_blank", Options)));
                     }
                 }
             }

@@ -45,16 +45,16 @@ namespace WUL.Ctrls
                 {
                     Pages.Add(value);
                 }
-                if (value == activePage)
-                {
-                    return;
-                }
+                bool changed = value != activePage;
                 activePage = value;
                 foreach (GControl page in Pages)
                 {
                     page.Visible = page == value;
                 }
-                PageChanged?.Invoke(this, EventArgs.Empty);
+                if (changed)
+                {
+                    PageChanged?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
 

@@ -131,6 +131,13 @@ namespace WUL.Ctrls
 
         public bool WordWrap { get; set; } = true;
 
+        /// <summary>Mono's LinkLabel draws only top-left aligned text, so the stand-in keeps its text there.</summary>
+        public new ContentAlignment TextAlign
+        {
+            get { return ContentAlignment.TopLeft; }
+            set { }
+        }
+
         public override string Text
         {
             get { return base.Text; }

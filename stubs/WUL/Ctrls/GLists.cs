@@ -435,11 +435,23 @@ namespace WUL.Ctrls
 
     public class GPhotoItem : GCustomListItem
     {
+        /// <summary>WUL draws an item's parts in the order they were added, the last on top.</summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            e.Control.BringToFront();
+        }
     }
 
     /// <summary>Grid of photo items, each ThumbSize big, IconSpacing apart, wrapped at the view's width.</summary>
     public class GPhotoView : GCustomListBox
     {
+        /// <summary>Items can be dragged onto one another; the owner reorders them on DragDrop.</summary>
+        public GPhotoView()
+        {
+            AllowDrop = true;
+        }
+
         public Size ThumbSize { get; set; }
 
         public Size IconSpacing { get; set; }
@@ -461,7 +473,7 @@ namespace WUL.Ctrls
                 {
                     continue;
                 }
-                Size size = ThumbSize.IsEmpty ? item.Size : ThumbSize;
+                Size size = new Size(Math.Max(ThumbSize.Width, item.Width), Math.Max(ThumbSize.Height, item.Height));
                 if (x > Padding.Left && x + size.Width > Padding.Left + ItemAreaWidth)
                 {
                     x = Padding.Left;
