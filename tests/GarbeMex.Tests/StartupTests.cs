@@ -41,7 +41,7 @@ namespace GarbeMex.Tests
             string downloads = TestHost.NewFolder();
             string userTemp = Directory.CreateDirectory(Path.Combine(downloads, "temp")).FullName;
             Directory.CreateDirectory(userData);
-            File.WriteAllText(Path.Combine(userData, SettingsFileName), "[General]\nShowQuitHint=0\n[Path]\nDownloadedSavePath=" + downloads + "\n");
+            File.WriteAllText(Path.Combine(userData, SettingsFileName), "[General]\nShowQuitHint=0\n[Update]\nAutoCheck=0\n[Path]\nDownloadedSavePath=" + downloads + "\n");
             string programTemp = Directory.CreateDirectory(Path.Combine(userData, "temp")).FullName;
             MethodInfo main = typeof(AppStartup).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
             string[] downloadedUrls = null;

@@ -41,6 +41,7 @@ namespace GarbeMex.Tests
         {
             NewSettings();
             AppSettings.Instance.GetGeneralSettings().SetShowQuitHint(false);
+            AppSettings.Instance.GetUpdateSettings().SetAutoCheck(false);
             MainForm form = new MainForm();
             SetMainForm(form);
             form.Show();

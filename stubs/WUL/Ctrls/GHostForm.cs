@@ -2,6 +2,7 @@
 // only kept; the language hook runs once when the form loads (texts are the built-in defaults).
 using System;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using WUL.Forms;
 using WUL.Localization;
@@ -31,6 +32,24 @@ namespace WUL.Ctrls
         {
             get { return ControlBox; }
             set { ControlBox = value; }
+        }
+
+        /// <summary>As on Windows, a dialog whose button handler sets the result back to None stays open: Mono
+        /// starts closing a modal form as soon as a button sets its result, so that close is called off.</summary>
+        public new DialogResult DialogResult
+        {
+            get { return base.DialogResult; }
+            set
+            {
+                base.DialogResult = value;
+                if (value == DialogResult.None)
+                {
+                    foreach (string name in new[] { "closing", "close_raised" })
+                    {
+                        typeof(Form).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(this, false);
+                    }
+                }
+            }
         }
 
         public Control FocusedControl
