@@ -90,6 +90,15 @@ namespace GarbeMex.Tests
                 {
                     error = ex;
                 }
+                finally
+                {
+                    // a test that failed half-way must not leave its windows to the next one
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList())
+                    {
+                        form.Dispose();
+                    }
+                    SetMainForm(null);
+                }
             });
             thread.SetApartmentState(ApartmentState.STA);
             thread.IsBackground = true;

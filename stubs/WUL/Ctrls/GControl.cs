@@ -58,6 +58,25 @@ namespace WUL.Ctrls
             Safe.BeginInvoke(this, method, args);
         }
 
+        /// <summary>WUL lays a Fill child out after its edge-docked siblings, whatever the order they were added
+        /// in; Windows Forms docks the children from the last one, so those siblings go after the Fill child.</summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (e.Control.Dock != DockStyle.Fill)
+            {
+                return;
+            }
+            for (int i = Controls.Count - 1; i >= 0; i--)
+            {
+                Control sibling = Controls[i];
+                if (sibling != e.Control && sibling.Dock != DockStyle.None && sibling.Dock != DockStyle.Fill)
+                {
+                    Controls.SetChildIndex(sibling, Controls.Count - 1);
+                }
+            }
+        }
+
         protected virtual void OnParentLocationChanged(EventArgs e)
         {
         }

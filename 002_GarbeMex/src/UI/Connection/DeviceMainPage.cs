@@ -172,7 +172,7 @@ namespace UI.Connection
                 waitingItems.Add(file);
             }
             SetWelcomeStep(waitingItems.Count);
-            if (device != null && device.GetConnector().IsConnected())
+            if (IsConnected())
             {
                 TransferWaitingItems();
             }
@@ -219,22 +219,28 @@ namespace UI.Connection
             BeginInvoke(new Action<bool>(TransferNext), true);
         }
 
+        private bool IsConnected()
+        {
+            return device != null && device.GetConnector().IsConnected();
+        }
+
         /// <summary>Starts the next item; an unregistered copy passes the trial gate first and whenever its count is used up.</summary>
         private void TransferNext(bool first)
         {
-            if (device == null || !device.GetConnector().IsConnected() || waitingItems.Count == 0
-                || !ConfirmationDialog.smethod_1() && (first || UsageCounter.smethod_4("Transfer") == 0) && !ConfirmationDialog.Confirm(FindForm(), Level.Level5))
+            if (IsConnected() && waitingItems.Count > 0
+                && (ConfirmationDialog.smethod_1() || !first && UsageCounter.smethod_4("Transfer") > 0 || ConfirmationDialog.Confirm(FindForm(), Level.Level5))
+                && IsConnected())
             {
-                transferring = false;
-                if (device != null)
-                {
-                    ShowConnected();
-                }
+                DeviceConnection target = device;
+                string file = waitingItems[0];
+                new Thread(() => TransferFile(target, file)) { IsBackground = true }.Start();
                 return;
             }
-            DeviceConnection target = device;
-            string file = waitingItems[0];
-            new Thread(() => TransferFile(target, file)) { IsBackground = true }.Start();
+            transferring = false;
+            if (IsConnected())
+            {
+                ShowConnected();
+            }
         }
 
         /// <summary>Converts a file the device cannot play, then copies it to the device (worker thread).</summary>
