@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -43,35 +44,64 @@ namespace GarbeMex.Tests
             Directory.CreateDirectory(userData);
             File.WriteAllText(Path.Combine(userData, SettingsFileName), "[General]\nShowQuitHint=0\n[Update]\nAutoCheck=0\n[Path]\nDownloadedSavePath=" + downloads + "\n");
             string programTemp = Directory.CreateDirectory(Path.Combine(userData, "temp")).FullName;
-            MethodInfo main = typeof(AppStartup).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-            string[] downloadedUrls = null;
-            TestHost.RunSta(() =>
+            // the whole program runs, and ends, in its own application domain, as it would in its own process
+            AppDomain domain = AppDomain.CreateDomain("GarbeMexPro", null, AppDomain.CurrentDomain.SetupInformation);
+            try
             {
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-                timer.Tick += (sender, e) =>
-                {
-                    MainForm form = AppStartup.GetActiveMainForm();
-                    Form analysis = Application.OpenForms.OfType<GarbeMex.Download.SelectMediaForm>().FirstOrDefault(f => f.Visible);
-                    if (analysis != null)
-                    {
-                        downloadedUrls = File.ReadAllLines(LogPath(userData)).Where(l => l.Contains("MainForm.DownloadFast")).ToArray();
-                        analysis.Close();
-                    }
-                    else if (downloadedUrls != null)
-                    {
-                        timer.Stop();
-                        form.Close();
-                    }
-                };
-                timer.Start();
-                main.Invoke(null, new object[] { new[] { "http://127.0.0.1:9/video.mp4" } });
-            });
+                domain.SetData("userData", userData);
+                domain.DoCallBack(RunProgramUntilTheUrlIsAnalysed);
+                Assert.Null(domain.GetData("error"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+            string[] downloadedUrls = File.ReadAllLines(LogPath(userData)).Where(l => l.Contains("MainForm.DownloadFast")).ToArray();
             Assert.Contains(File.ReadAllLines(LogPath(userData)), l => l.Contains("Program.Start Product="));
             Assert.Single(downloadedUrls);
             Assert.EndsWith("http://127.0.0.1:9/video.mp4", downloadedUrls[0]);
             Assert.Contains(File.ReadAllLines(LogPath(userData)), l => l.EndsWith("Program.Exit."));
             Assert.False(Directory.Exists(programTemp));
             Assert.True(Directory.Exists(userTemp));
+        }
+
+        /// <summary>Starts AppStartup.Main with a URL; once its analysis dialog shows, closes it and then the main window.</summary>
+        private static void RunProgramUntilTheUrlIsAnalysed()
+        {
+            Thread thread = new Thread(() =>
+            {
+                bool analysed = false;
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (sender, e) =>
+                {
+                    Form analysis = Application.OpenForms.OfType<GarbeMex.Download.SelectMediaForm>().FirstOrDefault(f => f.Visible);
+                    if (analysis != null)
+                    {
+                        analysed = true;
+                        analysis.Close();
+                    }
+                    else if (analysed)
+                    {
+                        timer.Stop();
+                        AppStartup.GetActiveMainForm().Close();
+                    }
+                };
+                timer.Start();
+                try
+                {
+                    typeof(AppStartup).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { "http://127.0.0.1:9/video.mp4" } });
+                }
+                catch (Exception ex)
+                {
+                    AppDomain.CurrentDomain.SetData("error", ex.ToString());
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            if (!thread.Join(60000))
+            {
+                AppDomain.CurrentDomain.SetData("error", "the program did not end in time");
+            }
         }
 
         private static string LogPath(string userData)
