@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -13,29 +12,15 @@ namespace GarbeMex.Tests
     public class PlayerTests
     {
         private static readonly string Folder = TestHost.NewFolder();
-        private static readonly string Video = Make("video.mp4", "testsrc=size=160x120:rate=10:duration=3 -pix_fmt yuv420p -c:v mpeg4");
-        private static readonly string Audio = Make("audio.wav", "sine=duration=2");
+        private static readonly string Video = TestHost.MakeMedia("video.mp4", 3);
+        private static readonly string Audio = TestHost.MakeMedia("audio.mp3", 2);
 
         public PlayerTests()
         {
-            // A main window closed by an earlier test sets this flag, and the player then skips its progress updates.
+            // An earlier test's closed main window or exit sets these, and the player then skips its progress updates.
             AppStartup.isUpdateChecked = false;
+            AppStartup.SetShutdownRequested(false);
             TestHost.NewSettings();
-        }
-
-        private static string Make(string name, string source)
-        {
-            string path = Path.Combine(Folder, name);
-            using (Process ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", "-v error -y -f lavfi -i " + source + " \"" + path + "\"") { UseShellExecute = false }))
-            {
-                ffmpeg.WaitForExit();
-            }
-            return path;
-        }
-
-        private static T Get<T>(object o, string field)
-        {
-            return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         private static void Raise(Control control, string method, EventArgs e)
@@ -69,7 +54,7 @@ namespace GarbeMex.Tests
                 {
                     try
                     {
-                        check(f, Get<MediaPlayerController>(f, "player"));
+                        check(f, TestHost.Field<MediaPlayerController>(f, "player"));
                     }
                     finally
                     {
@@ -97,13 +82,13 @@ namespace GarbeMex.Tests
                 GCustomListBox list = Rows(main, Audio, Video);
                 TestHost.OnForm<AVPlayForm>(f =>
                 {
-                    GTrackBar slider = Get<GTrackBar>(f, "ProgressSlider");
+                    GTrackBar slider = TestHost.Field<GTrackBar>(f, "ProgressSlider");
                     TestHost.WaitUntil(() => slider.Value >= 2);
                     title = f.Text;
                     maximum = slider.Maximum;
                     value = slider.Value;
-                    time = Get<GLabel>(f, "lblTotalTime").Text;
-                    video = Get<MediaPlayerViewGControl>(f, "playControl").Visible;
+                    time = TestHost.Field<GLabel>(f, "lblTotalTime").Text;
+                    video = TestHost.Field<MediaPlayerViewGControl>(f, "playControl").Visible;
                     f.Close();
                 });
                 ((BaseItem)list.Items[1]).RequestPlay();
@@ -122,20 +107,20 @@ namespace GarbeMex.Tests
             Play(new[] { Video }, 0, (f, player) =>
             {
                 Assert.True(Playing(player));
-                Assert.Equal(1, player.Tracks().Count);
-                GButton play = Get<GButton>(f, "btnPlay");
+                Assert.Single(player.Tracks());
+                GButton play = TestHost.Field<GButton>(f, "btnPlay");
                 play.PerformClick();
                 Assert.Equal(PlayState.Paused, player.State());
 
-                GTrackBar volume = Get<GTrackBar>(f, "VolumeSlider");
+                GTrackBar volume = TestHost.Field<GTrackBar>(f, "VolumeSlider");
                 volume.Value = 50;
                 Assert.Equal(50, player.Volume());
-                Raise(Get<GImage>(f, "imgVolume"), "OnClick", EventArgs.Empty);
+                Raise(TestHost.Field<GImage>(f, "imgVolume"), "OnClick", EventArgs.Empty);
                 Assert.True(player.Muted());
-                Raise(Get<GImage>(f, "imgVolume"), "OnClick", EventArgs.Empty);
+                Raise(TestHost.Field<GImage>(f, "imgVolume"), "OnClick", EventArgs.Empty);
                 Assert.False(player.Muted());
 
-                Get<GButton>(f, "btnFullScreen").PerformClick();
+                TestHost.Field<GButton>(f, "btnFullScreen").PerformClick();
                 Assert.True(f.FullScreen);
                 Assert.Equal(FormBorderStyle.None, f.FormBorderStyle);
                 Raise(f, "OnKeyDown", new KeyEventArgs(Keys.Escape));
@@ -145,7 +130,7 @@ namespace GarbeMex.Tests
 
                 play.PerformClick();
                 Assert.Equal(PlayState.Playing, player.State());
-                GTrackBar slider = Get<GTrackBar>(f, "ProgressSlider");
+                GTrackBar slider = TestHost.Field<GTrackBar>(f, "ProgressSlider");
                 Raise(slider, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, slider.Width * 2 / 3, 5, 0));
                 Raise(slider, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, slider.Width * 2 / 3, 5, 0));
                 Assert.True(TestHost.WaitUntil(() => player.Progress() >= 2, 1000));
@@ -158,18 +143,18 @@ namespace GarbeMex.Tests
         {
             Play(new[] { Video, Audio }, 0, (f, player) =>
             {
-                GButton previous = Get<GButton>(f, "btnPre"), next = Get<GButton>(f, "btnNext");
+                GButton previous = TestHost.Field<GButton>(f, "btnPre"), next = TestHost.Field<GButton>(f, "btnNext");
                 Assert.True(Playing(player));
                 Assert.False(previous.Enabled);
                 next.PerformClick();
-                Assert.Equal("audio.wav", f.Text);
+                Assert.Equal("audio.mp3", f.Text);
                 Assert.True(Playing(player));
-                Assert.True(Get<MediaPlayerViewGControl>(f, "playControl").Visible);
+                Assert.True(TestHost.Field<MediaPlayerViewGControl>(f, "playControl").Visible);
                 Assert.False(next.Enabled);
                 previous.PerformClick();
                 Assert.Equal("video.mp4", f.Text);
-                Assert.True(TestHost.WaitUntil(() => f.Text == "audio.wav", 6000));
-                Assert.True(TestHost.WaitUntil(() => !Get<MediaPlayerViewGControl>(f, "playControl").Visible, 5000));
+                Assert.True(TestHost.WaitUntil(() => f.Text == "audio.mp3", 6000));
+                Assert.True(TestHost.WaitUntil(() => !TestHost.Field<MediaPlayerViewGControl>(f, "playControl").Visible, 5000));
             });
         }
 
@@ -181,11 +166,11 @@ namespace GarbeMex.Tests
             Play(new[] { Path.Combine(Folder, "missing.mp4"), broken }, 1, (f, player) =>
             {
                 Assert.True(TestHost.WaitUntil(() => player.State() == PlayState.Error));
-                Assert.True(Get<GPanel>(f, "inforPanel").Visible);
-                Assert.False(Get<MediaPlayerViewGControl>(f, "playControl").Visible);
-                Get<GButton>(f, "btnPre").PerformClick();
+                Assert.True(TestHost.Field<GPanel>(f, "inforPanel").Visible);
+                Assert.False(TestHost.Field<MediaPlayerViewGControl>(f, "playControl").Visible);
+                TestHost.Field<GButton>(f, "btnPre").PerformClick();
                 Assert.Equal("missing.mp4", f.Text);
-                Assert.True(Get<GPanel>(f, "inforPanel").Visible);
+                Assert.True(TestHost.Field<GPanel>(f, "inforPanel").Visible);
             });
         }
 
@@ -198,7 +183,7 @@ namespace GarbeMex.Tests
                 Assert.True(Playing(player));
                 task.SetIndex(1);
                 Assert.Equal(1, task.Index());
-                Assert.True(Get<GButton>(f, "btnPre").Enabled);
+                Assert.True(TestHost.Field<GButton>(f, "btnPre").Enabled);
                 PropertyInfo mode = typeof(AVPlayForm).GetProperty("RepeatMode");
                 MethodInfo finish = typeof(AVPlayForm).GetMethod("HandleMediaPlayFinish", BindingFlags.NonPublic | BindingFlags.Instance);
                 Action<ProcessState> end = m =>
@@ -213,7 +198,7 @@ namespace GarbeMex.Tests
                 Assert.Equal(0, task.Index());
                 Assert.Equal("video.mp4", f.Text);
                 end(ProcessState.Idle);
-                Assert.False(Get<MediaPlayerViewGControl>(f, "playControl").Visible);
+                Assert.False(TestHost.Field<MediaPlayerViewGControl>(f, "playControl").Visible);
             });
         }
 

@@ -45,17 +45,10 @@ namespace GarbeMex.Tests
             File.WriteAllText(Path.Combine(userData, SettingsFileName), "[General]\nShowQuitHint=0\n[Update]\nAutoCheck=0\n[Path]\nDownloadedSavePath=" + downloads + "\n");
             string programTemp = Directory.CreateDirectory(Path.Combine(userData, "temp")).FullName;
             // the whole program runs, and ends, in its own application domain, as it would in its own process
+            // (it is not unloaded: Mono may crash freeing a domain that ran Windows Forms)
             AppDomain domain = AppDomain.CreateDomain("GarbeMexPro", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                domain.SetData("userData", userData);
-                domain.DoCallBack(RunProgramUntilTheUrlIsAnalysed);
-                Assert.Null(domain.GetData("error"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            domain.DoCallBack(RunProgramUntilTheUrlIsAnalysed);
+            Assert.Null(domain.GetData("error"));
             string[] downloadedUrls = File.ReadAllLines(LogPath(userData)).Where(l => l.Contains("MainForm.DownloadFast")).ToArray();
             Assert.Contains(File.ReadAllLines(LogPath(userData)), l => l.Contains("Program.Start Product="));
             Assert.Single(downloadedUrls);

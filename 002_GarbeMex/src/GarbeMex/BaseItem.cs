@@ -20,6 +20,7 @@ namespace GarbeMex
 			TaskFailureColor = Color.FromArgb(255, 100, 0);
 
 			InitializeComponent();
+			pnlPlayMedia.BringToFront();
 			statePages.ActivePage = normalPage;
 			imgTaskState.Visible = false;
 			lblTaskState.Visible = false;
@@ -209,6 +210,8 @@ namespace GarbeMex
 		protected override void OnMouseLeave(EventArgs e)
 		{
 			base.OnMouseLeave(e);
+			if (ClientRectangle.Contains(PointToClient(Control.MousePosition)))
+				return;	// the mouse went onto one of the row's own controls
 			pnlPlayMedia.Visible = false;
 			btnRemove.Visible = false;
 			BackColor = Color.Transparent;

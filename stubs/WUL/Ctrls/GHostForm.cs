@@ -87,9 +87,10 @@ namespace WUL.Ctrls
         {
         }
 
-        protected override void OnLoad(EventArgs e)
+        /// <summary>The language hooks run once the form has loaded and shows (the dialogs read their sizes in OnLoad first).</summary>
+        protected override void OnShown(EventArgs e)
         {
-            base.OnLoad(e);
+            base.OnShown(e);
             OnLanguageChanged(EventArgs.Empty);
         }
     }
