@@ -153,12 +153,6 @@ public abstract class AnalyseRunner : AnalyseTaskEvents
         new Thread(Run) { IsBackground = true }.Start();
     }
 
-    public void v() => Start();
-
-    public void c4(ProgressChangedEventHandler handler) => AddProgressChangedHandler(handler);
-
-    public void c6(AnalyseCallback handler) => AddCompletedHandler(handler);
-
     public void AddProgressChangedHandler(ProgressChangedEventHandler handler)
     {
         ProgressChanged += handler;

@@ -23,8 +23,19 @@ namespace UI.Connection
         protected override void OnLanguageChanged(System.EventArgs args)
         {
             base.OnLanguageChanged(args);
-            this.labTitle.Text = string.Format(ML.GetText("INF_AndroidAuthTitle", "Please allow USB debugging on {0}"), this.device.GetInfo().DisplayName);
-            this.labTip.Text = ML.GetText("INF_AndroidAuthTip", "Tap \"Always allow from this computer\" and then \"OK\" in the \"Allow USB debugging?\" pop-up on your device.");
+            this.labTitle.Text = string.Format(this.TitleFormat, this.device.GetInfo().DisplayName);
+            this.labTip.Text = this.TipText;
+        }
+
+        /// <summary>The page's title, {0} being the device's name.</summary>
+        protected virtual string TitleFormat
+        {
+            get { return ML.GetText("INF_AndroidAuthTitle", "Please allow USB debugging on {0}"); }
+        }
+
+        protected virtual string TipText
+        {
+            get { return ML.GetText("INF_AndroidAuthTip", "Tap \"Always allow from this computer\" and then \"OK\" in the \"Allow USB debugging?\" pop-up on your device."); }
         }
 
         private void InitializeComponent()
