@@ -235,12 +235,14 @@ public static class AppHelpers
         return Array.IndexOf(AudioExtensions, Path.GetExtension(path).ToLowerInvariant()) >= 0;
     }
 
-    /// <summary>Places the control at the left, right or centre of its parent, margin (96-dpi pixels) from the edge.</summary>
+    /// <summary>Widens the control to fit its text with margin (96-dpi pixels) on each side, keeping its left edge,
+    /// its right edge or its centre where it was.</summary>
     public static void SetObjectHorizontalAlignment(Control control, HorizontalAlignment alignment, int margin, bool scaled)
     {
         int gap = scaled ? margin : DPI(margin);
-        int width = control.Parent.ClientSize.Width;
-        control.Left = alignment == HorizontalAlignment.Left ? gap : alignment == HorizontalAlignment.Right ? width - gap - control.Width : (width - control.Width) / 2;
+        int width = Math.Max(control.Width, TextRenderer.MeasureText(control.Text, control.Font).Width + 2 * gap);
+        int left = alignment == HorizontalAlignment.Left ? control.Left : alignment == HorizontalAlignment.Right ? control.Right - width : control.Left + (control.Width - width) / 2;
+        control.SetBounds(left, control.Top, width, control.Height);
     }
 
     /// <summary>Puts the first control left of the second, gap (96-dpi pixels) between them.</summary>

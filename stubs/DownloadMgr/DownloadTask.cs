@@ -2,12 +2,15 @@
 // KVDownloadTask and the download list's needs. Start downloads the chosen media over HTTP in 64 KB blocks to
 // savePath, analysing the URL first when nobody did; pause (AnalyseTaskEvents.g) keeps the partial file and the
 // next Start resumes it with a Range request; Cancel deletes it. SpeedUp is kept but a single connection is used.
+// Audio only (Resolution -1) of a file of another kind is taken out of the download by Debian's ffmpeg.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Net;
 using System.Threading;
 using MediaDownloader;
+using Multimedia;
 
 namespace DownloadMgr
 {
@@ -229,6 +232,10 @@ namespace DownloadMgr
                 {
                     throw new IOException("the connection closed after " + DownloadedBytes + " of " + TotalBytes + " bytes");
                 }
+                if (Resolution == -1 && !string.IsNullOrEmpty(FileExt) && !FileExt.Equals(Path.GetExtension(destFileName), StringComparison.OrdinalIgnoreCase))
+                {
+                    destFileName = ExtractAudio(destFileName);
+                }
                 Progress = 100;
             }
             catch (Exception ex)
@@ -262,6 +269,27 @@ namespace DownloadMgr
                 PlatformState state = step == DownloadStep.Success ? PlatformState.Succeeded : step == DownloadStep.Canceled ? PlatformState.Canceled : PlatformState.Failed;
                 Completed?.Invoke(this, new AnalyseEventArgs(state, ErrorMessage, null));
             }
+        }
+
+        /// <summary>Audio only was asked for: ffmpeg writes the sound of the downloaded file as FileExt, at AudioBitrate
+        /// kbps when one was chosen, and the downloaded file is deleted.</summary>
+        private string ExtractAudio(string source)
+        {
+            string target = GetDestFileName(Path.ChangeExtension(source, FileExt.ToLowerInvariant()));
+            List<string> args = new List<string> { "-v", "error", "-y", "-i", source, "-vn" };
+            if (AudioBitrate > 0)
+            {
+                args.AddRange(new[] { "-b:a", AudioBitrate + "k" });
+            }
+            args.Add(target);
+            string output, error;
+            if (FfTool.Run("ffmpeg", args, out output, out error) != 0)
+            {
+                File.Delete(target);
+                throw new InvalidOperationException("ffmpeg could not extract the audio: " + error);
+            }
+            File.Delete(source);
+            return target;
         }
 
         private YTBMediaInfo ChooseMedia()

@@ -241,9 +241,9 @@ namespace GarbeMex.Tests
             return trace.ToString().Split(new[] { text }, StringSplitOptions.None).Length - 1;
         }
 
-        private static string Probe(string file)
+        internal static string Probe(string file)
         {
-            Process ffprobe = Process.Start(new ProcessStartInfo("ffprobe", "-v error -show_entries format=format_name,duration:stream=codec_type,codec_name -of default=nw=1 \"" + file + "\"")
+            Process ffprobe = Process.Start(new ProcessStartInfo("ffprobe", "-v error -show_entries format=format_name,duration:stream=codec_type,codec_name,bit_rate -of default=nw=1 \"" + file + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true

@@ -61,6 +61,103 @@ namespace GarbeMex.Tests
         }
 
         [Fact]
+        public void ClickOnAnAudioRowDownloadsTheSoundAtThatBitrate()
+        {
+            using (TestServer server = new TestServer())
+            {
+                server.Files["clip.mp4"] = Clip.Value;
+                string probe = null;
+                TestHost.RunSta(() =>
+                {
+                    MainForm form = TestHost.ShowMainForm();
+                    TestHost.When<SelectMediaForm>(f => TestHost.Field<GCustomListBox>(f, "lbVideo").SelectedItem != null, f =>
+                    {
+                        TestHost.OnForm<TrialLimitForm>(t => t.DialogResult = DialogResult.Yes);
+                        MediaListItem row = TestHost.Field<GCustomListBox>(f, "lbAudio").Items.Cast<MediaListItem>().Single(item => item.MediaInfo.Quality == 192);
+                        typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(row, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+                        TestHost.Field<GButton>(f, "btnDownload").PerformClick();
+                    });
+                    form.DownloadFast(server.Url + "clip.mp4", false);
+                    Assert.True(TestHost.WaitUntil(() => Tasks().OfType<DownloadedTask>().Any(), 30000));
+                    string file = Tasks().OfType<DownloadedTask>().Single().FileName;
+                    Assert.Equal(".mp3", Path.GetExtension(file));
+                    probe = ConvertTests.Probe(file);
+                    form.Close();
+                });
+                Assert.DoesNotContain("codec_type=video", probe);
+                Assert.Contains("bit_rate=192000", probe);
+            }
+        }
+
+        [Fact]
+        public void SavedChoiceSkipsTheDialogButNotTheTrialAndAFailedAnalysisStillShowsIt()
+        {
+            using (TestServer server = new TestServer())
+            {
+                server.Files["clip.mp4"] = Clip.Value;
+                bool dialogShown = false, trialShown = false;
+                string probe = null, status = null;
+                TestHost.RunSta(() =>
+                {
+                    MainForm form = TestHost.ShowMainForm();
+                    AppSettings.DownloadSettings settings = AppSettings.Instance.GetDownloadSettings();
+                    settings.SetKeepLastSelectedInfo(true);
+                    settings.SetMediaType(MediaKind2.Audio);
+                    settings.SetAudioBitrate(128);
+                    TestHost.OnForm<SelectMediaForm>(f => dialogShown = true);
+                    TestHost.OnForm<TrialLimitForm>(t => { trialShown = true; t.DialogResult = DialogResult.Yes; });
+                    form.DownloadFast(server.Url + "clip.mp4", false);
+                    Assert.True(TestHost.WaitUntil(() => Tasks().OfType<DownloadedTask>().Any(), 30000));
+                    probe = ConvertTests.Probe(Tasks().OfType<DownloadedTask>().Single().FileName);
+                    Assert.False(dialogShown);
+
+                    TestHost.When<SelectMediaForm>(f => TestHost.Field<GLabel>(f, "lblStatus").Text.Contains("404"), f =>
+                    {
+                        status = TestHost.Field<GLabel>(f, "lblStatus").Text;
+                        f.Close();
+                    });
+                    form.DownloadFast(server.Url + "gone.mp4", false);
+                    Assert.True(TestHost.WaitUntil(() => status != null, 30000));
+                    form.Close();
+                });
+                Assert.True(trialShown);
+                Assert.DoesNotContain("codec_type=video", probe);
+                Assert.Contains("bit_rate=128000", probe);
+                Assert.StartsWith("Analyze failed", status);
+            }
+        }
+
+        [Fact]
+        public void WhileADownloadRunsATrialCopyShowsTheOneTaskLimitAndStartsNothing()
+        {
+            using (TestServer server = new TestServer { ChunkDelay = 15 })
+            {
+                server.Files["big.mp4"] = new byte[2 << 20];
+                server.Files["clip.mp4"] = Clip.Value;
+                Level? level = null;
+                bool dialogShown = false;
+                TestHost.RunSta(() =>
+                {
+                    MainForm form = TestHost.ShowMainForm();
+                    KVDownloadTask task = KVDownloadTask.CreateInstance(server.Url + "big.mp4", null, 360, "mp4");
+                    DownloadingPage.Instance.AddTask(task);
+                    Assert.True(TestHost.WaitUntil(() => task.Progress > 10));
+                    TestHost.OnForm<TrialLimitForm>(t => { level = TestHost.Field<Level>(t, "trailType"); t.DialogResult = DialogResult.Cancel; });
+                    form.DownloadFast(server.Url + "clip.mp4", false);
+                    Assert.Equal(Level.Level1, level);
+                    Assert.Single(Tasks());
+
+                    ((IBrowserPage)Row(task)).Reload();
+                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetTitle() == ItemState.None));
+                    TestHost.OnForm<SelectMediaForm>(f => { dialogShown = true; f.Close(); });
+                    form.DownloadFast(server.Url + "clip.mp4", false);
+                    Assert.True(TestHost.WaitUntil(() => dialogShown, 30000));
+                    form.Close();
+                });
+            }
+        }
+
+        [Fact]
         public void RunningDownloadPausesResumesWithARangeRequestCancelsAndIsRemoved()
         {
             byte[] big = new byte[2 << 20];

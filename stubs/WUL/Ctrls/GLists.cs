@@ -1,6 +1,6 @@
 // Stand-in for the maker's WUL list controls: plain scrolling panels of item controls. A list box stacks
 // its items full width, a photo view wraps them in a grid, a list view adds a column header and lays
-// each item's sub-items out in the columns. A click on an item (or anything in it) selects it.
+// each item's sub-items out in the columns. A click on an item (or anything in it) focuses the list and selects it.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,6 +12,12 @@ namespace WUL.Ctrls
     public class GCustomListItem : GUserControl
     {
         private bool selected;
+
+        /// <summary>A row is part of its list, not a stop of its own: the list keeps the focus, as a list box does.</summary>
+        public GCustomListItem()
+        {
+            SetStyle(ControlStyles.Selectable, false);
+        }
 
         public Color BorderColor { get; set; }
 
@@ -401,6 +407,7 @@ namespace WUL.Ctrls
             {
                 control = control.Parent;
             }
+            Focus();
             SelectedItem = control as GCustomListItem;
             OnMouseDown(ToList(sender, e));
         }

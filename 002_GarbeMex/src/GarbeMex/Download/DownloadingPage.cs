@@ -41,6 +41,10 @@ namespace GarbeMex.Download
         /// <summary>Analyses the URL: a page that lists several media opens the playlist dialog, anything else the media dialog.</summary>
         public void Download(string url)
         {
+            if (IsDownloading() && !ConfirmationDialog.Confirm(FindForm(), Level.Level1))
+            {
+                return;
+            }
             AnalysePlaylist probe = new AnalysePlaylist(url);
             probe.AddCompletedHandler((sender, e) => SafeBeginInvoke(new AnalyseCallback(OnUrlAnalysed), sender, e));
             probe.Run();
@@ -64,11 +68,14 @@ namespace GarbeMex.Download
             }
             AppSettings.DownloadSettings settings = AppSettings.Instance.GetDownloadSettings();
             AnalyseTask analyseTask = new AnalyseTask(probe.PageUrl, null);
-            int resolution = settings.GetResolution();
-            string fileExt = settings.GetVideoFormat();
+            bool audio = settings.GetMediaType() == MediaKind2.Audio;
+            int resolution = audio ? -1 : settings.GetResolution();
+            string fileExt = audio ? "MP3" : settings.GetVideoFormat();
             string subtitleLanguage = settings.GetSubtitleLanguage();
             int audioBitrate = settings.GetAudioBitrate();
-            if (SelectMediaForm.ShowSelectMediaDialog(FindForm(), analyseTask, ref resolution, ref fileExt, ref subtitleLanguage, ref audioBitrate))
+            // "Set my choices as default and don't show me again": the saved choice, through the same trial gate
+            if (e.IsSuccessful() && settings.GetKeepLastSelectedInfo() ? ConfirmationDialog.CheckURL(FindForm())
+                : SelectMediaForm.ShowSelectMediaDialog(FindForm(), analyseTask, ref resolution, ref fileExt, ref subtitleLanguage, ref audioBitrate))
             {
                 AddTask(KVDownloadTask.CreateInstance(analyseTask, resolution, fileExt, audioBitrate));
             }
@@ -116,6 +123,20 @@ namespace GarbeMex.Download
                 failedUrls.Add(task.PageUrl);
             }
             RunAfterTasksAction();
+        }
+
+        /// <summary>Whether a download is running or waiting to run (a trial copy runs one at a time).</summary>
+        private bool IsDownloading()
+        {
+            foreach (BaseItem row in lbTasks.Items)
+            {
+                ItemState state = ((IBrowserPage)row).GetTaskItem().GetTitle();
+                if (state == ItemState.Working || state == ItemState.Waiting)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>When no download runs any more, does what the user chose for that moment, after a countdown.</summary>
