@@ -232,7 +232,7 @@ namespace DownloadMgr
                 {
                     throw new IOException("the connection closed after " + DownloadedBytes + " of " + TotalBytes + " bytes");
                 }
-                if (Resolution == -1 && !string.IsNullOrEmpty(FileExt) && !FileExt.Equals(Path.GetExtension(destFileName), StringComparison.OrdinalIgnoreCase))
+                if (Resolution == -1 && !FileExt.Equals(Path.GetExtension(destFileName), StringComparison.OrdinalIgnoreCase))
                 {
                     destFileName = ExtractAudio(destFileName);
                 }

@@ -25,19 +25,10 @@ namespace GarbeMex.Tests
             return System.Convert.ToBase64String(bytes).Replace('+', '*').TrimEnd('=');
         }
 
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>Points the program's settings at an HTTP reply on 127.0.0.1 that names the SMTP port.</summary>
         private static void ServeSettings(int smtpPort)
         {
-            string url = "http://127.0.0.1:" + FreePort() + "/";
+            string url = "http://127.0.0.1:" + TestServer.FreePort() + "/";
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(url);
             listener.Start();
@@ -117,7 +108,7 @@ namespace GarbeMex.Tests
         [Fact]
         public void SubmitMailsTheTextWithTheLogFolderZipped()
         {
-            int smtpPort = FreePort();
+            int smtpPort = TestServer.FreePort();
             ServeSettings(smtpPort);
             StringBuilder mail = ReceiveMail(smtpPort);
             string logs = Directory.CreateDirectory(Path.Combine(TestHost.UserDataFolder, "logs")).FullName;
@@ -145,7 +136,7 @@ namespace GarbeMex.Tests
         [InlineData(false)]
         public void SendingFailsWhenTheSettingsOrTheSmtpServerIsDown(bool settingsUp)
         {
-            int smtpPort = FreePort();
+            int smtpPort = TestServer.FreePort();
             if (settingsUp)
             {
                 ServeSettings(smtpPort);
@@ -153,7 +144,7 @@ namespace GarbeMex.Tests
             else
             {
                 string ini = Path.Combine(TestHost.NewFolder(), "GarbeMexPro.ini");
-                File.WriteAllText(ini, "[General]\r\nSmtpInfoUrl=http://127.0.0.1:" + FreePort() + "/\r\n");
+                File.WriteAllText(ini, "[General]\r\nSmtpInfoUrl=http://127.0.0.1:" + TestServer.FreePort() + "/\r\n");
                 AppSettings.Instance = new AppSettings(ini);
             }
             TestHost.RunSta(() =>

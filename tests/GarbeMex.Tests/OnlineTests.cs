@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -181,7 +180,7 @@ namespace GarbeMex.Tests
                 WriteFavorites();
                 OnOnlinePage(page =>
                 {
-                    Go(page, "http://127.0.0.1:" + FreePort() + "/");
+                    Go(page, "http://127.0.0.1:" + TestServer.FreePort() + "/");
                     Assert.True(Shows(page, "can't be displayed"));
                     Go(page, url);
                     Assert.True(Shows(page, "still works"));
@@ -304,15 +303,6 @@ namespace GarbeMex.Tests
             }
         }
 
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>Serves pages on 127.0.0.1 and remembers the paths asked for.</summary>
         private sealed class Site : IDisposable
         {
@@ -322,7 +312,7 @@ namespace GarbeMex.Tests
 
             public Site()
             {
-                Root = "http://127.0.0.1:" + FreePort() + "/";
+                Root = "http://127.0.0.1:" + TestServer.FreePort() + "/";
                 listener.Prefixes.Add(Root);
                 listener.Start();
                 new Thread(Serve) { IsBackground = true }.Start();
