@@ -248,7 +248,7 @@ public class AppSettings : SettingsBase
 		/// <summary>Where FeedbackMailer fetches the SMTP settings.</summary>
 		public string GetSmtpInfoUrl()
 		{
-			return base.GetValue("SmtpInfoUrl", "http://settings.example/interface.php?m=smtpinfo");
+			return base.GetValue("SmtpInfoUrl", "https://settings.example/interface.php?m=smtpinfo");
 		}
 	}
 

@@ -353,9 +353,9 @@ static class AppStartup
             File.Copy(text2, text3, false);
             File.SetAttributes(text3, FileAttributes.Normal);
         }
+        AppStartup.MigrateSettingsFiles(text);
         AppStartup.settings = new AppSettings(text2);
         AppSettings.Instance = AppStartup.settings;
-        AppStartup.MigrateSettingsFiles(text);
     }
 
     private static void MigrateSettingsFiles(string folder)

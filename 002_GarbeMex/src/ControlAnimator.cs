@@ -65,8 +65,7 @@ public static class ControlAnimator
 
                 if (toggleV != ctrl)
                 {
-                    if (previousSize.IsEmpty)
-                        previousSize = new Size(ctrl.Width, ctrl.Height);
+                    previousSize = new Size(ctrl.Width, ctrl.Height);
                 }
 
                 toggleV = ctrl;

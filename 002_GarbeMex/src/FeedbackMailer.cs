@@ -132,6 +132,7 @@ public class FeedbackMailer
         this.mailContent = content;
         this.attachmentPath = attachment; //抽取的附件的路径
         this.category = mailCategory;
+        this.isDownloadError = false;
         Logger.Write(String.Format("feedback SendMailToCBS Fail CheckUrl,urlPath={0}", this.settingsUrl), LogLevel.All);
         this.DownloadSettings(this.settingsUrl);
     }

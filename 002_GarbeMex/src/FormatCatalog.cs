@@ -18,7 +18,7 @@ public class FormatCatalog {
 
     private static FormatCatalog instance;
 
-    private static bool loaded;
+    private bool loaded;
 
     private List<ProfileCategory> categories = new List<ProfileCategory>();
 
@@ -193,16 +193,16 @@ public class FormatCatalog {
                     }
                 }
             }
-            customNode = ML.ActiveLanguage.GetCustomNode("profiles");
-            if (customNode != null) {
-                foreach (System.Xml.XmlNode childNode2 in customNode.ChildNodes) {
-                    if (childNode2.Name == CategoryNodeName) {
-                        int result2 = 0;
-                        int.TryParse(childNode2.Attributes["id"].Value, out result2);
-                        ProfileCategory category = FindCategory(result2);
-                        if (category != null && !string.IsNullOrEmpty(childNode2.Attributes["title"].Value)) {
-                            category.Title = childNode2.Attributes["title"].Value;
-                        }
+        }
+        customNode = ML.ActiveLanguage.GetCustomNode("profiles");
+        if (customNode != null) {
+            foreach (System.Xml.XmlNode childNode2 in customNode.ChildNodes) {
+                if (childNode2.Name == CategoryNodeName) {
+                    int result2 = 0;
+                    int.TryParse(childNode2.Attributes["id"].Value, out result2);
+                    ProfileCategory category = FindCategory(result2);
+                    if (category != null && !string.IsNullOrEmpty(childNode2.Attributes["title"].Value)) {
+                        category.Title = childNode2.Attributes["title"].Value;
                     }
                 }
             }

@@ -8,6 +8,18 @@ using System.Runtime.InteropServices;
 [ComImport]
 public interface IComStreamSource : IComCopyOperation
 {
+  new void OpenTarget([MarshalAs(UnmanagedType.LPWStr)] string path, [MarshalAs(UnmanagedType.Interface)] IComTargetSink sink, IntPtr handle, DisplayFlags flags, IntPtr context);
+
+  new void CloseTarget(IntPtr handle);
+
+  new void SetSize(int width, int height);
+
+  new void SetState(int state);
+
+  new void Begin();
+
+  new void End();
+
   [MethodImpl(MethodImplOptions.PreserveSig)]
   int ReadStream(IntPtr buffer, uint count, out uint read);
 

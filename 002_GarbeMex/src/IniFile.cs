@@ -4,11 +4,14 @@ using System.IO;
 using System.Text;
 
 /// <summary>
-/// An INI file: [section] and key=value lines, read when created and written back on every change.
+/// An INI file: [section] and key=value lines, read when created and written back on every change
+/// (never over a file that could not be read: its settings would be lost).
 /// </summary>
 public class IniFile
 {
     private readonly string path;
+
+    private bool unreadable;
 
     private readonly Dictionary<string, Dictionary<string, string>> sections = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
@@ -38,7 +41,8 @@ public class IniFile
         }
         catch (Exception ex)
         {
-            System.Diagnostics.Trace.WriteLine("IniFile read failed, defaults used: " + path + " " + ex.Message);
+            unreadable = true;
+            System.Diagnostics.Trace.WriteLine("IniFile read failed, defaults used and the file left as it is: " + path + " " + ex.Message);
         }
     }
 
@@ -104,6 +108,10 @@ public class IniFile
 
     private void Save()
     {
+        if (unreadable)
+        {
+            return;
+        }
         StringBuilder text = new StringBuilder();
         foreach (KeyValuePair<string, Dictionary<string, string>> section in sections)
         {

@@ -44,6 +44,7 @@ public class MediaPlayerController : ComObjectBase
             throw new MediaPlayerException("Error on create MediaPlayer interface.", result);
 
         m_MediaPlayer = (IMediaPlayer)Marshal.GetObjectForIUnknown(ppunk);
+        Marshal.Release(ppunk);
 
         m_Notify = new EventCallback(OnNativeEvent);
         m_MediaPlayer.SetEventNotify(m_Notify, IntPtr.Zero);
@@ -57,6 +58,18 @@ public class MediaPlayerController : ComObjectBase
         {
             Reset();
             m_MediaPlayer.SetEventNotify(null, IntPtr.Zero);
+
+            if (m_Tracks != null)
+            {
+                m_Tracks.Dispose();
+                m_Tracks = null;
+            }
+
+            if (m_TopologyBuilder != null)
+            {
+                m_TopologyBuilder.Dispose();
+                m_TopologyBuilder = null;
+            }
 
             if (m_Renderer != null)
             {
@@ -124,7 +137,7 @@ public class MediaPlayerController : ComObjectBase
         {
             ComReleaser.Release(m_MediaSource);
         }
-        else if (m_AudioSource != null)
+        if (m_AudioSource != null && !ReferenceEquals(m_MediaSource, m_AudioSource))
         {
             ComReleaser.Release(m_AudioSource);
         }
@@ -245,6 +258,7 @@ public class MediaPlayerController : ComObjectBase
             {
                 m_SubtitleBuilder.RemoveSubtitle(m_SubtitleTrack);
                 m_SubtitleTrack = null;
+                m_SubtitlePath = null;
             }
             if (File.Exists(SubtitlePath()))
             {
@@ -324,10 +338,7 @@ public class MediaPlayerController : ComObjectBase
                     length = m_Duration;
                 }
             }
-            else
-            {
-                m_MediaPlayer.SetRange(start, length);
-            }
+            m_MediaPlayer.SetRange(start, length);
             m_Position = start;
             m_Duration = length;
             m_MediaPlayer.Run();
@@ -516,7 +527,7 @@ public class MediaPlayerController : ComObjectBase
         if (level != m_Volumelevel)
         {
             m_Volumelevel = level;
-            if (m_Renderer != null)
+            if (m_Renderer != null && !m_Mute)
             {
                 m_Renderer.SetVolume(level);
             }
@@ -540,8 +551,7 @@ public class MediaPlayerController : ComObjectBase
 
     public string SubtitlePath()
     {
-        m_SubtitlePath = Path.ChangeExtension(m_FilePath, ".srt");
-        return m_SubtitlePath;
+        return Path.ChangeExtension(m_FilePath, ".srt");
     }
 
     public void AddStateChangedHandler(PlayerStateHandler handler)
@@ -619,7 +629,7 @@ public class MediaPlayerController : ComObjectBase
             MediaTrack track = new MediaTrack(m_Owner, nativeTrack);
             if (Count == 0)
             {
-                track.SetEnabled(false);
+                track.SetEnabled(true);
             }
             m_Items.Add(track);
             return track;

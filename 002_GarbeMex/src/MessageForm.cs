@@ -176,7 +176,7 @@ internal class MessageForm : BaseForm
 		}
 		if (button1Caption == "")
 		{
-			btn1.Text = ((messageButtons == MessageBoxButtons.OK || messageButtons == MessageBoxButtons.OKCancel) ? ML.GetText("INF_OK", "OK") : ML.GetText("INF_Yes", "Yes"));
+			btn1.Text = ((messageButtons == MessageBoxButtons.OK || messageButtons == MessageBoxButtons.OKCancel) ? ML.GetText("INF_OK", "OK") : (messageButtons == MessageBoxButtons.AbortRetryIgnore) ? ML.GetText("INF_Abort", "Abort") : (messageButtons == MessageBoxButtons.RetryCancel) ? ML.GetText("INF_Retry", "Retry") : ML.GetText("INF_Yes", "Yes"));
 		}
 		else
 		{
@@ -184,13 +184,13 @@ internal class MessageForm : BaseForm
 		}
 		if (button2Caption == "")
 		{
-			btn2.Text = ((messageButtons == MessageBoxButtons.OKCancel) ? ML.GetText("INF_Cancel", "Cancel") : ML.GetText("INF_No", "No"));
+			btn2.Text = ((messageButtons == MessageBoxButtons.OKCancel || messageButtons == MessageBoxButtons.RetryCancel) ? ML.GetText("INF_Cancel", "Cancel") : (messageButtons == MessageBoxButtons.AbortRetryIgnore) ? ML.GetText("INF_Retry", "Retry") : ML.GetText("INF_No", "No"));
 		}
 		else
 		{
 			btn2.Text = button2Caption;
 		}
-		btn3.Text = ((button3Caption == "") ? ML.GetText("INF_Cancel", "Cancel") : button3Caption);
+		btn3.Text = ((button3Caption == "") ? ((messageButtons == MessageBoxButtons.AbortRetryIgnore) ? ML.GetText("INF_Ignore", "Ignore") : ML.GetText("INF_Cancel", "Cancel")) : button3Caption);
 		FitButtonToText(btn3, btn2);
 		FitButtonToText(btn2, btn1);
 		FitButtonToText(btn1);
@@ -206,23 +206,31 @@ internal class MessageForm : BaseForm
 			btn1.DialogResult = DialogResult.Yes;
 			btn2.DialogResult = DialogResult.No;
 			break;
+		case MessageBoxButtons.AbortRetryIgnore:
+			btn1.DialogResult = DialogResult.Abort;
+			btn2.DialogResult = DialogResult.Retry;
+			break;
+		case MessageBoxButtons.RetryCancel:
+			btn1.DialogResult = DialogResult.Retry;
+			btn2.DialogResult = DialogResult.Cancel;
+			break;
 		}
-		btn3.DialogResult = DialogResult.Cancel;
+		btn3.DialogResult = ((messageButtons == MessageBoxButtons.AbortRetryIgnore) ? DialogResult.Ignore : DialogResult.Cancel);
 		switch (messageDefaultButton)
 		{
 		case MessageBoxDefaultButton.Button1:
-			btn1.Focus();
+			base.ActiveControl = btn1;
 			break;
 		case MessageBoxDefaultButton.Button2:
-			if (btn2.Visible)
+			if (messageButtons != MessageBoxButtons.OK)
 			{
-				btn2.Focus();
+				base.ActiveControl = btn2;
 			}
 			break;
 		case MessageBoxDefaultButton.Button3:
-			if (btn3.Visible)
+			if (messageButtons == MessageBoxButtons.YesNoCancel || messageButtons == MessageBoxButtons.AbortRetryIgnore)
 			{
-				btn3.Focus();
+				base.ActiveControl = btn3;
 			}
 			break;
 		}

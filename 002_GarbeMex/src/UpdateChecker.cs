@@ -50,6 +50,7 @@ public class UpdateChecker
 		this.callback = new UpdateChecker.UpdateCheckCallback(onChecked.Invoke);
 		request.TargetUri = new Uri(url);
 		this.webClient.Encoding = Encoding.GetEncoding("UTF-8");
+		this.webClient.DownloadStringCompleted -= this.WebClient_DownloadStringCompleted;
 		this.webClient.DownloadStringCompleted += this.WebClient_DownloadStringCompleted;
 		ThreadPool.QueueUserWorkItem(new WaitCallback(request.StartStringDownload));
 	}

@@ -134,7 +134,7 @@ public class UpdateInfo
 				}
 			}
 			this.versionList.Clear();
-			if (whatsNewNode != null && this.LoadVersionItems(whatsNewNode) == 0)
+			if (this.LoadVersionItems(whatsNewNode) == 0)
 			{
 				this.LoadVersionItems(buyWhatsNewNode);
 			}
@@ -164,6 +164,7 @@ public class UpdateInfo
 	public void Reset()
 	{
 		this.exeUrl = string.Empty;
+		this.exeTrialUrl = string.Empty;
 		this.buyUrl = string.Empty;
 		this.regkeyCode = string.Empty;
 		this.confirmText = string.Empty;

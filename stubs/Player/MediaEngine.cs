@@ -85,7 +85,7 @@ public static class NativeMediaApi
         if (clsid != NativeGuids.CLSID_MediaPlayer || iid != NativeGuids.IID_MediaPlayer)
             return REGDB_E_CLASSNOTREG;
         MediaPlayer player = new MediaPlayer();
-        ppunk = player.unknown = Marshal.GetIUnknownForObject(player);
+        ppunk = Marshal.GetIUnknownForObject(player);
         return 0;
     }
 }
@@ -112,7 +112,6 @@ public class MediaPlayer : IMediaPlayer
 {
     private const int TickMs = 250;
 
-    internal IntPtr unknown;
     private readonly object sync = new object();
     private readonly Timer timer;
     private readonly Stopwatch clock = new Stopwatch();
@@ -135,12 +134,6 @@ public class MediaPlayer : IMediaPlayer
     public void SetEventNotify(EventCallback callback, IntPtr context)
     {
         notify = callback;
-        // The caller holds the managed object now; drop the wrapper reference CoCreateInstance handed out.
-        if (unknown != IntPtr.Zero)
-        {
-            Marshal.Release(unknown);
-            unknown = IntPtr.Zero;
-        }
     }
 
     public void SetVideoTopology(Topology topology)

@@ -178,7 +178,7 @@ public class Renderer2 : IDisposable
     }
 }
 
-public class TopologyBuilder
+public class TopologyBuilder : IDisposable
 {
     private Renderer2 renderer;
 
@@ -201,6 +201,11 @@ public class TopologyBuilder
     {
         MediaOpenRequest request = renderer.Source as MediaOpenRequest;
         return new Topology(request != null && request.HasAudio ? new TopologyNode(request.Duration) : null);
+    }
+
+    public void Dispose()
+    {
+        renderer = null;
     }
 }
 

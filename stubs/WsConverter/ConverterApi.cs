@@ -17,7 +17,7 @@ namespace WsConverter
 
     public interface IMediaConverter
     {
-        /// <summary>Receives Started/Running/Completed/Failed/Canceled; set to null to stop hearing from it.</summary>
+        /// <summary>Receives Started/Running/Paused/Completed/Failed/Canceled; set to null to stop hearing from it.</summary>
         IConverterEventSink Progress { get; set; }
 
         /// <summary>Output file.</summary>

@@ -221,7 +221,12 @@ namespace WsConverter
 
         public int Pause()
         {
-            return job != null && job.Pause() ? 0 : 1;
+            if (job == null || !job.Pause())
+            {
+                return 1;
+            }
+            Notify(ConverterEventType.Paused, 0);
+            return 0;
         }
 
         public int Resume()

@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
 using GarbeMex.Convert;
 using GarbeMex.Dialogs;
 using GarbeMex.Download;
@@ -17,16 +22,27 @@ namespace GarbeMex.Tests
     {
         static ConvertTests()
         {
-            // the catalogue is read beside the running exe, which is the test host here
+            BesideTheExe(() => FormatCatalog.Instance.EnsureLoaded());
+        }
+
+        /// <summary>Runs act while the catalogue files lie beside the running exe (the test host here), where the catalogue reads them.</summary>
+        private static void BesideTheExe(Action act)
+        {
             string[] names = { "Profile.dat", "Format.dat" };
             foreach (string name in names)
             {
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(AppHelpers.GetAppFolder(), name), true);
             }
-            FormatCatalog.Instance.EnsureLoaded();
-            foreach (string name in names)
+            try
             {
-                File.Delete(Path.Combine(AppHelpers.GetAppFolder(), name));
+                act();
+            }
+            finally
+            {
+                foreach (string name in names)
+                {
+                    File.Delete(Path.Combine(AppHelpers.GetAppFolder(), name));
+                }
             }
         }
 
@@ -181,6 +197,7 @@ namespace GarbeMex.Tests
             Assert.All(catalog.Categories, c => Assert.Contains(catalog.Formats, f => f.CateID == c.Id));
             Assert.NotNull(catalog.FindFormat(1025));
             Assert.NotNull(catalog.FindFormat(10031));
+            BesideTheExe(() => Assert.Equal(catalog.Formats.Count, new FormatCatalog().Formats.Count));
             foreach (TFormatItem format in catalog.Formats)
             {
                 ConvertTaskItem task = new ConvertTaskItem(new LocalMediaInfo(clip));
@@ -193,6 +210,62 @@ namespace GarbeMex.Tests
                     Assert.DoesNotContain("codec_type=video", Probe(Convert(task, 10031)));
                 }
             }
+        }
+
+        [Fact]
+        public void FormatDialogOpensWithFewCategoriesAndKeepsAChoiceMadeWithTheKeyboard()
+        {
+            TestHost.NewSettings();
+            List<ProfileCategory> categories = FormatCatalog.Instance.Categories;
+            List<ProfileCategory> all = categories.ToList();
+            int formatId = 0;
+            bool merge, chosen = true;
+            TestHost.RunSta(() =>
+            {
+                // no recent format and only two categories
+                categories.RemoveRange(2, categories.Count - 2);
+                try
+                {
+                    TestHost.OnForm<FormatPanelForm>(form => form.Close());
+                    FormatPanelForm.SelectFormatDialog(out formatId, 0, out merge);
+                }
+                finally
+                {
+                    categories.Clear();
+                    categories.AddRange(all);
+                }
+                TestHost.OnForm<FormatPanelForm>(form =>
+                {
+                    GPhotoView formats = TestHost.Field<GPhotoView>(form, "pvFormats");
+                    typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(formats, new object[] { new KeyEventArgs(Keys.Right) });
+                    TestHost.Field<GButton>(form, "BtnOk").PerformClick();
+                });
+                chosen = FormatPanelForm.SelectFormatDialog(out formatId, 1025, out merge);
+            });
+            Assert.True(chosen);
+            Assert.Equal(10031, formatId);
+            Assert.Equal("10031", AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat());
+        }
+
+        [Fact]
+        public void AFormatKeepsResolutionAndBitrateToItsChosenCodec()
+        {
+            XmlDocument xml = new XmlDocument();
+            xml.LoadXml("<FormatInfo><VideoEnc defVideoFourCC='H264' defResolution='1280*720'>"
+                + "<EncParam VideoFourCC='H264' Resolution='1280*720' defVideoBitrate='2000' defFrameRate='30'/>"
+                + "<EncParam VideoFourCC='XVID' Resolution='1920*1080' defVideoBitrate='5000' defFrameRate='25'/></VideoEnc>"
+                + "<AudioEnc defAudioFourCC='MP3' defChannel='2'><EncParam AudioFourCC='AAC' Channel='2' defSampleRate='48000' defAudioBitrate='192'/></AudioEnc></FormatInfo>");
+            TFormatItem format = new TFormatItem();
+            format.LoadVideoInfo(xml.DocumentElement.ChildNodes[0]);
+            format.LoadAudioInfo(xml.DocumentElement.ChildNodes[1]);
+            // a size nearer another codec's entry still takes the chosen codec's defaults
+            format.ApplyVideoParams("H264", "1920*1080");
+            Assert.Equal(2000000, format.VideoBitRate);
+            // a size only another codec offers is not chosen
+            format.SelResolution = "1920*1080";
+            Assert.Equal(new Size(1280, 720), format.VideoSize);
+            // no audio entry of the default codec: no bitrate, and no error
+            Assert.Equal(0, format.AudioBitRate);
         }
 
         /// <summary>The main window on its Convert page, with no update check at the start.</summary>

@@ -188,6 +188,15 @@ namespace GarbeMex.Tests
                     Assert.False(File.Exists(second.DestFileName));
                     Row(second).GoBack();
                     Assert.Single(Tasks());
+
+                    // the row's own button reads Cancel while the download runs, and cancels it
+                    KVDownloadTask third = KVDownloadTask.CreateInstance(server.Url + "big.mp4", null, 360, "mp4");
+                    DownloadingPage.Instance.AddTask(third);
+                    Assert.True(TestHost.WaitUntil(() => third.Progress > 10));
+                    GButton work = TestHost.Field<GButton>(Row(third), "btnWork");
+                    Assert.Equal("Cancel", work.Text);
+                    work.PerformClick();
+                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)third).GetTitle() == ItemState.None));
                     form.Close();
                 });
             }
@@ -287,8 +296,11 @@ namespace GarbeMex.Tests
                 {
                     MainForm form = TestHost.ShowMainForm();
                     TaskControl taskControl = TestHost.Field<TaskControl>(DownloadingPage.Instance, "taskControl");
-                    TestHost.Field<GCustomListBox>(taskControl, "lbTask").SelectedIndex = 1;
-                    typeof(TaskControl).GetMethod("lbTask_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(taskControl, new object[] { null, EventArgs.Empty });
+                    // chosen with the keyboard: Down to "Shutdown", then Enter
+                    GCustomListBox tasks = TestHost.Field<GCustomListBox>(taskControl, "lbTask");
+                    MethodInfo keyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                    keyDown.Invoke(tasks, new object[] { new KeyEventArgs(Keys.Down) });
+                    keyDown.Invoke(tasks, new object[] { new KeyEventArgs(Keys.Enter) });
                     TestHost.OnForm<TaskExecuteForm>(f => { countdown = true; f.DialogResult = DialogResult.OK; });
                     DownloadingPage.Instance.AddTask(KVDownloadTask.CreateInstance(server.Url + "clip.mp4", null, 240, "mp4"));
                     Assert.True(TestHost.WaitUntil(() => log.ToString().Contains("[PowerManager] Shutdown requested"), 30000));

@@ -98,6 +98,8 @@ namespace GarbeMex.Tests
         {
             FeedBackForm form = new FeedBackForm();
             form.Show();
+            // the program has one window thread: Mono's WindowsFormsSynchronizationContext posts to the first one made
+            typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, form);
             Find<TextBox>(form, "txtEmail").Text = email;
             Find<TextBox>(form, "txtContent").Text = text;
             Find<Button>(form, "btnSend").PerformClick();
@@ -154,6 +156,29 @@ namespace GarbeMex.Tests
                     Assert.True(Find<Button>(form, "btnRetry").Visible && Find<Button>(form, "btnExit").Visible);
                 }
             });
+        }
+
+        [Fact]
+        public void AFailureWhilePackingTheLogsShowsTheErrorPage()
+        {
+            ServeSettings(TestServer.FreePort());
+            string logs = Path.Combine(TestHost.UserDataFolder, "logs");
+            string away = logs + "-away";
+            if (Directory.Exists(logs))
+            {
+                Directory.Move(logs, away);
+            }
+            try
+            {
+                TestHost.RunSta(() => Submit("user@example.com", "text", "errorPage").Dispose());
+            }
+            finally
+            {
+                if (Directory.Exists(away))
+                {
+                    Directory.Move(away, logs);
+                }
+            }
         }
 
         [Theory]

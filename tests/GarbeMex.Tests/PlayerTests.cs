@@ -224,6 +224,22 @@ namespace GarbeMex.Tests
                 Assert.Equal(PlayState.Stopped, player.State());
                 Assert.True(progress > 2);
                 Assert.Equal(2, player.Progress(), 1);
+
+                // a part played on its own leaves no range behind
+                player.PlaySegment(0, 0.5);
+                Assert.True(SpinWait.SpinUntil(() => completed == 2, 5000));
+                player.Play();
+                Assert.True(SpinWait.SpinUntil(() => completed == 3, 5000));
+                Assert.Equal(2, player.Progress(), 1);
+
+                // a level set while muted is heard only once unmuted
+                FieldInfo level = typeof(Renderer2).GetField("Volume", BindingFlags.NonPublic | BindingFlags.Instance);
+                Renderer2 renderer = TestHost.Field<Renderer2>(player, "m_Renderer");
+                player.SetMuted(true);
+                player.SetVolume(40);
+                Assert.Equal(0, level.GetValue(renderer));
+                player.SetMuted(false);
+                Assert.Equal(40, level.GetValue(renderer));
             }
         }
     }

@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace GarbeMex.Tests
@@ -14,6 +17,30 @@ namespace GarbeMex.Tests
             AppSettings restarted = new AppSettings(path);
             Assert.Equal(480, restarted.GetDownloadSettings().GetResolution());
             Assert.Equal("1025;10031", restarted.GetGeneralSettings().GetRecentUseFormat());
+        }
+
+        [Fact]
+        public void SettingsAreNeitherLostWhenMovedFromTheOldFolderNorOverwrittenWhenUnreadable()
+        {
+            // the first start after an upgrade reads the file from the old application-data folder
+            string name = Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".ini";
+            string old = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppSettings.DataSubfolder, name);
+            string moved = Path.Combine(TestHost.UserDataFolder, name);
+            File.Delete(moved);
+            Directory.CreateDirectory(Path.GetDirectoryName(old));
+            File.WriteAllText(old, "[Download]\nResolution=480\n");
+            typeof(AppStartup).GetMethod("InitSettings", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Assert.Equal(480, AppSettings.Instance.GetDownloadSettings().GetResolution());
+            Assert.False(File.Exists(old));
+
+            // a file locked while it is read keeps its settings when a value is set later
+            AppSettings locked;
+            using (new FileStream(moved, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                locked = new AppSettings(moved);
+            }
+            locked.GetGeneralSettings().SetRecentUseFormat("1025");
+            Assert.Equal(480, new AppSettings(moved).GetDownloadSettings().GetResolution());
         }
 
         [Fact]

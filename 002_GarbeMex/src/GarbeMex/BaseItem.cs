@@ -178,7 +178,13 @@ namespace GarbeMex
 			try
 			{
 				if (File.Exists(thumbPath))
-					imgThumb.Image = Image.FromFile(thumbPath);
+				{
+					Image old = imgThumb.Image;
+					using (Image image = Image.FromFile(thumbPath))
+						imgThumb.Image = new Bitmap(image);
+					if (old != null)
+						old.Dispose();
+				}
 				else
 					imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
@@ -324,6 +330,7 @@ namespace GarbeMex
 				case ItemState.Working:
 					statePages.ActivePage = processPage;
 					SetWorkButton(TaskViewResources.CancelButtonKey, ML.GetText("INF_Cancel", "Cancel"));
+					lblProcessDesc.Text = string.Empty;
 					break;
 				case ItemState.Paused:
 					statePages.ActivePage = processPage;
@@ -404,15 +411,17 @@ namespace GarbeMex
 			taskItem.Remove();
 		}
 
-		/// <summary>The work button of a row: pause or resume a working task, retry a failed one.</summary>
+		/// <summary>The work button of a row: cancel a working task, resume a paused one, retry a failed one.</summary>
 		protected void DontDoThatAgain()
 		{
 			if (taskItem == null)
 				return;
 			if (taskItem.GetTitle() == ItemState.Failed)
 				Restart();
-			else
+			else if (taskItem.GetTitle() == ItemState.Paused)
 				Pause();
+			else
+				Stop();
 		}
 		#endregion
 

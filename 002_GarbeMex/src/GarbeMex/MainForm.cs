@@ -133,6 +133,7 @@ namespace GarbeMex
         private void TransferPage_ExtendedEvent(object sender, PointEventArgs e)
         {
             ContextMenuStrip menu = new ContextMenuStrip();
+            menu.Closed += (s, args) => BeginInvoke(new MethodInvoker(menu.Dispose));
             foreach (string file in transferPage.GetWaitingItems())
             {
                 menu.Items.Add(Path.GetFileName(file));

@@ -1,6 +1,7 @@
 // Stand-in for the maker's WUL list controls: plain scrolling panels of item controls. A list box stacks
 // its items full width, a photo view wraps them in a grid, a list view adds a column header and lays
-// each item's sub-items out in the columns. A click on an item (or anything in it) focuses the list and selects it.
+// each item's sub-items out in the columns. A click on an item (or anything in it) focuses the list and selects it;
+// the arrow keys move the selection to the item before or after it.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -337,6 +338,23 @@ namespace WUL.Ctrls
             {
                 int max = Math.Max(0, scrollBar.Maximum - scrollBar.LargeChange + 1);
                 scrollBar.Value = Math.Min(max, scrollBar.Value + item.Bottom - ClientSize.Height + Padding.Bottom);
+            }
+        }
+
+        protected override bool IsInputKey(Keys keyData)
+        {
+            Keys key = keyData & Keys.KeyCode;
+            return key == Keys.Up || key == Keys.Down || key == Keys.Left || key == Keys.Right || base.IsInputKey(keyData);
+        }
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            int step = e.KeyCode == Keys.Up || e.KeyCode == Keys.Left ? -1 : e.KeyCode == Keys.Down || e.KeyCode == Keys.Right ? 1 : 0;
+            if (step != 0 && !e.Handled && Items.Count > 0)
+            {
+                SelectedIndex = Math.Max(0, Math.Min(Items.Count - 1, SelectedIndex + step));
+                e.Handled = true;
             }
         }
 

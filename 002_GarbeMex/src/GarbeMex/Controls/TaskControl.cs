@@ -167,7 +167,7 @@ namespace GarbeMex.Controls
         {
             if (e.KeyCode == Keys.Enter)
             {
-                Hide();
+                lbTask_Click(sender, e);
             }
         }
 

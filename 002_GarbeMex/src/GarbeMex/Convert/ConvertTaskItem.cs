@@ -59,9 +59,12 @@ namespace GarbeMex.Convert
 
         private void deleteFileTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            if (deleteList.Count == 0) return;
-            string file = deleteList.Peek().ToString();
-            if (AppHelpers.DeleteFile(file, AppStartup.GetShutdownRequested()) && deleteList.Count > 0) deleteList.Dequeue();
+            lock (deleteList)
+            {
+                if (deleteList.Count == 0) return;
+                string file = deleteList.Peek().ToString();
+                if (AppHelpers.DeleteFile(file, AppStartup.GetShutdownRequested()) && deleteList.Count > 0) deleteList.Dequeue();
+            }
         }
 
         private void timer_Elapsed(object sender, ElapsedEventArgs e)
@@ -205,7 +208,10 @@ namespace GarbeMex.Convert
             this.StopTimer(false);
             if (this.deleteSubPicFile && !string.IsNullOrEmpty(this.converter.SubPicFileName))
             {
-                deleteList.Enqueue(this.converter.SubPicFileName);
+                lock (deleteList)
+                {
+                    deleteList.Enqueue(this.converter.SubPicFileName);
+                }
             }
             this.converter = null;
             if (e.State == PlatformState.Succeeded)

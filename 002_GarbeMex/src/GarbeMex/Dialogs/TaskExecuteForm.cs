@@ -39,7 +39,7 @@ namespace GarbeMex.Dialogs
         private void timer_Tick(object sender, EventArgs e)
         {
             lblMessage.Text = string.Format(ML.GetText("INF_TaskExecuteInfo", "{0} in {1} seconds"), this.GetTaskText(), this.MaxSeconds - this.seconds);
-            if (this.seconds > this.MaxSeconds)
+            if (this.seconds >= this.MaxSeconds)
             {
                 this.timer.Tick -= new EventHandler(this.timer_Tick);
                 base.DialogResult = System.Windows.Forms.DialogResult.OK;
@@ -90,6 +90,10 @@ namespace GarbeMex.Dialogs
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                this.timer.Dispose();
             }
             base.Dispose(disposing);
         }

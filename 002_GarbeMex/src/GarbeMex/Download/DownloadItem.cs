@@ -65,7 +65,6 @@ namespace GarbeMex.Download
             switch (download.DownloadStep)
             {
                 case DownloadStep.Downloading:
-                    btnWork.Text = ML.GetText("INF_Pause", "Pause");
                     lblProcessDesc.Text = string.Format("{0} / {1}", AppHelpers.FormatFileSize(download.DownloadedBytes), download.TotalBytes < 0 ? "?" : AppHelpers.FormatFileSize(download.TotalBytes));
                     break;
                 case DownloadStep.Failed:

@@ -241,7 +241,12 @@ namespace GarbeMex.Download
                     fileNameNum++;
             }
 
-            valuedName = fileNameNum == 0 ? valuedName : string.Format("{0}({1})", valuedName, fileNameNum);
+            string uniqueName = fileNameNum == 0 ? valuedName : string.Format("{0}({1})", valuedName, fileNameNum);
+            while (PlaylistInfos.Instance.ContainsKey(uniqueName))
+            {
+                uniqueName = string.Format("{0}({1})", valuedName, ++fileNameNum);
+            }
+            valuedName = uniqueName;
             if (!string.IsNullOrEmpty(valuedName))
                 return valuedName;
 

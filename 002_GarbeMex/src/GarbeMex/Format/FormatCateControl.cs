@@ -52,7 +52,7 @@ namespace GarbeMex.Format
                 num += formatCateItem.Width;
                 this.pnlCateItems.GControls.Add((GControl)formatCateItem);
             }
-            if (pnlCateItems.GControls.Count > 0)
+            if (pnlCateItems.GControls.Count > tmpIndex)
             {
                 (this.pnlCateItems.GControls[tmpIndex] as FormatCateItem).IsSelected = true;
                 this.OnCateItemSelectChanged((object)(this.pnlCateItems.GControls[tmpIndex] as FormatCateItem), (EventArgs)null);
@@ -98,7 +98,7 @@ namespace GarbeMex.Format
                 return;
             }
             this.btnLeft.Enabled = this.pnlCateItems.GControls[0].Left < 0;
-            this.btnRight.Enabled = this.pnlCateItems.GControls[this.pnlCateItems.GControls.Count - 1].Right > this.Width;
+            this.btnRight.Enabled = this.pnlCateItems.GControls[this.pnlCateItems.GControls.Count - 1].Right > this.pnlCateItems.Width;
         }
 
         private void btnLeft_Click(object sender, EventArgs e)

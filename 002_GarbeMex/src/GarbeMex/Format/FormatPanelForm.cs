@@ -327,6 +327,7 @@ namespace GarbeMex.Format
             if (this.pvFormats.SelectedItem != null)
             {
                 this.curSelFormatID = (this.pvFormats.SelectedItem as FormatItemControl).FormatID;
+                this.selectedItem = this.pvFormats.SelectedItem as FormatItemControl;
             }
         }
 

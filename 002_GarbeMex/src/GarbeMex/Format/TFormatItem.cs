@@ -195,7 +195,7 @@ namespace GarbeMex.Format
                 string str = this.selResolution;
                 if (!string.IsNullOrEmpty(selVideoFourCc))
                 {
-                    int diffMin = 0;
+                    int diffMin = -1;
                     if (string.IsNullOrEmpty(str))
                     {
                         str = this.defResolution;
@@ -219,7 +219,7 @@ namespace GarbeMex.Format
                             int hTmp = 0;
                             this.ParseResolution(str2, out wTmp, out hTmp);
                             int currDiff = Math.Abs((h * w) - (hTmp * wTmp));
-                            if (diffMin == 0)
+                            if (diffMin < 0)
                             {
                                 diffMin = currDiff;
                                 str = str2;
@@ -716,10 +716,10 @@ namespace GarbeMex.Format
                     extendedInfo.Name = xmlNode.Attributes["Name"].Value;
                     int result1;
                     int.TryParse(xmlNode.Attributes["DefaultProfile"].Value, out result1);
-                    extendedInfo.Index = result1;
+                    extendedInfo.Priority = result1;
                     int result2;
                     int.TryParse(xmlNode.Attributes["DefaultLevel"].Value, out result2);
-                    extendedInfo.Index = result2;
+                    extendedInfo.Level = result2;
                     int result3;
                     int.TryParse(xmlNode.Attributes["BFrameCount"].Value, out result3);
                     extendedInfo.Index = result3;
@@ -828,7 +828,7 @@ namespace GarbeMex.Format
             string nearestResolution = resolution;
             foreach (LocaleTextSet videoEncParam in this.videoEncParams)
             {
-                if (!string.IsNullOrEmpty(videoEncParam.Description))
+                if (fourCc == videoEncParam.Name && !string.IsNullOrEmpty(videoEncParam.Description))
                 {
                     int width1;
                     int height1;
@@ -881,6 +881,8 @@ namespace GarbeMex.Format
 
             foreach (LocaleTextSet videoEncParam in this.videoEncParams)
             {
+                if (videoEncParam.Name != fourCc)
+                    continue;
                 if (string.IsNullOrEmpty(str))
                     str += videoEncParam.Description;
                 else
@@ -896,7 +898,7 @@ namespace GarbeMex.Format
         private string ExtractNumber(string text)
         {
             string str = string.Empty;
-            foreach (char ch in text)
+            foreach (char ch in text ?? string.Empty)
             {
                 if ("0123456789.".Contains(ch.ToString()))
                     str = str + ch;

@@ -98,7 +98,15 @@ namespace GarbeMex.Online
                     : m_FavSiteInfo.GetDefaultImage();
 
                 imgThumb.SkinName = string.Empty;
-                imgThumb.Image = Image.FromFile(imgPath);
+                Image old = imgThumb.Image;
+                using (Image image = Image.FromFile(imgPath))
+                {
+                    imgThumb.Image = new Bitmap(image);
+                }
+                if (old != null)
+                {
+                    old.Dispose();
+                }
                 imgFrame.ToolTip = m_FavSiteInfo.url;
             }
             else
@@ -113,9 +121,12 @@ namespace GarbeMex.Online
                 try
                 {
                     imgSiteIco.Image = Image.FromFile(m_FavSiteInfo.icon);
+                    imgSiteIco.Visible = true;
                 }
-                catch { }
-                imgSiteIco.Visible = true;
+                catch
+                {
+                    imgSiteIco.Visible = false;
+                }
             }
             else
             {
@@ -186,7 +197,13 @@ namespace GarbeMex.Online
             {
                 string iconUrl = new Uri(new Uri(url.Contains("://") ? url : "http://" + url), "/favicon.ico").ToString();
                 WebRequest http = WebRequest.Create(iconUrl);
-                Image tempImg = Image.FromStream(http.GetResponse().GetResponseStream());
+                Image tempImg;
+                using (WebResponse response = http.GetResponse())
+                {
+                    MemoryStream data = new MemoryStream();
+                    response.GetResponseStream().CopyTo(data);
+                    tempImg = Image.FromStream(data);
+                }
                 if (tempImg != null)
                 {
                     if (String.IsNullOrEmpty(m_FavSiteInfo.url))
@@ -217,7 +234,7 @@ namespace GarbeMex.Online
             }
             catch //如果获取失败函数将执行此处
             {
-                imgSiteIco.Visible = false;
+                SafeBeginInvoke(new MethodInvoker(() => imgSiteIco.Visible = false));
             }
         }
 
@@ -310,7 +327,7 @@ namespace GarbeMex.Online
         /// </summary>
         private void LoadPreview(string url)
         {
-            if (!url.ToLower().Contains("http"))
+            if (!url.Contains("://"))
             {
                 url = "http://" + url;
             }
@@ -347,6 +364,7 @@ namespace GarbeMex.Online
                 m_FavSiteInfo.backimage = m_FavSiteInfo.GetDefaultImage();
                 m_FavSiteInfo.title = wb.DocumentTitle;
                 LoadSite();
+                BeginInvoke(new MethodInvoker(wb.Dispose));
             }
         }
 
@@ -381,13 +399,18 @@ namespace GarbeMex.Online
                     new Rectangle(0, 0, bitmap1.Width, bitmap1.Height),   //图片来源
                     GraphicsUnit.Pixel);
 
-                g.DrawPath(new Pen(Color.FromArgb(210, 210, 210)), GetRoundedRect(new Rectangle(0, 0, bitmap2.Width - 1, bitmap2.Height - 1), 2));
+                using (Pen pen = new Pen(Color.FromArgb(210, 210, 210)))
+                using (GraphicsPath path = GetRoundedRect(new Rectangle(0, 0, bitmap2.Width - 1, bitmap2.Height - 1), 2))
+                {
+                    g.DrawPath(pen, path);
+                }
 
                 g.Dispose();
 
                 string fileName = string.Format("{0}.png", Guid.NewGuid().ToString().ToLower());
-                m_FavSiteInfo.backimage = Path.Combine(dataPath, "fav", "sitelogo", fileName);
-                bitmap2.Save(m_FavSiteInfo.backimage);
+                string backimage = Path.Combine(dataPath, "fav", "sitelogo", fileName);
+                bitmap2.Save(backimage);
+                m_FavSiteInfo.backimage = backimage;
 
                 if (String.IsNullOrEmpty(m_FavSiteInfo.title))
                 {
@@ -396,9 +419,13 @@ namespace GarbeMex.Online
 
                 LoadSite();
             }
-            catch { }
+            catch
+            {
+                LoadSite();
+            }
             finally
             {
+                g.Dispose();
                 bitmap1.Dispose();
                 bitmap2.Dispose();
                 wb.Dispose();

@@ -342,6 +342,7 @@ namespace Syromex.LiveUpdate
                 }
                 else
                 {
+                    this.downLoading = true;
                     this.liveUpdateMgr.DownloadUpdate(
                         new DownloadProgressChangedEventHandler(this.liveUpdateMgr_DownLoadProgressChanged),
                         new AsyncCompletedEventHandler(
@@ -398,6 +399,7 @@ namespace Syromex.LiveUpdate
         private void liveUpdateMgr_DownLoadFileCompleted(object sender,
                                                          AsyncCompletedEventArgs e)
         {
+            this.downLoading = false;
             try
             {
                 if (e.Cancelled)
@@ -470,7 +472,7 @@ namespace Syromex.LiveUpdate
                 newEmail = email;
                 //连接升级服务器
                 this.lblInformation.Text = ML.GetText("INF_UpdateConnectServer", "Checking new version.");
-                object[] parameters = new object[] {productCode, currentVersion, email};
+                object[] parameters = new object[] {productCode, currentVersion, Uri.EscapeDataString(email)};
                 xmlUrl = string.Format(xmlUrl, parameters);
                 this.liveUpdateMgr.CheckForUpdates(xmlUrl,
                                             new UpdateChecker.UpdateCheckCallback(

@@ -348,7 +348,7 @@ namespace UI.Connection
                         if (this.device.GetConnector().GetConnectionStatus() == DeviceConnectionStatus.InstallDriverFailed)
                         {
                             this.device.GetConnector().RestartAutoConnect();
-                            this.connectTask.Cancel();
+                            this.connectTask?.Cancel();
                         }
 
                         break;
@@ -466,9 +466,8 @@ namespace UI.Connection
                 }
 
                 Trace.WriteLine(msg);
+                this.onConnectSuccess?.Invoke();
             }
-
-            this.onConnectSuccess?.Invoke();
         }
 
         /// <summary>

@@ -254,7 +254,7 @@ namespace UI.Connection
                 return;
             }
             string folder = MediaHelper.SelectSourcePath(target, File.Exists(source) ? new FileInfo(source).Length : 0, true);
-            target.CopyFile(source, folder, (sender, e) => ShowProgress("INF_Transferring", "Transferring {0}", file, e.ProgressPercentage), OnTransferred, file);
+            target.CopyFile(source, folder, (sender, e) => ShowProgress("INF_Transferring", "Transferring {0}", file, e.ProgressPercentage), (sender, e) => SafeBeginInvoke(new AnalyseCallback(OnTransferred), sender, e), file);
         }
 
         private void ShowProgress(string key, string text, string file, int progress)

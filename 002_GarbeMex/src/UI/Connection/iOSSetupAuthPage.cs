@@ -214,7 +214,7 @@ namespace UI.Connection
         private void OnRetryCompleted(object sender, AnalyseEventArgs args)
         {
             EventHandler eventHandler = this.ExitSleep;
-            if (eventHandler != null)
+            if (eventHandler != null && args.GetResult() == SyncResult.Success && !IsDisposed)
             {
                 base.SafeInvoke(eventHandler, new object[]
 				{

@@ -794,7 +794,6 @@ namespace ZALRELIN.Common
                         owner.ConverterComplete(false);
                         break;
                     case ConverterEventType.Paused:
-                        owner.ConverterComplete(false);
                         break;
                     case ConverterEventType.Started:
                     case ConverterEventType.Running:

@@ -369,7 +369,7 @@ namespace ZALRELIN.UI.Main
                 txtEmail.Focus();
                 return;
             }
-            if (this.txtEmail.Text.Trim().Length > 0 && !Regex.IsMatch(this.txtEmail.Text, @"\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*"))
+            if (this.txtEmail.Text.Trim().Length > 0 && !Regex.IsMatch(this.txtEmail.Text.Trim(), @"^\w+([-+.']\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$"))
             {
                 this.txtEmail.Focus();
                 txtEmail.SelectAll();
@@ -384,6 +384,7 @@ namespace ZALRELIN.UI.Main
             this.sendWizard.ActivePage = this.sendingPage;
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(this.DoneWork);
+            worker.RunWorkerCompleted += (s, args) => { if (args.Error != null) { this.OnSendResult(false); } };
 
             FeedbackPayload payload = default(FeedbackPayload);
             payload.Email2 = this.txtEmail.Text.Trim();
@@ -420,12 +421,12 @@ namespace ZALRELIN.UI.Main
                 FeedbackPayload payload = (FeedbackPayload)e.Argument;
                 if (!string.IsNullOrEmpty(payload.LogFilePath))
                 {
-                    string[] files = Directory.GetFiles(FeedBackForm.LogFolder, "*.*", System.IO.SearchOption.AllDirectories);
                     string text = Path.Combine(FeedBackForm.LogFolder, "Logs.zip");
                     if (File.Exists(text))
                     {
                         AppHelpers.DeleteFile(text, false);
                     }
+                    string[] files = Directory.GetFiles(FeedBackForm.LogFolder, "*.*", System.IO.SearchOption.AllDirectories);
                     ZipArchiver.CreateZip(files, text);
                     if (File.Exists(text))
                     {
@@ -499,9 +500,9 @@ namespace ZALRELIN.UI.Main
 
         private void FeedBackForm_Load(object sender, EventArgs e)
         {
-            if (this.Parent == null)
+            if (this.Owner == null)
             {
-                this.StartPosition = FormStartPosition.CenterScreen;
+                this.CenterToScreen();
             }
         }
 

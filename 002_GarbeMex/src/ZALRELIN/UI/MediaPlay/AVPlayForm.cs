@@ -110,7 +110,7 @@ namespace ZALRELIN.UI.MediaPlay
                 {
                     if (state == PlayState.Render)
                     {
-                        if (playlist.GetInfo().Count() > 0)
+                        if (playlist != null && playlist.GetInfo().Count() > 0)
                         {
                             PlayItemAt(curIndex);
                         }
@@ -121,11 +121,11 @@ namespace ZALRELIN.UI.MediaPlay
                     }
                     else
                     {
-                        playControl.Visible = playlist.GetInfo().Count() <= 0 || !playlist.GetInfo().GetItemByIndex(curIndex).IsPlayable() ? AppHelpers.IsAudioFile(filePath) : true;
+                        playControl.Visible = playlist == null || playlist.GetInfo().Count() <= 0 || !playlist.GetInfo().GetItemByIndex(curIndex).IsPlayable() ? AppHelpers.IsAudioFile(filePath) : true;
                         inforPanel.Visible = !playControl.Visible;
                         lblTotalTime.Visible = true;
                         btnPlay.BackgroundSkin = "btnStop";
-                        if (playlist.GetInfo().Count() > 0 && playlist.GetInfo().GetItemByIndex(curIndex).GetDuration() > 0)
+                        if (playlist != null && playlist.GetInfo().Count() > 0 && playlist.GetInfo().GetItemByIndex(curIndex).GetDuration() > 0)
                         {
                             double length = playlist.GetInfo().GetItemByIndex(curIndex).GetDuration();
                             player.PlaySegment(0, length);
@@ -206,7 +206,7 @@ namespace ZALRELIN.UI.MediaPlay
                 case ProcessState.Stopped:
                     {
                         Random ran = new Random();
-                        curIndex = ran.Next(playlist.GetInfo().Count() - 1);
+                        curIndex = ran.Next(playlist.GetInfo().Count());
                         PlayItemAt(curIndex);
                         break;
                     }
@@ -705,7 +705,7 @@ namespace ZALRELIN.UI.MediaPlay
             if (RepeatMode == ProcessState.Stopped)
             {
                 Random ran = new Random();
-                curIndex = ran.Next(playlist.GetInfo().Count() - 1);
+                curIndex = ran.Next(playlist.GetInfo().Count());
             }
             PlayItemAt(curIndex);
         }
@@ -734,7 +734,7 @@ namespace ZALRELIN.UI.MediaPlay
                 if (RepeatMode == ProcessState.Stopped)
                 {
                     Random ran = new Random();
-                    curIndex = ran.Next(playlist.GetInfo().Count() - 1);
+                    curIndex = ran.Next(playlist.GetInfo().Count());
                 }
                 PlayItemAt(curIndex);
             }
@@ -806,7 +806,7 @@ namespace ZALRELIN.UI.MediaPlay
                         Controls.Add(playControl.PlayerWindow);
                         Bounds = screenRect;
                         playControl.FloatWindow = false;
-                        Bounds = ClientRectangle;
+                        playControl.PlayerWindow.Bounds = ClientRectangle;
                         Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                         btnFullScreen.BackgroundSkin = "FullRestoreButton(1)";
                         playControl.DockingLock = false;

@@ -86,7 +86,7 @@ namespace ZALRELIN.UI.MediaPlay
 				// Mono has no WindowAssignHandle: the control keeps its own window and the engine draws into it.
 				base.CreateHandle();
 				view = player.Tracks().AddTrack(this.Handle, new TrackBounds(this.Bounds));
-				this.isSourceView = view.IsEnabled();
+				view.SetEnabled(this.isSourceView);
 			}
 			else if(player != null) 
 			{
@@ -115,7 +115,7 @@ namespace ZALRELIN.UI.MediaPlay
 				}
 				
 				view = player.Tracks().AddTrack(windowHandle, new TrackBounds(rect));
-				this.isSourceView = view.IsEnabled();
+				view.SetEnabled(this.isSourceView);
 				AssignNativeHandle(view.Handle(), false);
 				
 				UpdateWindow();
@@ -219,7 +219,7 @@ namespace ZALRELIN.UI.MediaPlay
 		
 		private void OnPlayerViewPlayStop()
 		{
-			if(player != null  && player.State() == PlayState.Playing) 
+			if(player != null  && player.State() == PlayState.Stopped) 
 			{
 				player.SetLooping(false);
 			}

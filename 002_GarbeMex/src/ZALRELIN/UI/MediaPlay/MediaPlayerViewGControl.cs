@@ -33,6 +33,13 @@ namespace ZALRELIN.UI.MediaPlay
 		
 		protected override void Dispose(bool disposing) 
 		{
+			Control containerControl = TopControl;
+			if(containerControl != null) 
+			{
+				containerControl.LocationChanged -= new EventHandler(OnContainerControlLocationChanged);
+				containerControl.SizeChanged -= new EventHandler(OnContainerControlSizeChanged);
+			}
+			
 			if(playerWindow != null) 
 			{
 				playerWindow.Dispose();
@@ -78,7 +85,9 @@ namespace ZALRELIN.UI.MediaPlay
 				Control containerControl = TopControl;
 				if(containerControl != null && playerWindowCtrl.Parent != containerControl) 
 				{
+					containerControl.LocationChanged -= new EventHandler(OnContainerControlLocationChanged);
 					containerControl.LocationChanged += new EventHandler(OnContainerControlLocationChanged);
+					containerControl.SizeChanged -= new EventHandler(OnContainerControlSizeChanged);
 					containerControl.SizeChanged += new EventHandler(OnContainerControlSizeChanged);
 					if(floatWindow) 
 					{
