@@ -539,11 +539,12 @@ namespace ZALRELIN.Common
 
             MonitorConvertProcess();
 
-            if (this.StopFlag || manuStop)
+            IMediaConverter stopping = converter;
+            if ((this.StopFlag || manuStop) && stopping != null)
             {
                 System.Threading.Thread.Sleep(100);
-                converter.Progress = null;
-                ((IConverterControl)converter).Stop();
+                stopping.Progress = null;
+                ((IConverterControl)stopping).Stop();
             }
 
             DisposeConverter();
