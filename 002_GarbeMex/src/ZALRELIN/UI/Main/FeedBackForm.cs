@@ -384,7 +384,13 @@ namespace ZALRELIN.UI.Main
             this.sendWizard.ActivePage = this.sendingPage;
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(this.DoneWork);
-            worker.RunWorkerCompleted += (s, args) => { if (args.Error != null) { this.OnSendResult(false); } };
+            worker.RunWorkerCompleted += (s, args) =>
+            {
+                if (args.Error != null)
+                {
+                    this.OnSendResult(false);
+                }
+            };
 
             FeedbackPayload payload = default(FeedbackPayload);
             payload.Email2 = this.txtEmail.Text.Trim();
