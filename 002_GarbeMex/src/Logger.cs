@@ -22,15 +22,3 @@ public static class Logger
         Write(ex.ToString(), LogLevel.Error);
     }
 }
-
-namespace ZALRELIN.Common
-{
-    public enum LogLevel
-    {
-        All,
-        Debug,
-        Info,
-        RunInfo,
-        Error
-    }
-}

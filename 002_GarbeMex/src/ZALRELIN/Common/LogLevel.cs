@@ -1,0 +1,11 @@
+namespace ZALRELIN.Common
+{
+    public enum LogLevel
+    {
+        All,
+        Debug,
+        Info,
+        RunInfo,
+        Error
+    }
+}
