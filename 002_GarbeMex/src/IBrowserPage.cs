@@ -1,9 +1,7 @@
-using System.Runtime.CompilerServices;
 
 #nullable disable
 public interface IBrowserPage : IPageContent
 {
-  [SpecialName]
   ITaskItem GetTaskItem();
 
   void Open();

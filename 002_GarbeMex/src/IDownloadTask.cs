@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 
 #nullable disable
 public interface IDownloadTask
@@ -26,21 +25,15 @@ public interface IDownloadTask
 
   void Validate();
 
-  [SpecialName]
   bool IsEnabled();
 
-  [SpecialName]
   void SetEnabled(bool enabled);
 
-  [SpecialName]
   int Progress();
 
-  [SpecialName]
   void SetProgress(int progress);
 
-  [SpecialName]
   int Index();
 
-  [SpecialName]
   void SetIndex(int index);
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 
 #nullable disable
 public interface IListItem
@@ -14,28 +13,21 @@ public interface IListItem
 
   bool Toggle();
 
-  [SpecialName]
   bool IsFirstItem();
 
-  [SpecialName]
   void SetFirstItem(bool isFirst);
 
-  [SpecialName]
   bool IsChecked();
 
   bool IsFirstGroupItem { set; }
 
-  [SpecialName]
   ItemGroup GetGroup();
 
   ItemGroup Group { set; }
 
-  [SpecialName]
   IGroupItem GetTaskItem();
 
-  [SpecialName]
   void AddChanged(EventHandler<ItemChangedEventArgs> handler);
 
-  [SpecialName]
   void RemoveChanged(EventHandler<ItemChangedEventArgs> handler);
 }

@@ -1,10 +1,8 @@
 using System.Drawing;
-using System.Runtime.CompilerServices;
 
 #nullable disable
 public interface IPageContent
 {
-  [SpecialName]
   ISettingsStore GetTitle();
 
   void SetImage(Bitmap image);

@@ -1,10 +1,8 @@
 using GarbeMex;
-using System.Runtime.CompilerServices;
 
 #nullable disable
 public interface IPageView
 {
-  [SpecialName]
   PageType PageType();
 
   bool IsLoaded();

@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using GarbeMex;
 
-[DefaultMember("Item")]
 public partial class ItemList : IItemCollection
 {
 	private IList items;
@@ -50,13 +48,11 @@ public partial class ItemList : IItemCollection
 		return this.items[index] as ITrackInfo;
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
 	public void SetItem(int index, ITrackInfo item)
 	{
 		throw new NotSupportedException();
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
 	int IItemCollection.Count()
 	{
 		return this.items.Count;

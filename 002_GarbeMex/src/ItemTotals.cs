@@ -9,7 +9,6 @@ public class ItemTotals : IMediaSource
 		this.itemList = new ItemList(items);
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
 	double IMediaSource.GetSpeed()
 	{
 		double num = 0.0;
@@ -20,7 +19,6 @@ public class ItemTotals : IMediaSource
 		return num;
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
 	IItemCollection IMediaSource.GetInfo()
 	{
 		return this.itemList;

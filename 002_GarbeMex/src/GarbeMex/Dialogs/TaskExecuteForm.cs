@@ -68,7 +68,7 @@ namespace GarbeMex.Dialogs
             base.OnLoad(e);
             this.timer_Tick(this.timer, e);
             btnOk.Text = this.GetTaskText();
-            AppHelpers.SetObjectHorizontalAlignment(btnOk, System.Windows.Forms.HorizontalAlignment.Right, 0x18, false);
+            AppHelpers.SetObjectHorizontalAlignment(btnOk, System.Windows.Forms.HorizontalAlignment.Right, 24, false);
         }
 
         protected override void OnClosed(EventArgs e)

@@ -3,7 +3,6 @@ namespace GarbeMex.Format
     using System;
     using System.ComponentModel;
     using System.Drawing;
-    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using WUL.Ctrls;
 

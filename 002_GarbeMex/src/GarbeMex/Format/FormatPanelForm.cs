@@ -4,7 +4,6 @@ namespace GarbeMex.Format
     using System.Collections;
     using System.ComponentModel;
     using System.Drawing;
-    using System.Runtime.CompilerServices;
     using System.Windows.Forms;
     using WUL.Ctrls;
     using WUL.Forms;

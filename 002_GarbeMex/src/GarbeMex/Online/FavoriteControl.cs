@@ -36,7 +36,7 @@ namespace GarbeMex.Online
         private void InitializeView()
         {
             this.favView.ThumbnailSize = WUL.Forms.ThumbnailSize.Huge;
-            this.favView.ThumbSize = new System.Drawing.Size(AppHelpers.DPI(0x99), AppHelpers.DPI(0x67));
+            this.favView.ThumbSize = new System.Drawing.Size(AppHelpers.DPI(153), AppHelpers.DPI(103));
             this.favView.IconSpacing = new System.Drawing.Size(AppHelpers.DPI(24), AppHelpers.DPI(6));
 
             //Binding mouse events.

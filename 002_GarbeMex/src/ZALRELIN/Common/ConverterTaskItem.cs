@@ -15,7 +15,6 @@ using Multimedia;
 using Tasks;
 using MobileDevice;
 using DownloadMgr;
-#pragma warning disable 693
 
 namespace ZALRELIN.Common
 {

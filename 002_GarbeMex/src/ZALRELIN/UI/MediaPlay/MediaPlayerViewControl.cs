@@ -226,7 +226,6 @@ namespace ZALRELIN.UI.MediaPlay
 		}
 		
 		
-		#region [...]
 		protected override void OnPreviewKeyDown(PreviewKeyDownEventArgs previewKeyDownEventArgs)
 		{
 			base.OnPreviewKeyDown (previewKeyDownEventArgs);
@@ -296,9 +295,7 @@ namespace ZALRELIN.UI.MediaPlay
 				}
 			}
 		}
-		#endregion
 
-		#region [...]
 		public void SetFullScreen(bool value)
 		{
 			if(value != fullScreen) 
@@ -446,6 +443,5 @@ namespace ZALRELIN.UI.MediaPlay
 			}
 		}
 		
-		#endregion
 	}
 }

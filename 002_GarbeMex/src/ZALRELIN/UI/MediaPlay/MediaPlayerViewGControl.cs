@@ -305,7 +305,6 @@ namespace ZALRELIN.UI.MediaPlay
 			}
 		}
 		
-		#region [...]
 		/// <summary>
 		/// Returns the default size of the GControl.
 		/// </summary>
@@ -337,6 +336,5 @@ namespace ZALRELIN.UI.MediaPlay
 				}
 			}
 		}
-		#endregion
 	}
 }
