@@ -4,19 +4,19 @@ public interface IBrowserPage : IPageContent
 {
   ITaskItem GetTaskItem();
 
-  void Open();
+  void StartTask();
 
-  void Close();
+  void PauseTask();
 
-  void Navigate();
+  void ResumeTask();
 
-  void Reload();
+  void CancelTask();
 
-  void GoBack();
+  void Remove();
 
-  void GoForward();
+  void RequestConvert();
 
-  void Stop();
+  void RequestTransfer();
 
-  void ClearHistory();
+  void RequestOpenLocation();
 }

@@ -3,35 +3,35 @@ using System;
 #nullable disable
 public interface IDownloadTask
 {
-  void SetName(string name);
+  void OpenFile(string name);
 
   void SetSource(IMediaSource source, int index);
 
-  void Start();
+  void Play();
+
+  void PlayFirst();
+
+  void PlayPrevious();
+
+  void PlayNext();
 
   void Pause();
 
   void Resume();
 
-  void Cancel();
-
-  void Retry();
-
-  void Complete();
-
-  void Reset();
+  void Stop();
 
   void Refresh();
 
   void Validate();
 
-  bool IsEnabled();
+  bool IsMuted();
 
-  void SetEnabled(bool enabled);
+  void SetMuted(bool enabled);
 
-  int Progress();
+  int Volume();
 
-  void SetProgress(int progress);
+  void SetVolume(int progress);
 
   int Index();
 

@@ -2,7 +2,7 @@
 #nullable disable
 public interface IMediaSource
 {
-  double GetSpeed();
+  double GetTotalDuration();
 
-  IItemCollection GetInfo();
+  IItemCollection GetItems();
 }

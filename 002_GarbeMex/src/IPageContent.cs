@@ -3,9 +3,9 @@ using System.Drawing;
 #nullable disable
 public interface IPageContent
 {
-  ISettingsStore GetTitle();
+  ISettingsStore GetMediaInfo();
 
-  void SetImage(Bitmap image);
+  void SetThumbnail(Bitmap image);
 
-  void SetTitle(string title);
+  void SetThumbnail(string title);
 }

@@ -9,35 +9,35 @@ public interface ISettingsStore
 
   void SetName(string name);
 
-  string GetValue();
-
-  void SetValue(string value);
-
-  double GetScale();
-
-  void SetScale(double scale);
-
-  long GetCount();
-
-  void SetCount(long count);
-
   string GetTitle();
 
-  void SetTitle(string title);
+  void SetTitle(string value);
 
-  string GetAuthor();
+  double GetDuration();
 
-  void SetAuthor(string author);
+  void SetDuration(double scale);
 
-  string GetPath();
+  long GetSize();
 
-  void SetPath(string path);
+  void SetSize(long count);
+
+  string GetFormat();
+
+  void SetFormat(string title);
+
+  string GetResolution();
+
+  void SetResolution(string author);
+
+  string GetThumbnailPath();
+
+  void SetThumbnailPath(string path);
 
   DateTime GetCreated();
 
   void SetCreated(DateTime created);
 
-  bool IsEnabled();
+  bool HasVideo();
 
-  void SetEnabled(bool enabled);
+  void SetHasVideo(bool enabled);
 }

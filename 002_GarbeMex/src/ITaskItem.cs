@@ -6,23 +6,23 @@ public interface ITaskItem
 {
   event EventHandler<EventArgs> NotifyEvent;
 
-  ItemState GetTitle();
+  ItemState GetState();
 
   void SetState(ItemState state);
 
-  TaskFrom IsPlayable();
+  TaskFrom GetFrom();
 
   void SetFrom(TaskFrom from);
 
-  ISettingsStore GetSettings();
+  ISettingsStore GetMediaInfo();
 
   void Start();
 
-  void Pause2();
+  void PauseTask();
 
-  void Resume2();
+  void ResumeTask();
 
-  void Cancel2();
+  void CancelTask();
 
   void Remove();
 }

@@ -2,9 +2,9 @@
 #nullable disable
 public interface ITrackInfo
 {
-  string GetTitle();
+  string GetFilePath();
 
   double GetDuration();
 
-  bool IsPlayable();
+  bool HasVideo();
 }

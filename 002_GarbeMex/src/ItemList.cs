@@ -25,7 +25,7 @@ public partial class ItemList : IItemCollection
 			while (enumerator.MoveNext())
 			{
 				ITrackInfo item = (ITrackInfo)enumerator.Current;
-				if (item.GetTitle() == name)
+				if (item.GetFilePath() == name)
 				{
 					return item;
 				}

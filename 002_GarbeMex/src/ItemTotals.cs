@@ -9,7 +9,7 @@ public class ItemTotals : IMediaSource
 		this.itemList = new ItemList(items);
 	}
 
-	double IMediaSource.GetSpeed()
+	double IMediaSource.GetTotalDuration()
 	{
 		double num = 0.0;
 		foreach (ITrackInfo track in this.itemList)
@@ -19,7 +19,7 @@ public class ItemTotals : IMediaSource
 		return num;
 	}
 
-	IItemCollection IMediaSource.GetInfo()
+	IItemCollection IMediaSource.GetItems()
 	{
 		return this.itemList;
 	}

@@ -54,36 +54,36 @@ public class LocalMediaInfo : ISettingsStore
 
     public void SetName(string value) { this.name = value; }
 
-    public string GetValue() { return this.title; }
+    public string GetTitle() { return this.title; }
 
-    public void SetValue(string value) { this.title = value; }
+    public void SetTitle(string value) { this.title = value; }
 
-    public double GetScale() { return this.duration; }
+    public double GetDuration() { return this.duration; }
 
-    public void SetScale(double value) { this.duration = value; }
+    public void SetDuration(double value) { this.duration = value; }
 
-    public long GetCount() { return this.size; }
+    public long GetSize() { return this.size; }
 
-    public void SetCount(long value) { this.size = value; }
+    public void SetSize(long value) { this.size = value; }
 
-    public string GetTitle() { return this.format; }
+    public string GetFormat() { return this.format; }
 
-    public void SetTitle(string value) { this.format = value; }
+    public void SetFormat(string value) { this.format = value; }
 
-    public string GetAuthor() { return this.resolution; }
+    public string GetResolution() { return this.resolution; }
 
-    public void SetAuthor(string value) { this.resolution = value; }
+    public void SetResolution(string value) { this.resolution = value; }
 
-    public string GetPath() { return this.thumbnail; }
+    public string GetThumbnailPath() { return this.thumbnail; }
 
-    public void SetPath(string value) { this.thumbnail = value; }
+    public void SetThumbnailPath(string value) { this.thumbnail = value; }
 
     public DateTime GetCreated() { return this.created; }
 
     public void SetCreated(DateTime value) { this.created = value; }
 
     /// <summary>Whether the file has video; audio files answer false.</summary>
-    public bool IsEnabled() { return this.hasVideo; }
+    public bool HasVideo() { return this.hasVideo; }
 
-    public void SetEnabled(bool value) { this.hasVideo = value; }
+    public void SetHasVideo(bool value) { this.hasVideo = value; }
 }

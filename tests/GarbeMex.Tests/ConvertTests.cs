@@ -83,13 +83,13 @@ namespace GarbeMex.Tests
                     task = (ConvertTaskItem)((IBrowserPage)row).GetTaskItem();
                     AnswerFormatDialog(form => preselected = form.FormatID);
                     row.OnStartClicked();
-                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetTitle() == ItemState.Success, 60000));
+                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetState() == ItemState.Success, 60000));
                 }
             });
             Assert.Equal(1025, preselected);
             Assert.Equal("1025", AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat());
             string output = Path.Combine(AppSettings.Instance.GetPathSettings().GetConvertedSavePath(), "clip.mp4");
-            Assert.Equal(output, ((ITaskItem)task).GetSettings().GetName());
+            Assert.Equal(output, ((ITaskItem)task).GetMediaInfo().GetName());
             AssertMedia(output, "mov,mp4", 2, "h264", "aac");
         }
 
@@ -106,26 +106,26 @@ namespace GarbeMex.Tests
                     ITaskItem task = ((IBrowserPage)row).GetTaskItem();
                     ((ConvertTaskItem)task).FormatID = 1025;
                     string first = Path.Combine(AppSettings.Instance.GetPathSettings().GetConvertedSavePath(), "long.mp4");
-                    ((IBrowserPage)row).Open();
+                    ((IBrowserPage)row).StartTask();
                     Assert.True(TestHost.WaitUntil(() => TestHost.Field<GProgressBar>(row, "progress").Value > 0));
-                    ((IBrowserPage)row).Close();
-                    Assert.Equal(ItemState.Paused, task.GetTitle());
+                    ((IBrowserPage)row).PauseTask();
+                    Assert.Equal(ItemState.Paused, task.GetState());
                     long size = new FileInfo(first).Length;
                     TestHost.WaitUntil(() => false, 1000);
                     Assert.Equal(size, new FileInfo(first).Length);
                     TestHost.Field<GButton>(row, "btnWork").PerformClick();
-                    Assert.Equal(ItemState.Working, task.GetTitle());
+                    Assert.Equal(ItemState.Working, task.GetState());
                     Assert.True(TestHost.WaitUntil(() => new FileInfo(first).Length > size));
                     TestHost.Field<GButton>(row, "btnWork").PerformClick();
-                    Assert.Equal(ItemState.None, task.GetTitle());
+                    Assert.Equal(ItemState.None, task.GetState());
                     TestHost.WaitUntil(() => false, 1500);
                     size = new FileInfo(first).Length;
                     TestHost.WaitUntil(() => false, 1000);
                     Assert.Equal(size, new FileInfo(first).Length);
-                    ((IBrowserPage)row).Open();
-                    Assert.True(TestHost.WaitUntil(() => task.GetTitle() == ItemState.Success, 90000));
-                    Assert.EndsWith("long (1).mp4", task.GetSettings().GetName());
-                    AssertMedia(task.GetSettings().GetName(), "mov,mp4", 20, "h264", "aac");
+                    ((IBrowserPage)row).StartTask();
+                    Assert.True(TestHost.WaitUntil(() => task.GetState() == ItemState.Success, 90000));
+                    Assert.EndsWith("long (1).mp4", task.GetMediaInfo().GetName());
+                    AssertMedia(task.GetMediaInfo().GetName(), "mov,mp4", 20, "h264", "aac");
                 }
             });
         }
@@ -145,10 +145,10 @@ namespace GarbeMex.Tests
                     downloaded.OperaterNotifyEvent += main.OnItemOperation;
                     main.ShowPage(PageType.Download);
                     AnswerFormatDialog(form => preselected = form.FormatID);
-                    ((IBrowserPage)downloaded).GoForward();
+                    ((IBrowserPage)downloaded).RequestConvert();
                     Assert.Equal(PageType.Convert, main.GetCurrentPage());
                     ITaskItem task = ((IBrowserPage)Rows()[0]).GetTaskItem();
-                    Assert.True(TestHost.WaitUntil(() => task.GetTitle() == ItemState.Success, 60000));
+                    Assert.True(TestHost.WaitUntil(() => task.GetState() == ItemState.Success, 60000));
                 }
             });
             Assert.Equal(10031, preselected);
@@ -175,9 +175,9 @@ namespace GarbeMex.Tests
                         ITaskItem task = ((IBrowserPage)row).GetTaskItem();
                         ((ConvertTaskItem)task).FormatID = 1025;
                         task.Start();
-                        Assert.True(TestHost.WaitUntil(() => task.GetTitle() == ItemState.Failed));
+                        Assert.True(TestHost.WaitUntil(() => task.GetState() == ItemState.Failed));
                         TestHost.Field<GButton>(row, "btnWork").PerformClick();
-                        Assert.True(TestHost.WaitUntil(() => task.GetTitle() == ItemState.Failed && CountOf(trace, "Convert failed") == 2));
+                        Assert.True(TestHost.WaitUntil(() => task.GetState() == ItemState.Failed && CountOf(trace, "Convert failed") == 2));
                     }
                 });
             }
@@ -284,8 +284,8 @@ namespace GarbeMex.Tests
         {
             task.FormatID = formatId;
             ((ITaskItem)task).Start();
-            Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetTitle() == ItemState.Success, 30000), "format " + formatId);
-            return ((ITaskItem)task).GetSettings().GetName();
+            Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetState() == ItemState.Success, 30000), "format " + formatId);
+            return ((ITaskItem)task).GetMediaInfo().GetName();
         }
 
         /// <summary>Picks the preselected format and goes on past the trial notice.</summary>

@@ -53,7 +53,7 @@ namespace GarbeMex.Tests
                     Assert.True(trialShown);
                     Assert.Equal(Path.Combine(folder, "clip (1).mp4"), done.FileName);
                     Assert.Equal(Clip.Value, File.ReadAllBytes(done.FileName));
-                    Assert.Equal(ItemState.Success, ((ITaskItem)done).GetTitle());
+                    Assert.Equal(ItemState.Success, ((ITaskItem)done).GetState());
                     Assert.Equal(UsageCounter.Allowance - 1, UsageCounter.smethod_4("Download"));
                     form.Close();
                 });
@@ -147,8 +147,8 @@ namespace GarbeMex.Tests
                     Assert.Equal(Level.Level1, level);
                     Assert.Single(Tasks());
 
-                    ((IBrowserPage)Row(task)).Reload();
-                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetTitle() == ItemState.None));
+                    ((IBrowserPage)Row(task)).CancelTask();
+                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetState() == ItemState.None));
                     TestHost.OnForm<SelectMediaForm>(f => { dialogShown = true; f.Close(); });
                     form.DownloadFast(server.Url + "clip.mp4", false);
                     Assert.True(TestHost.WaitUntil(() => dialogShown, 30000));
@@ -171,11 +171,11 @@ namespace GarbeMex.Tests
                     KVDownloadTask task = KVDownloadTask.CreateInstance(server.Url + "big.mp4", null, 360, "mp4");
                     DownloadingPage.Instance.AddTask(task);
                     Assert.True(TestHost.WaitUntil(() => task.Progress > 10));
-                    ((IBrowserPage)Row(task)).Close();
-                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetTitle() == ItemState.Paused));
+                    ((IBrowserPage)Row(task)).PauseTask();
+                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)task).GetState() == ItemState.Paused));
                     long kept = new FileInfo(task.DestFileName).Length;
                     Assert.True(kept > 0 && kept < big.Length);
-                    ((IBrowserPage)Row(task)).Navigate();
+                    ((IBrowserPage)Row(task)).ResumeTask();
                     Assert.True(TestHost.WaitUntil(() => Tasks().OfType<DownloadedTask>().Any(), 30000));
                     Assert.Equal(big, File.ReadAllBytes(Tasks().OfType<DownloadedTask>().Single().FileName));
                     Assert.Contains(server.Requests, r => r.EndsWith("bytes=" + kept + "-"));
@@ -183,10 +183,10 @@ namespace GarbeMex.Tests
                     KVDownloadTask second = KVDownloadTask.CreateInstance(server.Url + "big.mp4", null, 360, "mp4");
                     DownloadingPage.Instance.AddTask(second);
                     Assert.True(TestHost.WaitUntil(() => second.Progress > 10));
-                    ((IBrowserPage)Row(second)).Reload();
-                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)second).GetTitle() == ItemState.None));
+                    ((IBrowserPage)Row(second)).CancelTask();
+                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)second).GetState() == ItemState.None));
                     Assert.False(File.Exists(second.DestFileName));
-                    Row(second).GoBack();
+                    Row(second).Remove();
                     Assert.Single(Tasks());
 
                     // the row's own button reads Cancel while the download runs, and cancels it
@@ -196,7 +196,7 @@ namespace GarbeMex.Tests
                     GButton work = TestHost.Field<GButton>(Row(third), "btnWork");
                     Assert.Equal("Cancel", work.Text);
                     work.PerformClick();
-                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)third).GetTitle() == ItemState.None));
+                    Assert.True(TestHost.WaitUntil(() => ((ITaskItem)third).GetState() == ItemState.None));
                     form.Close();
                 });
             }

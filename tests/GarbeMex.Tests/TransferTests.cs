@@ -77,7 +77,7 @@ namespace GarbeMex.Tests
             {
                 BaseItem row = new BaseItem(new TaskItem(file));
                 row.OperaterNotifyEvent += main.OnItemOperation;
-                ((IBrowserPage)row).Stop();
+                ((IBrowserPage)row).RequestTransfer();
                 WelcomePage welcome = TestHost.Field<WelcomePage>(page, "welcomePage");
                 Assert.Equal(PageType.Transfer, main.GetCurrentPage());
                 Assert.Equal("1 item(s) are waiting to be transferred to your device.", TestHost.Field<GLinkLabel>(welcome, "lkWaitInfo").Text);

@@ -39,27 +39,27 @@ namespace GarbeMex
 		{
 			return taskItem;
 		}
-		void IBrowserPage.Open()
+		void IBrowserPage.StartTask()
 		{
 			if (taskItem != null)
 				taskItem.Start();
 		}
-		void IBrowserPage.Close()
+		void IBrowserPage.PauseTask()
 		{
 			if (taskItem != null)
-				taskItem.Pause2();
+				taskItem.PauseTask();
 		}
-		void IBrowserPage.Navigate()
+		void IBrowserPage.ResumeTask()
 		{
 			if (taskItem != null)
-				taskItem.Resume2();
+				taskItem.ResumeTask();
 		}
-		void IBrowserPage.Reload()
+		void IBrowserPage.CancelTask()
 		{
 			if (taskItem != null)
-				taskItem.Cancel2();
+				taskItem.CancelTask();
 		}
-		public virtual void GoBack()
+		public virtual void Remove()
 		{
 			RemoveFromListBox();
 			InvalidateWork();
@@ -101,12 +101,12 @@ namespace GarbeMex
 		}
 		public event EventHandler<ItemChangedEventArgs> OperaterNotifyEvent;
 
-		void IBrowserPage.GoForward()
+		void IBrowserPage.RequestConvert()
 		{
 			FireOperatoreEvent(OperationType.ToConvert);
 		}
 
-		void IBrowserPage.Stop()
+		void IBrowserPage.RequestTransfer()
 		{
 			FireOperatoreEvent(OperationType.ToTransfer);
 		}
@@ -117,7 +117,7 @@ namespace GarbeMex
 			FireOperatoreEvent(OperationType.Play);
 		}
 
-		void IBrowserPage.ClearHistory()
+		void IBrowserPage.RequestOpenLocation()
 		{
 			FireOperatoreEvent(OperationType.OpenLocation);
 		}
@@ -129,19 +129,19 @@ namespace GarbeMex
 			if (taskItem == null)
 				return;
 
-			ISettingsStore videoInfo = taskItem.GetSettings();
+			ISettingsStore videoInfo = taskItem.GetMediaInfo();
 			if (videoInfo == null)
 				return;
 
-			lblTitle.Text = videoInfo.GetValue();
-			lblDuration.Text = AppHelpers.FormatDuration(videoInfo.GetScale());
-			lblSize.Text = AppHelpers.FormatFileSize(videoInfo.GetCount());
-			lblFormat.Text = videoInfo.GetTitle();
-			imgResolution.Visible = !string.IsNullOrEmpty(videoInfo.GetAuthor());
-			lblResolution.Text = videoInfo.GetAuthor();
+			lblTitle.Text = videoInfo.GetTitle();
+			lblDuration.Text = AppHelpers.FormatDuration(videoInfo.GetDuration());
+			lblSize.Text = AppHelpers.FormatFileSize(videoInfo.GetSize());
+			lblFormat.Text = videoInfo.GetFormat();
+			imgResolution.Visible = !string.IsNullOrEmpty(videoInfo.GetResolution());
+			lblResolution.Text = videoInfo.GetResolution();
 			btnRemove.Visible = false;
 
-			SetTitle(videoInfo.GetPath());
+			SetThumbnail(videoInfo.GetThumbnailPath());
 		}
 		public static Thumbnail CreateThumbnail(ThumbnailProvider thumbnailProvider, string thumbURL)
 		{
@@ -159,21 +159,21 @@ namespace GarbeMex
 				return null;
 			}
 		}
-		public void SetImage(Bitmap thumb)
+		public void SetThumbnail(Bitmap thumb)
 		{
 			try
 			{
 				imgThumb.Image = thumb;
 				if (thumb == null)
-					imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
+					imgThumb.SkinName = taskItem.GetMediaInfo().HasVideo() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
 			catch (Exception ex)
 			{
 				Trace.WriteLine("[BaseItem] - SetThumbnail fail, ex=" + ex.Message);
-				imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
+				imgThumb.SkinName = taskItem.GetMediaInfo().HasVideo() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
 		}
-		public void SetTitle(string thumbPath)
+		public void SetThumbnail(string thumbPath)
 		{
 			try
 			{
@@ -186,12 +186,12 @@ namespace GarbeMex
 						old.Dispose();
 				}
 				else
-					imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
+					imgThumb.SkinName = taskItem.GetMediaInfo().HasVideo() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
 			catch (Exception ex)
 			{
 				Trace.WriteLine("[BaseItem] - SetThumbnail fail, ex=" + ex.Message);
-				imgThumb.SkinName = taskItem.GetSettings().IsEnabled() ? ThumbVideoSkinName : ThumbAudioSkinName;
+				imgThumb.SkinName = taskItem.GetMediaInfo().HasVideo() ? ThumbVideoSkinName : ThumbAudioSkinName;
 			}
 		}
 
@@ -273,22 +273,22 @@ namespace GarbeMex
 		}
 		#endregion
 		#region ITrackInfo 成员
-		string ITrackInfo.GetTitle()
+		string ITrackInfo.GetFilePath()
 		{
-			return taskItem.GetSettings().GetName();
+			return taskItem.GetMediaInfo().GetName();
 		}
 		double ITrackInfo.GetDuration()
 		{
-			return taskItem.GetSettings().GetScale();
+			return taskItem.GetMediaInfo().GetDuration();
 		}
-		bool ITrackInfo.IsPlayable()
+		bool ITrackInfo.HasVideo()
 		{
-			return taskItem.GetSettings().IsEnabled();
+			return taskItem.GetMediaInfo().HasVideo();
 		}
 		#endregion
-		ISettingsStore IPageContent.GetTitle()
+		ISettingsStore IPageContent.GetMediaInfo()
 		{
-			return taskItem.GetSettings();
+			return taskItem.GetMediaInfo();
 		}
 
 		#region Row state and actions
@@ -323,7 +323,7 @@ namespace GarbeMex
 		{
 			if (taskItem == null)
 				return;
-			ItemState state = taskItem.GetTitle();
+			ItemState state = taskItem.GetState();
 			switch (state)
 			{
 				case ItemState.Waiting:
@@ -368,7 +368,7 @@ namespace GarbeMex
 		/// <summary>Cancels the task and shows the row as before it started.</summary>
 		protected void Stop()
 		{
-			taskItem.Cancel2();
+			taskItem.CancelTask();
 			statePages.ActivePage = normalPage;
 			progress.Value = 0;
 		}
@@ -376,7 +376,7 @@ namespace GarbeMex
 		/// <summary>Starts the task again from the beginning.</summary>
 		protected void Restart()
 		{
-			taskItem.Cancel2();
+			taskItem.CancelTask();
 			ResetState();
 			progress.Value = 0;
 			statePages.ActivePage = processPage;
@@ -386,10 +386,10 @@ namespace GarbeMex
 		/// <summary>Pauses a working task and resumes a paused one.</summary>
 		protected void Pause()
 		{
-			if (taskItem.GetTitle() == ItemState.Paused)
-				taskItem.Resume2();
+			if (taskItem.GetState() == ItemState.Paused)
+				taskItem.ResumeTask();
 			else
-				taskItem.Pause2();
+				taskItem.PauseTask();
 		}
 
 		protected void ResetState()
@@ -407,7 +407,7 @@ namespace GarbeMex
 		{
 			if (taskItem == null)
 				return;
-			taskItem.Cancel2();
+			taskItem.CancelTask();
 			taskItem.Remove();
 		}
 
@@ -416,9 +416,9 @@ namespace GarbeMex
 		{
 			if (taskItem == null)
 				return;
-			if (taskItem.GetTitle() == ItemState.Failed)
+			if (taskItem.GetState() == ItemState.Failed)
 				Restart();
-			else if (taskItem.GetTitle() == ItemState.Paused)
+			else if (taskItem.GetState() == ItemState.Paused)
 				Pause();
 			else
 				Stop();

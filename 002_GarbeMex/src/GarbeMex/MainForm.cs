@@ -93,17 +93,17 @@ namespace GarbeMex
             {
                 case OperationType.Remove:
                 case OperationType.Delete:
-                    item.GoBack();
+                    item.Remove();
                     break;
                 case OperationType.OpenLocation:
-                    if (task.GetSettings() != null)
+                    if (task.GetMediaInfo() != null)
                     {
-                        AppHelpers.OpenUrl(Path.GetDirectoryName(task.GetSettings().GetName()), false);
+                        AppHelpers.OpenUrl(Path.GetDirectoryName(task.GetMediaInfo().GetName()), false);
                     }
                     break;
                 case OperationType.ToConvert:
                     AppSettings.DownloadSettings downloadSettings = AppSettings.Instance.GetDownloadSettings();
-                    DownloadedTask converted = new DownloadedTask(new LocalMediaInfo(task.GetSettings().GetName()));
+                    DownloadedTask converted = new DownloadedTask(new LocalMediaInfo(task.GetMediaInfo().GetName()));
                     converted.FormatID = downloadSettings.GetAutoConvertFormatId();
                     converted.MergerSubtitle = downloadSettings.GetAutoConvertMergeSubtitle();
                     ((ITaskItem)converted).SetFrom(TaskFrom.Downloaded);
@@ -111,7 +111,7 @@ namespace GarbeMex
                     ConvertingPage.Instance.AddTask(converted).SelectFormat();
                     break;
                 case OperationType.ToTransfer:
-                    transferPage.AddWaitingItem(task.GetSettings().GetName());
+                    transferPage.AddWaitingItem(task.GetMediaInfo().GetName());
                     ShowPage(PageType.Transfer);
                     break;
                 case OperationType.Play:

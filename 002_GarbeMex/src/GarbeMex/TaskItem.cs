@@ -28,7 +28,7 @@ namespace GarbeMex
             this.mediaInfo = new LocalMediaInfo(fileName);
         }
 
-        TaskFrom ITaskItem.IsPlayable()
+        TaskFrom ITaskItem.GetFrom()
         {
             return this.taskFrom;
         }
@@ -38,7 +38,7 @@ namespace GarbeMex
             this.taskFrom = value;
         }
 
-        ItemState ITaskItem.GetTitle()
+        ItemState ITaskItem.GetState()
         {
             return this.itemState;
         }
@@ -55,7 +55,7 @@ namespace GarbeMex
 
         public event EventHandler<EventArgs> NotifyEvent;
 
-        ISettingsStore ITaskItem.GetSettings()
+        ISettingsStore ITaskItem.GetMediaInfo()
         {
             return this.mediaInfo;
         }
@@ -69,17 +69,17 @@ namespace GarbeMex
             this.Run();
         }
 
-        public void Pause2()
+        public void PauseTask()
         {
             this.Pause();
         }
 
-        public void Resume2()
+        public void ResumeTask()
         {
             this.Resume();
         }
 
-        public void Cancel2()
+        public void CancelTask()
         {
             this.Cancel();
         }

@@ -104,7 +104,7 @@ namespace GarbeMex.Convert
 		protected override void OnMouseEnter(EventArgs e)
 		{
 			base.OnMouseEnter(e);
-			if (this.taskItem.GetTitle() == ItemState.Success)
+			if (this.taskItem.GetState() == ItemState.Success)
 			{
 				this.btnToTransfer.Visible = true;
 			}
@@ -113,7 +113,7 @@ namespace GarbeMex.Convert
 		protected override void OnMouseLeave(EventArgs e)
 		{
 			base.OnMouseLeave(e);
-			if (this.taskItem.GetTitle() == ItemState.Success)
+			if (this.taskItem.GetState() == ItemState.Success)
 			{
 				this.btnToTransfer.Visible = false;
 			}
@@ -179,7 +179,7 @@ namespace GarbeMex.Convert
 
 		protected override void OnWorkClicked()
 		{
-			switch (this.taskItem.GetTitle())
+			switch (this.taskItem.GetState())
 			{
 			case ItemState.Working:
 			case ItemState.Waiting:
@@ -213,7 +213,7 @@ namespace GarbeMex.Convert
 				TFormatItem formatItem = FormatCatalog.Instance.FindFormat(formatId);
 				if (formatItem != null)
 				{
-					this.lblFormat2.Text = string.Format("{0} --> {1}", this.taskItem.GetSettings().GetTitle(), formatItem.Name);
+					this.lblFormat2.Text = string.Format("{0} --> {1}", this.taskItem.GetMediaInfo().GetFormat(), formatItem.Name);
 					this.lblFormat.Text = formatItem.Name;
 				}
 				this.Restart();

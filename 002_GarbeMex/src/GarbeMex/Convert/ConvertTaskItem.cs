@@ -132,7 +132,7 @@ namespace GarbeMex.Convert
 
             this.StartTimer(true);
             GarbeMex.Format.TFormatItem fmtItem = FormatCatalog.Instance.FindFormat(this.FormatID);
-            fmtItem.SelResolution = this.mediaInfo.GetAuthor();
+            fmtItem.SelResolution = this.mediaInfo.GetResolution();
             this.encParams = new ConversionProfile();
             this.GetEncParamsFromFormatItem(fmtItem, ref this.encParams);
             this.converter = this.StartConvertFile(new PathMediaSource(mediaInfo.GetName()), this.encParams);
@@ -181,7 +181,7 @@ namespace GarbeMex.Convert
             double remainRef = 0;
             if (!ConfirmationDialog.smethod_1())
             {
-                remainRef = (mediaInfo.GetScale() * 1d) / 3;
+                remainRef = (mediaInfo.GetDuration() * 1d) / 3;
             }
             ConverterTaskItem converter = new ConverterTaskItem(sourceMedia, this.outputFileName, targetMedia, remainRef, this.MergerSubtitle);
             converter.AddProgressChangedHandler(taskItem_OnProgressChanged);
@@ -235,22 +235,22 @@ namespace GarbeMex.Convert
 
             if (!ConfirmationDialog.smethod_1())
             {
-                mediaInfo.SetScale(
-                    (mediaInfo.GetScale() * 1d) / 3);
+                mediaInfo.SetDuration(
+                    (mediaInfo.GetDuration() * 1d) / 3);
             }
             if (this.encParams != null)
             {
-                mediaInfo.SetTitle(this.encParams.OutputExt.ToUpper().Replace(".", ""));
+                mediaInfo.SetFormat(this.encParams.OutputExt.ToUpper().Replace(".", ""));
                 if (this.encParams.VideoWidth != 0 && this.encParams.VideoHeight != 0)
                 {
-                    mediaInfo.SetAuthor(string.Format("{0} * {1}", this.encParams.VideoWidth, this.encParams.VideoHeight));
+                    mediaInfo.SetResolution(string.Format("{0} * {1}", this.encParams.VideoWidth, this.encParams.VideoHeight));
                 }
             }
             if (AppHelpers.IsAudioFile(mediaInfo.GetName()))
             {
-                mediaInfo.SetAuthor(String.Empty);
-                mediaInfo.SetEnabled(false);
-                mediaInfo.SetPath(String.Empty);
+                mediaInfo.SetResolution(String.Empty);
+                mediaInfo.SetHasVideo(false);
+                mediaInfo.SetThumbnailPath(String.Empty);
             }
         }
 

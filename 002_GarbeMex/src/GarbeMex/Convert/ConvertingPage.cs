@@ -53,12 +53,12 @@ namespace GarbeMex.Convert
             ConvertItem row = new ConvertItem(task);
             row.OperaterNotifyEvent += AppStartup.GetActiveMainForm().OnItemOperation;
             ContextMenuStrip menu = new ContextMenuStrip();
-            menu.Items.Add(ML.GetText("INF_Pause", "Pause"), null, (s, e) => ((IBrowserPage)row).Close());
-            menu.Items.Add(ML.GetText("INF_Resume", "Resume"), null, (s, e) => ((IBrowserPage)row).Navigate());
+            menu.Items.Add(ML.GetText("INF_Pause", "Pause"), null, (s, e) => ((IBrowserPage)row).PauseTask());
+            menu.Items.Add(ML.GetText("INF_Resume", "Resume"), null, (s, e) => ((IBrowserPage)row).ResumeTask());
             menu.Opening += (s, e) =>
             {
-                menu.Items[0].Enabled = ((ITaskItem)task).GetTitle() == ItemState.Working;
-                menu.Items[1].Enabled = ((ITaskItem)task).GetTitle() == ItemState.Paused;
+                menu.Items[0].Enabled = ((ITaskItem)task).GetState() == ItemState.Working;
+                menu.Items[1].Enabled = ((ITaskItem)task).GetState() == ItemState.Paused;
             };
             row.ContextMenuStrip = menu;
             lbTasks.Items.Add(row);

@@ -19,16 +19,16 @@ namespace GarbeMex.Download
             btnStart.Visible = task is KVDownloadTask;
             ContextMenuStrip menu = new ContextMenuStrip();
             menu.Items.Add(ML.GetText("INF_Play", "Play"), null, (s, e) => RequestPlay());
-            menu.Items.Add(ML.GetText("INF_Convert", "Convert"), null, (s, e) => ((IBrowserPage)this).GoForward());
-            menu.Items.Add(ML.GetText("INF_Transfer", "Transfer"), null, (s, e) => ((IBrowserPage)this).Stop());
-            menu.Items.Add(ML.GetText("INF_OpenLocation", "Open file location"), null, (s, e) => ((IBrowserPage)this).ClearHistory());
-            menu.Items.Add(ML.GetText("INF_Pause", "Pause"), null, (s, e) => ((IBrowserPage)this).Close());
-            menu.Items.Add(ML.GetText("INF_Resume", "Resume"), null, (s, e) => ((IBrowserPage)this).Navigate());
-            menu.Items.Add(ML.GetText("INF_Cancel", "Cancel"), null, (s, e) => ((IBrowserPage)this).Reload());
-            menu.Items.Add(ML.GetText("INF_Remove", "Remove"), null, (s, e) => GoBack());
+            menu.Items.Add(ML.GetText("INF_Convert", "Convert"), null, (s, e) => ((IBrowserPage)this).RequestConvert());
+            menu.Items.Add(ML.GetText("INF_Transfer", "Transfer"), null, (s, e) => ((IBrowserPage)this).RequestTransfer());
+            menu.Items.Add(ML.GetText("INF_OpenLocation", "Open file location"), null, (s, e) => ((IBrowserPage)this).RequestOpenLocation());
+            menu.Items.Add(ML.GetText("INF_Pause", "Pause"), null, (s, e) => ((IBrowserPage)this).PauseTask());
+            menu.Items.Add(ML.GetText("INF_Resume", "Resume"), null, (s, e) => ((IBrowserPage)this).ResumeTask());
+            menu.Items.Add(ML.GetText("INF_Cancel", "Cancel"), null, (s, e) => ((IBrowserPage)this).CancelTask());
+            menu.Items.Add(ML.GetText("INF_Remove", "Remove"), null, (s, e) => Remove());
             menu.Opening += (s, e) =>
             {
-                ItemState state = taskItem.GetTitle();
+                ItemState state = taskItem.GetState();
                 bool done = state == ItemState.Success && !(taskItem is KVDownloadTask);
                 for (int i = 0; i < 4; i++)
                     menu.Items[i].Enabled = done;

@@ -17,19 +17,19 @@ namespace GarbeMex.Download
             oneClickConvertTask = true;
         }
 
-        string ITrackInfo.GetTitle()
+        string ITrackInfo.GetFilePath()
         {
             return mediaInfo.GetName();
         }
 
         double ITrackInfo.GetDuration()
         {
-            return mediaInfo.GetScale();
+            return mediaInfo.GetDuration();
         }
 
-        bool ITrackInfo.IsPlayable()
+        bool ITrackInfo.HasVideo()
         {
-            return mediaInfo.IsEnabled();
+            return mediaInfo.HasVideo();
         }
 
         bool IGroupItem.IsSelected()

@@ -130,7 +130,7 @@ namespace GarbeMex.Download
         {
             foreach (BaseItem row in lbTasks.Items)
             {
-                ItemState state = ((IBrowserPage)row).GetTaskItem().GetTitle();
+                ItemState state = ((IBrowserPage)row).GetTaskItem().GetState();
                 if (state == ItemState.Working || state == ItemState.Waiting)
                 {
                     return true;
@@ -149,7 +149,7 @@ namespace GarbeMex.Download
             }
             foreach (BaseItem row in lbTasks.Items)
             {
-                ItemState state = ((IBrowserPage)row).GetTaskItem().GetTitle();
+                ItemState state = ((IBrowserPage)row).GetTaskItem().GetState();
                 if (state == ItemState.Working || state == ItemState.Waiting || state == ItemState.Paused)
                 {
                     return;

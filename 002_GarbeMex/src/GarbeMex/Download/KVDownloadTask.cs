@@ -46,7 +46,7 @@ namespace GarbeMex.Download
             return AppHelpers.smethod_48(Path.GetDirectoryName(destFileName), Path.GetFileName(destFileName));
         }
 
-        ItemState ITaskItem.GetTitle()
+        ItemState ITaskItem.GetState()
         {
             return this.itemState;
         }
@@ -71,12 +71,12 @@ namespace GarbeMex.Download
             }
         }
 
-        ISettingsStore ITaskItem.GetSettings()
+        ISettingsStore ITaskItem.GetMediaInfo()
         {
             return null;
         }
 
-        TaskFrom ITaskItem.IsPlayable()
+        TaskFrom ITaskItem.GetFrom()
         {
             return this.taskFrom;
         }
@@ -111,22 +111,22 @@ namespace GarbeMex.Download
             }
         }
 
-        public void Pause2()
+        public void PauseTask()
         {
             ((AnalyseTaskEvents)this).g();
         }
 
-        public void Resume2()
+        public void ResumeTask()
         {
             this.Start();
         }
 
-        public void Cancel2()
+        public void CancelTask()
         {
             base.Cancel();
         }
 
-        /// <summary>Nothing is left to release: Cancel2 has stopped the download and deleted its partial file.</summary>
+        /// <summary>Nothing is left to release: CancelTask has stopped the download and deleted its partial file.</summary>
         public void Remove()
         {
         }

@@ -132,13 +132,13 @@ namespace GarbeMex.Online
         private void AttachBrowserPlugin()
         {
             Guid guid = this.GetPluginGuid();
-            IObjectProvider extensionObject = this.CreateComInstance(guid) as IObjectProvider;
+            IObjectWithSite extensionObject = this.CreateComInstance(guid) as IObjectWithSite;
             if (extensionObject != null)
             {
                 IWebBrowser2 webBrowser = this.browser.ActiveXInstance as IWebBrowser2;
                 if (webBrowser != null)
                 {
-                    extensionObject.QueryService(webBrowser);
+                    extensionObject.SetSite(webBrowser);
                 }
             }
         }

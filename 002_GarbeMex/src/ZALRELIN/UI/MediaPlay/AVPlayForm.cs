@@ -110,24 +110,24 @@ namespace ZALRELIN.UI.MediaPlay
                 {
                     if (state == PlayState.Render)
                     {
-                        if (playlist != null && playlist.GetInfo().Count() > 0)
+                        if (playlist != null && playlist.GetItems().Count() > 0)
                         {
                             PlayItemAt(curIndex);
                         }
                         else if (File.Exists(filePath))
                         {
-                            SetName(filePath);
+                            OpenFile(filePath);
                         }
                     }
                     else
                     {
-                        playControl.Visible = playlist == null || playlist.GetInfo().Count() <= 0 || !playlist.GetInfo().GetItemByIndex(curIndex).IsPlayable() ? AppHelpers.IsAudioFile(filePath) : true;
+                        playControl.Visible = playlist == null || playlist.GetItems().Count() <= 0 || !playlist.GetItems().GetItemByIndex(curIndex).HasVideo() ? AppHelpers.IsAudioFile(filePath) : true;
                         inforPanel.Visible = !playControl.Visible;
                         lblTotalTime.Visible = true;
                         btnPlay.BackgroundSkin = "btnStop";
-                        if (playlist != null && playlist.GetInfo().Count() > 0 && playlist.GetInfo().GetItemByIndex(curIndex).GetDuration() > 0)
+                        if (playlist != null && playlist.GetItems().Count() > 0 && playlist.GetItems().GetItemByIndex(curIndex).GetDuration() > 0)
                         {
-                            double length = playlist.GetInfo().GetItemByIndex(curIndex).GetDuration();
+                            double length = playlist.GetItems().GetItemByIndex(curIndex).GetDuration();
                             player.PlaySegment(0, length);
                         }
                         else
@@ -168,7 +168,7 @@ namespace ZALRELIN.UI.MediaPlay
             {
                 return;
             }
-            if (playlist.GetInfo() == null)
+            if (playlist.GetItems() == null)
             {
                 return;
             }
@@ -182,7 +182,7 @@ namespace ZALRELIN.UI.MediaPlay
                 case ProcessState.Starting:
                     {
                         int iNextIndex = curIndex + 1;
-                        if (iNextIndex < playlist.GetInfo().Count())
+                        if (iNextIndex < playlist.GetItems().Count())
                         {
                             curIndex = iNextIndex;
                             PlayItemAt(curIndex);
@@ -206,7 +206,7 @@ namespace ZALRELIN.UI.MediaPlay
                 case ProcessState.Stopped:
                     {
                         Random ran = new Random();
-                        curIndex = ran.Next(playlist.GetInfo().Count());
+                        curIndex = ran.Next(playlist.GetItems().Count());
                         PlayItemAt(curIndex);
                         break;
                     }
@@ -546,9 +546,9 @@ namespace ZALRELIN.UI.MediaPlay
 
         void UpdatePreNextButtonState()
         {
-            if (playlist != null && playlist.GetInfo().Count() > 0)
+            if (playlist != null && playlist.GetItems().Count() > 0)
             {
-                if (playlist.GetInfo().Count() == 1)
+                if (playlist.GetItems().Count() == 1)
                 {
                     btnPre.Enabled = false;
                     btnNext.Enabled = false;
@@ -556,7 +556,7 @@ namespace ZALRELIN.UI.MediaPlay
                 else
                 {
                     btnPre.Enabled = curIndex > 0;
-                    btnNext.Enabled = curIndex < playlist.GetInfo().Count() - 1;
+                    btnNext.Enabled = curIndex < playlist.GetItems().Count() - 1;
                 }
             }
             else
@@ -571,20 +571,20 @@ namespace ZALRELIN.UI.MediaPlay
             try
             {
                 UpdatePreNextButtonState();
-                if (playlist != null && index >= 0 && index < playlist.GetInfo().Count())
+                if (playlist != null && index >= 0 && index < playlist.GetItems().Count())
                 {
                     curIndex = playingIndex = index;
                     UpdatePreNextButtonState();
-                    ITrackInfo mediaItem = playlist.GetInfo().GetItemByIndex(index);
-                    Text = Path.GetFileName(mediaItem.GetTitle());
-                    playControl.Visible = mediaItem.IsPlayable() || AppHelpers.IsAudioFile(mediaItem.GetTitle());
+                    ITrackInfo mediaItem = playlist.GetItems().GetItemByIndex(index);
+                    Text = Path.GetFileName(mediaItem.GetFilePath());
+                    playControl.Visible = mediaItem.HasVideo() || AppHelpers.IsAudioFile(mediaItem.GetFilePath());
                     inforPanel.Visible = !playControl.Visible;
                     lblTotalTime.Visible = true;
-                    OpenMediaFile(mediaItem.GetTitle(), mediaItem.GetDuration());
+                    OpenMediaFile(mediaItem.GetFilePath(), mediaItem.GetDuration());
                 }
                 else
                 {
-                    if (curIndex >= playlist.GetInfo().Count() - 1)
+                    if (curIndex >= playlist.GetItems().Count() - 1)
                     {
                         curIndex = playingIndex;
                     }
@@ -596,7 +596,7 @@ namespace ZALRELIN.UI.MediaPlay
             }
         }
 
-        public void SetName(string filePath)
+        public void OpenFile(string filePath)
         {
             OpenMediaFile(filePath, 0);
         }
@@ -643,7 +643,7 @@ namespace ZALRELIN.UI.MediaPlay
             }
         }
 
-        void IDownloadTask.Start()
+        void IDownloadTask.Play()
         {
             if (player != null)
             {
@@ -651,7 +651,7 @@ namespace ZALRELIN.UI.MediaPlay
             }
         }
 
-        void IDownloadTask.Retry()
+        void IDownloadTask.Pause()
         {
             if (player != null)
             {
@@ -659,7 +659,7 @@ namespace ZALRELIN.UI.MediaPlay
             }
         }
 
-        void IDownloadTask.Complete()
+        void IDownloadTask.Resume()
         {
             if (player != null)
             {
@@ -667,7 +667,7 @@ namespace ZALRELIN.UI.MediaPlay
             }
         }
 
-        public void Reset()
+        public void Stop()
         {
             if (player != null)
             {
@@ -675,19 +675,19 @@ namespace ZALRELIN.UI.MediaPlay
             }
         }
 
-        void IDownloadTask.Pause()
+        void IDownloadTask.PlayFirst()
         {
             if (player == null)
             {
                 return;
             }
-            if (playlist != null && playlist.GetInfo().Count() > 0)
+            if (playlist != null && playlist.GetItems().Count() > 0)
             {
                 PlayItemAt(0);
             }
         }
 
-        void IDownloadTask.Resume()
+        void IDownloadTask.PlayPrevious()
         {
             if (player == null)
             {
@@ -700,17 +700,17 @@ namespace ZALRELIN.UI.MediaPlay
             curIndex--;
             if (curIndex < 0)
             {
-                curIndex = playlist.GetInfo().Count() - 1;
+                curIndex = playlist.GetItems().Count() - 1;
             }
             if (RepeatMode == ProcessState.Stopped)
             {
                 Random ran = new Random();
-                curIndex = ran.Next(playlist.GetInfo().Count());
+                curIndex = ran.Next(playlist.GetItems().Count());
             }
             PlayItemAt(curIndex);
         }
 
-        void IDownloadTask.Cancel()
+        void IDownloadTask.PlayNext()
         {
             if (playlist == null)
             {
@@ -720,21 +720,21 @@ namespace ZALRELIN.UI.MediaPlay
             {
                 return;
             }
-            if (playlist.GetInfo() == null)
+            if (playlist.GetItems() == null)
             {
                 return;
             }
             try
             {
                 curIndex++;
-                if (curIndex > playlist.GetInfo().Count() - 1)
+                if (curIndex > playlist.GetItems().Count() - 1)
                 {
                     curIndex = 0;
                 }
                 if (RepeatMode == ProcessState.Stopped)
                 {
                     Random ran = new Random();
-                    curIndex = ran.Next(playlist.GetInfo().Count());
+                    curIndex = ran.Next(playlist.GetItems().Count());
                 }
                 PlayItemAt(curIndex);
             }
@@ -850,7 +850,7 @@ namespace ZALRELIN.UI.MediaPlay
             set { playControl.FloatWindow = value; }
         }
 
-        bool IDownloadTask.IsEnabled()
+        bool IDownloadTask.IsMuted()
         {
             if (player != null)
             {
@@ -859,7 +859,7 @@ namespace ZALRELIN.UI.MediaPlay
             return isMute;
         }
 
-        int IDownloadTask.Progress()
+        int IDownloadTask.Volume()
         {
             if (player != null)
             {
@@ -868,7 +868,7 @@ namespace ZALRELIN.UI.MediaPlay
             return 100;
         }
 
-        void IDownloadTask.SetProgress(int value)
+        void IDownloadTask.SetVolume(int value)
         {
             if (player != null)
             {
@@ -877,7 +877,7 @@ namespace ZALRELIN.UI.MediaPlay
             SetVolumeState(value);
         }
 
-        void IDownloadTask.SetEnabled(bool value)
+        void IDownloadTask.SetMuted(bool value)
         {
             isMute = value;
             if (player != null)
@@ -898,22 +898,22 @@ namespace ZALRELIN.UI.MediaPlay
 
         void btnPre_Click()
         {
-            ((IDownloadTask)this).Resume();
+            ((IDownloadTask)this).PlayPrevious();
         }
 
         void btnNext_Click()
         {
-            ((IDownloadTask)this).Cancel();
+            ((IDownloadTask)this).PlayNext();
         }
 
         void VolumeSlider_ValueChanged(object sender, EventArgs e)
         {
-            ((IDownloadTask)this).SetProgress(VolumeSlider.Value);
+            ((IDownloadTask)this).SetVolume(VolumeSlider.Value);
         }
 
         void imgVolume_Click(object sender, EventArgs e)
         {
-            ((IDownloadTask)this).SetEnabled(!isMute);
+            ((IDownloadTask)this).SetMuted(!isMute);
         }
 
         void AVPlayForm_KeyDown(object sender, KeyEventArgs e)

@@ -6,11 +6,11 @@ using System.Runtime.InteropServices;
 [Guid("FC4801A3-2BA9-11CF-A229-00AA003D7352")]
 [ComVisible(true)]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-public interface IObjectProvider
+public interface IObjectWithSite
 {
   [MethodImpl(MethodImplOptions.PreserveSig)]
-  int QueryService([MarshalAs(UnmanagedType.IUnknown)] object site);
+  int SetSite([MarshalAs(UnmanagedType.IUnknown)] object site);
 
   [MethodImpl(MethodImplOptions.PreserveSig)]
-  int QueryInterface(ref Guid interfaceId, out IntPtr result);
+  int GetSite(ref Guid interfaceId, out IntPtr result);
 }
