@@ -220,7 +220,7 @@ public static class AppHelpers
     }
 
     /// <summary>The full path of a file of that name in the folder that does not exist yet: "name (1).ext", ...</summary>
-    public static string smethod_48(string folder, string fileName)
+    public static string GetUniqueFilePath(string folder, string fileName)
     {
         string path = Path.Combine(folder, fileName);
         for (int i = 1; File.Exists(path); i++)
@@ -266,7 +266,7 @@ public static class AppHelpers
     }
 
     /// <summary>Narrows the first control so that it ends gap (96-dpi pixels) before the second.</summary>
-    public static void smethod_67(Control first, Control second, int gap)
+    public static void NarrowBefore(Control first, Control second, int gap)
     {
         first.Width = Math.Min(first.Width, second.Left - DPI(gap) - first.Left);
     }
@@ -307,7 +307,7 @@ public static class AppHelpers
 
     /// <summary>After a browser is disposed: gives the freed memory back to the system (on Windows by trimming the
     /// working set). Mono's collector does that itself, so there is nothing to do here.</summary>
-    public static void TryFocus()
+    public static void ReleaseMemory()
     {
     }
 }

@@ -479,12 +479,12 @@ public class AppSettings : SettingsBase
 			base.SetValue("Resolution", value);
 		}
 
-		public MediaKind2 GetMediaType()
+		public DownloadMediaKind GetMediaType()
 		{
-			return (MediaKind2)base.GetValue("MediaType", 1);
+			return (DownloadMediaKind)base.GetValue("MediaType", 1);
 		}
 
-		public void SetMediaType(MediaKind2 mediaType)
+		public void SetMediaType(DownloadMediaKind mediaType)
 		{
 			base.SetValue("MediaType", (int)mediaType);
 		}

@@ -444,7 +444,7 @@ static class AppStartup
 
     private static string[] commandLineArgs;
 
-    public static bool isUpdateChecked;
+    public static bool isExiting;
 
     private static int activeModalCount;
 

@@ -7,19 +7,19 @@ using ZALRELIN.Device;
 
 public class MediaHelper
 {
-    public const long LargeFileThreshold = 52428800L;
+    public const long MinFreeBytes = 52428800L;
     public const long ReserveBytes = 1048576L;
     public static long secondaryBytes;
     public static long primaryBytes;
 
-    public static string SelectSourcePath(DeviceConnection device, long fileSize, bool reserve)
+    public static string SelectTargetFolder(DeviceConnection device, long fileSize, bool reserve)
     {
         string path = string.Empty;
         if (device == null)
         {
             return path;
         }
-        if (device.StorageInfo().SecondaryStorage() != null && !string.IsNullOrEmpty(device.StorageInfo().SecondaryStorage().Path()) && secondaryBytes - fileSize > LargeFileThreshold)
+        if (device.StorageInfo().SecondaryStorage() != null && !string.IsNullOrEmpty(device.StorageInfo().SecondaryStorage().Path()) && secondaryBytes - fileSize > MinFreeBytes)
         {
             path = device.StorageInfo().SecondaryStorage().Path();
             if (reserve)
@@ -60,9 +60,9 @@ public class MediaHelper
         }
     }
 
-    public static bool IsOverLimit(long fileSize)
+    public static bool FitsOnPrimaryStorage(long fileSize)
     {
-        if (primaryBytes - fileSize > LargeFileThreshold)
+        if (primaryBytes - fileSize > MinFreeBytes)
         {
             return true;
         }
@@ -124,14 +124,14 @@ public class MediaHelper
         return result;
     }
 
-    public static ConversionProfile CreateConversionProfile(string filePath, DeviceConnection device, bool garbeMexeo = false)
+    public static ConversionProfile CreateConversionProfile(string filePath, DeviceConnection device, bool toVideo = false)
     {
         ConversionProfile profile = null;
         bool isAudio = AppHelpers.IsAudioFile(filePath);
         switch (device.GetInfo().GetPlatform())
         {
             case MobilePlatformID.iOS:
-                if (garbeMexeo && !isAudio)
+                if (toVideo && !isAudio)
                 {
                     profile = ((MediaStreamSet)device.VideoFormats()).DefaultProfile();
                     if (!AppSettings.Instance.GetGeneralSettings().GetSyncConvertUseDeviceRes())
@@ -148,7 +148,7 @@ public class MediaHelper
                 break;
             case MobilePlatformID.Android:
             case MobilePlatformID.AndroidCompatible:
-                if (garbeMexeo && !isAudio)
+                if (toVideo && !isAudio)
                 {
                     profile = device.MediaFormats().GetProfile(MediaType.Video, MediaKind.Video);
                     if (!AppSettings.Instance.GetGeneralSettings().GetSyncConvertUseDeviceRes())

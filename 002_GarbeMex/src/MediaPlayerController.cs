@@ -93,14 +93,14 @@ public class MediaPlayerController : ComObjectBase
         base.Dispose(disposing);
     }
 
-    private int OnNativeEvent(IntPtr instance, int param1, IntPtr param2, IntPtr paramdata)
+    private int OnNativeEvent(IntPtr instance, int param1, IntPtr eventCode, IntPtr eventData)
     {
         MediaPlayerController mediaPlayer = this;
-        NativeEventType eventType = (NativeEventType)param2.ToInt32();
+        NativeEventType eventType = (NativeEventType)eventCode.ToInt32();
         switch (eventType)
         {
             case NativeEventType.PositionChanged:
-                double position = (double)Marshal.PtrToStructure(paramdata, typeof(double));
+                double position = (double)Marshal.PtrToStructure(eventData, typeof(double));
                 if (position > mediaPlayer.m_Duration)
                 {
                     mediaPlayer.m_Duration = position;
@@ -156,20 +156,20 @@ public class MediaPlayerController : ComObjectBase
     public bool OpenFileWithOptions(string mediaUrl, InputFlags flags, MediaFilter videoFilter, MediaFilter audioFilter)
     {
         Reset();
-        MediaOpenRequest playerOption_tmp;
+        MediaOpenRequest request;
         try
         {
-            playerOption_tmp = new MediaOpenRequest(mediaUrl, OpenMode.Default, videoFilter, audioFilter, flags);
+            request = new MediaOpenRequest(mediaUrl, OpenMode.Default, videoFilter, audioFilter, flags);
         }
         catch (MediaPlayerException)
         {
             SetState(PlayState.Error);
             return false;
         }
-        if (playerOption_tmp != null)
+        if (request != null)
         {
             m_FilePath = mediaUrl;
-            return OpenMedia(playerOption_tmp);
+            return OpenMedia(request);
         }
         return false;
     }
@@ -177,11 +177,11 @@ public class MediaPlayerController : ComObjectBase
     public bool OpenFileWithFormat(string mediaUrl, IInputProvider provider, InputFlags flags, MediaFilter videoFilter, MediaFilter audioFilter)
     {
         Reset();
-        MediaOpenRequest playerOption_tmp = new MediaOpenRequest(mediaUrl, provider, OpenMode.Default, videoFilter, audioFilter, flags);
-        if (playerOption_tmp != null)
+        MediaOpenRequest request = new MediaOpenRequest(mediaUrl, provider, OpenMode.Default, videoFilter, audioFilter, flags);
+        if (request != null)
         {
             m_FilePath = mediaUrl;
-            return OpenMedia(playerOption_tmp);
+            return OpenMedia(request);
         }
         return false;
     }
@@ -191,7 +191,7 @@ public class MediaPlayerController : ComObjectBase
         return LoadSources(request, request);
     }
 
-    public virtual bool LoadSources(MediaSource source, AudioSource srcext)
+    public virtual bool LoadSources(MediaSource source, AudioSource audioSource)
     {
         if (m_MediaPlayer == null)
             return false;
@@ -199,7 +199,7 @@ public class MediaPlayerController : ComObjectBase
         Topology videoTopology;
         TopologyNode videoNode;
         double videoDuration;
-        bool thisStatus = State() == PlayState.Playing;
+        bool wasPlaying = State() == PlayState.Playing;
         m_Position = 0d;
         m_Duration = 0d;
 
@@ -210,16 +210,16 @@ public class MediaPlayerController : ComObjectBase
 
         Topology audioTopology;
         IntPtr videoFormat;
-        if (srcext != null)
+        if (audioSource != null)
         {
-            m_AudioSource = srcext;
+            m_AudioSource = audioSource;
             if (m_Renderer == null)
             {
-                m_Renderer = new Renderer2(srcext);
+                m_Renderer = new Renderer2(audioSource);
             }
             else
             {
-                m_Renderer.SetSource(srcext);
+                m_Renderer.SetSource(audioSource);
             }
             if (m_TopologyBuilder == null)
             {
@@ -285,7 +285,7 @@ public class MediaPlayerController : ComObjectBase
             return false;
 
         SetState(PlayState.Opened);
-        if (thisStatus)
+        if (wasPlaying)
         {
             Play();
         }
@@ -412,7 +412,7 @@ public class MediaPlayerController : ComObjectBase
         return false;
     }
 
-    public void AddStream(OverlayItem item, string fileFullName)
+    public void AddOverlay(OverlayItem item, string fileFullName)
     {
         if (m_MediaPlayer != null)
         {
@@ -470,7 +470,7 @@ public class MediaPlayerController : ComObjectBase
         return m_Duration;
     }
 
-    public double Progress()
+    public double CurrentPosition()
     {
         return m_CurrentPosition;
     }

@@ -74,16 +74,16 @@ internal class MessageForm : BaseForm
 		this.ignoreDialogResultNo = ignoreDialogResultNo;
 	}
 
-	public MessageForm(string messageText, MessageBoxButtons buttonStyle, MessageBoxIcon iconStyle, string button1Text = "", string button2Text = "", string button3Text = "", bool bShowNotshow = true)
+	public MessageForm(string messageText, MessageBoxButtons buttonStyle, MessageBoxIcon iconStyle, string button1Text = "", string button2Text = "", string noShowText = "", bool showNoShowBox = true)
 		: this()
 	{
-		cbNoShow.Visible = bShowNotshow;
+		cbNoShow.Visible = showNoShowBox;
 		lblMessage.Text = messageText;
 		messageButtons = buttonStyle;
 		messageIcon = iconStyle;
 		button1Caption = button1Text;
 		button2Caption = button2Text;
-		cbNoShow.Text = ((string.IsNullOrEmpty(button3Text) ? ML.GetText("INF_NoShowAgain", "Don't ask me again") : button3Text));
+		cbNoShow.Text = ((string.IsNullOrEmpty(noShowText) ? ML.GetText("INF_NoShowAgain", "Don't ask me again") : noShowText));
 	}
 
 	private void MessageForm_Load(object sender, EventArgs e)

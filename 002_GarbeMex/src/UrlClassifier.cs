@@ -18,7 +18,7 @@ public static class UrlClassifier
     }
 
     /// <summary>Whether the page is a YouTube page: turbo and the audio-only choice apply to those.</summary>
-    public static bool a(string pageUrl)
+    public static bool IsYoutubeUrl(string pageUrl)
     {
         return DownloadMgr.AnalyseTask.IsYoutubeURL(pageUrl);
     }

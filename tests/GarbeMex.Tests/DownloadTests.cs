@@ -102,7 +102,7 @@ namespace GarbeMex.Tests
                     MainForm form = TestHost.ShowMainForm();
                     AppSettings.DownloadSettings settings = AppSettings.Instance.GetDownloadSettings();
                     settings.SetKeepLastSelectedInfo(true);
-                    settings.SetMediaType(MediaKind2.Audio);
+                    settings.SetMediaType(DownloadMediaKind.Audio);
                     settings.SetAudioBitrate(128);
                     TestHost.OnForm<SelectMediaForm>(f => dialogShown = true);
                     TestHost.OnForm<TrialLimitForm>(t => { trialShown = true; t.DialogResult = DialogResult.Yes; });
@@ -248,7 +248,7 @@ namespace GarbeMex.Tests
                     form.DownloadFast(server.Url + "gone.mp4", false);
                     Assert.True(TestHost.WaitUntil(() => status != null, 30000));
                     Assert.Empty(Tasks());
-                    Assert.Contains(server.Url + "gone.mp4", DownloadingPage.Instance.getFaileUrlInfo());
+                    Assert.Contains(server.Url + "gone.mp4", DownloadingPage.Instance.GetFailedUrlInfo());
                     form.Close();
                 });
                 Assert.StartsWith("Analyze failed", status);

@@ -18,7 +18,7 @@ namespace GarbeMex.Tests
         public PlayerTests()
         {
             // An earlier test's closed main window or exit sets these, and the player then skips its progress updates.
-            AppStartup.isUpdateChecked = false;
+            AppStartup.isExiting = false;
             AppStartup.SetShutdownRequested(false);
             TestHost.NewSettings();
         }
@@ -133,7 +133,7 @@ namespace GarbeMex.Tests
                 GTrackBar slider = TestHost.Field<GTrackBar>(f, "ProgressSlider");
                 Raise(slider, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, slider.Width * 2 / 3, 5, 0));
                 Raise(slider, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, slider.Width * 2 / 3, 5, 0));
-                Assert.True(TestHost.WaitUntil(() => player.Progress() >= 2, 1000));
+                Assert.True(TestHost.WaitUntil(() => player.CurrentPosition() >= 2, 1000));
                 Assert.Equal(PlayState.Playing, player.State());
             });
         }
@@ -223,14 +223,14 @@ namespace GarbeMex.Tests
                 Assert.True(SpinWait.SpinUntil(() => completed == 1, 5000));
                 Assert.Equal(PlayState.Stopped, player.State());
                 Assert.True(progress > 2);
-                Assert.Equal(2, player.Progress(), 1);
+                Assert.Equal(2, player.CurrentPosition(), 1);
 
                 // a part played on its own leaves no range behind
                 player.PlaySegment(0, 0.5);
                 Assert.True(SpinWait.SpinUntil(() => completed == 2, 5000));
                 player.Play();
                 Assert.True(SpinWait.SpinUntil(() => completed == 3, 5000));
-                Assert.Equal(2, player.Progress(), 1);
+                Assert.Equal(2, player.CurrentPosition(), 1);
 
                 // a level set while muted is heard only once unmuted
                 FieldInfo level = typeof(Renderer2).GetField("Volume", BindingFlags.NonPublic | BindingFlags.Instance);

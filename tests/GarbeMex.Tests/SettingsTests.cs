@@ -55,7 +55,7 @@ namespace GarbeMex.Tests
                 Assert.Equal("ENG", settings.GetGeneralSettings().GetLanguage());
                 Assert.Equal(AppSettings.ProductId, settings.GetGeneralSettings().GetProductId());
                 Assert.True(settings.GetUpdateSettings().GetAutoCheck());
-                Assert.Equal(MediaKind2.Video, settings.GetDownloadSettings().GetMediaType());
+                Assert.Equal(DownloadMediaKind.Video, settings.GetDownloadSettings().GetMediaType());
             }
         }
     }

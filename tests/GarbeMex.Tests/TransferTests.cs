@@ -201,13 +201,13 @@ namespace GarbeMex.Tests
         {
             string card = Directory.CreateDirectory(Path.Combine(phone, "sdcard")).FullName;
             DeviceConnection device = new DeviceConnection(phone, MobilePlatformID.Android);
-            MediaHelper.secondaryBytes = MediaHelper.LargeFileThreshold + 10;
-            Assert.Equal(card, MediaHelper.SelectSourcePath(device, 5, true));
-            Assert.Equal(MediaHelper.LargeFileThreshold + 5 - MediaHelper.ReserveBytes, MediaHelper.secondaryBytes);
-            Assert.Equal(phone, MediaHelper.SelectSourcePath(device, 5, false));
-            MediaHelper.primaryBytes = MediaHelper.LargeFileThreshold + 10;
-            Assert.True(MediaHelper.IsOverLimit(5));
-            Assert.False(MediaHelper.IsOverLimit(10));
+            MediaHelper.secondaryBytes = MediaHelper.MinFreeBytes + 10;
+            Assert.Equal(card, MediaHelper.SelectTargetFolder(device, 5, true));
+            Assert.Equal(MediaHelper.MinFreeBytes + 5 - MediaHelper.ReserveBytes, MediaHelper.secondaryBytes);
+            Assert.Equal(phone, MediaHelper.SelectTargetFolder(device, 5, false));
+            MediaHelper.primaryBytes = MediaHelper.MinFreeBytes + 10;
+            Assert.True(MediaHelper.FitsOnPrimaryStorage(5));
+            Assert.False(MediaHelper.FitsOnPrimaryStorage(10));
         }
 
         [Theory]

@@ -21,7 +21,7 @@ namespace GarbeMex
         }
 
         /// <summary>Disables every control but the busy one while work runs (enabled false), enables them all again after.</summary>
-        protected void UpdateBusyOverlay(bool enabled, Control busyControl)
+        protected void SetControlsEnabled(bool enabled, Control busyControl)
         {
             foreach (Control control in base.Controls)
             {

@@ -62,7 +62,7 @@ namespace GarbeMex
 		public virtual void Remove()
 		{
 			RemoveFromListBox();
-			InvalidateWork();
+			DiscardTask();
 		}
 
 		protected void RemoveFromListBox()
@@ -266,7 +266,7 @@ namespace GarbeMex
 		}
 		protected virtual void OnWorkClicked()
 		{
-			this.DontDoThatAgain();
+			this.HandleWorkButton();
 		}
 		protected virtual void OnTaskNotified(object sender, EventArgs e)
 		{
@@ -384,7 +384,7 @@ namespace GarbeMex
 		}
 
 		/// <summary>Pauses a working task and resumes a paused one.</summary>
-		protected void Pause()
+		protected void TogglePause()
 		{
 			if (taskItem.GetState() == ItemState.Paused)
 				taskItem.ResumeTask();
@@ -403,7 +403,7 @@ namespace GarbeMex
 		}
 
 		/// <summary>A row taken off its list stops its task for good.</summary>
-		protected void InvalidateWork()
+		protected void DiscardTask()
 		{
 			if (taskItem == null)
 				return;
@@ -412,14 +412,14 @@ namespace GarbeMex
 		}
 
 		/// <summary>The work button of a row: cancel a working task, resume a paused one, retry a failed one.</summary>
-		protected void DontDoThatAgain()
+		protected void HandleWorkButton()
 		{
 			if (taskItem == null)
 				return;
 			if (taskItem.GetState() == ItemState.Failed)
 				Restart();
 			else if (taskItem.GetState() == ItemState.Paused)
-				Pause();
+				TogglePause();
 			else
 				Stop();
 		}

@@ -241,7 +241,7 @@ namespace GarbeMex
                     settings.SetShowQuitHint(false);
                 }
             }
-            AppStartup.isUpdateChecked = true;
+            AppStartup.isExiting = true;
         }
 
         private void InitializeComponent()

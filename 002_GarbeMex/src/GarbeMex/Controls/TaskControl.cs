@@ -26,7 +26,7 @@ namespace GarbeMex.Controls
         {
             InitializeComponent();
 
-            InitializeTheme();
+            InitializeTaskList();
         }
 
         public string TaskDescription
@@ -100,7 +100,7 @@ namespace GarbeMex.Controls
             }
         }
 
-        private void InitializeTheme()
+        private void InitializeTaskList()
         {
             this.lbTask.Items.Add(new TaskItem("TaskGlyph(0)", ML.GetText("INF_DoNothing", "Do Nothing")));
             this.lbTask.Items.Add(new TaskItem("TaskGlyph(1)", ML.GetText("INF_Shutdown", "Shutdown")));

@@ -191,7 +191,7 @@ namespace GarbeMex.Convert
 			case ItemState.Success:
 				return;
 			case ItemState.Paused:
-				this.Pause();
+				this.TogglePause();
 				return;
 			default:
 				return;

@@ -173,7 +173,7 @@ namespace GarbeMex.Convert
         private ConverterTaskItem StartConvertFile(MediaSource2 sourceMedia, ConversionProfile encodeParams)
         {
             ConvertOptions targetMedia = new ConversionRequest(encodeParams);
-            this.outputFileName = AppHelpers.smethod_48(this.GetSavePath(), Path.GetFileNameWithoutExtension(mediaInfo.GetName()) + encodeParams.OutputExt);
+            this.outputFileName = AppHelpers.GetUniqueFilePath(this.GetSavePath(), Path.GetFileNameWithoutExtension(mediaInfo.GetName()) + encodeParams.OutputExt);
 
             FileInfo info = new FileInfo(this.outputFileName);
             targetMedia.SetOutputFolder(info.DirectoryName);

@@ -8,7 +8,7 @@ namespace GarbeMex.Dialogs
 {
     public class ImportDataForm : ProgressForm
    {
-        EventHandler taskCompletedHande;
+        EventHandler taskCompleted;
         private System.ComponentModel.IContainer components;
         private GImage ImgProgress;
 
@@ -37,14 +37,14 @@ namespace GarbeMex.Dialogs
 
             base.SafeInvoke(new MethodInvoker(this.CompleteTask));
 
-            if (this.taskCompletedHande != null)
-                this.taskCompletedHande(null, null);
+            if (this.taskCompleted != null)
+                this.taskCompleted(null, null);
        }
 
-        public event EventHandler TaskCompletedHandler
+        public event EventHandler TaskCompleted
         {
-            add { this.taskCompletedHande += value; }
-            remove { this.taskCompletedHande -= value; }
+            add { this.taskCompleted += value; }
+            remove { this.taskCompleted -= value; }
         }
 
         protected override void Dispose(bool disposing)

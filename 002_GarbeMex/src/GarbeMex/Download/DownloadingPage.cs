@@ -33,7 +33,7 @@ namespace GarbeMex.Download
         public static DownloadingPage Instance { get; private set; }
 
         /// <summary>The URLs whose analysis or download failed, one a line, for the feedback mail.</summary>
-        public string getFaileUrlInfo()
+        public string GetFailedUrlInfo()
         {
             return string.Join(Environment.NewLine, failedUrls.ToArray());
         }
@@ -68,7 +68,7 @@ namespace GarbeMex.Download
             }
             AppSettings.DownloadSettings settings = AppSettings.Instance.GetDownloadSettings();
             AnalyseTask analyseTask = new AnalyseTask(probe.PageUrl, null);
-            bool audio = settings.GetMediaType() == MediaKind2.Audio;
+            bool audio = settings.GetMediaType() == DownloadMediaKind.Audio;
             int resolution = audio ? -1 : settings.GetResolution();
             string fileExt = audio ? "MP3" : settings.GetVideoFormat();
             string subtitleLanguage = settings.GetSubtitleLanguage();

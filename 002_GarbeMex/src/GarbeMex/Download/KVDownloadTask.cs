@@ -32,7 +32,7 @@ namespace GarbeMex.Download
             task1.Resolution = needResolution;
             task1.FileExt = fileExt;
             task1.AudioBitrate = audioBitrate;
-            task1.SpeedUp = AppSettings.Instance.GetDownloadSettings().GetSpeedUp() && UrlClassifier.a(analyseTask.PageUrl);
+            task1.SpeedUp = AppSettings.Instance.GetDownloadSettings().GetSpeedUp() && UrlClassifier.IsYoutubeUrl(analyseTask.PageUrl);
             return task1;
         }
 
@@ -43,7 +43,7 @@ namespace GarbeMex.Download
 
         protected override string GetDestFileName(string destFileName)
         {
-            return AppHelpers.smethod_48(Path.GetDirectoryName(destFileName), Path.GetFileName(destFileName));
+            return AppHelpers.GetUniqueFilePath(Path.GetDirectoryName(destFileName), Path.GetFileName(destFileName));
         }
 
         ItemState ITaskItem.GetState()
@@ -186,7 +186,7 @@ namespace GarbeMex.Download
                 {
                     return false;
                 }
-                if (UrlClassifier.a(this.PageUrl) && (base.Resolution == -1))
+                if (UrlClassifier.IsYoutubeUrl(this.PageUrl) && (base.Resolution == -1))
                 {
                     return false;
                 }

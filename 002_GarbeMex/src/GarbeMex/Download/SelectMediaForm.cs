@@ -44,7 +44,7 @@ namespace GarbeMex.Download
         string fileExt;
         string subtitleLanguage;
         int audioBitrate;
-        int orginalHeight;
+        int originalHeight;
         #endregion
 
         protected override void Dispose(bool disposing) {
@@ -451,9 +451,9 @@ namespace GarbeMex.Download
 
         protected override void OnLoad(EventArgs eventArgs) {
 			base.OnLoad(eventArgs);
-            this.orginalHeight = this.Height;
+            this.originalHeight = this.Height;
             this.Text = analyseTask.PageUrl.Replace("&", "&&");
-            this.UpdateBusyOverlay(false, this.pnlAnalyse);
+            this.SetControlsEnabled(false, this.pnlAnalyse);
 			this.lblTitle.Text = ML.GetText("INF_Analyzing", "Analyzing…");
             this.lblNoEnoughSpace.Text = ML.GetText("INF_NotEnoughDiskSpace", "No enough space. Please organize your disk space or <a>change another save folder.</a>");
             this.lblFreeHint.Text = ML.GetText("INF_FreeDownloadHint", "The free version doesn't support downloading YouTube HD video and song. Upgrade to the full version ($10 off, only $19) to remove the limitations.");
@@ -468,7 +468,7 @@ namespace GarbeMex.Download
 
         void analyseTask_MediaCheckedCore(object sender, AnalyseEventArgs e) {
 			if (e.Succeeded) {
-				this.UpdateBusyOverlay(true, null);
+				this.SetControlsEnabled(true, null);
                 this.lblDuration.ForeColor = Color.FromArgb(164, 164, 164);
                 this.pnlAnalyse.Visible = false;
                 this.lblNoEnoughSpace.ForeColor = this.lblNoEnoughSpace.LinkColor = TaskViewResources.ProgressOrangeColor;
@@ -499,15 +499,15 @@ namespace GarbeMex.Download
 
             long freeByte = AppHelpers.GetFreeBytes(AppSettings.Instance.GetPathSettings().GetDownloadedSavePath());
             if (freeByte > mediaSize) {
-                if (this.Height != this.orginalHeight) {
-                    this.Height = this.orginalHeight;
+                if (this.Height != this.originalHeight) {
+                    this.Height = this.originalHeight;
                 }
                 this.lblNoEnoughSpace.Visible = false;
                 this.btnDownload.Enabled = true;
             }
             else {
                 this.lblNoEnoughSpace.Visible = true;
-                this.Height = this.orginalHeight + this.lblNoEnoughSpace.Height + AppHelpers.DPI(12);
+                this.Height = this.originalHeight + this.lblNoEnoughSpace.Height + AppHelpers.DPI(12);
                 this.btnDownload.Enabled = false;
             }
         }
@@ -589,7 +589,7 @@ namespace GarbeMex.Download
             this.cbSubtitle.Checked = data.GetDownloadSubtitle();
             cbSubtitle_Click(this.cbSubtitle, EventArgs.Empty);
 
-			if (MediaKind2.Video == data.GetMediaType()) {
+			if (DownloadMediaKind.Video == data.GetMediaType()) {
 				int resolution = data.GetResolution();
                 string[] defFileExts = new string[] { 
                     data.GetVideoFormat(), "mp4", "flv", "3gp" };
@@ -662,12 +662,12 @@ namespace GarbeMex.Download
 					if (isVideo) {
 						data.SetResolution(this.resolution);
 						data.SetVideoFormat(this.fileExt);
-                        data.SetMediaType(MediaKind2.Video);
+                        data.SetMediaType(DownloadMediaKind.Video);
 						data.SetSubtitleLanguage(this.subtitleLanguage);
 					}
 					else {
 						data.SetAudioBitrate(this.audioBitrate);
-                        data.SetMediaType(MediaKind2.Audio);
+                        data.SetMediaType(DownloadMediaKind.Audio);
 					}
 				}
 			}

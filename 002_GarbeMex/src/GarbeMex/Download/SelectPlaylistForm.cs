@@ -15,7 +15,7 @@ namespace GarbeMex.Download
     public partial class SelectPlaylistForm : BaseForm
     {
         bool isMp3;
-        int orginalHeight;
+        int originalHeight;
         DownloadMgr.AnalysePlaylist analysePlaylist;
         List<KVDownloadTask> tasks;
 
@@ -61,7 +61,7 @@ namespace GarbeMex.Download
 
         public SelectPlaylistForm()
         {
-            InitializeComponent_1();
+            InitializeComponent();
 
             pnlAnalyse.BringToFront();
         }
@@ -104,14 +104,14 @@ namespace GarbeMex.Download
         {
             base.OnLoad(eventArgs);
 
-            orginalHeight = this.Height;
+            originalHeight = this.Height;
 
             if (!DownloadMgr.AnalyseTask.IsYoutubeURL(analysePlaylist.PageUrl))
             {
                 this.Height -= pnlMedia.Height - AppHelpers.DPI(2);
                 pnlMedia.Visible = false;
                 imgLine2.Visible = false;
-                orginalHeight -= pnlMedia.Height - AppHelpers.DPI(2);
+                originalHeight -= pnlMedia.Height - AppHelpers.DPI(2);
             }
 
             this.Text = analysePlaylist.PageUrl.Replace("&", "&&");
@@ -119,7 +119,7 @@ namespace GarbeMex.Download
             cbMedia.SelectedIndex = isMp3 ? 1 : 0;
             lblNoEnoughSpace.Text = ML.GetText("INF_NotEnoughDiskSpace", "No enough space. Please organize your disk space or <a>change another save folder.</a>");
             lblTitle.Text = ML.GetText("INF_Analyzing", "Analyzing…");
-            UpdateBusyOverlay(false, pnlAnalyse);
+            SetControlsEnabled(false, pnlAnalyse);
 
             analysePlaylist.AddCompletedHandler(new AnalyseCallback(OnPlaylistAnalyseCompleted));
             analysePlaylist.Run();
@@ -134,7 +134,7 @@ namespace GarbeMex.Download
         {
             if (ar.IsSuccessful() && analysePlaylist.Medias.Count > 0)
             {
-                UpdateBusyOverlay(true, null);
+                SetControlsEnabled(true, null);
 
                 pnlAnalyse.Visible = false;
                 lblNoEnoughSpace.ForeColor = lblNoEnoughSpace.LinkColor = TaskViewResources.ProgressOrangeColor;
@@ -154,7 +154,7 @@ namespace GarbeMex.Download
             }
         }
 
-        private void UpdateTitleAndQuality()
+        private void CheckFreeSpace()
         {
             long curDownloadFileSize = 0;
             foreach (PlaylistMediaItem item in lvMedia.Items)
@@ -167,8 +167,8 @@ namespace GarbeMex.Download
 
             if (freeSpace > curDownloadFileSize)
             {
-                if (this.Height != orginalHeight)
-                    this.Height = orginalHeight;
+                if (this.Height != originalHeight)
+                    this.Height = originalHeight;
 
                 lblNoEnoughSpace.Visible = false;
                 btnDownload.Enabled = GetCheckedMedias(true).Count != 0;
@@ -176,7 +176,7 @@ namespace GarbeMex.Download
             else
             {
                 lblNoEnoughSpace.Visible = true;
-                this.Height = orginalHeight + lblNoEnoughSpace.Height + AppHelpers.DPI(6);
+                this.Height = originalHeight + lblNoEnoughSpace.Height + AppHelpers.DPI(6);
                 btnDownload.Enabled = false;
             }
         }
@@ -185,7 +185,7 @@ namespace GarbeMex.Download
         {
             if (OptionForm.Execute(this, true))
             {
-                UpdateTitleAndQuality();
+                CheckFreeSpace();
             }
         }
 
@@ -224,7 +224,7 @@ namespace GarbeMex.Download
             this.cbBiterate.Text = "320" + AppHelpers.STR_KBPS;
         }
 
-        private string CheckFileName(string oldName)
+        private string GetUniquePlaylistName(string oldName)
         {
             string valuedName = oldName;
             foreach (char invalidChar in Path.GetInvalidFileNameChars())
@@ -256,7 +256,7 @@ namespace GarbeMex.Download
         /// <summary>One task per checked item, saved in the playlist's own folder and grouped under its name.</summary>
         private void CreateDownloadTasks()
         {
-            string playlistName = CheckFileName(analysePlaylist.Title);
+            string playlistName = GetUniquePlaylistName(analysePlaylist.Title);
             PlaylistInfos.Instance[playlistName] = new PlaylistInfo(playlistName);
             bool isVideo = cbMedia.SelectedIndex == 0;
             List<PlaylistMediaItem> items = GetCheckedMedias(true);
@@ -359,7 +359,7 @@ namespace GarbeMex.Download
 
                 item.RefreshSizeLabel();
             }
-            UpdateTitleAndQuality();
+            CheckFreeSpace();
 
             long selectedFilesSize = 0;
             GetCheckedMedias(false).ForEach(plItem => selectedFilesSize += plItem.FileSize);
@@ -412,7 +412,7 @@ namespace GarbeMex.Download
             base.Dispose(disposing);
         }
 
-        private void InitializeComponent_1()
+        private void InitializeComponent()
         {
             this.pnlMedia = new WUL.Ctrls.GPanel();
             this.cbBiterate = new WUL.Ctrls.GComboBox();

@@ -36,7 +36,7 @@ namespace GarbeMex.Format
                 c.Icon = "MenuRecentUsed";
                 c.Title = ML.GetText("INF_RecentUsed", "Recent");
                 FormatCateItem formatCateItem = new FormatCateItem(c);
-                formatCateItem.SelectChanaged += new EventHandler(this.OnCateItemSelectChanged);
+                formatCateItem.SelectChanged += new EventHandler(this.OnCateItemSelectChanged);
                 formatCateItem.Left = num;
                 formatCateItem.Visible = true;
                 num += formatCateItem.Width;
@@ -46,7 +46,7 @@ namespace GarbeMex.Format
             foreach (ProfileCategory a in FormatCatalog.Instance.Categories)
             {
                 FormatCateItem formatCateItem = new FormatCateItem(a);
-                formatCateItem.SelectChanaged += new EventHandler(this.OnCateItemSelectChanged);
+                formatCateItem.SelectChanged += new EventHandler(this.OnCateItemSelectChanged);
                 formatCateItem.Left = num;
                 formatCateItem.Visible = true;
                 num += formatCateItem.Width;

@@ -15,7 +15,7 @@ namespace GarbeMex.Format
         private GLabel lbCateName;
         private ProfileCategory fmtCate;
 
-        public event EventHandler SelectChanaged;
+        public event EventHandler SelectChanged;
 
         public FormatCateItem(ProfileCategory category)
         {
@@ -89,9 +89,9 @@ namespace GarbeMex.Format
 
         private void HandleItemMouseDown(MouseEventArgs e)
         {
-            if (!this.isSelected && (this.SelectChanaged != null))
+            if (!this.isSelected && (this.SelectChanged != null))
             {
-                this.SelectChanaged(this, null);
+                this.SelectChanged(this, null);
             }
         }
 

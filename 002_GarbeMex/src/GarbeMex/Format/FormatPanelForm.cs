@@ -23,7 +23,7 @@ namespace GarbeMex.Format
 
         public FormatPanelForm()
         {
-            this.InitializeComponent_1();
+            this.InitializeComponent();
             base.AllowTransparency = true;
             this.pvFormats.ThumbSize = new Size((int) ((124f * this.AutoScaleDimensions.Width) / 96f), (int) ((140f * this.AutoScaleDimensions.Height) / 96f));
             this.pvFormats.IconSpacing = new Size((int) ((1f * this.AutoScaleDimensions.Width) / 96f), (int) ((1f * this.AutoScaleDimensions.Height) / 96f));
@@ -114,7 +114,7 @@ namespace GarbeMex.Format
             }
         }
 
-        private void InitializeComponent_1()
+        private void InitializeComponent()
         {
             this.components = new Container();
             this.pvFormats = new GPhotoView();

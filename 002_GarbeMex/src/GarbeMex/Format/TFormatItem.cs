@@ -17,7 +17,7 @@ namespace GarbeMex.Format
         private string formatExt;
         private string formatName;
         private string description;
-        private uint fFourCC;
+        private uint fourCC;
         private string defVideoFourCC;
         private string defResolution;
         private string selVideoFourCC;
@@ -146,11 +146,11 @@ namespace GarbeMex.Format
         {
             get
             {
-                return this.fFourCC;
+                return this.fourCC;
             }
             set
             {
-                this.fFourCC = value;
+                this.fourCC = value;
             }
         }
 
@@ -686,7 +686,7 @@ namespace GarbeMex.Format
             }
         }
 
-        public bool IsVideoBitRateKeyDefaultValue
+        public bool IsVideoBitRateKeepDefaultValue
         {
             get
             {
@@ -694,7 +694,7 @@ namespace GarbeMex.Format
             }
         }
 
-        public bool IsAudioBitRateKeyDefaultValue
+        public bool IsAudioBitRateKeepDefaultValue
         {
             get
             {

@@ -26,14 +26,14 @@ namespace GarbeMex.Online
 
         #region Static methods
 
-        public static bool PromptSite(IWin32Window owner, out string txtUrl, out string txtTitle)
+        public static bool PromptSite(IWin32Window owner, out string url, out string title)
         {
             using (var addUrlForm = new AddUrlForm())
             {
                 var result = addUrlForm.ShowDialog(owner) == DialogResult.OK;
 
-                txtUrl = addUrlForm.txtUrl.Text;
-                txtTitle = addUrlForm.txtTitle.Text;
+                url = addUrlForm.txtUrl.Text;
+                title = addUrlForm.txtTitle.Text;
 
                 return result;
             }

@@ -68,7 +68,7 @@ namespace GarbeMex.Online
         {
             if (this.onlinePages.ActivePage == this.browserPage)
             {
-                AppHelpers.TryFocus();
+                AppHelpers.ReleaseMemory();
             }
         }
 
@@ -109,7 +109,7 @@ namespace GarbeMex.Online
                 this.browser.Dispose();
                 this.browser = null;
                 GC.Collect();
-                AppHelpers.TryFocus();
+                AppHelpers.ReleaseMemory();
             }
             catch
             {

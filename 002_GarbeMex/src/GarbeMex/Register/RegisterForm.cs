@@ -38,17 +38,17 @@ namespace GarbeMex.Register
 
 		private Timer tmrRegCheckMonitor;
 
-		public static bool ShowRegisterDialog(IWin32Window pw)
+		public static bool ShowRegisterDialog(IWin32Window owner)
 		{
 			using (RegisterForm registerForm = new RegisterForm())
 			{
-				return registerForm.ShowDialog(pw) == DialogResult.OK;
+				return registerForm.ShowDialog(owner) == DialogResult.OK;
 			}
 		}
 
 		public RegisterForm()
 		{
-			InitializeComponent_1();
+			InitializeComponent();
 		}
 
 		private void RegisterForm_Load(object sender, EventArgs e)
@@ -79,7 +79,7 @@ namespace GarbeMex.Register
 			AppHelpers.SetObjectHorizontalAlignment(btnTrial, HorizontalAlignment.Right, 6, true);
 			AppHelpers.SetObjectHorizontalAlignment(btnBuy, HorizontalAlignment.Right, 6, true);
 			AppHelpers.SetObjectsHorizontalGap(btnBuy, btnTrial, 6, false);
-			AppHelpers.smethod_67(lblHelp, btnBuy, 6);
+			AppHelpers.NarrowBefore(lblHelp, btnBuy, 6);
 		}
 
 		private void btnRegister_Click(object sender, EventArgs e)
@@ -258,7 +258,7 @@ namespace GarbeMex.Register
 			base.Dispose(disposing);
 		}
 
-		private void InitializeComponent_1()
+		private void InitializeComponent()
 		{
 			components = new System.ComponentModel.Container();
 			btnRegister = new WUL.Ctrls.GButton();

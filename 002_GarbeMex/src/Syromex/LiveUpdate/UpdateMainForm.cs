@@ -49,10 +49,10 @@ namespace Syromex.LiveUpdate
 
         private Toggle checkUpdateMethod;
 
-        private string saveDownLoadingText;
-        private string saveDownLoadingPercent;
+        private string downloadingText;
+        private string downloadingSizeFormat;
         private string newEmail;
-        private bool checkFileEx;
+        private bool hasDownloadedFile;
         private string updateFileName;
 
         #region #InitializeComponent
@@ -328,13 +328,13 @@ namespace Syromex.LiveUpdate
             if (!string.IsNullOrEmpty(this.liveUpdateMgr.GetUpdateInfo().GetExeUrl()) ||
                 !string.IsNullOrEmpty(this.liveUpdateMgr.GetUpdateInfo().GetExeTrialUrl()))
             {
-                this.saveDownLoadingText = ML.GetText("INF_UpdateDownloading", "Downloading update, please wait...");
-                this.saveDownLoadingPercent = ML.GetText("INF_DownloadingPercent",
+                this.downloadingText = ML.GetText("INF_UpdateDownloading", "Downloading update, please wait...");
+                this.downloadingSizeFormat = ML.GetText("INF_DownloadingPercent",
                                                          "(downloaded {0:s}, total {1:s})");
-                this.lblProgressMsg.Text = this.saveDownLoadingText;
+                this.lblProgressMsg.Text = this.downloadingText;
                 this.ImgProgress.Visible = false;
                 this.progressBar.Visible = true;
-                if (checkFileEx && (CompareVersions(this.liveUpdateMgr.GetUpdateInfo().GetLatestVersion(),
+                if (hasDownloadedFile && (CompareVersions(this.liveUpdateMgr.GetUpdateInfo().GetLatestVersion(),
                                     AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection,
                                                                    ConfigKeys.DownloadedVersion, string.Empty)) <= 0))
                 {
@@ -362,8 +362,8 @@ namespace Syromex.LiveUpdate
             for (int i = 0; i <= 100; i++)
             {
                 this.progressBar.Style = ProgressBarStyle.Blocks;
-                this.lblProgressMsg.Text = saveDownLoadingText +
-                                           string.Format(saveDownLoadingPercent,
+                this.lblProgressMsg.Text = downloadingText +
+                                           string.Format(downloadingSizeFormat,
                                                          AppHelpers.FormatFileSize(i*fileInfo.Length/100),
                                                          AppHelpers.FormatFileSize(fileInfo.Length));
                 this.progressBar.Value = i;
@@ -383,8 +383,8 @@ namespace Syromex.LiveUpdate
             if (e.ProgressPercentage > 0)
             {
                 this.progressBar.Style = ProgressBarStyle.Blocks;
-                this.lblProgressMsg.Text = saveDownLoadingText +
-                                           string.Format(saveDownLoadingPercent,
+                this.lblProgressMsg.Text = downloadingText +
+                                           string.Format(downloadingSizeFormat,
                                                          AppHelpers.FormatFileSize(e.BytesReceived),
                                                          AppHelpers.FormatFileSize(e.TotalBytesToReceive));
             }
@@ -462,7 +462,7 @@ namespace Syromex.LiveUpdate
                 string current_file = AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection, ConfigKeys.DownloadedFile, string.Empty);
                 if (!string.IsNullOrEmpty(current_file) && File.Exists(current_file))
                 {
-                    checkFileEx = true;
+                    hasDownloadedFile = true;
                 }
             }
 

@@ -81,7 +81,7 @@ namespace UI.Connection
         {
             this.InitializeComponent();
             this.device = device;
-            this.Initialize();
+            this.AdjustLocation();
             this.SizeChanged += this.ConnectErrorPage_SizeChanged;
         }
 
@@ -106,7 +106,7 @@ namespace UI.Connection
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void ConnectErrorPage_SizeChanged(object sender, EventArgs e)
         {
-            this.Initialize();
+            this.AdjustLocation();
         }
 
         /// <summary>
@@ -333,7 +333,7 @@ namespace UI.Connection
         /// <summary>
         /// Initializes this instance.
         /// </summary>
-        private void Initialize()
+        private void AdjustLocation()
         {
             this.guidePages.Left = (this.Width - this.guidePages.Width) / 2;
         }

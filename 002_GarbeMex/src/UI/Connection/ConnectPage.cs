@@ -177,10 +177,10 @@ namespace UI.Connection
         {
             ((INativeSubscription)e.GetDevice()).AnalyseCompleted -= this.Device_AnalyseCompleted;
             ((INativeSubscription)e.GetDevice()).AnalyseCompleted += this.Device_AnalyseCompleted;
-            this.SafeInvoke(new EventHandler(this.Device_OnConnectSuccessfullyTemp), sender, e);
+            this.SafeInvoke(new EventHandler(this.OnDeviceConnectionStatusChanged), sender, e);
         }
 
-        private void Device_OnConnectSuccessfullyTemp(object sender, EventArgs e)
+        private void OnDeviceConnectionStatusChanged(object sender, EventArgs e)
         {
             this.ShowPage(DevicePageType.Connecting);
         }
@@ -229,7 +229,7 @@ namespace UI.Connection
         /// <summary>
         /// Gets a value indicating whether the device is mounted.
         /// </summary>
-        public bool isMount
+        public bool IsMounted
         {
             get
             {
@@ -421,7 +421,7 @@ namespace UI.Connection
 
             if (this.device.GetConnector().IsConnected())
             {
-                this.InstallApp();
+                this.RaiseConnectSuccess();
             }
         }
 
@@ -445,13 +445,13 @@ namespace UI.Connection
         /// <param name="e">The <see cref="AnalyseEventArgs"/> instance containing the event data.</param>
         private void Device_OnCheckDeviceAdbAuthstsCompleted(object sender, AnalyseEventArgs e)
         {
-            this.InstallApp();
+            this.RaiseConnectSuccess();
         }
 
         /// <summary>
         /// Logs the connected device information and raises the connect success event.
         /// </summary>
-        private void InstallApp()
+        private void RaiseConnectSuccess()
         {
             if (this.device != null && this.device.GetConnector().IsConnected() && this.device.GetInfo() != null)
             {

@@ -93,21 +93,21 @@ namespace UI.Connection
         {
 
             welcomePage = new WelcomePage();
-            welcomePage.ExtendedEvent += new ItemEventHandler(this._ExtendedEvent);
+            welcomePage.ExtendedEvent += new ItemEventHandler(this.welcomePage_ExtendedEvent);
             this.devicePages.Pages.Add(this.welcomePage);
 
             this.devicePages.ActivePage = welcomePage;
         }
 
-        public void SetWelcomeStep(int bPlatform)
+        public void UpdateWaitInfo(int count)
         {
             if (welcomePage != null)
             {
-                welcomePage.UpdateWaitInfo(bPlatform);
+                welcomePage.UpdateWaitInfo(count);
             }
         }
 
-        private void _ExtendedEvent(object sender, PointEventArgs e)
+        private void welcomePage_ExtendedEvent(object sender, PointEventArgs e)
         {
             if (this.extendedEvent != null)
             {
@@ -117,7 +117,7 @@ namespace UI.Connection
 
 		#region ConnectPage
 
-        private void ShowConnectPage()
+        private void EnsureConnectPage()
         {
             if (connectPage == null)
             {
@@ -131,7 +131,7 @@ namespace UI.Connection
         {
             this.device = device;
 
-            this.ShowConnectPage();
+            this.EnsureConnectPage();
             devicePages.ActivePage = connectPage;
 
             this.connectPage.ConnectDevice(device);
@@ -171,7 +171,7 @@ namespace UI.Connection
             {
                 waitingItems.Add(file);
             }
-            SetWelcomeStep(waitingItems.Count);
+            UpdateWaitInfo(waitingItems.Count);
             if (IsConnected())
             {
                 TransferWaitingItems();
@@ -253,7 +253,7 @@ namespace UI.Connection
                 SafeBeginInvoke(new AnalyseCallback(OnTransferred), this, new AnalyseEventArgs(PlatformState.Failed, null, file));
                 return;
             }
-            string folder = MediaHelper.SelectSourcePath(target, File.Exists(source) ? new FileInfo(source).Length : 0, true);
+            string folder = MediaHelper.SelectTargetFolder(target, File.Exists(source) ? new FileInfo(source).Length : 0, true);
             target.CopyFile(source, folder, (sender, e) => ShowProgress("INF_Transferring", "Transferring {0}", file, e.ProgressPercentage), (sender, e) => SafeBeginInvoke(new AnalyseCallback(OnTransferred), sender, e), file);
         }
 
@@ -272,7 +272,7 @@ namespace UI.Connection
                 return;
             }
             waitingItems.Remove(file);
-            SetWelcomeStep(waitingItems.Count);
+            UpdateWaitInfo(waitingItems.Count);
             UsageCounter.Increment("Transfer");
             Analytics.Track(CollectAction.Transfer_Complete, file);
             TransferNext(false);

@@ -275,7 +275,7 @@ namespace ZALRELIN.Common
             return true;
         }
 
-        private Size GetMaxWindowSize(IMediaConverter cchost)
+        private Size GetMaxVideoSize(IMediaConverter cchost)
         {
             Size wSize = Size.Empty;
             if (cchost != null && cchost.Sources.Count > 0)
@@ -319,7 +319,7 @@ namespace ZALRELIN.Common
                 video.FourCc = FourCcCodec.H264;
                 video.Level = 12;
                 video.FrameRate = audioVideoSettings.FrameRate;
-                sourceSize = GetMaxWindowSize(this.converter);
+                sourceSize = GetMaxVideoSize(this.converter);
                 if (audioVideoSettings.UseOriginalVideoSize
                     && sourceSize.Width > 0 && sourceSize.Height > 0)
                 {
@@ -424,7 +424,7 @@ namespace ZALRELIN.Common
             SetConverterParams(converter.ConvertParams);
         }
 
-        private bool CheckConvertParams()
+        private bool CheckConverterStatus()
         {
             bool retValue = false;
             try
@@ -511,7 +511,7 @@ namespace ZALRELIN.Common
                     bool isSingleSuccess = false;
                     if (!(isSingleSuccess=convertDoneEvent.WaitOne(1000, false)))
                     {
-                        if (!CheckConvertParams())
+                        if (!CheckConverterStatus())
                         {//RPC 调用失败, block stop 状态异常;主动停止并且按 判定停止条件 通知
                             AbortTask();
                             convertDoneEvent.Set();
@@ -725,7 +725,7 @@ namespace ZALRELIN.Common
             }
         }
 
-        public bool IsConverterIdle()
+        public bool TryStop()
         {
             bool ret = false;
             if (converter != null)

@@ -91,7 +91,7 @@ namespace ZALRELIN.UI.Main
             this.btnSend.Size = new Size(133, 28);
             this.btnSend.TabIndex = 3;
             this.btnSend.Text = "Submit";
-            this.btnSend.Click += new EventHandler(this.btnRetry_Click);
+            this.btnSend.Click += new EventHandler(this.btnSend_Click);
             // 
             // labEmail
             // 
@@ -276,7 +276,7 @@ namespace ZALRELIN.UI.Main
             this.btnRetry.Name = "btnRetry";
             this.btnRetry.Size = new Size(133, 28);
             this.btnRetry.Text = "Retry";
-            this.btnRetry.Click += new EventHandler(this.btnRetry_Click);
+            this.btnRetry.Click += new EventHandler(this.btnSend_Click);
             // 
             // labFail
             // 
@@ -362,7 +362,7 @@ namespace ZALRELIN.UI.Main
                 return this.txtEmail.Text;
             }
         }
-        private void btnRetry_Click(object sender, EventArgs e)
+        private void btnSend_Click(object sender, EventArgs e)
         {
             if (this.txtEmail.Text.Trim().Length == 0)
             {
@@ -383,7 +383,7 @@ namespace ZALRELIN.UI.Main
             }
             this.sendWizard.ActivePage = this.sendingPage;
             BackgroundWorker worker = new BackgroundWorker();
-            worker.DoWork += new DoWorkEventHandler(this.DoneWork);
+            worker.DoWork += new DoWorkEventHandler(this.SendFeedback);
             worker.RunWorkerCompleted += (s, args) =>
             {
                 if (args.Error != null)
@@ -393,11 +393,11 @@ namespace ZALRELIN.UI.Main
             };
 
             FeedbackPayload payload = default(FeedbackPayload);
-            payload.Email2 = this.txtEmail.Text.Trim();
+            payload.Email = this.txtEmail.Text.Trim();
             string text = string.Empty;
             if (DownloadingPage.Instance != null)
             {
-                text = DownloadingPage.Instance.getFaileUrlInfo();
+                text = DownloadingPage.Instance.GetFailedUrlInfo();
             }
             payload.Content = string.Format("Content:{0}; Product Version:{1};\nFail URls:\n{2} ", new object[]
 			{
@@ -418,7 +418,7 @@ namespace ZALRELIN.UI.Main
 
         }
 
-        private void DoneWork(object sender, DoWorkEventArgs e)
+        private void SendFeedback(object sender, DoWorkEventArgs e)
         {
             FeedbackMailer mailer = new FeedbackMailer();
             mailer.AddResultHandler(new FeedbackMailer.SendResultHandler(this.OnSendResult));
@@ -439,7 +439,7 @@ namespace ZALRELIN.UI.Main
                         payload.LogFilePath = text;
                     }
                 }
-                mailer.QueueMailWithAttachment(payload.Email2, FeedBackForm.SupportEmail, AppSettings.Instance.GetGeneralSettings().GetProductId(), payload.Content, payload.LogFilePath, this.feedbackState);
+                mailer.QueueMailWithAttachment(payload.Email, FeedBackForm.SupportEmail, AppSettings.Instance.GetGeneralSettings().GetProductId(), payload.Content, payload.LogFilePath, this.feedbackState);
             }
         }
 
@@ -525,7 +525,7 @@ namespace ZALRELIN.UI.Main
 
         private struct FeedbackPayload
 		{
-			public string Email2;
+			public string Email;
 			public string Content;
 			public string LogFilePath;
 		}

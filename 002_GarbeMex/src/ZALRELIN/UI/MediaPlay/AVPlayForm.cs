@@ -147,9 +147,9 @@ namespace ZALRELIN.UI.MediaPlay
 
         void Player_OnProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
-            if (!AppStartup.isUpdateChecked && !AppStartup.GetShutdownRequested())
+            if (!AppStartup.isExiting && !AppStartup.GetShutdownRequested())
             {
-                SafeBeginInvoke(new System.ComponentModel.ProgressChangedEventHandler(player_OnProgressChanged), new object[] { sender, e });
+                SafeBeginInvoke(new System.ComponentModel.ProgressChangedEventHandler(HandleProgressChanged), new object[] { sender, e });
             }
         }
 
@@ -200,7 +200,7 @@ namespace ZALRELIN.UI.MediaPlay
                     }
                 case ProcessState.Pausing:
                     {
-                        btnNext_Click();
+                        PlayNext();
                         break;
                     }
                 case ProcessState.Stopped:
@@ -226,10 +226,10 @@ namespace ZALRELIN.UI.MediaPlay
 
         void Player_OnPlayStateChanged(object sender, PlayerStateEventArgs e)
         {
-            SafeBeginInvoke(new PlayerStateHandler(player_OnPlayStateChanged), new object[] { sender, e });
+            SafeBeginInvoke(new PlayerStateHandler(HandlePlayStateChanged), new object[] { sender, e });
         }
 
-        void player_OnPlayStateChanged(object sender, PlayerStateEventArgs e)
+        void HandlePlayStateChanged(object sender, PlayerStateEventArgs e)
         {
             if (!IsDisposed && !Disposing)
             {
@@ -260,7 +260,7 @@ namespace ZALRELIN.UI.MediaPlay
             }
         }
 
-        void player_OnProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+        void HandleProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
             if (!this.IsDisposed)
             {
@@ -276,9 +276,9 @@ namespace ZALRELIN.UI.MediaPlay
                         totalSecond = 60 * 60 * 2;
                     }
                     ProgressSlider.Maximum = (int)Math.Ceiling(totalSecond);
-                    ProgressSlider.Value = Math.Min((int)Math.Ceiling(player.Progress()), ProgressSlider.Maximum);
+                    ProgressSlider.Value = Math.Min((int)Math.Ceiling(player.CurrentPosition()), ProgressSlider.Maximum);
 
-                    curTime = player.Progress();
+                    curTime = player.CurrentPosition();
 
                     lblTotalTime.Text = string.Format("{0}/{1}", AppHelpers.FormatDuration(curTime), AppHelpers.FormatDuration(totalSecond));
                 }
@@ -292,12 +292,12 @@ namespace ZALRELIN.UI.MediaPlay
 
         void btnPre_Click(object sender, EventArgs e)
         {
-            btnPre_Click();
+            PlayPrevious();
         }
 
         void btnNext_Click(object sender, EventArgs e)
         {
-            btnNext_Click();
+            PlayNext();
         }
 
         void btnRepeatMode_Click(object sender, EventArgs e)
@@ -896,12 +896,12 @@ namespace ZALRELIN.UI.MediaPlay
             playControl.Player = player;
         }
 
-        void btnPre_Click()
+        void PlayPrevious()
         {
             ((IDownloadTask)this).PlayPrevious();
         }
 
-        void btnNext_Click()
+        void PlayNext()
         {
             ((IDownloadTask)this).PlayNext();
         }
