@@ -343,12 +343,12 @@ public class AppSettings : SettingsBase
 
 		private string EnsureDocumentFolder(string folderName)
 		{
-			string text = Path.Combine(AppHelpers.GetDocumentsFolder(), folderName);
-			if (!Directory.Exists(text))
+			string path = Path.Combine(AppHelpers.GetDocumentsFolder(), folderName);
+			if (!Directory.Exists(path))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(path);
 			}
-			return text;
+			return path;
 		}
 
 		public string GetRecorderMutex()
@@ -644,12 +644,12 @@ public class AppSettings : SettingsBase
 
 		public string GetThumbnailCachePath()
 		{
-			string text = Path.Combine(this.GetTempFolder(), "ThumbnailCache");
-			if (!Directory.Exists(text))
+			string path = Path.Combine(this.GetTempFolder(), "ThumbnailCache");
+			if (!Directory.Exists(path))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(path);
 			}
-			return text;
+			return path;
 		}
 
 		public string GetOneClickConvertTempPath()
@@ -670,23 +670,23 @@ public class AppSettings : SettingsBase
 
 		private string EnsureDocumentFolder(string folderName)
 		{
-			string text = Path.Combine(AppHelpers.GetDocumentsFolder(), folderName);
-			if (!Directory.Exists(text))
+			string path = Path.Combine(AppHelpers.GetDocumentsFolder(), folderName);
+			if (!Directory.Exists(path))
 			{
-				Directory.CreateDirectory(text);
+				Directory.CreateDirectory(path);
 			}
-			return text;
+			return path;
 		}
 
 		public string GetDownloadedSavePath()
 		{
-			string text = base.GetValue("DownloadedSavePath", string.Empty);
-			if (!Directory.Exists(text) || !Path.IsPathRooted(text))
+			string path = base.GetValue("DownloadedSavePath", string.Empty);
+			if (!Directory.Exists(path) || !Path.IsPathRooted(path))
 			{
-				text = this.EnsureDocumentFolder(string.Format("{0} Downloaded", AppSettings.ProductName));
-				this.SetDownloadedSavePath(text);
+				path = this.EnsureDocumentFolder(string.Format("{0} Downloaded", AppSettings.ProductName));
+				this.SetDownloadedSavePath(path);
 			}
-			return text;
+			return path;
 		}
 
 		public void SetDownloadedSavePath(string value)

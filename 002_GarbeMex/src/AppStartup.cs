@@ -92,10 +92,10 @@ static class AppStartup
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.ApplicationExit += AppStartup.OnApplicationExit;
-            ProfessionalColorTable renderer = new LightBlueColorTable();
-            ToolStripProfessionalRenderer toolStripProfessionalRenderer = new ToolStripProfessionalRenderer(renderer);
-            toolStripProfessionalRenderer.ColorTable.UseSystemColors = false;
-            ToolStripManager.Renderer = toolStripProfessionalRenderer;
+            ProfessionalColorTable colorTable = new LightBlueColorTable();
+            ToolStripProfessionalRenderer renderer = new ToolStripProfessionalRenderer(colorTable);
+            renderer.ColorTable.UseSystemColors = false;
+            ToolStripManager.Renderer = renderer;
             ML.LoadDefaultLanguages("*.dat", AppSettings.ProductKey);
             ML.LoadLangResById(AppSettings.Instance.GetGeneralSettings().GetLanguage());
             SkinEngine.ChangeSkin(AppSettings.Instance.GetGeneralSettings().GetSkin(), AppSettings.ProductKey);
@@ -173,16 +173,16 @@ static class AppStartup
             ErrorReporter.SetExceptionCallback(new ErrorReporter.ExceptionCallback(AppStartup.OnBugSplatEvent));
             Application.ThreadException += new ThreadExceptionEventHandler(ErrorReporter.OnThreadException);
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(ErrorReporter.OnUnhandledException);
-            string mainModulePath = AppStartup.GetLogFilePath();
-            string logName = Path.Combine(Path.GetDirectoryName(mainModulePath), "ScreenCapture.log");
-            string path = Path.ChangeExtension(mainModulePath, ".dmp");
-            ErrorReporter.GetAttachedFiles().Add(mainModulePath);
-            ErrorReporter.GetAttachedFiles().Add(logName);
-            ErrorReporter.GetAttachedFiles().Add(path);
+            string logFilePath = AppStartup.GetLogFilePath();
+            string captureLogPath = Path.Combine(Path.GetDirectoryName(logFilePath), "ScreenCapture.log");
+            string dumpPath = Path.ChangeExtension(logFilePath, ".dmp");
+            ErrorReporter.GetAttachedFiles().Add(logFilePath);
+            ErrorReporter.GetAttachedFiles().Add(captureLogPath);
+            ErrorReporter.GetAttachedFiles().Add(dumpPath);
         }
-        catch (Exception value)
+        catch (Exception ex)
         {
-            Trace.WriteLine(value);
+            Trace.WriteLine(ex);
         }
     }
 
@@ -192,8 +192,8 @@ static class AppStartup
         {
             if (!string.IsNullOrEmpty(exception.Message) && exception.Message.IndexOf("kv_dr") != -1)
             {
-                string text = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "kv_dr.exe");
-                if (!File.Exists(text))
+                string helperPath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "kv_dr.exe");
+                if (!File.Exists(helperPath))
                 {
                     MessageBox.Show("Failed to launch the program.\r\n\r\nIf you open any anti-virus program, please close it and then reinstall our program for using. We can assure you of our program's security.\r\n\r\nIf you still fail to, please contact our Customer Service. http://support.downloader.example/", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
@@ -290,11 +290,11 @@ static class AppStartup
             Win32NativeMethods.SetForegroundWindow(new HandleRef(null, mainWindowHandle));
             if (AppStartup.commandLineArgs.Length > 0)
             {
-                string lpString = AppStartup.commandLineArgs[0];
+                string argument = AppStartup.commandLineArgs[0];
                 NativeItemInfo copyData;
                 copyData.Handle = (IntPtr)0x385;
-                copyData.Id = (lpString.Length + 1) * 2;
-                copyData.Text = lpString;
+                copyData.Id = (argument.Length + 1) * 2;
+                copyData.Text = argument;
                 AppStartup.SendMessage(mainWindowHandle, 74, 0, ref copyData);
             }
         }
@@ -333,28 +333,28 @@ static class AppStartup
 
     private static void InitSettings()
     {
-        string path = Path.GetDirectoryName(Application.ExecutablePath);
-        FourCcCodec.Load(path);
-        string path2 = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-        string text = Path.Combine(path2, AppSettings.DataSubfolder);
-        if (!Directory.Exists(text))
+        string appFolder = Path.GetDirectoryName(Application.ExecutablePath);
+        FourCcCodec.Load(appFolder);
+        string roamingAppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+        string roamingDataFolder = Path.Combine(roamingAppData, AppSettings.DataSubfolder);
+        if (!Directory.Exists(roamingDataFolder))
         {
-            Directory.CreateDirectory(text);
+            Directory.CreateDirectory(roamingDataFolder);
         }
-        string path3 = Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".ini";
+        string iniFileName = Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".ini";
         if (!Directory.Exists(AppHelpers.GetUserDataFolder()))
         {
             Directory.CreateDirectory(AppHelpers.GetUserDataFolder());
         }
-        string text2 = Path.Combine(AppHelpers.GetUserDataFolder(), path3);
-        string text3 = Path.Combine(text, path3);
-        if (!File.Exists(text3) && File.Exists(text2))
+        string settingsPath = Path.Combine(AppHelpers.GetUserDataFolder(), iniFileName);
+        string roamingSettingsPath = Path.Combine(roamingDataFolder, iniFileName);
+        if (!File.Exists(roamingSettingsPath) && File.Exists(settingsPath))
         {
-            File.Copy(text2, text3, false);
-            File.SetAttributes(text3, FileAttributes.Normal);
+            File.Copy(settingsPath, roamingSettingsPath, false);
+            File.SetAttributes(roamingSettingsPath, FileAttributes.Normal);
         }
-        AppStartup.MigrateSettingsFiles(text);
-        AppStartup.settings = new AppSettings(text2);
+        AppStartup.MigrateSettingsFiles(roamingDataFolder);
+        AppStartup.settings = new AppSettings(settingsPath);
         AppSettings.Instance = AppStartup.settings;
     }
 
@@ -364,15 +364,15 @@ static class AppStartup
         {
             return;
         }
-        foreach (string text in Directory.GetFiles(folder))
+        foreach (string file in Directory.GetFiles(folder))
         {
-            string text2 = Path.Combine(AppHelpers.GetUserDataFolder(), Path.GetFileName(text));
-            if (!File.Exists(text2))
+            string target = Path.Combine(AppHelpers.GetUserDataFolder(), Path.GetFileName(file));
+            if (!File.Exists(target))
             {
-                File.Copy(text, text2);
-                File.SetAttributes(text2, FileAttributes.Normal);
+                File.Copy(file, target);
+                File.SetAttributes(target, FileAttributes.Normal);
             }
-            AppHelpers.DeleteFile(text, false);
+            AppHelpers.DeleteFile(file, false);
         }
     }
 
@@ -388,17 +388,17 @@ static class AppStartup
 
     private static void InitLog()
     {
-        string text = AppStartup.GetLogFilePath();
-        AppStartup.DeleteIfLarger(text, 3145728L);
-        UrlClassifier.SetResourceFolder(Path.Combine(Path.GetDirectoryName(text), "DownloadRes"));
+        string logPath = AppStartup.GetLogFilePath();
+        AppStartup.DeleteIfLarger(logPath, 3145728L);
+        UrlClassifier.SetResourceFolder(Path.Combine(Path.GetDirectoryName(logPath), "DownloadRes"));
         Directory.CreateDirectory(UrlClassifier.GetResourceFolder());
-        AppStartup.DeleteIfLarger(text, 3145728L);
-        bool flag = !File.Exists(text);
-        TextWriterTraceListener textWriterTraceListener = new TimestampedTraceListener(text);
+        AppStartup.DeleteIfLarger(logPath, 3145728L);
+        bool isNewLog = !File.Exists(logPath);
+        TextWriterTraceListener textWriterTraceListener = new TimestampedTraceListener(logPath);
         textWriterTraceListener.TraceOutputOptions |= TraceOptions.DateTime;
         Trace.AutoFlush = true;
         Trace.Listeners.Add(textWriterTraceListener);
-        if (flag)
+        if (isNewLog)
         {
             Trace.WriteLine(string.Format("OS Version: {0} {1}", OsInfo.Name, OsInfo.Architecture));
         }
@@ -429,8 +429,8 @@ static class AppStartup
 
     private static void InitDownloadRuntime()
     {
-        string path = Path.GetDirectoryName(Application.ExecutablePath);
-        string resourceFolder = Path.Combine(path, "DownloadRes") + Path.DirectorySeparatorChar;
+        string appFolder = Path.GetDirectoryName(Application.ExecutablePath);
+        string resourceFolder = Path.Combine(appFolder, "DownloadRes") + Path.DirectorySeparatorChar;
         string logName = Path.Combine(UrlClassifier.GetResourceFolder(), "sniffer.log");
         VideoDownloader.InitRuntime(resourceFolder, resourceFolder, logName);
         DownloadRuntime.SetInitialized(true);

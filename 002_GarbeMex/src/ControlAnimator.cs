@@ -5,41 +5,41 @@ using WUL.Ctrls;
 
 public static class ControlAnimator
 {
-    static int Smallest = 15;
-    static Timer timerStart = null;
-    static GControl toggleV = null;
-    static AnchorStyles anchorStyleA = AnchorStyles.None;
-    static Size previousSize;
+    static int Step = 15;
+    static Timer timer = null;
+    static GControl animatedControl = null;
+    static AnchorStyles growFrom = AnchorStyles.None;
+    static Size fullSize;
 
-    static void __onTimerStart(object sender, EventArgs e)
+    static void OnTimerTick(object sender, EventArgs e)
     {
-        int subLong = 0, addLong = 0;
+        int newLength = 0, delta = 0;
 
-        switch (anchorStyleA)
+        switch (growFrom)
         {
             case AnchorStyles.Top:
             case AnchorStyles.Bottom:
-                subLong = toggleV.Height + Smallest;
-                if (subLong > previousSize.Height)
+                newLength = animatedControl.Height + Step;
+                if (newLength > fullSize.Height)
                 {
-                    timerStart.Stop(); subLong = previousSize.Height;
+                    timer.Stop(); newLength = fullSize.Height;
                 }
-                addLong = subLong - toggleV.Height;
-                toggleV.Height += addLong;
-                if (anchorStyleA == AnchorStyles.Top)
-                    toggleV.Top -= addLong;
+                delta = newLength - animatedControl.Height;
+                animatedControl.Height += delta;
+                if (growFrom == AnchorStyles.Top)
+                    animatedControl.Top -= delta;
                 break;
             case AnchorStyles.Left:
             case AnchorStyles.Right:
-                subLong = toggleV.Width + Smallest;
-                if (subLong > previousSize.Width)
+                newLength = animatedControl.Width + Step;
+                if (newLength > fullSize.Width)
                 {
-                    timerStart.Stop(); subLong = previousSize.Width;
+                    timer.Stop(); newLength = fullSize.Width;
                 }
-                addLong = subLong - toggleV.Width;
-                toggleV.Width += addLong;
-                if (anchorStyleA == AnchorStyles.Left)
-                    toggleV.Left -= addLong;
+                delta = newLength - animatedControl.Width;
+                animatedControl.Width += delta;
+                if (growFrom == AnchorStyles.Left)
+                    animatedControl.Left -= delta;
                 break;
         }
     }
@@ -54,22 +54,22 @@ public static class ControlAnimator
         {
             if (!show)
             {
-                if (timerStart != null)
-                    timerStart.Stop();
+                if (timer != null)
+                    timer.Stop();
                 ctrl.Hide();
                 return;
             }
             else
             {
-                __onDelay();
+                EnsureTimer();
 
-                if (toggleV != ctrl)
+                if (animatedControl != ctrl)
                 {
-                    previousSize = new Size(ctrl.Width, ctrl.Height);
+                    fullSize = new Size(ctrl.Width, ctrl.Height);
                 }
 
-                toggleV = ctrl;
-                anchorStyleA = anchorStyle;
+                animatedControl = ctrl;
+                growFrom = anchorStyle;
 
                 switch (anchorStyle)
                 {
@@ -92,17 +92,17 @@ public static class ControlAnimator
                 }
 
                 ctrl.Show();
-                timerStart.Start();
+                timer.Start();
             }
         }
     }
 
-    private static void __onDelay()
+    private static void EnsureTimer()
     {
-        if (timerStart == null)
+        if (timer == null)
         {
-            timerStart = new Timer() { Interval = 10 };
-            timerStart.Tick += new EventHandler(__onTimerStart);
+            timer = new Timer() { Interval = 10 };
+            timer.Tick += new EventHandler(OnTimerTick);
         }
     }
 }

@@ -93,12 +93,12 @@ public class FeedbackMailer
         this.userName = this.Decode(this.userName, true);
         this.password = this.Decode(this.password, true);
         this.port = this.Decode(this.port, true);
-        int num = Convert.ToInt32(this.port);
+        int portNumber = Convert.ToInt32(this.port);
         bool result = true;
-        int logInResult = VanMail.Login(this.hostName, this.userName, this.password, num);
+        int logInResult = VanMail.Login(this.hostName, this.userName, this.password, portNumber);
         if(logInResult < 0)
         {
-            Logger.Write(String.Format("FeedBack Login Fail,hostName={0},userName ={1},portN={2}, LoginFailResean={3}", this.hostName, this.userName, num, logInResult),LogLevel.All);
+            Logger.Write(String.Format("FeedBack Login Fail,hostName={0},userName ={1},portN={2}, LoginFailResean={3}", this.hostName, this.userName, portNumber, logInResult),LogLevel.All);
             result = false;
         }
         return result;
@@ -157,12 +157,12 @@ public class FeedbackMailer
     /// </summary>
     private void SendMail()
     {
-        bool flag = true;
+        bool succeeded = true;
         if (!this.LogIn())
         {
-            flag = false;
+            succeeded = false;
         }
-        if (flag)
+        if (succeeded)
         {
  
             VanMail.SetAddress(this.userName, this.recipient);
@@ -182,16 +182,16 @@ public class FeedbackMailer
             }
             VanMail.SetMail(subjectStr, this.mailContent);
             Logger.Write(String.Format("feedbakc SetMail subject ={0},content={1}", subjectStr, this.mailContent), LogLevel.All);
-            int num = VanMail.Send();
-            if (num < 0)
+            int sendResult = VanMail.Send();
+            if (sendResult < 0)
             {
-                Logger.Write(String.Format("FeedBack send Fail! FailResean={0}", num), LogLevel.All);
-                flag = false;
+                Logger.Write(String.Format("FeedBack send Fail! FailResean={0}", sendResult), LogLevel.All);
+                succeeded = false;
             }
         }
         if (this.resultHandler != null)
         {
-            this.resultHandler(flag);
+            this.resultHandler(succeeded);
         }
     }
 
@@ -204,43 +204,43 @@ public class FeedbackMailer
     /// <returns>返回拼接好的标题</returns>
     private static string BuildSubject(string systemInfo, int toolCategory, FeedbackMailer.MailCategory mailCategory)
     {
-        string text = string.Empty;
-        string text2 = string.Empty;
+        string categoryKey = string.Empty;
+        string categoryTitle = string.Empty;
         FeedbackMailer.MailCategory gEnum = mailCategory;
         switch (gEnum)
         {
             case FeedbackMailer.MailCategory.Contact:
-                text = FeedbackMailer.CategoryKeys[0];
-                text2 = FeedbackMailer.CategoryTitles[0];
+                categoryKey = FeedbackMailer.CategoryKeys[0];
+                categoryTitle = FeedbackMailer.CategoryTitles[0];
                 break;
             case FeedbackMailer.MailCategory.Error:
-                text = FeedbackMailer.CategoryKeys[1];
-                text2 = FeedbackMailer.CategoryTitles[1];
+                categoryKey = FeedbackMailer.CategoryKeys[1];
+                categoryTitle = FeedbackMailer.CategoryTitles[1];
                 break;
             case FeedbackMailer.MailCategory.Tips:
-                text = FeedbackMailer.CategoryKeys[2];
-                text2 = FeedbackMailer.CategoryTitles[2];
+                categoryKey = FeedbackMailer.CategoryKeys[2];
+                categoryTitle = FeedbackMailer.CategoryTitles[2];
                 break;
         }
         string result = string.Format("T#{0}#{1}#{2}#{3}",
                                           systemInfo, //操作系统
                                           toolCategory,     //工具类别 
-                                          text,      //主题关键字
-                                          text2);
+                                          categoryKey,      //主题关键字
+                                          categoryTitle);
         return result;
     }
 
     private string Decode(string value, bool isBase64)
     {
-        string text = string.Empty;
+        string decoded = string.Empty;
         if (isBase64)
         {
             value = value.Replace("*", "+");
-            int num = value.Length % 4;
-            if (num != 0)
+            int padding = value.Length % 4;
+            if (padding != 0)
             {
-                num = 4 - num;
-                for(int i = 0; i < num; ++i)
+                padding = 4 - padding;
+                for(int i = 0; i < padding; ++i)
                 {
                     value += "=";
                 }
@@ -249,24 +249,24 @@ public class FeedbackMailer
             value = Encoding.Default.GetString(bytes);
         }
         int length = value.Length;
-        int length2 = DecodeKey.Length;
-        int num2 = 0;
-        var asccIIEncoder = new ASCIIEncoding();
-        while (num2 < length)
+        int keyLength = DecodeKey.Length;
+        int offset = 0;
+        var ascii = new ASCIIEncoding();
+        while (offset < length)
         {
-            for (int j = 0; j < length2; j++)
+            for (int j = 0; j < keyLength; j++)
             {
-                if (num2 + j >= length)
+                if (offset + j >= length)
                 {
                     break;
                 }
-                byte intValue1 = asccIIEncoder.GetBytes(value.Substring(num2 + j, 1))[0];
-                byte intValue2 = asccIIEncoder.GetBytes(DecodeKey.Substring(j, 1))[0];
-                text += (char)(intValue1 ^ intValue2);
+                byte valueByte = ascii.GetBytes(value.Substring(offset + j, 1))[0];
+                byte keyByte = ascii.GetBytes(DecodeKey.Substring(j, 1))[0];
+                decoded += (char)(valueByte ^ keyByte);
             }
-            num2 += length2;
+            offset += keyLength;
         }
-        return text;
+        return decoded;
     }
 
     public void DownloadSettings(string url)
@@ -301,12 +301,12 @@ public class FeedbackMailer
       {
         XmlDocument xmlDocument = new XmlDocument();
         response = Regex.Replace(response, "^[^<]", "");
-        using (StringReader strRead = new StringReader(response))
+        using (StringReader reader = new StringReader(response))
         {
-          xmlDocument.Load(strRead);
+          xmlDocument.Load(reader);
           XmlNode xmlNode = xmlDocument.DocumentElement;
           this.ReadSettingNodes(xmlNode);
-          strRead.Close();
+          reader.Close();
         }
 
         this.SendMail();

@@ -99,9 +99,9 @@ public class FormatCatalog {
         foreach (System.Xml.XmlNode node in xmlDocument.DocumentElement.ChildNodes) {
             if (node.Name == CategoryNodeName) {
                 ProfileCategory category = new ProfileCategory();
-                int result = 0;
-                int.TryParse(node.Attributes["id"].Value, out result);
-                category.Id = result;
+                int id = 0;
+                int.TryParse(node.Attributes["id"].Value, out id);
+                category.Id = id;
                 category.Title = node.Attributes["title"].Value;
                 category.Icon = node.Attributes["icon"].Value;
                 categories.Add(category);
@@ -115,55 +115,55 @@ public class FormatCatalog {
         xmlDocument.Load(path);
         foreach (System.Xml.XmlNode node in xmlDocument.DocumentElement.ChildNodes) {
             if (node.Name == FormatInfoNodeName) {
-                TFormatItem tFormatItem = new TFormatItem();
-                int result = 0;
-                int.TryParse(node.Attributes["ID"].Value, out result);
-                tFormatItem.ID = result;
-                tFormatItem.Icon = node.Attributes["Icon"].Value;
-                int result2 = 0;
-                int.TryParse(node.Attributes["Categoryid"].Value, out result2);
-                tFormatItem.CateID = result2;
-                tFormatItem.FourCC = FourCcCodec.Encode(node.Attributes["FourCC"].Value);
-                tFormatItem.FormatExt = node.Attributes["Format"].Value;
+                TFormatItem format = new TFormatItem();
+                int id = 0;
+                int.TryParse(node.Attributes["ID"].Value, out id);
+                format.ID = id;
+                format.Icon = node.Attributes["Icon"].Value;
+                int categoryId = 0;
+                int.TryParse(node.Attributes["Categoryid"].Value, out categoryId);
+                format.CateID = categoryId;
+                format.FourCC = FourCcCodec.Encode(node.Attributes["FourCC"].Value);
+                format.FormatExt = node.Attributes["Format"].Value;
                 if (node.Attributes["SupportCUDA"] != null) {
-                    bool result3 = false;
-                    bool.TryParse(node.Attributes["SupportCUDA"].Value, out result3);
-                    tFormatItem.SupportCUDA = result3;
+                    bool supportCuda = false;
+                    bool.TryParse(node.Attributes["SupportCUDA"].Value, out supportCuda);
+                    format.SupportCUDA = supportCuda;
                 }
                 if (node.Attributes["SupportLossLess"] != null) {
-                    bool result4 = false;
-                    bool.TryParse(node.Attributes["SupportLossLess"].Value, out result4);
-                    tFormatItem.SupportLossLess = result4;
+                    bool supportLossLess = false;
+                    bool.TryParse(node.Attributes["SupportLossLess"].Value, out supportLossLess);
+                    format.SupportLossLess = supportLossLess;
                 }
                 if (node.Attributes["SupportTransferToDevice"] != null) {
-                    bool result5 = false;
-                    bool.TryParse(node.Attributes["SupportTransferToDevice"].Value, out result5);
-                    tFormatItem.SupportTransferToDevice = result5;
+                    bool supportTransferToDevice = false;
+                    bool.TryParse(node.Attributes["SupportTransferToDevice"].Value, out supportTransferToDevice);
+                    format.SupportTransferToDevice = supportTransferToDevice;
                 }
                 if (node.Attributes["Format3DType"] != null) {
-                    int result6 = 0;
-                    int.TryParse(node.Attributes["Format3DType"].Value, out result6);
-                    tFormatItem.Format3DType = (Mode)result6;
+                    int format3DType = 0;
+                    int.TryParse(node.Attributes["Format3DType"].Value, out format3DType);
+                    format.Format3DType = (Mode)format3DType;
                 }
                 if (node.Attributes["deviceid"] != null) {
-                    tFormatItem.DeviceID = node.Attributes["deviceid"].Value;
+                    format.DeviceID = node.Attributes["deviceid"].Value;
                 }
                 foreach (System.Xml.XmlNode childNode in node.ChildNodes) {
                     if (childNode.Name == "Name") {
-                        tFormatItem.Name = childNode.InnerText;
+                        format.Name = childNode.InnerText;
                     }
                     if (childNode.Name == "Description") {
-                        tFormatItem.Description = childNode.InnerText;
+                        format.Description = childNode.InnerText;
                     }
                     if (childNode.Name == "VideoEnc") {
-                        tFormatItem.LoadVideoInfo(childNode);
+                        format.LoadVideoInfo(childNode);
                     }
                     if (childNode.Name == "AudioEnc") {
-                        tFormatItem.LoadAudioInfo(childNode);
+                        format.LoadAudioInfo(childNode);
                     }
                 }
-                tFormatItem.ApplySelectedParams();
-                formats.Add(tFormatItem);
+                format.ApplySelectedParams();
+                formats.Add(format);
             }
         }
         ApplyLocalization();
@@ -174,20 +174,20 @@ public class FormatCatalog {
         if (customNode != null) {
             foreach (System.Xml.XmlNode childNode in customNode.ChildNodes) {
                 if (childNode.Name == FormatInfoNodeName) {
-                    int result = 0;
-                    int.TryParse(childNode.Attributes["ID"].Value, out result);
-                    TFormatItem tFormatItem = FindFormat(result);
-                    if (tFormatItem != null) {
+                    int id = 0;
+                    int.TryParse(childNode.Attributes["ID"].Value, out id);
+                    TFormatItem format = FindFormat(id);
+                    if (format != null) {
                         if (childNode.ChildNodes[0] != null) {
-                            string innerText = childNode.ChildNodes[0].InnerText;
-                            if (!string.IsNullOrEmpty(innerText)) {
-                                tFormatItem.Name = innerText;
+                            string name = childNode.ChildNodes[0].InnerText;
+                            if (!string.IsNullOrEmpty(name)) {
+                                format.Name = name;
                             }
                         }
                         if (childNode.ChildNodes[1] != null) {
-                            string innerText2 = childNode.ChildNodes[1].InnerText;
-                            if (!string.IsNullOrEmpty(innerText2)) {
-                                tFormatItem.Description = innerText2;
+                            string description = childNode.ChildNodes[1].InnerText;
+                            if (!string.IsNullOrEmpty(description)) {
+                                format.Description = description;
                             }
                         }
                     }
@@ -196,13 +196,13 @@ public class FormatCatalog {
         }
         customNode = ML.ActiveLanguage.GetCustomNode("profiles");
         if (customNode != null) {
-            foreach (System.Xml.XmlNode childNode2 in customNode.ChildNodes) {
-                if (childNode2.Name == CategoryNodeName) {
-                    int result2 = 0;
-                    int.TryParse(childNode2.Attributes["id"].Value, out result2);
-                    ProfileCategory category = FindCategory(result2);
-                    if (category != null && !string.IsNullOrEmpty(childNode2.Attributes["title"].Value)) {
-                        category.Title = childNode2.Attributes["title"].Value;
+            foreach (System.Xml.XmlNode childNode in customNode.ChildNodes) {
+                if (childNode.Name == CategoryNodeName) {
+                    int id = 0;
+                    int.TryParse(childNode.Attributes["id"].Value, out id);
+                    ProfileCategory category = FindCategory(id);
+                    if (category != null && !string.IsNullOrEmpty(childNode.Attributes["title"].Value)) {
+                        category.Title = childNode.Attributes["title"].Value;
                     }
                 }
             }

@@ -11,12 +11,12 @@ public class ItemTotals : IMediaSource
 
 	double IMediaSource.GetTotalDuration()
 	{
-		double num = 0.0;
+		double total = 0.0;
 		foreach (ITrackInfo track in this.itemList)
 		{
-			num += track.GetDuration();
+			total += track.GetDuration();
 		}
-		return num;
+		return total;
 	}
 
 	IItemCollection IMediaSource.GetItems()

@@ -35,10 +35,10 @@ public class LocalMediaInfo : ISettingsStore
             if (this.hasVideo)
             {
                 this.resolution = string.Format("{0} * {1}", info.Width, info.Height);
-                string image = Path.Combine(AppSettings.Instance.GetPathSettings().GetThumbnailCachePath(), Guid.NewGuid().ToString("N") + ".png");
-                if (info.SaveThumbnail(image, AppHelpers.ThumbnailSize.Width, AppHelpers.ThumbnailSize.Height))
+                string thumbnailPath = Path.Combine(AppSettings.Instance.GetPathSettings().GetThumbnailCachePath(), Guid.NewGuid().ToString("N") + ".png");
+                if (info.SaveThumbnail(thumbnailPath, AppHelpers.ThumbnailSize.Width, AppHelpers.ThumbnailSize.Height))
                 {
-                    this.thumbnail = image;
+                    this.thumbnail = thumbnailPath;
                 }
             }
         }

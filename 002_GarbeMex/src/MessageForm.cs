@@ -94,24 +94,24 @@ internal class MessageForm : BaseForm
 		{
 			mainForm.Activate();
 		}
-		Form fid = ((Form.ActiveForm != null) ? Form.ActiveForm : mainForm);
-		Rectangle resolution;
-		if (mainForm != null && mainForm.WindowState != FormWindowState.Minimized && fid != null)
+		Form ownerForm = ((Form.ActiveForm != null) ? Form.ActiveForm : mainForm);
+		Rectangle workingArea;
+		if (mainForm != null && mainForm.WindowState != FormWindowState.Minimized && ownerForm != null)
 		{
-			base.Left = fid.Left + (fid.Width - base.Width) / 2;
-			base.Top = fid.Top + (fid.Height - base.Height) / 2;
+			base.Left = ownerForm.Left + (ownerForm.Width - base.Width) / 2;
+			base.Top = ownerForm.Top + (ownerForm.Height - base.Height) / 2;
 		}
 		else
 		{
-			resolution = SystemInformation.WorkingArea;
-			base.Left = (resolution.Width - base.Width) / 2;
-			base.Top = (resolution.Height - base.Height) / 2;
+			workingArea = SystemInformation.WorkingArea;
+			base.Left = (workingArea.Width - base.Width) / 2;
+			base.Top = (workingArea.Height - base.Height) / 2;
 		}
 		if (base.Left < 0 || base.Top < 0)
 		{
-			resolution = SystemInformation.WorkingArea;
-			base.Left = (resolution.Width - base.Width) / 2;
-			base.Top = (resolution.Height - base.Height) / 2;
+			workingArea = SystemInformation.WorkingArea;
+			base.Left = (workingArea.Width - base.Width) / 2;
+			base.Top = (workingArea.Height - base.Height) / 2;
 		}
 	}
 
@@ -235,14 +235,14 @@ internal class MessageForm : BaseForm
 			break;
 		}
 		int imgw = base.Width - lblMessage.Width;
-		System.Drawing.Size lblsz = TextRenderer.MeasureText(lblMessage.Text, lblMessage.Font);
-		int lblWidth = lblsz.Width;
+		System.Drawing.Size textSize = TextRenderer.MeasureText(lblMessage.Text, lblMessage.Font);
+		int lblWidth = textSize.Width;
 		if (lblWidth < lblMessage.Width)
 		{
-			int tragetWidth = lblWidth + imgw;
-			base.Width = ((tragetWidth > AppHelpers.DPI(FormWidth)) ? tragetWidth : AppHelpers.DPI(FormWidth));
-			int tragetHeight = (int)((double)base.Width * 0.34);
-			base.Height = ((tragetHeight > AppHelpers.DPI(FormHeight)) ? tragetHeight : AppHelpers.DPI(FormHeight));
+			int targetWidth = lblWidth + imgw;
+			base.Width = ((targetWidth > AppHelpers.DPI(FormWidth)) ? targetWidth : AppHelpers.DPI(FormWidth));
+			int targetHeight = (int)((double)base.Width * 0.34);
+			base.Height = ((targetHeight > AppHelpers.DPI(FormHeight)) ? targetHeight : AppHelpers.DPI(FormHeight));
 		}
 		if (lblMessage.Top < AppHelpers.DPI(12))
 		{

@@ -147,18 +147,18 @@ public class UpdateInfo
 		{
 			return 0;
 		}
-		int num = 0;
+		int count = 0;
 		foreach (XmlNode xmlNode in parentNode.ChildNodes)
 		{
 			if (xmlNode.NodeType == XmlNodeType.Element)
 			{
 				UpdateVersionItem updateVersionItem = new UpdateVersionItem();
 				this.versionList.Add(updateVersionItem);
-				this.versionList[num].ReadFromXml(xmlNode);
-				num++;
+				this.versionList[count].ReadFromXml(xmlNode);
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	public void Reset()

@@ -129,19 +129,19 @@ namespace GarbeMex
 			if (taskItem == null)
 				return;
 
-			ISettingsStore videoInfo = taskItem.GetMediaInfo();
-			if (videoInfo == null)
+			ISettingsStore mediaInfo = taskItem.GetMediaInfo();
+			if (mediaInfo == null)
 				return;
 
-			lblTitle.Text = videoInfo.GetTitle();
-			lblDuration.Text = AppHelpers.FormatDuration(videoInfo.GetDuration());
-			lblSize.Text = AppHelpers.FormatFileSize(videoInfo.GetSize());
-			lblFormat.Text = videoInfo.GetFormat();
-			imgResolution.Visible = !string.IsNullOrEmpty(videoInfo.GetResolution());
-			lblResolution.Text = videoInfo.GetResolution();
+			lblTitle.Text = mediaInfo.GetTitle();
+			lblDuration.Text = AppHelpers.FormatDuration(mediaInfo.GetDuration());
+			lblSize.Text = AppHelpers.FormatFileSize(mediaInfo.GetSize());
+			lblFormat.Text = mediaInfo.GetFormat();
+			imgResolution.Visible = !string.IsNullOrEmpty(mediaInfo.GetResolution());
+			lblResolution.Text = mediaInfo.GetResolution();
 			btnRemove.Visible = false;
 
-			SetThumbnail(videoInfo.GetThumbnailPath());
+			SetThumbnail(mediaInfo.GetThumbnailPath());
 		}
 		public static Thumbnail CreateThumbnail(ThumbnailProvider thumbnailProvider, string thumbURL)
 		{

@@ -12,9 +12,9 @@ namespace GarbeMex
             InitializeComponent();
         }
 
-        protected override void OnLoad(System.EventArgs eventArgs_0)
+        protected override void OnLoad(System.EventArgs e)
         {
-            base.OnLoad(eventArgs_0);
+            base.OnLoad(e);
             AppHelpers.SetChildFormColor(this);
         }
 

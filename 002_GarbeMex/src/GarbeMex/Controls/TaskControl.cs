@@ -58,9 +58,9 @@ namespace GarbeMex.Controls
             lbTask.SelectedIndex = 0;
         }
 
-        protected override void OnLoad(EventArgs eventArgs_0)
+        protected override void OnLoad(EventArgs e)
         {
-            base.OnLoad(eventArgs_0);
+            base.OnLoad(e);
 
             lbTask.HighlightBackColor = lbTask.HighlightNoFocusBackColor = HighlightBackColor;
 
@@ -94,9 +94,9 @@ namespace GarbeMex.Controls
         public void HookFormMouseDown()
         {
             var form = FindForm() as GHostForm;
-            foreach (var Ctrl in form.GControls)
+            foreach (var control in form.GControls)
             {
-                HookMouseDown(Ctrl as GControl);
+                HookMouseDown(control as GControl);
             }
         }
 
@@ -111,9 +111,9 @@ namespace GarbeMex.Controls
             this.lbTask.SelectedIndex = 0;
         }
 
-        protected override void OnVisibleChanged(EventArgs eventArgs_0)
+        protected override void OnVisibleChanged(EventArgs e)
         {
-            base.OnVisibleChanged(eventArgs_0);
+            base.OnVisibleChanged(e);
 
             if (this.Visible)
             {
@@ -121,15 +121,15 @@ namespace GarbeMex.Controls
             }
         }
 
-        private void HookMouseDown(GControl gcontrol_0)
+        private void HookMouseDown(GControl control)
         {
-            if (gcontrol_0 == this) return;
+            if (control == this) return;
 
-            gcontrol_0.MouseDown -= new MouseEventHandler(GlobalMouseDown);
-            gcontrol_0.MouseDown += new MouseEventHandler(GlobalMouseDown);
-            if (gcontrol_0 is GScrollableControl)
+            control.MouseDown -= new MouseEventHandler(GlobalMouseDown);
+            control.MouseDown += new MouseEventHandler(GlobalMouseDown);
+            if (control is GScrollableControl)
             {
-                var ctrls = (gcontrol_0 as GScrollableControl).GControls;
+                var ctrls = (control as GScrollableControl).GControls;
                 foreach (var ctrl in ctrls)
                 {
                     HookMouseDown(ctrl as GControl);
@@ -142,11 +142,11 @@ namespace GarbeMex.Controls
             this.Hide();
         }
 
-        protected override void OnPreviewKeyDown(PreviewKeyDownEventArgs previewKeyDownEventArgs_0)
+        protected override void OnPreviewKeyDown(PreviewKeyDownEventArgs e)
         {
-            base.OnPreviewKeyDown(previewKeyDownEventArgs_0);
+            base.OnPreviewKeyDown(e);
 
-            if (previewKeyDownEventArgs_0.KeyCode == Keys.Escape)
+            if (e.KeyCode == Keys.Escape)
             {
                 if (this.Visible)
                 {

@@ -149,8 +149,8 @@ namespace GarbeMex.Convert
 		{
 			if (this.statePages.ActivePage == this.processPage && this.progress.Value != 0)
 			{
-				double num = (double)(elapsed * (this.progress.Maximum - this.progress.Value) / this.progress.Value);
-				this.lblProcessDesc.Text = string.Format(ML.GetText("INF_Remaining", "{0} Remaining"), AppHelpers.FormatDuration(num));
+				double remainingSeconds = (double)(elapsed * (this.progress.Maximum - this.progress.Value) / this.progress.Value);
+				this.lblProcessDesc.Text = string.Format(ML.GetText("INF_Remaining", "{0} Remaining"), AppHelpers.FormatDuration(remainingSeconds));
 			}
 		}
 
@@ -232,11 +232,11 @@ namespace GarbeMex.Convert
 
 		private void ReselectInList()
 		{
-			GCustomListBox glistView = base.Parent as GCustomListBox;
-			if (glistView != null)
+			GCustomListBox listBox = base.Parent as GCustomListBox;
+			if (listBox != null)
 			{
-				glistView.SelectedIndex = -1;
-				glistView.SelectedIndex = base.Index;
+				listBox.SelectedIndex = -1;
+				listBox.SelectedIndex = base.Index;
 			}
 		}
 

@@ -28,12 +28,12 @@ namespace GarbeMex.Download
         {
             string savePath = Path.Combine(AppSettings.Instance.GetPathSettings().GetDownloadedSavePath(), playlistName);
             string thumbSavePath = AppSettings.Instance.GetPathSettings().GetThumbnailCachePath();
-            KVDownloadTask task1 = new KVDownloadTask(analyseTask, savePath, thumbSavePath);
-            task1.Resolution = needResolution;
-            task1.FileExt = fileExt;
-            task1.AudioBitrate = audioBitrate;
-            task1.SpeedUp = AppSettings.Instance.GetDownloadSettings().GetSpeedUp() && UrlClassifier.IsYoutubeUrl(analyseTask.PageUrl);
-            return task1;
+            KVDownloadTask task = new KVDownloadTask(analyseTask, savePath, thumbSavePath);
+            task.Resolution = needResolution;
+            task.FileExt = fileExt;
+            task.AudioBitrate = audioBitrate;
+            task.SpeedUp = AppSettings.Instance.GetDownloadSettings().GetSpeedUp() && UrlClassifier.IsYoutubeUrl(analyseTask.PageUrl);
+            return task;
         }
 
         public static KVDownloadTask CreateInstance(string requestUrl, string browser, int needResolution, string fileExt)
@@ -102,11 +102,11 @@ namespace GarbeMex.Download
 
         private void CheckAndResetPath()
         {
-            AppSettings.PathSettings DownloadParameters = AppSettings.Instance.GetPathSettings();
-            if (!(string.IsNullOrEmpty(base.destFileName) || base.destFileName.Contains(DownloadParameters.GetDownloadedSavePath())))
+            AppSettings.PathSettings pathSettings = AppSettings.Instance.GetPathSettings();
+            if (!(string.IsNullOrEmpty(base.destFileName) || base.destFileName.Contains(pathSettings.GetDownloadedSavePath())))
             {
-                string downloadPath = DownloadParameters.GetDownloadedSavePath();
-                string thumbSavePath = DownloadParameters.GetThumbnailCachePath();
+                string downloadPath = pathSettings.GetDownloadedSavePath();
+                string thumbSavePath = pathSettings.GetThumbnailCachePath();
                 base.ResetPath(downloadPath, thumbSavePath);
             }
         }

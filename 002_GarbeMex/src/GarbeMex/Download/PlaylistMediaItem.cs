@@ -61,15 +61,15 @@ namespace GarbeMex.Download
             base.InitCheckBox(checkBox);
         }
 
-        protected override void OnMouseEnter(EventArgs eventArgs_0)
+        protected override void OnMouseEnter(EventArgs e)
         {
-            base.OnMouseEnter(eventArgs_0);
+            base.OnMouseEnter(e);
             this.BackColor = AppHelpers.HoverColor;
         }
 
-        protected override void OnMouseLeave(EventArgs eventArgs_0)
+        protected override void OnMouseLeave(EventArgs e)
         {
-            base.OnMouseLeave(eventArgs_0);
+            base.OnMouseLeave(e);
             this.BackColor = Color.Transparent;
         }
         #region 控件

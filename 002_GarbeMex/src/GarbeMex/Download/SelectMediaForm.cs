@@ -624,9 +624,9 @@ namespace GarbeMex.Download
                 lbVideo_GotFocus(lbVideo, EventArgs.Empty);
 			}
 			else {
-				int resolution = data.GetAudioBitrate();
+				int bitrate = data.GetAudioBitrate();
 				foreach (MediaListItem item in this.lbAudio.Items) {
-					if (item.MediaInfo.Quality == resolution) {
+					if (item.MediaInfo.Quality == bitrate) {
 						this.lbAudio.SelectedItem = item;
                         lbAudio_GotFocus(lbAudio, EventArgs.Empty);
 						break;

@@ -130,9 +130,9 @@ namespace GarbeMex.Download
             this.SafeInvoke(new AnalyseCallback(HandleAnalyseCompleted), sender, e);
         }
 
-        void HandleAnalyseCompleted(object sender, AnalyseEventArgs ar)
+        void HandleAnalyseCompleted(object sender, AnalyseEventArgs e)
         {
-            if (ar.IsSuccessful() && analysePlaylist.Medias.Count > 0)
+            if (e.IsSuccessful() && analysePlaylist.Medias.Count > 0)
             {
                 SetControlsEnabled(true, null);
 
@@ -141,14 +141,14 @@ namespace GarbeMex.Download
                 UpdateData();
                 UpdateQualityAndBitrateComb();
             }
-            else if (ar.IsCanceled())
+            else if (e.IsCanceled())
             {
                 DialogResult = DialogResult.Cancel;
             }
             else
             {
                 imgScanning.Animated = false;
-                string err = ar.GetErrorMessage();
+                string err = e.GetErrorMessage();
                 lblStatus.Text = string.Format(ML.GetText("INF_Analyzefailed", "Analyze failed…: {0}"), err);
                 Trace.WriteLine(string.Format("Failed to analyze playlist: {0}, err: {1}", analysePlaylist.PageUrl, err));
             }
@@ -226,10 +226,10 @@ namespace GarbeMex.Download
 
         private string GetUniquePlaylistName(string oldName)
         {
-            string valuedName = oldName;
+            string validName = oldName;
             foreach (char invalidChar in Path.GetInvalidFileNameChars())
             {
-                valuedName = valuedName.Replace(invalidChar, ' ');
+                validName = validName.Replace(invalidChar, ' ');
             }
 
             int fileNameNum = 0;
@@ -237,18 +237,18 @@ namespace GarbeMex.Download
             foreach (var item in PlaylistInfos.Instance)
             {
                 PlaylistInfo info = item.Value;
-                if (!string.IsNullOrEmpty(info.Name) && info.Name.ToLower().Contains(valuedName.ToLower()))
+                if (!string.IsNullOrEmpty(info.Name) && info.Name.ToLower().Contains(validName.ToLower()))
                     fileNameNum++;
             }
 
-            string uniqueName = fileNameNum == 0 ? valuedName : string.Format("{0}({1})", valuedName, fileNameNum);
+            string uniqueName = fileNameNum == 0 ? validName : string.Format("{0}({1})", validName, fileNameNum);
             while (PlaylistInfos.Instance.ContainsKey(uniqueName))
             {
-                uniqueName = string.Format("{0}({1})", valuedName, ++fileNameNum);
+                uniqueName = string.Format("{0}({1})", validName, ++fileNameNum);
             }
-            valuedName = uniqueName;
-            if (!string.IsNullOrEmpty(valuedName))
-                return valuedName;
+            validName = uniqueName;
+            if (!string.IsNullOrEmpty(validName))
+                return validName;
 
             return "playlist";
         }
@@ -345,17 +345,17 @@ namespace GarbeMex.Download
 
         private void UpdateQualityAndBitrateComb()
         {
-            bool bVideo = cbMedia.SelectedIndex == 0;
-            cbResolution.Visible = bVideo;
-            lblQuality.Visible = bVideo;
-            lblBitrate.Visible = !bVideo;
-            cbBiterate.Visible = !bVideo;
+            bool isVideo = cbMedia.SelectedIndex == 0;
+            cbResolution.Visible = isVideo;
+            lblQuality.Visible = isVideo;
+            lblBitrate.Visible = !isVideo;
+            cbBiterate.Visible = !isVideo;
 
             foreach (PlaylistMediaItem item in lvMedia.Items)
             {
                 item.Quality = Quality;
                 item.Bitrate = Bitrate;
-                item.IsVideo = bVideo;
+                item.IsVideo = isVideo;
 
                 item.RefreshSizeLabel();
             }

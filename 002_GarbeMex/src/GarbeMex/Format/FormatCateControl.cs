@@ -19,60 +19,60 @@ namespace GarbeMex.Format
             InitializeComponent();
         }
 
-        protected override void OnLoad(EventArgs eventArgs_0)
+        protected override void OnLoad(EventArgs e)
         {
-            base.OnLoad(eventArgs_0);
+            base.OnLoad(e);
         }
 
         public void InitializeItems()
         {
             FormatCatalog.Instance.EnsureLoaded();
-            int num = 0;
-            int tmpIndex = 2;
+            int nextLeft = 0;
+            int initialIndex = 2;
             if (!string.IsNullOrEmpty(AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat()))
             {
-                ProfileCategory c = new ProfileCategory();
-                c.Id = 0;
-                c.Icon = "MenuRecentUsed";
-                c.Title = ML.GetText("INF_RecentUsed", "Recent");
-                FormatCateItem formatCateItem = new FormatCateItem(c);
+                ProfileCategory recentCategory = new ProfileCategory();
+                recentCategory.Id = 0;
+                recentCategory.Icon = "MenuRecentUsed";
+                recentCategory.Title = ML.GetText("INF_RecentUsed", "Recent");
+                FormatCateItem formatCateItem = new FormatCateItem(recentCategory);
                 formatCateItem.SelectChanged += new EventHandler(this.OnCateItemSelectChanged);
-                formatCateItem.Left = num;
+                formatCateItem.Left = nextLeft;
                 formatCateItem.Visible = true;
-                num += formatCateItem.Width;
+                nextLeft += formatCateItem.Width;
                 this.pnlCateItems.GControls.Add((GControl)formatCateItem);
-                tmpIndex = 0;
+                initialIndex = 0;
             }
-            foreach (ProfileCategory a in FormatCatalog.Instance.Categories)
+            foreach (ProfileCategory category in FormatCatalog.Instance.Categories)
             {
-                FormatCateItem formatCateItem = new FormatCateItem(a);
+                FormatCateItem formatCateItem = new FormatCateItem(category);
                 formatCateItem.SelectChanged += new EventHandler(this.OnCateItemSelectChanged);
-                formatCateItem.Left = num;
+                formatCateItem.Left = nextLeft;
                 formatCateItem.Visible = true;
-                num += formatCateItem.Width;
+                nextLeft += formatCateItem.Width;
                 this.pnlCateItems.GControls.Add((GControl)formatCateItem);
             }
-            if (pnlCateItems.GControls.Count > tmpIndex)
+            if (pnlCateItems.GControls.Count > initialIndex)
             {
-                (this.pnlCateItems.GControls[tmpIndex] as FormatCateItem).IsSelected = true;
-                this.OnCateItemSelectChanged((object)(this.pnlCateItems.GControls[tmpIndex] as FormatCateItem), (EventArgs)null);
+                (this.pnlCateItems.GControls[initialIndex] as FormatCateItem).IsSelected = true;
+                this.OnCateItemSelectChanged((object)(this.pnlCateItems.GControls[initialIndex] as FormatCateItem), (EventArgs)null);
             }
             this.UpdateScrollButtons();
         }
 
         private void OnCateItemSelectChanged(object sender, EventArgs e)
         {
-            FormatCateItem formatCateItem1 = sender as FormatCateItem;
-            foreach (FormatCateItem formatCateItem2 in this.pnlCateItems.GControls)
+            FormatCateItem clickedItem = sender as FormatCateItem;
+            foreach (FormatCateItem item in this.pnlCateItems.GControls)
             {
-                if ((object)formatCateItem1 == (object)formatCateItem2)
+                if ((object)clickedItem == (object)item)
                 {
-                    formatCateItem2.IsSelected = true;
+                    item.IsSelected = true;
                     if (this.SelectChanged != null)
-                        this.SelectChanged((object)formatCateItem2, (EventArgs)null);
+                        this.SelectChanged((object)item, (EventArgs)null);
                 }
                 else
-                    formatCateItem2.IsSelected = false;
+                    item.IsSelected = false;
             }
         }
 
@@ -85,9 +85,9 @@ namespace GarbeMex.Format
         {
             if (this.pnlCateItems.GControls.Count == 0)
                 return;
-            int num = toLeft ? -this.pnlCateItems.GControls[0].Width : this.pnlCateItems.GControls[0].Width;
+            int step = toLeft ? -this.pnlCateItems.GControls[0].Width : this.pnlCateItems.GControls[0].Width;
             foreach (FormatCateItem formatCateItem in this.pnlCateItems.GControls)
-                formatCateItem.Left -= num;
+                formatCateItem.Left -= step;
             this.UpdateScrollButtons();
         }
 

@@ -18,34 +18,34 @@ namespace GarbeMex.Format
             this.InitializeComponent();
         }
 
-        public FormatItemControl(TFormatItem tformatItem_0)
+        public FormatItemControl(TFormatItem formatItem)
             : this()
         {
-            this.fmtItem = tformatItem_0;
-            this.imgFormatIcon.SkinName = tformatItem_0.Icon;
-            this.lbFormatName.Text = tformatItem_0.Name;
-            this.ToolTip = tformatItem_0.Description;
+            this.fmtItem = formatItem;
+            this.imgFormatIcon.SkinName = formatItem.Icon;
+            this.lbFormatName.Text = formatItem.Name;
+            this.ToolTip = formatItem.Description;
         }
 
-        protected override void OnMouseEnter(EventArgs eventArgs_0)
+        protected override void OnMouseEnter(EventArgs e)
         {
-            base.OnMouseEnter(eventArgs_0);
+            base.OnMouseEnter(e);
             if (this.Selected)
                 return;
             this.BackgroundSkin = "imgFormatFrame(hot)";
         }
 
-        protected override void OnMouseLeave(EventArgs eventArgs_0)
+        protected override void OnMouseLeave(EventArgs e)
         {
-            base.OnMouseLeave(eventArgs_0);
+            base.OnMouseLeave(e);
             if (this.Selected)
                 return;
             this.BackgroundSkin = string.Empty;
         }
 
-        protected override void OnSelectedChanged(GCustomListSelectItemEventArgs gcustomListSelectItemEventArgs_0)
+        protected override void OnSelectedChanged(GCustomListSelectItemEventArgs e)
         {
-            base.OnSelectedChanged(gcustomListSelectItemEventArgs_0);
+            base.OnSelectedChanged(e);
             if (this.Selected)
                 this.BackgroundSkin = "imgFormatFrame(press)";
             else

@@ -36,10 +36,10 @@ namespace GarbeMex.Format
             if (this.curSelFormatID == 0)
             {
                 char[] separator = new char[] { ';' };
-                string[] strArray = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(separator);
-                if ((strArray.Length > 0) && !string.IsNullOrEmpty(strArray[0]))
+                string[] recentIds = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(separator);
+                if ((recentIds.Length > 0) && !string.IsNullOrEmpty(recentIds[0]))
                 {
-                    this.curSelFormatID = int.Parse(strArray[0]);
+                    this.curSelFormatID = int.Parse(recentIds[0]);
                 }
                 else
                 {
@@ -219,7 +219,7 @@ namespace GarbeMex.Format
         private void ShowCategoryFormats(int cateId)
         {
             FormatCatalog.Instance.EnsureLoaded();
-            FormatItemControl item = null;
+            FormatItemControl itemToSelect = null;
             this.pvFormats.BeginUpdate();
             try
             {
@@ -227,46 +227,46 @@ namespace GarbeMex.Format
                 if (cateId == 0)
                 {
                     char[] separator = new char[] { ';' };
-                    string[] strArray = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(separator);
-                    foreach (string str in strArray)
+                    string[] recentIds = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(separator);
+                    foreach (string recentId in recentIds)
                     {
-                        foreach (TFormatItem current in FormatCatalog.Instance.Formats)
+                        foreach (TFormatItem format in FormatCatalog.Instance.Formats)
                         {
-                            if (!(string.IsNullOrEmpty(str) || (current.ID != int.Parse(str))))
+                            if (!(string.IsNullOrEmpty(recentId) || (format.ID != int.Parse(recentId))))
                             {
-                                FormatItemControl item2 = new FormatItemControl(current);
-                                if (current.ID == this.curSelFormatID)
+                                FormatItemControl control = new FormatItemControl(format);
+                                if (format.ID == this.curSelFormatID)
                                 {
-                                    item = item2;
+                                    itemToSelect = control;
                                 }
-                                this.pvFormats.Items.Add(item2);
+                                this.pvFormats.Items.Add(control);
                             }
                         }
                     }
                 }
                 else
                 {
-                    foreach (TFormatItem item3 in FormatCatalog.Instance.Formats)
+                    foreach (TFormatItem format in FormatCatalog.Instance.Formats)
                     {
-                        if (item3.CateID != cateId)
+                        if (format.CateID != cateId)
                         {
                             continue;
                         }
-                        FormatItemControl item4 = new FormatItemControl(item3);
-                        if (item3.ID == this.curSelFormatID)
+                        FormatItemControl control = new FormatItemControl(format);
+                        if (format.ID == this.curSelFormatID)
                         {
-                            item = item4;
+                            itemToSelect = control;
                         }
-                        this.pvFormats.Items.Add(item4);
+                        this.pvFormats.Items.Add(control);
                     }
                 }
             }
             finally
             {
-                if (item != null)
+                if (itemToSelect != null)
                 {
-                    item.Selected = true;
-                    this.selectedItem = item;
+                    itemToSelect.Selected = true;
+                    this.selectedItem = itemToSelect;
                 }
                 this.pvFormats.EndUpdate();
             }
@@ -276,26 +276,26 @@ namespace GarbeMex.Format
         {
             if (formatItemControl != null)
             {
-                string str = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat();
-                string str2 = string.Empty;
-                string str3 = str2 = $"{formatItemControl.FormatID}";
+                string recentFormats = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat();
+                string newRecentFormats = string.Empty;
+                string formatId = newRecentFormats = $"{formatItemControl.FormatID}";
                 char[] separator = new char[] { ';' };
-                string[] strArray = str.Split(separator);
-                int num = 1;
-                foreach (string str4 in strArray)
+                string[] recentIds = recentFormats.Split(separator);
+                int count = 1;
+                foreach (string id in recentIds)
                 {
-                    if (num < 10)
+                    if (count < 10)
                     {
-                        if (!(string.IsNullOrEmpty(str4) || (str4 == str3)))
+                        if (!(string.IsNullOrEmpty(id) || (id == formatId)))
                         {
-                            num++;
-                            str2 = str2 + ";" + str4;
+                            count++;
+                            newRecentFormats = newRecentFormats + ";" + id;
                         }
                         continue;
                     }
                     break;
                 }
-                AppSettings.Instance.GetGeneralSettings().SetRecentUseFormat(str2);
+                AppSettings.Instance.GetGeneralSettings().SetRecentUseFormat(newRecentFormats);
             }
         }
 

@@ -191,48 +191,48 @@ namespace GarbeMex.Format
                 {
                     return "0*0";
                 }
-                string selVideoFourCc = this.GetResolutionList(this.SelVideoFourCC);
-                string str = this.selResolution;
-                if (!string.IsNullOrEmpty(selVideoFourCc))
+                string resolutions = this.GetResolutionList(this.SelVideoFourCC);
+                string resolution = this.selResolution;
+                if (!string.IsNullOrEmpty(resolutions))
                 {
                     int diffMin = -1;
-                    if (string.IsNullOrEmpty(str))
+                    if (string.IsNullOrEmpty(resolution))
                     {
-                        str = this.defResolution;
-                        if (!selVideoFourCc.Contains(str))
+                        resolution = this.defResolution;
+                        if (!resolutions.Contains(resolution))
                         {
-                            string[] strArray = selVideoFourCc.Split(FormatCatalog.Separator.ToCharArray());
+                            string[] strArray = resolutions.Split(FormatCatalog.Separator.ToCharArray());
                             if (strArray.Length > 0)
                             {
-                                str = strArray[0];
+                                resolution = strArray[0];
                             }
                         }
                     }
-                    else if (!selVideoFourCc.Contains(str))
+                    else if (!resolutions.Contains(resolution))
                     {
                         int w = 0;
                         int h = 0;
-                        this.ParseResolution(str, out w, out h);
-                        foreach (string str2 in selVideoFourCc.Split(FormatCatalog.Separator.ToCharArray()))
+                        this.ParseResolution(resolution, out w, out h);
+                        foreach (string candidate in resolutions.Split(FormatCatalog.Separator.ToCharArray()))
                         {
                             int wTmp = 0;
                             int hTmp = 0;
-                            this.ParseResolution(str2, out wTmp, out hTmp);
+                            this.ParseResolution(candidate, out wTmp, out hTmp);
                             int currDiff = Math.Abs((h * w) - (hTmp * wTmp));
                             if (diffMin < 0)
                             {
                                 diffMin = currDiff;
-                                str = str2;
+                                resolution = candidate;
                             }
                             else if (currDiff < diffMin)
                             {
                                 diffMin = currDiff;
-                                str = str2;
+                                resolution = candidate;
                             }
                         }
                     }
                 }
-                return str;
+                return resolution;
             }
             set
             {
@@ -280,9 +280,9 @@ namespace GarbeMex.Format
         {
             get
             {
-                double num = 24d;
-                double.TryParse(this.ExtractNumber(this.SelFrameRate), out num);
-                return num;
+                double rate = 24d;
+                double.TryParse(this.ExtractNumber(this.SelFrameRate), out rate);
+                return rate;
             }
         }
 
@@ -311,9 +311,9 @@ namespace GarbeMex.Format
         {
             get
             {
-                int num = 128;
-                int.TryParse(this.ExtractNumber(this.SelVideoBitRate), out num);
-                return num * 1000;
+                int kbps = 128;
+                int.TryParse(this.ExtractNumber(this.SelVideoBitRate), out kbps);
+                return kbps * 1000;
             }
         }
 
@@ -387,9 +387,9 @@ namespace GarbeMex.Format
         {
             get
             {
-                int num = 128;
-                int.TryParse(this.ExtractNumber(this.SelAudioBitRate), out num);
-                return num * 1000;
+                int kbps = 128;
+                int.TryParse(this.ExtractNumber(this.SelAudioBitRate), out kbps);
+                return kbps * 1000;
             }
         }
 
@@ -438,9 +438,9 @@ namespace GarbeMex.Format
         {
             get
             {
-                int num = 44100;
-                int.TryParse(this.ExtractNumber(this.SelSampleRate), out num);
-                return num;
+                int rate = 44100;
+                int.TryParse(this.ExtractNumber(this.SelSampleRate), out rate);
+                return rate;
             }
         }
 
@@ -469,9 +469,9 @@ namespace GarbeMex.Format
         {
             get
             {
-                int num = 1;
-                int.TryParse(this.SelChannel, out num);
-                return num;
+                int channels = 1;
+                int.TryParse(this.SelChannel, out channels);
+                return channels;
             }
         }
 
@@ -583,11 +583,11 @@ namespace GarbeMex.Format
         {
             get
             {
-                int num = 0;
+                int ruleType = 0;
                 if (string.IsNullOrEmpty(this.rule))
-                    return num;
-                int.TryParse(this.rule.Split('|')[0], out num);
-                return num;
+                    return ruleType;
+                int.TryParse(this.rule.Split('|')[0], out ruleType);
+                return ruleType;
             }
         }
 
@@ -677,12 +677,12 @@ namespace GarbeMex.Format
         {
             get
             {
-                bool flag = this.SelAudioFourCC == this.defAudioFourCC && this.SelChannel == this.defChannel && this.SelSampleRate == this.defSampleRate;
-                if (flag && this.hasVideo)
+                bool isDefault = this.SelAudioFourCC == this.defAudioFourCC && this.SelChannel == this.defChannel && this.SelSampleRate == this.defSampleRate;
+                if (isDefault && this.hasVideo)
                 {
-                    flag = this.SelVideoFourCC == this.defVideoFourCC && this.SelResolution == this.defResolution && this.SelFrameRate == this.defFrameRate;
+                    isDefault = this.SelVideoFourCC == this.defVideoFourCC && this.SelResolution == this.defResolution && this.SelFrameRate == this.defFrameRate;
                 }
-                return flag;
+                return isDefault;
             }
         }
 
@@ -714,15 +714,15 @@ namespace GarbeMex.Format
                 {
                     ItemRecord extendedInfo = new ItemRecord();
                     extendedInfo.Name = xmlNode.Attributes["Name"].Value;
-                    int result1;
-                    int.TryParse(xmlNode.Attributes["DefaultProfile"].Value, out result1);
-                    extendedInfo.Priority = result1;
-                    int result2;
-                    int.TryParse(xmlNode.Attributes["DefaultLevel"].Value, out result2);
-                    extendedInfo.Level = result2;
-                    int result3;
-                    int.TryParse(xmlNode.Attributes["BFrameCount"].Value, out result3);
-                    extendedInfo.Index = result3;
+                    int defaultProfile;
+                    int.TryParse(xmlNode.Attributes["DefaultProfile"].Value, out defaultProfile);
+                    extendedInfo.Priority = defaultProfile;
+                    int defaultLevel;
+                    int.TryParse(xmlNode.Attributes["DefaultLevel"].Value, out defaultLevel);
+                    extendedInfo.Level = defaultLevel;
+                    int bFrameCount;
+                    int.TryParse(xmlNode.Attributes["BFrameCount"].Value, out bFrameCount);
+                    extendedInfo.Index = bFrameCount;
                     this.videoFourccExtendedInfos.Add(extendedInfo);
                 }
                 else
@@ -757,30 +757,30 @@ namespace GarbeMex.Format
         {
             this.defAudioFourCC = node.Attributes["defAudioFourCC"].Value;
             this.defChannel = node.Attributes["defChannel"].Value;
-            foreach (XmlNode childNode1 in node.ChildNodes)
+            foreach (XmlNode audioNode in node.ChildNodes)
             {
                 LocaleTextRecord audioParam = new LocaleTextRecord();
-                audioParam.Name = childNode1.Attributes["AudioFourCC"].Value;
-                if (childNode1.Attributes["Channel"] == null)
+                audioParam.Name = audioNode.Attributes["AudioFourCC"].Value;
+                if (audioNode.Attributes["Channel"] == null)
                     audioParam.Description = "2";
                 else
-                    audioParam.Description = childNode1.Attributes["Channel"].Value;
-                audioParam.Url = childNode1.Attributes["defSampleRate"].Value;
-                audioParam.Path = childNode1.Attributes["defAudioBitrate"].Value;
-                foreach (XmlNode childNode2 in childNode1.ChildNodes)
+                    audioParam.Description = audioNode.Attributes["Channel"].Value;
+                audioParam.Url = audioNode.Attributes["defSampleRate"].Value;
+                audioParam.Path = audioNode.Attributes["defAudioBitrate"].Value;
+                foreach (XmlNode childNode in audioNode.ChildNodes)
                 {
-                    if (childNode2.Name == "AudioBitrate")
+                    if (childNode.Name == "AudioBitrate")
                     {
-                        audioParam.Extension = childNode2.InnerText;
-                        if (childNode2.Attributes["LW"] != null)
-                            audioParam.Icon = childNode2.Attributes["LW"].Value;
-                        if (childNode2.Attributes["MI"] != null)
-                            audioParam.Code = childNode2.Attributes["MI"].Value;
-                        if (childNode2.Attributes["HI"] != null)
-                            audioParam.Label = childNode2.Attributes["HI"].Value;
+                        audioParam.Extension = childNode.InnerText;
+                        if (childNode.Attributes["LW"] != null)
+                            audioParam.Icon = childNode.Attributes["LW"].Value;
+                        if (childNode.Attributes["MI"] != null)
+                            audioParam.Code = childNode.Attributes["MI"].Value;
+                        if (childNode.Attributes["HI"] != null)
+                            audioParam.Label = childNode.Attributes["HI"].Value;
                     }
-                    if (childNode2.Name == "SampleRate")
-                        audioParam.Tag = childNode2.InnerText;
+                    if (childNode.Name == "SampleRate")
+                        audioParam.Tag = childNode.InnerText;
                 }
                 this.audioEncParams.Add(audioParam);
                 this.hasAudio = this.audioEncParams.Count > 0;
@@ -823,8 +823,8 @@ namespace GarbeMex.Format
             int height;
             int width;
             this.ParseResolution(resolution, out width, out height);
-            long num1 = (long)width * (long)height;
-            long num2 = long.MaxValue;
+            long targetArea = (long)width * (long)height;
+            long minDiff = long.MaxValue;
             string nearestResolution = resolution;
             foreach (LocaleTextSet videoEncParam in this.videoEncParams)
             {
@@ -833,10 +833,10 @@ namespace GarbeMex.Format
                     int width1;
                     int height1;
                     this.ParseResolution(videoEncParam.Description, out width1, out height1);
-                    long num3 = Math.Abs(num1 - ((long)width1 * (long)height1));
-                    if (num3 < num2)
+                    long diff = Math.Abs(targetArea - ((long)width1 * (long)height1));
+                    if (diff < minDiff)
                     {
-                        num2 = num3;
+                        minDiff = diff;
                         nearestResolution = videoEncParam.Description;
                     }
                 }

@@ -60,9 +60,9 @@ namespace GarbeMex.Online
         /// <summary>
         /// Load page data.
         /// </summary>
-        protected override void OnLoad(EventArgs eventArgs_0)
+        protected override void OnLoad(EventArgs e)
         {
-            base.OnLoad(eventArgs_0);
+            base.OnLoad(e);
             if (!this.DesignMode)
             {
                 this.LoadSites();
@@ -72,9 +72,9 @@ namespace GarbeMex.Online
         /// <summary>
         /// Saves the favourite sites.
         /// </summary>
-        protected override void OnFormClosed(FormClosedEventArgs formClosedEventArgs_0)
+        protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            base.OnFormClosed(formClosedEventArgs_0);
+            base.OnFormClosed(e);
             this.SaveSites();
         }
 
@@ -103,12 +103,12 @@ namespace GarbeMex.Online
             //加载 .ini 文件中所有的收藏夹
             for (int i = 0; i < MaxSitesCount; i++)
             {
-                string struHref = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameHref, i), String.Empty);
+                string strHref = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameHref, i), String.Empty);
                 string strSnapshot = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameSnapshot, i), String.Empty);
                 string strFavicon = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameFavicon, i), String.Empty);
                 string strTitle = favIni.ReadValue(IniSectionName, string.Format(IniKeyNameTitle, i), String.Empty);
 
-                SiteData siteInfo = new SiteData(struHref, strTitle, strSnapshot, strFavicon);
+                SiteData siteInfo = new SiteData(strHref, strTitle, strSnapshot, strFavicon);
                 existSites.Add(siteInfo.backimage);
                 FavoriteItem item = new FavoriteItem(siteInfo);
                 item.SiteClickEvent += new Action<SiteData>(this.OnSiteClick);
@@ -134,10 +134,10 @@ namespace GarbeMex.Online
         /// </summary>
         private void OnSiteClick(SiteData siteData)
         {
-            string html = siteData.url;
-            if (string.IsNullOrEmpty(html)) return;
-            Action<string> temp = this.SiteClickEvent;
-            if (temp != null) temp(html);
+            string url = siteData.url;
+            if (string.IsNullOrEmpty(url)) return;
+            Action<string> handler = this.SiteClickEvent;
+            if (handler != null) handler(url);
         }
 
         /// <summary>

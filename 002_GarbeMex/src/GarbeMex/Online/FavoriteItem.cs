@@ -75,9 +75,9 @@ namespace GarbeMex.Online
 
         #region Overwrite methods
 
-        protected override void OnLoad(EventArgs eventArgs_0)
+        protected override void OnLoad(EventArgs e)
         {
-            base.OnLoad(eventArgs_0);
+            base.OnLoad(e);
 
             LoadSite();
         }
@@ -88,7 +88,7 @@ namespace GarbeMex.Online
 
         private void LoadSite()
         {
-            string txtTitle;
+            string title;
 
             //是否为 【add new】图片标签
             if (!m_FavSiteInfo.IsAddNew())
@@ -136,16 +136,16 @@ namespace GarbeMex.Online
                 ThreadPool.QueueUserWorkItem(LoadSiteIcon, m_FavSiteInfo.url);
             }
 
-            txtTitle = !m_FavSiteInfo.IsAddNew()
+            title = !m_FavSiteInfo.IsAddNew()
                 ? m_FavSiteInfo.title
                 : ML.GetText("INF_AddNew", "Add New");
 
-            if (string.IsNullOrEmpty(txtTitle))
+            if (string.IsNullOrEmpty(title))
             {
-                txtTitle = ML.GetText("INF_UnKnown", "Unknown");
+                title = ML.GetText("INF_UnKnown", "Unknown");
             }
 
-            ChangeSiteIconAndTitleView(txtTitle);
+            ChangeSiteIconAndTitleView(title);
 
             if (imgSiteIco.Visible)
             {
@@ -162,11 +162,11 @@ namespace GarbeMex.Online
         /// <summary>
         /// 调整网站标题的显示
         /// </summary>
-        private void ChangeSiteIconAndTitleView(string txtTitle)
+        private void ChangeSiteIconAndTitleView(string title)
         {
             //计算第一次排列的位置
             lblSiteTitle.AutoSize = true;
-            lblSiteTitle.Text = txtTitle;
+            lblSiteTitle.Text = title;
             var iconWidth = imgSiteIco.Visible ? imgSiteIco.Width : 0;
             var gap = AppHelpers.DPI(6);
 
@@ -242,23 +242,23 @@ namespace GarbeMex.Online
 
         #region 事件
 
-        protected override void OnMouseEnter(EventArgs eventArgs_0)
+        protected override void OnMouseEnter(EventArgs e)
         {
-            base.OnMouseEnter(eventArgs_0);
+            base.OnMouseEnter(e);
             imgFrame.Visible = true;
             btnReset.Visible = !m_FavSiteInfo.IsAddNew();
         }
 
-        protected override void OnMouseLeave(EventArgs eventArgs_0)
+        protected override void OnMouseLeave(EventArgs e)
         {
-            base.OnMouseLeave(eventArgs_0);
+            base.OnMouseLeave(e);
             imgFrame.Visible = false;
             btnReset.Visible = false;
         }
 
-        protected override void OnClick(EventArgs eventArgs_0)
+        protected override void OnClick(EventArgs e)
         {
-            base.OnClick(eventArgs_0);
+            base.OnClick(e);
         }
 
         /// <summary>
@@ -304,22 +304,22 @@ namespace GarbeMex.Online
         /// </summary>
         private void ModifyUrl()
         {
-            string txtUrl;
+            string url;
 
-            string txtTitle;
-            if (!AddUrlForm.PromptSite(this, out txtUrl, out txtTitle))
+            string title;
+            if (!AddUrlForm.PromptSite(this, out url, out title))
             {
                 return;
             }
 
             FavoriteItem.DataChanged = true;
-            m_FavSiteInfo.url = txtUrl;
-            m_FavSiteInfo.title = txtTitle;
+            m_FavSiteInfo.url = url;
+            m_FavSiteInfo.title = title;
 
-            ChangeSiteIconAndTitleView(txtTitle);
+            ChangeSiteIconAndTitleView(title);
 
             //截图并保存更改
-            LoadPreview(txtUrl);
+            LoadPreview(url);
         }
 
         /// <summary>
@@ -332,13 +332,13 @@ namespace GarbeMex.Online
                 url = "http://" + url;
             }
             loadCount = 0;
-            WebBrowser wc = new WebBrowser();
-            wc.ScrollBarsEnabled = false;
-            wc.Width = 1024;
-            wc.Height = 768;
-            wc.Navigating += view_Navigating;
-            wc.DocumentCompleted += view_DocumentCompleted;
-            wc.Navigate(url);
+            WebBrowser browser = new WebBrowser();
+            browser.ScrollBarsEnabled = false;
+            browser.Width = 1024;
+            browser.Height = 768;
+            browser.Navigating += view_Navigating;
+            browser.DocumentCompleted += view_DocumentCompleted;
+            browser.Navigate(url);
             String loadGifPath = Path.Combine(AppHelpers.GetAppFolder(), "fav", "loading.gif");
             imgThumb.Image = Image.FromFile(loadGifPath);
         }
@@ -382,25 +382,25 @@ namespace GarbeMex.Online
             }
 
             WebCapture cap = new WebCapture();
-            Bitmap bitmap1 = cap.GetWebBrowserScreenShot(wb.ActiveXInstance, new Rectangle(0, 0, wb.Width, wb.Height));
+            Bitmap screenshot = cap.GetWebBrowserScreenShot(wb.ActiveXInstance, new Rectangle(0, 0, wb.Width, wb.Height));
 
             Size imgSize = new Size(AppHelpers.DPI(153), AppHelpers.DPI(103)); //153, 103
-            Bitmap bitmap2 = new Bitmap(imgSize.Width, imgSize.Height, bitmap1.PixelFormat);
+            Bitmap thumbnail = new Bitmap(imgSize.Width, imgSize.Height, screenshot.PixelFormat);
 
-            Graphics g = Graphics.FromImage(bitmap2);
+            Graphics g = Graphics.FromImage(thumbnail);
             try
             {
                 g.CompositingQuality = CompositingQuality.HighQuality;
                 g.SmoothingMode = SmoothingMode.HighQuality;
                 g.InterpolationMode = InterpolationMode.HighQualityBilinear;
                 g.DrawImage(
-                    bitmap1,
-                    new Rectangle(0, 0, bitmap2.Width, bitmap2.Height),   //目标位置
-                    new Rectangle(0, 0, bitmap1.Width, bitmap1.Height),   //图片来源
+                    screenshot,
+                    new Rectangle(0, 0, thumbnail.Width, thumbnail.Height),   //目标位置
+                    new Rectangle(0, 0, screenshot.Width, screenshot.Height),   //图片来源
                     GraphicsUnit.Pixel);
 
                 using (Pen pen = new Pen(Color.FromArgb(210, 210, 210)))
-                using (GraphicsPath path = GetRoundedRect(new Rectangle(0, 0, bitmap2.Width - 1, bitmap2.Height - 1), 2))
+                using (GraphicsPath path = GetRoundedRect(new Rectangle(0, 0, thumbnail.Width - 1, thumbnail.Height - 1), 2))
                 {
                     g.DrawPath(pen, path);
                 }
@@ -409,7 +409,7 @@ namespace GarbeMex.Online
 
                 string fileName = string.Format("{0}.png", Guid.NewGuid().ToString().ToLower());
                 string backimage = Path.Combine(dataPath, "fav", "sitelogo", fileName);
-                bitmap2.Save(backimage);
+                thumbnail.Save(backimage);
                 m_FavSiteInfo.backimage = backimage;
 
                 if (String.IsNullOrEmpty(m_FavSiteInfo.title))
@@ -426,8 +426,8 @@ namespace GarbeMex.Online
             finally
             {
                 g.Dispose();
-                bitmap1.Dispose();
-                bitmap2.Dispose();
+                screenshot.Dispose();
+                thumbnail.Dispose();
                 wb.Dispose();
                 wb = null;
             }

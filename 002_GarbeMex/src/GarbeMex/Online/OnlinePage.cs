@@ -151,8 +151,8 @@ namespace GarbeMex.Online
             {
                 return new Guid(value);
             }
-            IniFile souiIni = new IniFile(path);
-            value = souiIni.ReadValue("configs", "IEPluginID", value);
+            IniFile configIni = new IniFile(path);
+            value = configIni.ReadValue("configs", "IEPluginID", value);
             return new Guid(value);
         }
 
@@ -207,18 +207,18 @@ namespace GarbeMex.Online
                 (readyState == WebBrowserReadyState.Complete)) || 
                 (readyState == WebBrowserReadyState.Interactive))
             {
-                string str = this.browser.Url.ToString().Trim();
-                if (str.ToLower().Contains("-ws-gues-"))
+                string url = this.browser.Url.ToString().Trim();
+                if (url.ToLower().Contains("-ws-gues-"))
                 {
                     return;
                 }
-                if (str.Equals(BlankUrl, StringComparison.OrdinalIgnoreCase))
+                if (url.Equals(BlankUrl, StringComparison.OrdinalIgnoreCase))
                 {
-                    str = string.Empty;
+                    url = string.Empty;
                 }
-                if ((this.originalUrl != str) && (str != this.txtUrl.Text))
+                if ((this.originalUrl != url) && (url != this.txtUrl.Text))
                 {
-                    this.txtUrl.Text = str;
+                    this.txtUrl.Text = url;
                 }
             }
         }

@@ -69,8 +69,8 @@ namespace GarbeMex.Register
 
 		protected override void ApplyLayout()
 		{
-			int num = Math.Max(lblEmail.Left + lblEmail.Width, lblRegisterCode.Left + lblRegisterCode.Width);
-			AutoAdjustLine(txtEmail, num + AppHelpers.DPI(6), true);
+			int labelsRight = Math.Max(lblEmail.Left + lblEmail.Width, lblRegisterCode.Left + lblRegisterCode.Width);
+			AutoAdjustLine(txtEmail, labelsRight + AppHelpers.DPI(6), true);
 			lblEmailTip.Left = txtEmail.Left;
 			txtCode.Left = txtEmail.Left;
 			txtCode.Width = txtEmail.Width;

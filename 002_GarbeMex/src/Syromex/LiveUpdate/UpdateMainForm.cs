@@ -286,7 +286,7 @@ namespace Syromex.LiveUpdate
 
         #endregion InitializeComponent
 
-        private string scontent = string.Empty;
+        private string whatsNewHtml = string.Empty;
 
         /// <summary>
         ///     Constructor
@@ -314,9 +314,9 @@ namespace Syromex.LiveUpdate
             base.Dispose(disposing);
         }
 
-        protected override void OnLoad(EventArgs eventArgs_0)
+        protected override void OnLoad(EventArgs e)
         {
-            base.OnLoad(eventArgs_0);
+            base.OnLoad(e);
         }
 
 
@@ -456,11 +456,11 @@ namespace Syromex.LiveUpdate
             {
                 return;
             }
-            string current_version = AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection, ConfigKeys.DownloadedVersion, string.Empty);
-            if (CompareVersions(current_version, currentVersion) > 0)
+            string downloadedVersion = AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection, ConfigKeys.DownloadedVersion, string.Empty);
+            if (CompareVersions(downloadedVersion, currentVersion) > 0)
             {
-                string current_file = AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection, ConfigKeys.DownloadedFile, string.Empty);
-                if (!string.IsNullOrEmpty(current_file) && File.Exists(current_file))
+                string downloadedFile = AppConfig.IniConfig.ReadValue(ConfigKeys.UpdateSection, ConfigKeys.DownloadedFile, string.Empty);
+                if (!string.IsNullOrEmpty(downloadedFile) && File.Exists(downloadedFile))
                 {
                     hasDownloadedFile = true;
                 }
@@ -636,8 +636,8 @@ namespace Syromex.LiveUpdate
                     btnBuy.Bounds = btnCancel.Bounds;
                     btnCancel.Hide();
                 }
-                this.scontent = updateInfo.BuildWhatsNewHtml();
-                ShowWhatsNew(scontent);
+                this.whatsNewHtml = updateInfo.BuildWhatsNewHtml();
+                ShowWhatsNew(whatsNewHtml);
                 pageControl.ActivePage = whatsNewPage;
             }
             else if (string.IsNullOrEmpty(updateInfo.GetExeUrl())
@@ -657,8 +657,8 @@ namespace Syromex.LiveUpdate
                 this.btnSetUp.Enabled = true;
                 this.btnSetUp.Visible = true;
                 this.btnBuy.Visible = false;
-                this.scontent = updateInfo.BuildWhatsNewHtml();
-                ShowWhatsNew(scontent);
+                this.whatsNewHtml = updateInfo.BuildWhatsNewHtml();
+                ShowWhatsNew(whatsNewHtml);
                 pageControl.ActivePage = whatsNewPage;
                 Show();
             }

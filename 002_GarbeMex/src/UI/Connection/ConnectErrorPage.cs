@@ -48,8 +48,8 @@ namespace UI.Connection
                 do
                 {
                     handler = this.retryConnect;
-                    EventHandler value2 = (EventHandler)Delegate.Combine(handler, value);
-                    compared = Interlocked.CompareExchange(ref this.retryConnect, value2, handler);
+                    EventHandler combined = (EventHandler)Delegate.Combine(handler, value);
+                    compared = Interlocked.CompareExchange(ref this.retryConnect, combined, handler);
                 }
                 while (compared != handler);
             }
@@ -62,8 +62,8 @@ namespace UI.Connection
                 do
                 {
                     handler = this.retryConnect;
-                    EventHandler value2 = (EventHandler)Delegate.Remove(handler, value);
-                    compared = Interlocked.CompareExchange(ref this.retryConnect, value2, handler);
+                    EventHandler remaining = (EventHandler)Delegate.Remove(handler, value);
+                    compared = Interlocked.CompareExchange(ref this.retryConnect, remaining, handler);
                 }
                 while (compared != handler);
             }

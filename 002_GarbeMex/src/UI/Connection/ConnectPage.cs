@@ -40,8 +40,8 @@ namespace UI.Connection
                 do
                 {
                     handler = this.onConnectSuccess;
-                    MethodInvoker value2 = (MethodInvoker)Delegate.Combine(handler, value);
-                    compared = System.Threading.Interlocked.CompareExchange(ref this.onConnectSuccess, value2, handler);
+                    MethodInvoker combined = (MethodInvoker)Delegate.Combine(handler, value);
+                    compared = System.Threading.Interlocked.CompareExchange(ref this.onConnectSuccess, combined, handler);
                 }
                 while (compared != handler);
             }
@@ -54,8 +54,8 @@ namespace UI.Connection
                 do
                 {
                     handler = this.onConnectSuccess;
-                    MethodInvoker value2 = (MethodInvoker)Delegate.Remove(handler, value);
-                    compared = System.Threading.Interlocked.CompareExchange(ref this.onConnectSuccess, value2, handler);
+                    MethodInvoker remaining = (MethodInvoker)Delegate.Remove(handler, value);
+                    compared = System.Threading.Interlocked.CompareExchange(ref this.onConnectSuccess, remaining, handler);
                 }
                 while (compared != handler);
             }
@@ -455,9 +455,9 @@ namespace UI.Connection
         {
             if (this.device != null && this.device.GetConnector().IsConnected() && this.device.GetInfo() != null)
             {
-                var cInfo = this.device.GetInfo();
-                var msg = $"......device [{cInfo.DisplayName}] connected. info is... platform: {cInfo.GetPlatform()}; version: {cInfo.OSVersion}; model: {cInfo.Model}; brand: {cInfo.Brand}; manufacturer: {cInfo.Manufacturer}";
-                if (cInfo.GetPlatform() == MobilePlatformID.Android)
+                var info = this.device.GetInfo();
+                var msg = $"......device [{info.DisplayName}] connected. info is... platform: {info.GetPlatform()}; version: {info.OSVersion}; model: {info.Model}; brand: {info.Brand}; manufacturer: {info.Manufacturer}";
+                if (info.GetPlatform() == MobilePlatformID.Android)
                 {
                     if (this.device.GetDaemon() != null)
                     {
@@ -492,23 +492,23 @@ namespace UI.Connection
         /// <summary>
         /// Connects the device.
         /// </summary>
-        /// <param name="deviceMolder1">The device1.</param>
-        public void ConnectDevice(DeviceConnection deviceMolder1)
+        /// <param name="connection">The device connection.</param>
+        public void ConnectDevice(DeviceConnection connection)
         {
-            if (deviceMolder1 == null)
+            if (connection == null)
             {
                 this.ShowPage(DevicePageType.UsbConnect);
                 return;
             }
 
-            if (this.device != deviceMolder1)
+            if (this.device != connection)
             {
-                this.device = deviceMolder1;
+                this.device = connection;
             }
 
             this.SubscribeDeviceEvents();
             this.ShowPage(DevicePageType.Connecting);
-            this.connectTask = deviceMolder1.GetConnector().StartConnect(ConnectMode.Connect, this.FindForm().Handle, ConnectFlags.None, null, null);
+            this.connectTask = connection.GetConnector().StartConnect(ConnectMode.Connect, this.FindForm().Handle, ConnectFlags.None, null, null);
 
             if (this.connectTask != null)
             {

@@ -110,17 +110,17 @@ namespace UI.Connection
 				return;
 			}
 
-            string str = AppSettings.Instance.GetGeneralSettings().GetNonPhoneDeviceId();
+            string deviceIds = AppSettings.Instance.GetGeneralSettings().GetNonPhoneDeviceId();
 
-            if (!String.IsNullOrEmpty(str))
+            if (!String.IsNullOrEmpty(deviceIds))
             {
-                str += ";" + device.GetConnector().GetInfo().GetSerial();
+                deviceIds += ";" + device.GetConnector().GetInfo().GetSerial();
             }
             else
             {
-                str = device.GetConnector().GetInfo().GetSerial();
+                deviceIds = device.GetConnector().GetInfo().GetSerial();
             }
-            AppSettings.Instance.GetGeneralSettings().SetNonPhoneDeviceId(str);
+            AppSettings.Instance.GetGeneralSettings().SetNonPhoneDeviceId(deviceIds);
 		}
 
 		protected override void OnLanguageChanged(EventArgs args)

@@ -93,8 +93,8 @@ namespace UI.Connection
         {
             if (extendedEvent != null)
             {
-                Point ap = pnlBotton.PointToScreen(new Point(pnlWaitInfo.Left + pnlWaitInfo.Width / 2, pnlWaitInfo.Top));
-                extendedEvent(sender, new PointEventArgs(ap));
+                Point menuPoint = pnlBotton.PointToScreen(new Point(pnlWaitInfo.Left + pnlWaitInfo.Width / 2, pnlWaitInfo.Top));
+                extendedEvent(sender, new PointEventArgs(menuPoint));
 
             }
 
@@ -114,12 +114,12 @@ namespace UI.Connection
 
         private void ResizepnlWaitInfo()
         {
-            int ap = imgMedia.Width * 2 + lkWaitInfo.Width + pnlWaitInfo.Padding.Left + pnlWaitInfo.Padding.Right;
+            int panelWidth = imgMedia.Width * 2 + lkWaitInfo.Width + pnlWaitInfo.Padding.Left + pnlWaitInfo.Padding.Right;
             imgMedia.Left = pnlWaitInfo.Padding.Left;
             lkWaitInfo.Left = imgMedia.Right + imgMedia.Width;
 
-            pnlWaitInfo.Width = ap;
-            pnlWaitInfo.Left = (Width - ap) / 2;
+            pnlWaitInfo.Width = panelWidth;
+            pnlWaitInfo.Left = (Width - panelWidth) / 2;
 
         }
 

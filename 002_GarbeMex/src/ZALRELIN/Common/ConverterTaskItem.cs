@@ -36,7 +36,7 @@ namespace ZALRELIN.Common
 
         ConvertErrorReason errorReason;
 
-        long timerOut;
+        long stopMonitorStartTicks;
 
         long converterTimeOut;
 
@@ -118,13 +118,13 @@ namespace ZALRELIN.Common
 
             this.convertSettings = convertSettings;
 
-            ConversionProfile vs = convertSettings.AVSettings;
+            ConversionProfile profile = convertSettings.AVSettings;
             if (convertSettings.IsInvalid)
             {
                 throw new ArgumentException("argument 'inputFiles' error.");
             }
 
-            outputFileName = GetOutputFileName(convertSettings.OutputFileDir, Path.GetFileName(input), vs.OutputExt);
+            outputFileName = GetOutputFileName(convertSettings.OutputFileDir, Path.GetFileName(input), profile.OutputExt);
             storage = new FileStorage(outputFileName);
         }
 
@@ -138,11 +138,11 @@ namespace ZALRELIN.Common
 
             if (getsubpic)
             {
-                LocalMedia fbms = source as LocalMedia;
+                LocalMedia localMedia = source as LocalMedia;
 
-                if (!string.IsNullOrEmpty(fbms.VideoFile))
+                if (!string.IsNullOrEmpty(localMedia.VideoFile))
                 {
-                    subPicFileName = Path.ChangeExtension(fbms.VideoFile, ".srt");
+                    subPicFileName = Path.ChangeExtension(localMedia.VideoFile, ".srt");
                 }
             }
 
@@ -169,11 +169,11 @@ namespace ZALRELIN.Common
 
             if (getsubpic)
             {
-                LocalMedia fbms = source as LocalMedia;
+                LocalMedia localMedia = source as LocalMedia;
 
-                if (!string.IsNullOrEmpty(fbms.VideoFile))
+                if (!string.IsNullOrEmpty(localMedia.VideoFile))
                 {
-                    subPicFileName = Path.ChangeExtension(fbms.VideoFile, ".srt");
+                    subPicFileName = Path.ChangeExtension(localMedia.VideoFile, ".srt");
                 }
             }
 
@@ -275,45 +275,45 @@ namespace ZALRELIN.Common
             return true;
         }
 
-        private Size GetMaxVideoSize(IMediaConverter cchost)
+        private Size GetMaxVideoSize(IMediaConverter mediaConverter)
         {
-            Size wSize = Size.Empty;
-            if (cchost != null && cchost.Sources.Count > 0)
+            Size maxSize = Size.Empty;
+            if (mediaConverter != null && mediaConverter.Sources.Count > 0)
             {
-                for (int i = 0; i < cchost.Sources.Count; i++)
+                for (int i = 0; i < mediaConverter.Sources.Count; i++)
                 {
-                    Size windowsize;
-                    StreamInfo vw = cchost.Sources[i];
-                    VideoStreamInfo si = vw.VideoStream;
-                    if (si == null)
+                    Size size;
+                    StreamInfo source = mediaConverter.Sources[i];
+                    VideoStreamInfo videoStream = source.VideoStream;
+                    if (videoStream == null)
                     {
                         continue;
                     }
-                    windowsize = new Size(si.Width, si.Height);
-                    if (windowsize.Width > wSize.Width)
+                    size = new Size(videoStream.Width, videoStream.Height);
+                    if (size.Width > maxSize.Width)
                     {
-                        wSize.Width = windowsize.Width;
+                        maxSize.Width = size.Width;
                     }
-                    if (windowsize.Height > wSize.Height)
+                    if (size.Height > maxSize.Height)
                     {
-                        wSize.Height = windowsize.Height;
+                        maxSize.Height = size.Height;
                     }
                 }
             }
-            return wSize;
+            return maxSize;
         }
 
-        private void CopyParamToConverter(IOutputProfile converter, ConversionProfile audioVideoSettings)
+        private void CopyParamToConverter(IOutputProfile outputProfile, ConversionProfile audioVideoSettings)
         {
-            converter.Format = audioVideoSettings.Format;
-            converter.SoundOnly = false;
+            outputProfile.Format = audioVideoSettings.Format;
+            outputProfile.SoundOnly = false;
 
-            converter.VideoDisabled = (audioVideoSettings.VideoCodec == 0);
+            outputProfile.VideoDisabled = (audioVideoSettings.VideoCodec == 0);
             IVideoSettings video;
             Size sourceSize;
             if (audioVideoSettings.VideoCodec != 0)
             {
-                video = converter.Video;
+                video = outputProfile.Video;
                 video.Codec = audioVideoSettings.VideoCodec;
                 video.BitRate = audioVideoSettings.VideoBitRate;
                 video.FourCc = FourCcCodec.H264;
@@ -351,15 +351,15 @@ namespace ZALRELIN.Common
                 video.MultiPass = false;
             }
 
-            converter.AudioDisabled = audioVideoSettings.AudioCodec == 0;
-            IAudioSettings ai = converter.Audio;
-            ai.Codec = audioVideoSettings.AudioCodec;
-            ai.BitRate = audioVideoSettings.AudioBitRate;
-            ai.Channels = audioVideoSettings.AudioChannels;
-            ai.SampleRate = audioVideoSettings.SampleRate;
-            ai.BitRateMode = audioVideoSettings.AudioBitRateMode;
-            ai.BlockAlign = audioVideoSettings.AudioChannels * 2;
-            ai.BitsPerSample = 16;
+            outputProfile.AudioDisabled = audioVideoSettings.AudioCodec == 0;
+            IAudioSettings audio = outputProfile.Audio;
+            audio.Codec = audioVideoSettings.AudioCodec;
+            audio.BitRate = audioVideoSettings.AudioBitRate;
+            audio.Channels = audioVideoSettings.AudioChannels;
+            audio.SampleRate = audioVideoSettings.SampleRate;
+            audio.BitRateMode = audioVideoSettings.AudioBitRateMode;
+            audio.BlockAlign = audioVideoSettings.AudioChannels * 2;
+            audio.BitsPerSample = 16;
          }
 
         private void InitConverter()
@@ -388,19 +388,19 @@ namespace ZALRELIN.Common
             {
                 foreach (MediaSource2 m in sources)
                 {
-                    LocalMedia fms = m as LocalMedia;
+                    LocalMedia localMedia = m as LocalMedia;
                     string mediaSourceFilePath = string.Empty;
                     StreamInfo source;
-                    string fileName = fms != null ? fms.VideoFile : null;
+                    string fileName = localMedia != null ? localMedia.VideoFile : null;
                     if (!string.IsNullOrEmpty(fileName) && System.IO.File.Exists(fileName))
                     {
                         source = converter.Sources.Add(fileName, InputFlags.SovMVandMA, offset);
                     }
                     else
                     {
-                        if (fms != null)
+                        if (localMedia != null)
                         {
-                            mediaSourceFilePath = fms.StorageName;
+                            mediaSourceFilePath = localMedia.StorageName;
                         }
                         source = converter.Sources.Add(mediaSourceFilePath, new ItemInputProvider(mediaSourceFilePath, m), InputFlags.SovMVandMA, offset);
                     }
@@ -429,10 +429,10 @@ namespace ZALRELIN.Common
             bool retValue = false;
             try
             {
-                IComStatus tmp;
-                if ((this.converter != null) && ((tmp = (converter as IComStatus)) != null))
+                IComStatus status;
+                if ((this.converter != null) && ((status = (converter as IComStatus)) != null))
                 {
-                    retValue = (tmp.Verify() == 0);
+                    retValue = (status.Verify() == 0);
                 }
             }
             catch (COMException ex)
@@ -467,7 +467,7 @@ namespace ZALRELIN.Common
         }
         private void MonitorConvertProcess()
         {
-            timerOut = Environment.TickCount;
+            stopMonitorStartTicks = Environment.TickCount;
             Thread t = new Thread(MonitorConvertProcessThread);
             t.Start();
         }
@@ -481,7 +481,7 @@ namespace ZALRELIN.Common
                     Thread.Sleep(100);
                     continue;
                 }
-                else if (Environment.TickCount - timerOut > 3000)
+                else if (Environment.TickCount - stopMonitorStartTicks > 3000)
                 {
                     this.DisposeConverter();
                     Logger.Write("MonitorConvertProcess DisposeConverter WsConverter", LogLevel.All);
@@ -744,10 +744,10 @@ namespace ZALRELIN.Common
                     {
                         try
                         {
-                            DeletableSource localMs = m as DeletableSource;
-                            if (localMs != null)
+                            DeletableSource deletable = m as DeletableSource;
+                            if (deletable != null)
                             {
-                                localMs.Delete();
+                                deletable.Delete();
                             }
                             break;
                         }

@@ -394,16 +394,16 @@ namespace ZALRELIN.UI.Main
 
             FeedbackPayload payload = default(FeedbackPayload);
             payload.Email = this.txtEmail.Text.Trim();
-            string text = string.Empty;
+            string failedUrls = string.Empty;
             if (DownloadingPage.Instance != null)
             {
-                text = DownloadingPage.Instance.GetFailedUrlInfo();
+                failedUrls = DownloadingPage.Instance.GetFailedUrlInfo();
             }
             payload.Content = string.Format("Content:{0}; Product Version:{1};\nFail URls:\n{2} ", new object[]
 			{
 				this.txtContent.Text.Trim(),
 				Application.ProductVersion,
-				text
+				failedUrls
 			});
             Logger.Write(payload.Content, LogLevel.Info);
             if (this.chkLogSend.Checked)
@@ -427,16 +427,16 @@ namespace ZALRELIN.UI.Main
                 FeedbackPayload payload = (FeedbackPayload)e.Argument;
                 if (!string.IsNullOrEmpty(payload.LogFilePath))
                 {
-                    string text = Path.Combine(FeedBackForm.LogFolder, "Logs.zip");
-                    if (File.Exists(text))
+                    string zipPath = Path.Combine(FeedBackForm.LogFolder, "Logs.zip");
+                    if (File.Exists(zipPath))
                     {
-                        AppHelpers.DeleteFile(text, false);
+                        AppHelpers.DeleteFile(zipPath, false);
                     }
                     string[] files = Directory.GetFiles(FeedBackForm.LogFolder, "*.*", System.IO.SearchOption.AllDirectories);
-                    ZipArchiver.CreateZip(files, text);
-                    if (File.Exists(text))
+                    ZipArchiver.CreateZip(files, zipPath);
+                    if (File.Exists(zipPath))
                     {
-                        payload.LogFilePath = text;
+                        payload.LogFilePath = zipPath;
                     }
                 }
                 mailer.QueueMailWithAttachment(payload.Email, FeedBackForm.SupportEmail, AppSettings.Instance.GetGeneralSettings().GetProductId(), payload.Content, payload.LogFilePath, this.feedbackState);
@@ -458,9 +458,9 @@ namespace ZALRELIN.UI.Main
         {
             byte[] bytes = Encoding.UTF8.GetBytes(message.ToString());
             string url = "http://messages.example/Message.php";
-            string text = HttpClientHelper.Instance().Post(url, bytes);
+            string response = HttpClientHelper.Instance().Post(url, bytes);
             
-            if (text == "1")
+            if (response == "1")
             {
                 this.ShowSucceedPage(this, null);
                 return;
