@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
 using Syromex.CBS;
@@ -292,8 +291,7 @@ public class AppSettings : SettingsBase
 
 		public bool GetForceSaveRecordFile()
 		{
-			int num = base.GetValue("FoceSaveRecordFileToIni", 0);
-			if (num != 1)
+			if (base.GetValue("FoceSaveRecordFileToIni", 0) != 1)
 			{
 				return false;
 			}
@@ -421,8 +419,7 @@ public class AppSettings : SettingsBase
 
 		public string GetDisplayLanguage()
 		{
-			LanguageCode languageCode = ActivationStore.GetLanguage();
-			if (languageCode == LanguageCode.JPN)
+			if (ActivationStore.GetLanguage() == LanguageCode.JPN)
 			{
 				return "ja";
 			}
@@ -481,7 +478,7 @@ public class AppSettings : SettingsBase
 
 		public DownloadMediaKind GetMediaType()
 		{
-			return (DownloadMediaKind)base.GetValue("MediaType", 1);
+			return (DownloadMediaKind)base.GetValue("MediaType", (int)DownloadMediaKind.Video);
 		}
 
 		public void SetMediaType(DownloadMediaKind mediaType)
@@ -517,8 +514,7 @@ public class AppSettings : SettingsBase
 		private string GetDefaultSubtitleLanguage()
 		{
 			string key = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
-			Dictionary<string, string> dictionary = AppHelpers.GetSubtitleLanguages();
-			if (dictionary.ContainsKey(key))
+			if (AppHelpers.GetSubtitleLanguages().ContainsKey(key))
 			{
 				return key;
 			}
@@ -654,8 +650,7 @@ public class AppSettings : SettingsBase
 
 		public string GetOneClickConvertTempPath()
 		{
-			string result = Path.Combine(this.GetTempFolder(), "OneClickConvertTempFileCachePath");
-			return result;
+			return Path.Combine(this.GetTempFolder(), "OneClickConvertTempFileCachePath");
 		}
 
 		public string GetTempFolder()

@@ -415,9 +415,7 @@ static class AppStartup
         }
         try
         {
-            FileInfo fileInfo = new FileInfo(path);
-            long length = fileInfo.Length;
-            if (length > maxSize)
+            if (new FileInfo(path).Length > maxSize)
             {
                 File.Delete(path);
             }

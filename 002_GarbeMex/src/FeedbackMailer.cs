@@ -206,8 +206,7 @@ public class FeedbackMailer
     {
         string categoryKey = string.Empty;
         string categoryTitle = string.Empty;
-        FeedbackMailer.MailCategory gEnum = mailCategory;
-        switch (gEnum)
+        switch (mailCategory)
         {
             case FeedbackMailer.MailCategory.Contact:
                 categoryKey = FeedbackMailer.CategoryKeys[0];
@@ -222,12 +221,11 @@ public class FeedbackMailer
                 categoryTitle = FeedbackMailer.CategoryTitles[2];
                 break;
         }
-        string result = string.Format("T#{0}#{1}#{2}#{3}",
+        return string.Format("T#{0}#{1}#{2}#{3}",
                                           systemInfo, //操作系统
                                           toolCategory,     //工具类别 
                                           categoryKey,      //主题关键字
                                           categoryTitle);
-        return result;
     }
 
     private string Decode(string value, bool isBase64)
@@ -304,8 +302,7 @@ public class FeedbackMailer
         using (StringReader reader = new StringReader(response))
         {
           xmlDocument.Load(reader);
-          XmlNode xmlNode = xmlDocument.DocumentElement;
-          this.ReadSettingNodes(xmlNode);
+          this.ReadSettingNodes(xmlDocument.DocumentElement);
           reader.Close();
         }
 
@@ -323,8 +320,7 @@ public class FeedbackMailer
         foreach (XmlNode xmlNode in rootNode.ChildNodes)
         {
 
-            string name;
-            switch (name = xmlNode.Name)
+            switch (xmlNode.Name)
             {
                 case "hostname":
                     hostName = xmlNode.InnerText;

@@ -19,7 +19,6 @@ public partial class ItemList : IItemCollection
 	public ITrackInfo GetItemByName(string name)
 	{
 		IEnumerator enumerator = ((IEnumerable)this).GetEnumerator();
-		ITrackInfo result;
 		try
 		{
 			while (enumerator.MoveNext())
@@ -39,8 +38,7 @@ public partial class ItemList : IItemCollection
 				disposable.Dispose();
 			}
 		}
-		result = null;
-		return result;
+		return null;
 	}
 
 	public ITrackInfo GetItemByIndex(int index)
@@ -86,8 +84,7 @@ public partial class ItemList : IItemCollection
 		{
 			get
 			{
-				BaseItem baseItem = (BaseItem)this.inner.Current;
-				return baseItem;
+				return (BaseItem)this.inner.Current;
 			}
 		}
 	}

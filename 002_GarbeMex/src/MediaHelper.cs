@@ -28,19 +28,18 @@ public class MediaHelper
             }
             return path;
         }
-        path = device.StorageInfo().PrimaryStorage().Path();
-        return path;
+        return device.StorageInfo().PrimaryStorage().Path();
     }
 
     public static void RegisterSizeListener(DeviceConnection device, AnalyseCallback callback, string path)
     {
-        ConnectTask task = ((IMediaSession)device.StorageInfo()).Analyse(callback, new CallbackState(path, device));
-        ((INativeSubscription)task).AddCompletedHandler(new AnalyseCallback(OnStorageAnalysed));
+        ConnectTask task = device.StorageInfo().Analyse(callback, new CallbackState(path, device));
+        task.AddCompletedHandler(new AnalyseCallback(OnStorageAnalysed));
     }
 
     private static void OnStorageAnalysed(object sender, AnalyseEventArgs e)
     {
-        CallbackState state = ((AnalyseCancelInfo)e).UserState() as CallbackState;
+        CallbackState state = e.UserState() as CallbackState;
         if (state == null)
         {
             return;
@@ -77,16 +76,16 @@ public class MediaHelper
             case MobilePlatformID.iOS:
                 if (AppHelpers.IsAudioFile(filePath))
                 {
-                    result = !IsExtensionListed(((MediaStreamSet)device.AudioFormats()).Extensions(), filePath);
+                    result = !IsExtensionListed(device.AudioFormats().Extensions(), filePath);
                 }
                 else
                 {
-                    result = !IsExtensionListed(((MediaStreamSet)device.VideoFormats()).Extensions(), filePath);
+                    result = !IsExtensionListed(device.VideoFormats().Extensions(), filePath);
                 }
                 break;
             case MobilePlatformID.Android:
             case MobilePlatformID.AndroidCompatible:
-                result = !IsExtensionListed(((MediaStreamSet)device.MediaFormats()).Extensions(), filePath);
+                result = !IsExtensionListed(device.MediaFormats().Extensions(), filePath);
                 break;
         }
         return result;
@@ -108,9 +107,9 @@ public class MediaHelper
             ConvertOptions options = new ConversionRequest(CreateConversionProfile(filePath, device, false));
             options.SetOutputFolder(AppSettings.Instance.GetPathSettings().GetConvertedSavePath());
             taskItem = new ConverterTaskItem(filePath, options);
-            ((AnalyseTaskEvents)taskItem).AddProgressChangedHandler(new ProgressChangedEventHandler(progressHandler));
-            ((AnalyseRunner)taskItem).Start();
-            ((AnalyseTaskEvents)taskItem).WaitForCompletion();
+            taskItem.AddProgressChangedHandler(progressHandler);
+            taskItem.Start();
+            taskItem.WaitForCompletion();
             if (File.Exists(taskItem.OutputFileName))
             {
                 outputPath = taskItem.OutputFileName;
@@ -133,7 +132,7 @@ public class MediaHelper
             case MobilePlatformID.iOS:
                 if (toVideo && !isAudio)
                 {
-                    profile = ((MediaStreamSet)device.VideoFormats()).DefaultProfile();
+                    profile = device.VideoFormats().DefaultProfile();
                     if (!AppSettings.Instance.GetGeneralSettings().GetSyncConvertUseDeviceRes())
                     {
                         profile.SetWidth(720);
@@ -142,7 +141,7 @@ public class MediaHelper
                 }
                 else
                 {
-                    profile = ((MediaStreamSet)device.AudioFormats()).DefaultProfile();
+                    profile = device.AudioFormats().DefaultProfile();
                     profile.SetFormat("mp3");
                 }
                 break;

@@ -95,23 +95,22 @@ public class MediaPlayerController : ComObjectBase
 
     private int OnNativeEvent(IntPtr instance, int param1, IntPtr eventCode, IntPtr eventData)
     {
-        MediaPlayerController mediaPlayer = this;
         NativeEventType eventType = (NativeEventType)eventCode.ToInt32();
         switch (eventType)
         {
             case NativeEventType.PositionChanged:
                 double position = (double)Marshal.PtrToStructure(eventData, typeof(double));
-                if (position > mediaPlayer.m_Duration)
+                if (position > m_Duration)
                 {
-                    mediaPlayer.m_Duration = position;
+                    m_Duration = position;
                 }
-                mediaPlayer.m_CurrentPosition = position;
-                mediaPlayer.OnProgressChanged(new ProgressChangedEventArgs(0, null));
+                m_CurrentPosition = position;
+                OnProgressChanged(new ProgressChangedEventArgs(0, null));
                 break;
             case NativeEventType.Completed:
-                mediaPlayer.OnProgressChanged(new ProgressChangedEventArgs(100, null));
-                mediaPlayer.SetState(PlayState.Stopped);
-                mediaPlayer.OnCompleted(EventArgs.Empty);
+                OnProgressChanged(new ProgressChangedEventArgs(100, null));
+                SetState(PlayState.Stopped);
+                OnCompleted(EventArgs.Empty);
                 break;
         }
         return 0; //NO HRESULT

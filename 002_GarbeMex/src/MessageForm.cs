@@ -241,7 +241,7 @@ internal class MessageForm : BaseForm
 		{
 			int targetWidth = lblWidth + imgw;
 			base.Width = ((targetWidth > AppHelpers.DPI(FormWidth)) ? targetWidth : AppHelpers.DPI(FormWidth));
-			int targetHeight = (int)((double)base.Width * 0.34);
+			int targetHeight = (int)(base.Width * 0.34);
 			base.Height = ((targetHeight > AppHelpers.DPI(FormHeight)) ? targetHeight : AppHelpers.DPI(FormHeight));
 		}
 		if (lblMessage.Top < AppHelpers.DPI(12))

@@ -47,7 +47,7 @@ public class UpdateChecker
 	{
 		UpdateChecker.CheckRequest request = new UpdateChecker.CheckRequest();
 		request.Owner = this;
-		this.callback = new UpdateChecker.UpdateCheckCallback(onChecked.Invoke);
+		this.callback = onChecked;
 		request.TargetUri = new Uri(url);
 		this.webClient.Encoding = Encoding.GetEncoding("UTF-8");
 		this.webClient.DownloadStringCompleted -= this.WebClient_DownloadStringCompleted;
@@ -132,8 +132,8 @@ public class UpdateChecker
 		{
 			File.Delete(this.fileName);
 		}
-		this.webClient.DownloadProgressChanged += progressChangedHandler.Invoke;
-		this.webClient.DownloadFileCompleted += completedHandler.Invoke;
+		this.webClient.DownloadProgressChanged += progressChangedHandler;
+		this.webClient.DownloadFileCompleted += completedHandler;
 		this.webClient.DownloadFileAsync(uri, this.fileName);
 	}
 

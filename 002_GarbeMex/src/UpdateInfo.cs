@@ -68,7 +68,6 @@ public class UpdateInfo
 	public string BuildWhatsNewHtml()
 	{
 		StringBuilder stringBuilder = new StringBuilder();
-		string text = string.Empty;
 		stringBuilder.AppendLine("<style>h1,h2,h3,h4,h5,li,tr,td,div,p,b,i,font {font-family:'Tahoma'}</style>");
 		if (this.versionList.Count > 1)
 		{
@@ -79,21 +78,20 @@ public class UpdateInfo
 			stringBuilder.Append(ML.GetText("INF_OneVersion", "Found new version, What's new:"));
 		}
 		stringBuilder.AppendLine("<h4 style='margin:0 0 5px 0;padding:0;font-size:14px;font-weight:normal'>");
-		stringBuilder.AppendLine(text);
+		stringBuilder.AppendLine(string.Empty);
 		stringBuilder.Append("</h4>");
 		foreach (UpdateVersionItem updateVersionItem in this.versionList)
 		{
-			string[] array = updateVersionItem.Text.Split(new char[]
+			string[] lines = updateVersionItem.Text.Split(new char[]
 			{
 				'\n'
 			});
 			stringBuilder.AppendLine(string.Format("<h5 style='margin:3px 0 3px 0;padding:0;font-weight:bold;font-size:15px'>{0:s} {1:s}:</h5>", ML.GetText("INF_UpdateVersion", "Version"), updateVersionItem.Version));
 			stringBuilder.AppendLine("<ul style='margin: 0 0 0 18px'>");
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < lines.Length; i++)
 			{
-				string value = array2[i];
-				stringBuilder.AppendLine(string.Format("<li style='font-size:13px'>{0:s}</li>", value));
+				string line = lines[i];
+				stringBuilder.AppendLine(string.Format("<li style='font-size:13px'>{0:s}</li>", line));
 			}
 			stringBuilder.AppendLine("</ul>");
 		}

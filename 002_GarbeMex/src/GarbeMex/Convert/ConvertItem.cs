@@ -149,7 +149,7 @@ namespace GarbeMex.Convert
 		{
 			if (this.statePages.ActivePage == this.processPage && this.progress.Value != 0)
 			{
-				double remainingSeconds = (double)(elapsed * (this.progress.Maximum - this.progress.Value) / this.progress.Value);
+				double remainingSeconds = elapsed * (this.progress.Maximum - this.progress.Value) / this.progress.Value;
 				this.lblProcessDesc.Text = string.Format(ML.GetText("INF_Remaining", "{0} Remaining"), AppHelpers.FormatDuration(remainingSeconds));
 			}
 		}

@@ -527,17 +527,12 @@ namespace GarbeMex.Download
             if (ytbMedias == null)
                 return;
 
-            AppSettings.Instance.GetDownloadSettings();
-
-            int totalSeconds = 0;
-            MediaListItem item;
-            totalSeconds = System.Convert.ToInt32(this.analyseTask.Duration.TotalSeconds);
+            int totalSeconds = System.Convert.ToInt32(this.analyseTask.Duration.TotalSeconds);
             this.lblDuration.Text = this.analyseTask.Duration.ToString();
 
             foreach (MediaDownloader.YTBMediaInfo mediaInfo in ytbMedias) {
                 if (mediaInfo.Quality >= 240) {
-                    item = new MediaListItem(mediaInfo, totalSeconds, false);
-                    this.lbVideo.Items.Insert(0, item);
+                    this.lbVideo.Items.Insert(0, new MediaListItem(mediaInfo, totalSeconds, false));
                 }
             }
 
@@ -545,8 +540,7 @@ namespace GarbeMex.Download
                 MediaDownloader.YTBMediaInfo audioMediaInfo = new MediaDownloader.YTBMediaInfo();
                 audioMediaInfo.Format = "MP3";
                 audioMediaInfo.Quality = quality;
-                MediaListItem audioItem = new MediaListItem(audioMediaInfo, totalSeconds, true);
-                this.lbAudio.Items.Add(audioItem);
+                this.lbAudio.Items.Add(new MediaListItem(audioMediaInfo, totalSeconds, true));
             }
 
             //LoadSubtitlesInfo

@@ -84,8 +84,7 @@ namespace GarbeMex.Download
         {
             get
             {
-                string bitrate = this.cbBiterate.Text.ToLower().Replace(AppHelpers.STR_KBPS.ToLower(), "");
-                return int.Parse(bitrate);
+                return int.Parse(this.cbBiterate.Text.ToLower().Replace(AppHelpers.STR_KBPS.ToLower(), ""));
             }
         }
 
@@ -246,9 +245,8 @@ namespace GarbeMex.Download
             {
                 uniqueName = string.Format("{0}({1})", validName, ++fileNameNum);
             }
-            validName = uniqueName;
-            if (!string.IsNullOrEmpty(validName))
-                return validName;
+            if (!string.IsNullOrEmpty(uniqueName))
+                return uniqueName;
 
             return "playlist";
         }
@@ -360,9 +358,6 @@ namespace GarbeMex.Download
                 item.RefreshSizeLabel();
             }
             CheckFreeSpace();
-
-            long selectedFilesSize = 0;
-            GetCheckedMedias(false).ForEach(plItem => selectedFilesSize += plItem.FileSize);
 
             lblCount.Text = string.Format("{0}/{1}", GetCheckedMedias(true).Count, analysePlaylist.Medias.Count);
 

@@ -40,7 +40,7 @@ namespace GarbeMex.Format
                 formatCateItem.Left = nextLeft;
                 formatCateItem.Visible = true;
                 nextLeft += formatCateItem.Width;
-                this.pnlCateItems.GControls.Add((GControl)formatCateItem);
+                this.pnlCateItems.GControls.Add(formatCateItem);
                 initialIndex = 0;
             }
             foreach (ProfileCategory category in FormatCatalog.Instance.Categories)
@@ -50,12 +50,12 @@ namespace GarbeMex.Format
                 formatCateItem.Left = nextLeft;
                 formatCateItem.Visible = true;
                 nextLeft += formatCateItem.Width;
-                this.pnlCateItems.GControls.Add((GControl)formatCateItem);
+                this.pnlCateItems.GControls.Add(formatCateItem);
             }
             if (pnlCateItems.GControls.Count > initialIndex)
             {
                 (this.pnlCateItems.GControls[initialIndex] as FormatCateItem).IsSelected = true;
-                this.OnCateItemSelectChanged((object)(this.pnlCateItems.GControls[initialIndex] as FormatCateItem), (EventArgs)null);
+                this.OnCateItemSelectChanged(this.pnlCateItems.GControls[initialIndex] as FormatCateItem, null);
             }
             this.UpdateScrollButtons();
         }
@@ -65,11 +65,11 @@ namespace GarbeMex.Format
             FormatCateItem clickedItem = sender as FormatCateItem;
             foreach (FormatCateItem item in this.pnlCateItems.GControls)
             {
-                if ((object)clickedItem == (object)item)
+                if (clickedItem == item)
                 {
                     item.IsSelected = true;
                     if (this.SelectChanged != null)
-                        this.SelectChanged((object)item, (EventArgs)null);
+                        this.SelectChanged(item, null);
                 }
                 else
                     item.IsSelected = false;

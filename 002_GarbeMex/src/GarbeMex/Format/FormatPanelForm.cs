@@ -35,8 +35,7 @@ namespace GarbeMex.Format
             this.curSelFormatID = formatId;
             if (this.curSelFormatID == 0)
             {
-                char[] separator = new char[] { ';' };
-                string[] recentIds = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(separator);
+                string[] recentIds = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(';');
                 if ((recentIds.Length > 0) && !string.IsNullOrEmpty(recentIds[0]))
                 {
                     this.curSelFormatID = int.Parse(recentIds[0]);
@@ -226,8 +225,7 @@ namespace GarbeMex.Format
                 this.pvFormats.Items.Clear();
                 if (cateId == 0)
                 {
-                    char[] separator = new char[] { ';' };
-                    string[] recentIds = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(separator);
+                    string[] recentIds = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat().Split(';');
                     foreach (string recentId in recentIds)
                     {
                         foreach (TFormatItem format in FormatCatalog.Instance.Formats)
@@ -277,10 +275,9 @@ namespace GarbeMex.Format
             if (formatItemControl != null)
             {
                 string recentFormats = AppSettings.Instance.GetGeneralSettings().GetRecentUseFormat();
-                string newRecentFormats = string.Empty;
-                string formatId = newRecentFormats = $"{formatItemControl.FormatID}";
-                char[] separator = new char[] { ';' };
-                string[] recentIds = recentFormats.Split(separator);
+                string formatId = $"{formatItemControl.FormatID}";
+                string newRecentFormats = formatId;
+                string[] recentIds = recentFormats.Split(';');
                 int count = 1;
                 foreach (string id in recentIds)
                 {

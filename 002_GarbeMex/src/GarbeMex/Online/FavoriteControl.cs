@@ -206,11 +206,10 @@ namespace GarbeMex.Online
 
             int index = item.Index;
 
-            FavoriteItem item2 = this.favView.SelectedItem as FavoriteItem;
-            if (item2.Index != index)
+            if (selItem.Index != index)
             {
                 this.favView.BeginUpdate();
-                this.favView.Items.MoveItem(item2.Index, index);
+                this.favView.Items.MoveItem(selItem.Index, index);
                 this.favView.EndUpdate();
                 FavoriteItem.DataChanged = true;
             }

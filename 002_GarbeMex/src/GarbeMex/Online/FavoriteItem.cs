@@ -339,8 +339,7 @@ namespace GarbeMex.Online
             browser.Navigating += view_Navigating;
             browser.DocumentCompleted += view_DocumentCompleted;
             browser.Navigate(url);
-            String loadGifPath = Path.Combine(AppHelpers.GetAppFolder(), "fav", "loading.gif");
-            imgThumb.Image = Image.FromFile(loadGifPath);
+            imgThumb.Image = Image.FromFile(m_FavSiteInfo.GetDefaultImage());
         }
         int loadCount;
 

@@ -131,8 +131,7 @@ namespace GarbeMex.Online
 
         private void AttachBrowserPlugin()
         {
-            Guid guid = this.GetPluginGuid();
-            IObjectWithSite extensionObject = this.CreateComInstance(guid) as IObjectWithSite;
+            IObjectWithSite extensionObject = this.CreateComInstance(this.GetPluginGuid()) as IObjectWithSite;
             if (extensionObject != null)
             {
                 IWebBrowser2 webBrowser = this.browser.ActiveXInstance as IWebBrowser2;
@@ -472,7 +471,7 @@ namespace GarbeMex.Online
             // 
             this.favorite.Anchor = AnchorStyles.None;            
             this.favorite.Font = new System.Drawing.Font("Tahoma", 9F);
-            this.favorite.ForeColor = System.Drawing.Color.FromArgb(((int)(((byte)(59)))), ((int)(((byte)(59)))), ((int)(((byte)(59)))));
+            this.favorite.ForeColor = System.Drawing.Color.FromArgb(59, 59, 59);
             this.favorite.Location = new System.Drawing.Point(80, 50);
             this.favorite.Name = "favorite";
             this.favorite.ScrollBarSize = new System.Drawing.Size(6, 0);

@@ -472,8 +472,7 @@ namespace Syromex.LiveUpdate
                 newEmail = email;
                 //连接升级服务器
                 this.lblInformation.Text = ML.GetText("INF_UpdateConnectServer", "Checking new version.");
-                object[] parameters = new object[] {productCode, currentVersion, Uri.EscapeDataString(email)};
-                xmlUrl = string.Format(xmlUrl, parameters);
+                xmlUrl = string.Format(xmlUrl, productCode, currentVersion, Uri.EscapeDataString(email));
                 this.liveUpdateMgr.CheckForUpdates(xmlUrl,
                                             new UpdateChecker.UpdateCheckCallback(
                                                 this.OnUpdateInfoReceived));

@@ -148,14 +148,14 @@ namespace UI.Connection
                 return;
             }
 
-            ((IDeviceEventSource)this.device.GetConnector()).DeviceConnectionStatusChanged -= this.Device_DeviceConnectionStatusChanged;
-            ((IDeviceEventSource)this.device.GetConnector()).EnterSleepEvent -= this.Device_EnterSleepEvent;
-            ((IDeviceEventSource)this.device.GetConnector()).ConnectStepChanged -= this.Device_ConnectStepChanged;
-            ((IDeviceEventSource)this.device.GetConnector()).OnConnectSuccessfully -= this.OnDeviceReady;
-            ((IDeviceEventSource)this.device.GetConnector()).DeviceConnectionStatusChanged += this.Device_DeviceConnectionStatusChanged;
-            ((IDeviceEventSource)this.device.GetConnector()).EnterSleepEvent += this.Device_EnterSleepEvent;
-            ((IDeviceEventSource)this.device.GetConnector()).ConnectStepChanged += this.Device_ConnectStepChanged;
-            ((IDeviceEventSource)this.device.GetConnector()).OnConnectSuccessfully += this.OnDeviceReady;
+            this.device.GetConnector().DeviceConnectionStatusChanged -= this.Device_DeviceConnectionStatusChanged;
+            this.device.GetConnector().EnterSleepEvent -= this.Device_EnterSleepEvent;
+            this.device.GetConnector().ConnectStepChanged -= this.Device_ConnectStepChanged;
+            this.device.GetConnector().OnConnectSuccessfully -= this.OnDeviceReady;
+            this.device.GetConnector().DeviceConnectionStatusChanged += this.Device_DeviceConnectionStatusChanged;
+            this.device.GetConnector().EnterSleepEvent += this.Device_EnterSleepEvent;
+            this.device.GetConnector().ConnectStepChanged += this.Device_ConnectStepChanged;
+            this.device.GetConnector().OnConnectSuccessfully += this.OnDeviceReady;
         }
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace UI.Connection
                 return;
             }
 
-            if (((AnalyseErrorInfo)e).GetState() == PlatformState.Recovery)
+            if (e.GetState() == PlatformState.Recovery)
             {
                 if (this.device.GetConnector().GetStatus().GetWorkingMode() == DeviceWorkingMode.Normal || this.device.GetConnector().GetStatus().GetWorkingMode() == DeviceWorkingMode.Update)
                 {
@@ -233,8 +233,7 @@ namespace UI.Connection
         {
             get
             {
-                MountInfo mountInfo = (MountInfo)this.device.GetConnector().GetStatus();
-                return !string.IsNullOrEmpty(mountInfo.GetDrive().GetLetter());
+                return !string.IsNullOrEmpty(this.device.GetConnector().GetStatus().GetDrive().GetLetter());
             }
         }
 
@@ -415,7 +414,7 @@ namespace UI.Connection
 
             if (this.device.GetInfo().GetPlatform() == MobilePlatformID.Android)
             {
-                ((IMediaSession)this.device.GetInfo()).CheckAdbAuthorsts(new AnalyseCallback(this.Device_OnCheckDeviceAdbAuthstsCompleted), null);
+                this.device.GetInfo().CheckAdbAuthorsts(new AnalyseCallback(this.Device_OnCheckDeviceAdbAuthstsCompleted), null);
                 return;
             }
 
@@ -479,8 +478,7 @@ namespace UI.Connection
         {
             if (this.device != null)
             {
-                var cTask1 = this.device.GetConnector().AddTask(null, null);
-                cTask1.CallAsync();
+                this.device.GetConnector().AddTask(null, null).CallAsync();
                 this.ConnectDevice(this.device);
             }
             else
@@ -512,7 +510,7 @@ namespace UI.Connection
 
             if (this.connectTask != null)
             {
-                ((INativeSubscription)this.connectTask).ProgressChanged += this.connectTask_ProgressChanged;
+                this.connectTask.ProgressChanged += this.connectTask_ProgressChanged;
             }
         }
 
@@ -523,10 +521,10 @@ namespace UI.Connection
         {
             if (this.device != null)
             {
-                ((IDeviceEventSource)this.device.GetConnector()).DeviceConnectionStatusChanged -= this.Device_DeviceConnectionStatusChanged;
-                ((IDeviceEventSource)this.device.GetConnector()).EnterSleepEvent -= this.Device_EnterSleepEvent;
-                ((IDeviceEventSource)this.device.GetConnector()).ConnectStepChanged -= this.Device_ConnectStepChanged;
-                ((IDeviceEventSource)this.device.GetConnector()).OnConnectSuccessfully -= this.OnDeviceReady;
+                this.device.GetConnector().DeviceConnectionStatusChanged -= this.Device_DeviceConnectionStatusChanged;
+                this.device.GetConnector().EnterSleepEvent -= this.Device_EnterSleepEvent;
+                this.device.GetConnector().ConnectStepChanged -= this.Device_ConnectStepChanged;
+                this.device.GetConnector().OnConnectSuccessfully -= this.OnDeviceReady;
                 this.device.GetConnector().RestartAutoConnect();
             }
         }

@@ -276,7 +276,7 @@ namespace UI.Connection
 
 		#region Fields, Events
         private int index = 1;
-        private int totalPage = 5;
+        private int totalPage = PageCountV6;
         private string skinName = SkinFormatV6;
         #endregion
 

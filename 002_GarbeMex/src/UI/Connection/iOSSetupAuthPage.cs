@@ -175,11 +175,7 @@ namespace UI.Connection
                     EventHandler eventHandler = this.ExitSleep;
                     if (eventHandler != null)
                     {
-                        base.SafeInvoke(eventHandler, new object[]
-						{
-							this,
-							EventArgs.Empty
-						});
+                        base.SafeInvoke(eventHandler, this, EventArgs.Empty);
                     }
                 }
             }
@@ -216,11 +212,7 @@ namespace UI.Connection
             EventHandler eventHandler = this.ExitSleep;
             if (eventHandler != null && args.GetResult() == SyncResult.Success && !IsDisposed)
             {
-                base.SafeInvoke(eventHandler, new object[]
-				{
-					this,
-					EventArgs.Empty
-				});
+                base.SafeInvoke(eventHandler, this, EventArgs.Empty);
             }
         }
     }

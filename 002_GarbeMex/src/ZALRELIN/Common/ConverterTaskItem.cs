@@ -87,10 +87,8 @@ namespace ZALRELIN.Common
             {
                 if ((Percent > 0)&& (startTime!=default(DateTime)))
                 {
-                    DateTime now = DateTime.Now;
-                    TimeSpan duration = now.Subtract(startTime);
-                    double currentsecond = duration.TotalSeconds;
-                    return TimeSpan.FromSeconds((100 - Percent) / ((double)Percent / (double)currentsecond));
+                    double currentsecond = DateTime.Now.Subtract(startTime).TotalSeconds;
+                    return TimeSpan.FromSeconds((100 - Percent) / ((double)Percent / currentsecond));
                 }
 
                 return TimeSpan.MaxValue;
@@ -149,7 +147,6 @@ namespace ZALRELIN.Common
             this.convertSettings = convertSettings;
 
 
-            ConversionProfile vs = convertSettings.AVSettings;
             if (convertSettings.IsInvalid)
             {
                 throw new ArgumentException("argument 'inputFiles' error.");
@@ -180,7 +177,6 @@ namespace ZALRELIN.Common
             this.convertSettings = convertSettings;
 
 
-            ConversionProfile vs = convertSettings.AVSettings;
             if (convertSettings.IsInvalid)
             {
                 throw new ArgumentException("argument 'inputFiles' error.");

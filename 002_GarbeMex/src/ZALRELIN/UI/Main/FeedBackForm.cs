@@ -477,8 +477,7 @@ namespace ZALRELIN.UI.Main
         {
             if (base.InvokeRequired)
             {
-                EventHandler method = new EventHandler(this.ShowSucceedPage);
-                base.Invoke(method);
+                base.Invoke(new EventHandler(this.ShowSucceedPage));
                 return;
             }
             this.sendWizard.ActivePage = this.succeedPage;
@@ -489,8 +488,7 @@ namespace ZALRELIN.UI.Main
         {
             if (base.InvokeRequired)
             {
-                EventHandler method = new EventHandler(this.ShowErrorPage);
-                base.Invoke(method);
+                base.Invoke(new EventHandler(this.ShowErrorPage));
                 return;
             }
             this.sendWizard.ActivePage = this.errorPage;

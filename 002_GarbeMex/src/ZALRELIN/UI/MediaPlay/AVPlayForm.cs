@@ -127,8 +127,7 @@ namespace ZALRELIN.UI.MediaPlay
                         btnPlay.BackgroundSkin = "btnStop";
                         if (playlist != null && playlist.GetItems().Count() > 0 && playlist.GetItems().GetItemByIndex(curIndex).GetDuration() > 0)
                         {
-                            double length = playlist.GetItems().GetItemByIndex(curIndex).GetDuration();
-                            player.PlaySegment(0, length);
+                            player.PlaySegment(0, playlist.GetItems().GetItemByIndex(curIndex).GetDuration());
                         }
                         else
                         {
@@ -205,8 +204,7 @@ namespace ZALRELIN.UI.MediaPlay
                     }
                 case ProcessState.Stopped:
                     {
-                        Random ran = new Random();
-                        curIndex = ran.Next(playlist.GetItems().Count());
+                        curIndex = new Random().Next(playlist.GetItems().Count());
                         PlayItemAt(curIndex);
                         break;
                     }
@@ -233,8 +231,7 @@ namespace ZALRELIN.UI.MediaPlay
         {
             if (!IsDisposed && !Disposing)
             {
-                var state = e.NewState;
-                if (state == PlayState.Playing)
+                if (e.NewState == PlayState.Playing)
                 {
                     if (!isDraging)
                     {
@@ -304,7 +301,7 @@ namespace ZALRELIN.UI.MediaPlay
         {
             if (RepeatMode < ProcessState.Stopped)
             {
-                RepeatMode = (ProcessState)(((int)RepeatMode) + 1);
+                RepeatMode = RepeatMode + 1;
             }
             else
             {
@@ -627,9 +624,8 @@ namespace ZALRELIN.UI.MediaPlay
                 if (player.OpenFileWithOptions(filePath, InputFlags.Playback, null, null))
                 {
                     player.PlaySegment(0, duration);
-                    double len = duration;
                     Text = Path.GetFileName(filePath);
-                    lblTotalTime.Text = string.Format("{0}/{1}", AppHelpers.FormatDuration(curTime), AppHelpers.FormatDuration(len));
+                    lblTotalTime.Text = string.Format("{0}/{1}", AppHelpers.FormatDuration(curTime), AppHelpers.FormatDuration(duration));
                 }
                 else if (File.Exists(filePath))
                 {
@@ -704,8 +700,7 @@ namespace ZALRELIN.UI.MediaPlay
             }
             if (RepeatMode == ProcessState.Stopped)
             {
-                Random ran = new Random();
-                curIndex = ran.Next(playlist.GetItems().Count());
+                curIndex = new Random().Next(playlist.GetItems().Count());
             }
             PlayItemAt(curIndex);
         }
@@ -733,8 +728,7 @@ namespace ZALRELIN.UI.MediaPlay
                 }
                 if (RepeatMode == ProcessState.Stopped)
                 {
-                    Random ran = new Random();
-                    curIndex = ran.Next(playlist.GetItems().Count());
+                    curIndex = new Random().Next(playlist.GetItems().Count());
                 }
                 PlayItemAt(curIndex);
             }

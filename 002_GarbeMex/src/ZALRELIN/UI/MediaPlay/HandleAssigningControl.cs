@@ -15,9 +15,7 @@ namespace ZALRELIN.UI.MediaPlay
 
 		protected void AssignNativeHandle(IntPtr windowHandle, bool ownHandle)
 		{
-			Type controlType = typeof(Control);
-
-			MethodInfo method = controlType.GetMethod("WindowAssignHandle", BindingFlags.Instance | BindingFlags.NonPublic);
+			MethodInfo method = typeof(Control).GetMethod("WindowAssignHandle", BindingFlags.Instance | BindingFlags.NonPublic);
 			if(method != null) 
 			{
 				method.Invoke(this, new Object[]{windowHandle, ownHandle});
@@ -51,9 +49,7 @@ namespace ZALRELIN.UI.MediaPlay
 		
 		protected void ReleaseNativeHandle()
 		{
-			Type controlType = typeof(Control);
-				
-			MethodInfo method = controlType.GetMethod("WindowReleaseHandle", BindingFlags.Instance | BindingFlags.NonPublic);
+			MethodInfo method = typeof(Control).GetMethod("WindowReleaseHandle", BindingFlags.Instance | BindingFlags.NonPublic);
 
 			if(method == null) 
 			{

@@ -172,8 +172,6 @@ namespace ZALRELIN.UI.MediaPlay
 			{
 				HandleRef handleRef = new HandleRef(this, this.Handle);
 				
-				IntPtr createdParent = Win32NativeMethods.GetParent(handleRef);
-				
 				IntPtr windowParent = IntPtr.Zero;
 				if(ownerHwnd != IntPtr.Zero)
 				{
