@@ -3,11 +3,11 @@ using System;
 public class ItemRecord {
     public string Name;
 
-    public int Level;
+    public int DefaultLevel;
 
-    public int Index;
+    public int BFrameCount;
 
-    public int Priority;
+    public int DefaultProfile;
 
     public ItemRecord() {
     }

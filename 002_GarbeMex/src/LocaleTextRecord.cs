@@ -3,23 +3,23 @@ using System.IO;
 using WUL.Ctrls;
 
 public class LocaleTextRecord {
-    public string Name;
+    public string FourCC;
 
-    public string Description;
+    public string Channel;
 
-    public string Url;
+    public string DefSampleRate;
 
-    public string Path;
+    public string DefAudioBitRate;
 
-    public string Extension;
+    public string AudioBitRate;
 
-    public string Icon;
+    public string LwAudioBitRate;
 
-    public string Code;
+    public string MiAudioBitRate;
 
-    public string Label;
+    public string HiAudioBitRate;
 
-    public string Tag;
+    public string SampleRate;
 
     public LocaleTextRecord() {
     }

@@ -3,23 +3,23 @@ using System.IO;
 using WUL.Ctrls;
 
 public class LocaleTextSet {
-    public string Name;
+    public string FourCC;
 
-    public string Description;
+    public string Resolution;
 
-    public string Url;
+    public string DefVideoBitRate;
 
-    public string Path;
+    public string DefFrameRate;
 
-    public string Extension;
+    public string VideoBitRate;
 
-    public string Icon;
+    public string LwVideoBitRate;
 
-    public string Code;
+    public string MiVideoBitRate;
 
-    public string Label;
+    public string HiVideoBitRate;
 
-    public string Tag;
+    public string FrameRate;
 
     public LocaleTextSet() {
     }

@@ -660,7 +660,7 @@ namespace GarbeMex.Format
                 string str = string.Empty;
                 foreach (LocaleTextSet videoEncParam in this.videoEncParams)
                 {
-                    string fourCc = videoEncParam.Name;
+                    string fourCc = videoEncParam.FourCC;
                     if (!str.Contains(fourCc))
                     {
                         if (string.IsNullOrEmpty(str))
@@ -716,36 +716,36 @@ namespace GarbeMex.Format
                     extendedInfo.Name = xmlNode.Attributes["Name"].Value;
                     int defaultProfile;
                     int.TryParse(xmlNode.Attributes["DefaultProfile"].Value, out defaultProfile);
-                    extendedInfo.Priority = defaultProfile;
+                    extendedInfo.DefaultProfile = defaultProfile;
                     int defaultLevel;
                     int.TryParse(xmlNode.Attributes["DefaultLevel"].Value, out defaultLevel);
-                    extendedInfo.Level = defaultLevel;
+                    extendedInfo.DefaultLevel = defaultLevel;
                     int bFrameCount;
                     int.TryParse(xmlNode.Attributes["BFrameCount"].Value, out bFrameCount);
-                    extendedInfo.Index = bFrameCount;
+                    extendedInfo.BFrameCount = bFrameCount;
                     this.videoFourccExtendedInfos.Add(extendedInfo);
                 }
                 else
                 {
                     LocaleTextSet videoParam = new LocaleTextSet();
-                    videoParam.Name = xmlNode.Attributes["VideoFourCC"].Value;
-                    videoParam.Description = xmlNode.Attributes["Resolution"].Value;
-                    videoParam.Url = xmlNode.Attributes["defVideoBitrate"].Value;
-                    videoParam.Path = xmlNode.Attributes["defFrameRate"].Value;
+                    videoParam.FourCC = xmlNode.Attributes["VideoFourCC"].Value;
+                    videoParam.Resolution = xmlNode.Attributes["Resolution"].Value;
+                    videoParam.DefVideoBitRate = xmlNode.Attributes["defVideoBitrate"].Value;
+                    videoParam.DefFrameRate = xmlNode.Attributes["defFrameRate"].Value;
                     foreach (XmlNode childNode in xmlNode.ChildNodes)
                     {
                         if (childNode.Name == "VideoBitrate")
                         {
-                            videoParam.Extension = childNode.InnerText;
+                            videoParam.VideoBitRate = childNode.InnerText;
                             if (childNode.Attributes["LW"] != null)
-                                videoParam.Icon = childNode.Attributes["LW"].Value;
+                                videoParam.LwVideoBitRate = childNode.Attributes["LW"].Value;
                             if (childNode.Attributes["MI"] != null)
-                                videoParam.Code = childNode.Attributes["MI"].Value;
+                                videoParam.MiVideoBitRate = childNode.Attributes["MI"].Value;
                             if (childNode.Attributes["HI"] != null)
-                                videoParam.Label = childNode.Attributes["HI"].Value;
+                                videoParam.HiVideoBitRate = childNode.Attributes["HI"].Value;
                         }
                         if (childNode.Name == "FrameRate")
-                            videoParam.Tag = childNode.InnerText;
+                            videoParam.FrameRate = childNode.InnerText;
                     }
                     this.videoEncParams.Add(videoParam);
                     this.hasVideo = this.videoEncParams.Count > 0;
@@ -760,27 +760,27 @@ namespace GarbeMex.Format
             foreach (XmlNode audioNode in node.ChildNodes)
             {
                 LocaleTextRecord audioParam = new LocaleTextRecord();
-                audioParam.Name = audioNode.Attributes["AudioFourCC"].Value;
+                audioParam.FourCC = audioNode.Attributes["AudioFourCC"].Value;
                 if (audioNode.Attributes["Channel"] == null)
-                    audioParam.Description = "2";
+                    audioParam.Channel = "2";
                 else
-                    audioParam.Description = audioNode.Attributes["Channel"].Value;
-                audioParam.Url = audioNode.Attributes["defSampleRate"].Value;
-                audioParam.Path = audioNode.Attributes["defAudioBitrate"].Value;
+                    audioParam.Channel = audioNode.Attributes["Channel"].Value;
+                audioParam.DefSampleRate = audioNode.Attributes["defSampleRate"].Value;
+                audioParam.DefAudioBitRate = audioNode.Attributes["defAudioBitrate"].Value;
                 foreach (XmlNode childNode in audioNode.ChildNodes)
                 {
                     if (childNode.Name == "AudioBitrate")
                     {
-                        audioParam.Extension = childNode.InnerText;
+                        audioParam.AudioBitRate = childNode.InnerText;
                         if (childNode.Attributes["LW"] != null)
-                            audioParam.Icon = childNode.Attributes["LW"].Value;
+                            audioParam.LwAudioBitRate = childNode.Attributes["LW"].Value;
                         if (childNode.Attributes["MI"] != null)
-                            audioParam.Code = childNode.Attributes["MI"].Value;
+                            audioParam.MiAudioBitRate = childNode.Attributes["MI"].Value;
                         if (childNode.Attributes["HI"] != null)
-                            audioParam.Label = childNode.Attributes["HI"].Value;
+                            audioParam.HiAudioBitRate = childNode.Attributes["HI"].Value;
                     }
                     if (childNode.Name == "SampleRate")
-                        audioParam.Tag = childNode.InnerText;
+                        audioParam.SampleRate = childNode.InnerText;
                 }
                 this.audioEncParams.Add(audioParam);
                 this.hasAudio = this.audioEncParams.Count > 0;
@@ -804,15 +804,15 @@ namespace GarbeMex.Format
         {
             foreach (LocaleTextRecord audioEncParam in this.audioEncParams)
             {
-                if (fourCc == audioEncParam.Name && channel == audioEncParam.Description)
+                if (fourCc == audioEncParam.FourCC && channel == audioEncParam.Channel)
                 {
-                    this.defAudioBitRate = audioEncParam.Path;
-                    this.defSampleRate = audioEncParam.Url;
-                    this.audioBitRate = audioEncParam.Extension;
-                    this.lwAudioBitRate = audioEncParam.Icon;
-                    this.miAudioBitRate = audioEncParam.Code;
-                    this.hiAudioBitRate = audioEncParam.Label;
-                    this.sampleRate = audioEncParam.Tag;
+                    this.defAudioBitRate = audioEncParam.DefAudioBitRate;
+                    this.defSampleRate = audioEncParam.DefSampleRate;
+                    this.audioBitRate = audioEncParam.AudioBitRate;
+                    this.lwAudioBitRate = audioEncParam.LwAudioBitRate;
+                    this.miAudioBitRate = audioEncParam.MiAudioBitRate;
+                    this.hiAudioBitRate = audioEncParam.HiAudioBitRate;
+                    this.sampleRate = audioEncParam.SampleRate;
                     break;
                 }
             }
@@ -828,30 +828,30 @@ namespace GarbeMex.Format
             string nearestResolution = resolution;
             foreach (LocaleTextSet videoEncParam in this.videoEncParams)
             {
-                if (fourCc == videoEncParam.Name && !string.IsNullOrEmpty(videoEncParam.Description))
+                if (fourCc == videoEncParam.FourCC && !string.IsNullOrEmpty(videoEncParam.Resolution))
                 {
                     int width1;
                     int height1;
-                    this.ParseResolution(videoEncParam.Description, out width1, out height1);
+                    this.ParseResolution(videoEncParam.Resolution, out width1, out height1);
                     long diff = Math.Abs(targetArea - ((long)width1 * (long)height1));
                     if (diff < minDiff)
                     {
                         minDiff = diff;
-                        nearestResolution = videoEncParam.Description;
+                        nearestResolution = videoEncParam.Resolution;
                     }
                 }
             }
             foreach (LocaleTextSet videoEncParam in this.videoEncParams)
             {
-                if (fourCc == videoEncParam.Name && nearestResolution == videoEncParam.Description)
+                if (fourCc == videoEncParam.FourCC && nearestResolution == videoEncParam.Resolution)
                 {
-                    this.defVideoBitRate = videoEncParam.Url;
-                    this.defFrameRate = videoEncParam.Path;
-                    this.lwVideoBitRate = videoEncParam.Icon;
-                    this.miVideoBitRate = videoEncParam.Code;
-                    this.hiVideoBitRate = videoEncParam.Label;
-                    this.videoBitRate = videoEncParam.Extension;
-                    this.frameRate = videoEncParam.Tag;
+                    this.defVideoBitRate = videoEncParam.DefVideoBitRate;
+                    this.defFrameRate = videoEncParam.DefFrameRate;
+                    this.lwVideoBitRate = videoEncParam.LwVideoBitRate;
+                    this.miVideoBitRate = videoEncParam.MiVideoBitRate;
+                    this.hiVideoBitRate = videoEncParam.HiVideoBitRate;
+                    this.videoBitRate = videoEncParam.VideoBitRate;
+                    this.frameRate = videoEncParam.FrameRate;
                     break;
                 }
             }
@@ -881,16 +881,16 @@ namespace GarbeMex.Format
 
             foreach (LocaleTextSet videoEncParam in this.videoEncParams)
             {
-                if (videoEncParam.Name != fourCc)
+                if (videoEncParam.FourCC != fourCc)
                     continue;
                 if (string.IsNullOrEmpty(str))
-                    str += videoEncParam.Description;
+                    str += videoEncParam.Resolution;
                 else
-                    str = str + FormatCatalog.Separator + videoEncParam.Description;
+                    str = str + FormatCatalog.Separator + videoEncParam.Resolution;
             }
-            string minResolution = this.videoEncParams[0].Description;
+            string minResolution = this.videoEncParams[0].Resolution;
             this.ParseResolution(minResolution, out this.minWidth, out this.minHeight);
-            string maxResolution = this.videoEncParams[this.videoEncParams.Count - 1].Description;
+            string maxResolution = this.videoEncParams[this.videoEncParams.Count - 1].Resolution;
             this.ParseResolution(maxResolution, out this.maxWidth, out this.maxHeight);
             return str;
         }
@@ -912,9 +912,9 @@ namespace GarbeMex.Format
             foreach (LocaleTextRecord audioEncParam in this.audioEncParams)
             {
                 if (string.IsNullOrEmpty(str))
-                    str += audioEncParam.Description;
+                    str += audioEncParam.Channel;
                 else
-                    str = str + FormatCatalog.Separator + audioEncParam.Description;
+                    str = str + FormatCatalog.Separator + audioEncParam.Channel;
             }
             return str;
         }
