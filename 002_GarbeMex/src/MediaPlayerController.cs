@@ -18,7 +18,7 @@ public class MediaPlayerController : ComObjectBase
     private IMediaPlayer m_MediaPlayer;
     private MediaSource m_MediaSource;
     private AudioSource m_AudioSource;
-    private Renderer2 m_Renderer;
+    private AudioRenderer m_Renderer;
     private TopologyBuilder m_TopologyBuilder;
     private SubtitleBuilder m_SubtitleBuilder;
     private SubtitleTrack m_SubtitleTrack;
@@ -214,7 +214,7 @@ public class MediaPlayerController : ComObjectBase
             m_AudioSource = audioSource;
             if (m_Renderer == null)
             {
-                m_Renderer = new Renderer2(audioSource);
+                m_Renderer = new AudioRenderer(audioSource);
             }
             else
             {

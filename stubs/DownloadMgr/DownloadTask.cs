@@ -1,6 +1,6 @@
 // Replacement (stand-in) for the maker's download task (DownloadMgr.DownloadTask, DownloadStep), written from
 // KVDownloadTask and the download list's needs. Start downloads the chosen media over HTTP in 64 KB blocks to
-// savePath, analysing the URL first when nobody did; pause (AnalyseTaskEvents.g) keeps the partial file and the
+// savePath, analysing the URL first when nobody did; pause (AnalyseTaskEvents.Pause) keeps the partial file and the
 // next Start resumes it with a Range request; Cancel deletes it. SpeedUp is kept but a single connection is used.
 // Audio only (Resolution -1) of a file of another kind is taken out of the download by Debian's ffmpeg.
 using System;
@@ -108,7 +108,7 @@ namespace DownloadMgr
             PropertyChanged();
         }
 
-        void AnalyseTaskEvents.g()
+        void AnalyseTaskEvents.Pause()
         {
             lock (sync)
             {

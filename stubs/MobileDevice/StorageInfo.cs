@@ -31,7 +31,7 @@ namespace MobileDevice
         }
     }
 
-    public class StorageInfo : IMediaSession
+    public class StorageInfo
     {
         private readonly string folder;
 

@@ -1,4 +1,4 @@
-// Stand-in for the media engine's source, renderer and topology objects (MediaOpenRequest, Renderer2,
+// Stand-in for the media engine's source, renderer and topology objects (MediaOpenRequest, AudioRenderer,
 // TopologyBuilder, SubtitleBuilder, Topology). A replacement: opening a request asks ffprobe for the
 // duration and the streams of the file; a file ffprobe cannot read, or one with neither audio nor
 // video, fails to open with MediaPlayerException. Nothing is decoded or rendered.
@@ -151,12 +151,12 @@ public class Topology
     }
 }
 
-public class Renderer2 : IDisposable
+public class AudioRenderer : IDisposable
 {
     internal AudioSource Source;
     internal int Volume = 100;
 
-    public Renderer2(AudioSource source)
+    public AudioRenderer(AudioSource source)
     {
         Source = source;
     }
@@ -180,14 +180,14 @@ public class Renderer2 : IDisposable
 
 public class TopologyBuilder : IDisposable
 {
-    private Renderer2 renderer;
+    private AudioRenderer renderer;
 
-    public TopologyBuilder(Renderer2 renderer)
+    public TopologyBuilder(AudioRenderer renderer)
     {
         this.renderer = renderer;
     }
 
-    public void SetSource(Renderer2 renderer)
+    public void SetSource(AudioRenderer renderer)
     {
         this.renderer = renderer;
     }

@@ -31,17 +31,7 @@ public enum SyncResult
     Canceled
 }
 
-public interface AnalyseCancelInfo
-{
-    object UserState();
-}
-
-public interface AnalyseErrorInfo
-{
-    PlatformState GetState();
-}
-
-public class AnalyseEventArgs : EventArgs, AnalyseCancelInfo, AnalyseErrorInfo
+public class AnalyseEventArgs : EventArgs
 {
     public AnalyseEventArgs(PlatformState state, string error, object userState)
     {
@@ -75,7 +65,7 @@ public class AnalyseEventArgs : EventArgs, AnalyseCancelInfo, AnalyseErrorInfo
 
 public interface AnalyseTaskEvents
 {
-    void g();
+    void Pause();
 
     void AddProgressChangedHandler(ProgressChangedEventHandler handler);
 
@@ -168,7 +158,7 @@ public abstract class AnalyseRunner : AnalyseTaskEvents
         done.WaitOne();
     }
 
-    void AnalyseTaskEvents.g()
+    void AnalyseTaskEvents.Pause()
     {
         Cancel();
     }

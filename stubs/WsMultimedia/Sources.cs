@@ -22,7 +22,7 @@ namespace WsMultimedia
     /// <summary>A source that is not a local file; ffmpeg is given its name (a path or URL).</summary>
     public class ItemInputProvider
     {
-        public ItemInputProvider(string name, MediaSource2 source)
+        public ItemInputProvider(string name, ConversionSource source)
         {
             Name = name;
             Source = source;
@@ -30,7 +30,7 @@ namespace WsMultimedia
 
         public string Name { get; }
 
-        public MediaSource2 Source { get; }
+        public ConversionSource Source { get; }
     }
 
     public class VideoStreamInfo

@@ -15,13 +15,6 @@ namespace ZALRELIN.Device
         void AddCompletedHandler(AnalyseCallback handler);
     }
 
-    public interface IMediaSession
-    {
-        ConnectTask CheckAdbAuthorsts(AnalyseCallback completed, object userState);
-
-        ConnectTask Analyse(AnalyseCallback completed, object userState);
-    }
-
     public class ConnectTask : INativeSubscription
     {
         private readonly Func<ConnectTask, bool> work;

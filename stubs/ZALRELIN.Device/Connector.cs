@@ -6,18 +6,7 @@ using System.Threading;
 
 namespace ZALRELIN.Device
 {
-    public interface IDeviceEventSource
-    {
-        event DeviceStatusHandler DeviceConnectionStatusChanged;
-
-        event DeviceStatusHandler EnterSleepEvent;
-
-        event DeviceStepHandler ConnectStepChanged;
-
-        event EventHandler OnConnectSuccessfully;
-    }
-
-    public class Connector : IDeviceEventSource, INativeSubscription
+    public class Connector : INativeSubscription
     {
         private static readonly ConnectionStep[] DriverSteps =
         {
@@ -67,7 +56,7 @@ namespace ZALRELIN.Device
         /// <summary>Connects from the start: driver steps with progress, then the state the phone reports.</summary>
         public ConnectTask StartConnect(ConnectMode mode, IntPtr ownerHandle, ConnectFlags flags, AnalyseCallback completed, object userState)
         {
-            j();
+            StopConnect();
             connected = false;
             connectTask = ConnectTask.Run(RunConnect, completed, userState);
             return connectTask;
@@ -100,13 +89,13 @@ namespace ZALRELIN.Device
 
         public void RestartAutoConnect()
         {
-            j();
+            StopConnect();
             connected = false;
             connectionStatus = DeviceConnectionStatus.WaitingForConnecting;
         }
 
         /// <summary>Stops connecting (cancels the running connect task).</summary>
-        public void j()
+        public void StopConnect()
         {
             connectTask?.Cancel();
         }

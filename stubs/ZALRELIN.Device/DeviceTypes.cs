@@ -113,11 +113,6 @@ namespace ZALRELIN.Device
         public ConnectionStep GetStep() => step;
     }
 
-    public interface MountInfo
-    {
-        MountedDrive GetDrive();
-    }
-
     /// <summary>Where the phone storage is reachable on this machine: the phone folder.</summary>
     public class MountedDrive
     {
@@ -131,7 +126,7 @@ namespace ZALRELIN.Device
         public string GetLetter() => letter;
     }
 
-    public class DeviceStatus : MountInfo
+    public class DeviceStatus
     {
         private readonly string folder;
 
@@ -151,7 +146,7 @@ namespace ZALRELIN.Device
         public string GetLocalVersion() => string.Empty;
     }
 
-    public class DeviceInfo : IMediaSession
+    public class DeviceInfo
     {
         private readonly MobilePlatformID platform;
         private readonly string serial;

@@ -233,8 +233,8 @@ namespace GarbeMex.Tests
                 Assert.Equal(2, player.CurrentPosition(), 1);
 
                 // a level set while muted is heard only once unmuted
-                FieldInfo level = typeof(Renderer2).GetField("Volume", BindingFlags.NonPublic | BindingFlags.Instance);
-                Renderer2 renderer = TestHost.Field<Renderer2>(player, "m_Renderer");
+                FieldInfo level = typeof(AudioRenderer).GetField("Volume", BindingFlags.NonPublic | BindingFlags.Instance);
+                AudioRenderer renderer = TestHost.Field<AudioRenderer>(player, "m_Renderer");
                 player.SetMuted(true);
                 player.SetVolume(40);
                 Assert.Equal(0, level.GetValue(renderer));

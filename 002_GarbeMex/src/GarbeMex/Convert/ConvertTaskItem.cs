@@ -170,7 +170,7 @@ namespace GarbeMex.Convert
             return AppSettings.Instance.GetPathSettings().GetConvertedSavePath();
         }
 
-        private ConverterTaskItem StartConvertFile(MediaSource2 sourceMedia, ConversionProfile encodeParams)
+        private ConverterTaskItem StartConvertFile(ConversionSource sourceMedia, ConversionProfile encodeParams)
         {
             ConvertOptions targetMedia = new ConversionRequest(encodeParams);
             this.outputFileName = AppHelpers.GetUniqueFilePath(this.GetSavePath(), Path.GetFileNameWithoutExtension(mediaInfo.GetName()) + encodeParams.OutputExt);

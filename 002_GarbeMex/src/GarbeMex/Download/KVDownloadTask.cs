@@ -113,7 +113,7 @@ namespace GarbeMex.Download
 
         public void PauseTask()
         {
-            ((AnalyseTaskEvents)this).g();
+            ((AnalyseTaskEvents)this).Pause();
         }
 
         public void ResumeTask()

@@ -93,7 +93,7 @@ namespace UI.Connection
 		{
 			if (device != null)
 			{
-				device.GetConnector().j();
+				device.GetConnector().StopConnect();
 			}
 
 			EventHandler handler = CancelConnect;

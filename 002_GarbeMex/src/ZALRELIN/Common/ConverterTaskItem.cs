@@ -21,7 +21,7 @@ namespace ZALRELIN.Common
     public class ConverterTaskItem : AnalyseRunner
     {
         //fields
-        ICollection<MediaSource2> sources;
+        ICollection<ConversionSource> sources;
         ConvertOptions convertSettings;
         IMediaConverter converter;
         IStorage storage;
@@ -105,7 +105,7 @@ namespace ZALRELIN.Common
             : this()
         {
             this.convertLength = convertLength;
-            sources = new MediaSource2[] { 
+            sources = new ConversionSource[] { 
                 new PathMediaSource(input)
             };
 
@@ -126,11 +126,11 @@ namespace ZALRELIN.Common
             storage = new FileStorage(outputFileName);
         }
 
-        public ConverterTaskItem(MediaSource2 source, IStorage outputStorage, ConvertOptions convertSettings, double convertLength = 0, bool getsubpic = false)
+        public ConverterTaskItem(ConversionSource source, IStorage outputStorage, ConvertOptions convertSettings, double convertLength = 0, bool getsubpic = false)
             : this()
         {
             this.convertLength = convertLength;
-            sources = new MediaSource2[] {
+            sources = new ConversionSource[] {
                 source
             };
 
@@ -156,11 +156,11 @@ namespace ZALRELIN.Common
             storage = outputStorage;
         }
 
-       public ConverterTaskItem(MediaSource2 source, string output, ConvertOptions convertSettings, double convertLength = 0, bool getsubpic = false)
+       public ConverterTaskItem(ConversionSource source, string output, ConvertOptions convertSettings, double convertLength = 0, bool getsubpic = false)
             : this()
         {
             this.convertLength = convertLength;
-            sources = new MediaSource2[] {
+            sources = new ConversionSource[] {
                 source
             };
 
@@ -382,7 +382,7 @@ namespace ZALRELIN.Common
             double offset = 0;
             if (sources != null)
             {
-                foreach (MediaSource2 m in sources)
+                foreach (ConversionSource m in sources)
                 {
                     LocalMedia localMedia = m as LocalMedia;
                     string mediaSourceFilePath = string.Empty;
@@ -733,7 +733,7 @@ namespace ZALRELIN.Common
         {
             if (!convertSettings.IsInvalid && convertSettings.DeleteSourceFiles)
             {
-                foreach (MediaSource2 m in sources)
+                foreach (ConversionSource m in sources)
                 {
                     int nTry = 3;
                     while (nTry > 0)

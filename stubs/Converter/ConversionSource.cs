@@ -2,11 +2,11 @@
 using System.IO;
 using WsMultimedia;
 
-public abstract class MediaSource2
+public abstract class ConversionSource
 {
 }
 
-public class PathMediaSource : MediaSource2, LocalMedia, DeletableSource
+public class PathMediaSource : ConversionSource, LocalMedia, DeletableSource
 {
     public PathMediaSource(string path)
     {
