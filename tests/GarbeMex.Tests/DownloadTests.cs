@@ -70,7 +70,8 @@ namespace GarbeMex.Tests
                 TestHost.RunSta(() =>
                 {
                     MainForm form = TestHost.ShowMainForm();
-                    TestHost.When<SelectMediaForm>(f => TestHost.Field<GCustomListBox>(f, "lbVideo").SelectedItem != null, f =>
+                    // A row is clicked once the dialog has taken the focus, as a user finds it: the focus it takes later would move the choice.
+                    TestHost.When<SelectMediaForm>(f => f.ContainsFocus && TestHost.Field<GCustomListBox>(f, "lbVideo").SelectedItem != null, f =>
                     {
                         TestHost.OnForm<TrialLimitForm>(t => t.DialogResult = DialogResult.Yes);
                         MediaListItem row = TestHost.Field<GCustomListBox>(f, "lbAudio").Items.Cast<MediaListItem>().Single(item => item.MediaInfo.Quality == 192);
